@@ -1,0 +1,27 @@
+namespace TALLENEX.Applications.StruWalker.Controls.Properties {
+    
+    
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "10.0.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+        
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://swlicensing.example/StruWalkerWebService/StruWalkerWebService.as" +
+            "mx")]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
+        public string AC_Applications_StruWalker_Controls_StruWalkerWeb_StruWalkerWebService {
+            get {
+                return ((string)(this["AC_Applications_StruWalker_Controls_StruWalkerWeb_StruWalkerWebService"]));
+            }
+        }
+    }
+}

@@ -1,0 +1,160 @@
+using TALLENEX.Shared.Geometry;
+using TALLENEX.Shared.Graphics3D;
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace TALLENEX.Applications.StruWalker.Controls.UserTools
+{
+    public class BIMConnectionTool : UserTool
+    {
+        public BIMConnectionTool(StruWalkerControl control)
+            : base(control.View3DControl)
+        {
+            mStruWalkerControl = control;
+
+            LoadCursor("Cursors.Selection.cur");
+        }
+
+        public override bool AllowViewChange()
+        {
+            // Orbit and other view changes are blocked while a left-button press is pending.
+            return !(mMouseDownPosition != null);
+        }
+
+        public override bool CancelAction()
+        {
+            if (mMouseDownPosition != null || mPreviousMousePosition != null)
+            {
+                // Cancels both a pending click or marquee and an orbit in progress.
+                mMouseDownPosition = mPreviousMousePosition = null;
+                mControl.Invalidate();
+
+                return true;
+            }
+
+            return base.CancelAction();
+        }
+
+        public override bool OnMouseDown(MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Left)
+            {
+                mMouseDownPosition = e.Location;
+                mWindowSelect = false;
+            }
+            else if (e.Button == MouseButtons.Right)
+            {
+                var screenPos = e.Location;
+                // Uses the control height rather than the client height, unlike AnnotateTool.
+                screenPos.Y = mControl.Height - screenPos.Y;
+
+                var screenPosition = new Vector2(screenPos.X, screenPos.Y);
+                mControl.Pick(screenPosition, View3DControl.PickType.VERTEX_2D);
+            }
+
+            // Returning false leaves the event open to further handling.
+            return false;
+        }
+
+        public override void OnMouseUp(MouseEventArgs e)
+        {
+            if (mWindowSelect)
+            {
+                mControl.DisableSelectionMarquee();
+            }
+
+            if (e.Button == MouseButtons.Left && mMouseDownPosition != null)
+            {
+                if (mWindowSelect)
+                {
+                    var screenPos1 = mMouseDownPosition.Value;
+                    var screenPos2 = e.Location;
+
+                    screenPos1.Y = mControl.Height - screenPos1.Y;
+                    screenPos2.Y = mControl.Height - screenPos2.Y;
+                    // For example, a press at (10, 20) and a release at (50, 80) give a center of
+                    // (30, 50) and a size of (40, 60).
+                    var screenCenter = new Vector2(0.5 * (screenPos1.X + screenPos2.X), 0.5 * (screenPos1.Y + screenPos2.Y));
+                    var screenSize = new Vector2(Math.Abs(screenPos1.X - screenPos2.X), Math.Abs(screenPos1.Y - screenPos2.Y));
+
+                    View3DControl.PickType pickType;
+                    // Dragging left to right selects anything touching the box, and dragging right
+                    // to left selects only what lies fully inside.
+                    if (screenPos2.X > screenPos1.X)
+                    {
+                        pickType = View3DControl.PickType.BOX_3D_BOTH_TOUCHING;
+                    }
+                    else
+                    {
+                        pickType = View3DControl.PickType.BOX_3D_ALL_INSIDE;
+                    }
+
+                    mControl.Pick(screenCenter, screenSize, pickType);
+                }
+                else
+                {
+                    var screenPos = mMouseDownPosition.Value;
+
+                    screenPos.Y = mControl.Height - screenPos.Y;
+
+                    var screenPosition = new Vector2(screenPos.X, screenPos.Y);
+                    mControl.Pick(screenPosition, View3DControl.PickType.POINT_3D);
+                }
+
+                mMouseDownPosition = null;
+            }
+
+            mPreviousMousePosition = null;
+        }
+
+        public override void OnMouseMove(MouseEventArgs e)
+        {
+            if (mMouseDownPosition != null)
+            {
+                var disX = e.Location.X - mMouseDownPosition.Value.X;
+                var disY = e.Location.Y - mMouseDownPosition.Value.Y;
+
+                // A move of more than 5 pixels on either axis turns the press into a window
+                // select. This stays set until the next press.
+                if (Math.Abs(disX) > 5 || Math.Abs(disY) > 5)
+                {
+                    mWindowSelect = true;
+                }
+
+                if (mWindowSelect)
+                {
+                    mControl.EnableSelectionMarquee(mMouseDownPosition.Value, e.Location);
+                    // The marquee path also updates the last position, so a middle-button orbit
+                    // started later begins from a fresh delta.
+                    mPreviousMousePosition = e.Location;
+                }
+            }
+            else if (e.Button == MouseButtons.Middle)
+            {
+                // The first middle-button move only records a position, so the orbit never jumps
+                // on the first move.
+                if (mPreviousMousePosition != null)
+                {
+                    var deltaMove = new Point(e.Location.X - mPreviousMousePosition.Value.X, e.Location.Y - mPreviousMousePosition.Value.Y);
+
+                    var needsUpdate = false;
+
+                    needsUpdate |= mControl.Camera.Rotate(deltaMove, mControl.ClientRectangle);
+
+                    if (needsUpdate)
+                    {
+                        mControl.Invalidate();
+                    }
+                }
+
+                mPreviousMousePosition = e.Location;
+            }
+        }
+
+        private StruWalkerControl mStruWalkerControl;
+        private Point? mMouseDownPosition = null;
+        private bool mWindowSelect;
+        private Point? mPreviousMousePosition = null;
+    }
+}

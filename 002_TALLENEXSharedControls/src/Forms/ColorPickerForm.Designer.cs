@@ -1,0 +1,57 @@
+namespace TALLENEX.Shared.Controls.Forms
+{
+    partial class ColorPickerForm
+    {
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Windows Form Designer generated code
+
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ColorPickerForm));
+            this.mColorPicker = new ACColorPicker();
+            this.SuspendLayout();
+            // 
+            // mColorPicker
+            // 
+            this.mColorPicker.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            resources.ApplyResources(this.mColorPicker, "mColorPicker");
+            this.mColorPicker.Name = "mColorPicker";
+            // 
+            // ColorPickerForm
+            // 
+            resources.ApplyResources(this, "$this");
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Controls.Add(this.mColorPicker);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
+            this.HelpButton = false;
+            this.Name = "ColorPickerForm";
+            this.ShowIcon = false;
+            this.ResumeLayout(false);
+        }
+
+        #endregion
+
+        private ACColorPicker mColorPicker;
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TALLENEX.Shared.Geometry.SolidModel;
+
+namespace TALLENEX.Shared.SpeedTools
+{
+    public class EdgeSpeedStore
+    {
+        private int index;
+        private Edge edge;
+
+        public EdgeSpeedStore(Edge edge, int index)
+        {
+            this.index = index;
+            this.edge = edge;
+        }
+
+        ~EdgeSpeedStore()
+        {
+            edge = null;
+        }
+
+        public int Index
+        {
+            get { return index; }
+        }
+
+        public Edge Edge
+        {
+            get { return edge; }
+        }
+    }
+
+    /// <summary>
+    /// Edges are bucketed by their start vertex's X, the same way vertices are bucketed in
+    /// SpeedVertexSearcher. An edge is found only by identity.
+    /// </summary>
+    public sealed class SpeedEdgeSearcher
+    {
+        Dictionary<int, List<EdgeSpeedStore>> list;
+
+        public SpeedEdgeSearcher(List<Edge> fromlist)
+        {
+            this.list = new Dictionary<int, List<EdgeSpeedStore>>();
+            int c = fromlist.Count();
+            for (int i = 0; i < c; i++)
+            {
+                int fUnitedx = (int)fromlist[i].StartVertex.Position.X / 10;
+                if (this.list.ContainsKey(fUnitedx))
+                {
+                    this.list[fUnitedx].Add(new EdgeSpeedStore(fromlist[i], i));
+                }
+                else
+                {
+                    this.list.Add(fUnitedx, new List<EdgeSpeedStore>());
+                    this.list[fUnitedx].Add(new EdgeSpeedStore(fromlist[i], i));
+                }
+            }
+        }
+
+        ~SpeedEdgeSearcher()
+        {
+            list.Clear();
+        }
+
+        public int FindIndex(Edge edge)
+        {
+            try
+            {
+                int fUnitedx = (int)edge.StartVertex.Position.X / 10;
+                List<EdgeSpeedStore> ba = this.list[fUnitedx];
+                int count = ba.Count();
+                for (int i = 0; i < count; i++)
+                {
+                    // This compares references, so an equal but distinct Edge object is never
+                    // matched.
+                    if ((object)ba[i].Edge == (object)edge)
+                        return ba[i].Index;
+                 }
+            }
+            catch
+            {
+            }
+
+            // A missing bucket or no identical edge gives 0, which is the same as the index of the
+            // first edge.
+            return 0;
+        }
+    }
+
+
+}

@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+
+namespace TALLENEX.Shared.StruCad
+{
+    public static class PathValidator
+    {
+        public static bool ValidateSavePath(string path)
+        {
+            try
+            {
+                // Creates or opens the file to prove it can be written, then deletes it. Any file
+                // already at that path is deleted too.
+                File.OpenWrite(path).Close();
+                File.Delete(path);
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.Instance.ReportErrorMessageBoxNoLog(ErrorStringHandler.Preset.InvalidSavePathError, ex.Message, ErrorHandler.ErrorLevel.Warning);
+
+                return false;
+            }
+            return true;
+        }
+    }
+}
