@@ -178,7 +178,7 @@ namespace TALLENEX.Shared.DatabaseAccess
 			// Copy Proxy information
 			if(right.ProxySettings != null)
 			{
-				Proxy proxy	= right.ProxySettings.Clone() as Proxy;
+				mProxySettings	= right.ProxySettings.Clone() as Proxy;
 			}
 
 			if (right.TestMode)

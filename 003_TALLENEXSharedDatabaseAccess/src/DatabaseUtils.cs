@@ -533,10 +533,12 @@ namespace TALLENEX.Shared.DatabaseAccess
             try
             {
                 RegexOptions options = RegexOptions.IgnoreCase;
-                Regex findDatabase = new Regex(@"(?<=Initial Catalog=).*(?=;?)", options);
+                Regex findDatabase = new Regex(@"(?<=Initial Catalog=)[^;]*(?=;?)", options);
                 String strConnect = findDatabase.Replace(mContext.ConnectionString, overrideDatabase);
+                ConnectionContext context = (ConnectionContext)mContext.Clone();
+                context.ConnectionString = strConnect;
 
-                using( SQL command = new SQL( mContext, CommandType.Text, strSql ) )
+                using( SQL command = new SQL( context, CommandType.Text, strSql ) )
                 {
                     if ( command.Execute( SQL.ResultType.NonQuery ) != null )
                     {

@@ -41,7 +41,8 @@ namespace TALLENEX.Shared.DatabaseAccess
 
         public SqlDirect( String commandString, String connectionString, CommandType type, Int32 commandTimeout )
         {
-            
+            mConnection = new Connection( connectionString );
+            mCommand = new SQL( mConnection, type, commandString, commandTimeout );
         }
 
         /// <summary>

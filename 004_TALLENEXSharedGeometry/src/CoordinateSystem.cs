@@ -86,7 +86,7 @@ namespace TALLENEX.Shared.Geometry
 			set { this.mAxes.Column3 = value; }
 		}
 
-		public static explicit operator Matrix4( CoordinateSystem coordSystem)
+		public static implicit operator Matrix4( CoordinateSystem coordSystem)
 		{
 			Matrix4	result = Matrix4.Identity;
 
@@ -95,7 +95,7 @@ namespace TALLENEX.Shared.Geometry
 			return result;
 		}
 
-		public static explicit operator CoordinateSystem( Matrix4 matrix)
+		public static implicit operator CoordinateSystem( Matrix4 matrix)
 		{
 			return new CoordinateSystem( matrix.Matrix3, matrix.Translation);
 		}

@@ -1052,7 +1052,7 @@ namespace TALLENEX.Shared.Geometry
         /// </summary>
         /// <param name="vertexList">List of vectors defining polygon vertices.</param>
         /// <returns>Normal of the polygon.</returns>
-        public static Vector3 CalculateNormal( List<Vector3> vertexList )
+        public static Vector3 CalculateNormal( this List<Vector3> vertexList )
         {
             double[] normal = new double[ 3 ];
 

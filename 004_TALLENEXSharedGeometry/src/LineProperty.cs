@@ -1,6 +1,5 @@
 using System;
 
-using Arcsecond.Metric.Mathematics.Basic3D;
 
 namespace TALLENEX.Shared.Geometry
 {

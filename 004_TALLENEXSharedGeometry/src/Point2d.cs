@@ -241,8 +241,8 @@ namespace TALLENEX.Shared.Geometry
 			{
 				var noOfDecPlaces = Convert.ToInt32(format.Remove(0, 1));
 
-				var xStr = ((Length)X).ToString(UnitsOfMeasurement.Millimetres, noOfDecPlaces);
-				var yStr = ((Length)Y).ToString(UnitsOfMeasurement.Millimetres, noOfDecPlaces);
+				var xStr = ((Length)X).ToString(UnitsOfMeasurement.Metric, noOfDecPlaces);
+				var yStr = ((Length)Y).ToString(UnitsOfMeasurement.Metric, noOfDecPlaces);
 
 				//Imperial representation
 				return String.Format("X: {0} Y: {1}", xStr, yStr);

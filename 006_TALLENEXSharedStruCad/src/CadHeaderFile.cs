@@ -5,6 +5,7 @@ using System.Globalization;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.StruCad.ModelManagerContainers;
 using TALLENEX.Shared.Utility;
+using EventLog = TALLENEX.Shared.Utility.EventLog;
 using TALLENEX.Shared.StruCad;
 
 

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Text;
 using TALLENEX.Shared.StruCad.ModelManagerContainers;
 using TALLENEX.Shared.Utility;
+using EventLog = TALLENEX.Shared.Utility.EventLog;
 
 
 namespace TALLENEX.Shared.StruCad

@@ -838,6 +838,10 @@ namespace TALLENEX.Shared.StruCad
             RetrieveSystemUserOptionsError,
             
             RetrieveFileConfigurationsError,
+
+            File,
+
+            NoModelsInFile,
         };
 
         private static CultureInfo mCulture;
@@ -1166,7 +1170,7 @@ namespace TALLENEX.Shared.StruCad
                 currentLanguage.StruCadPrefix = Constants.MiscStruCad.DefaultLanguagePrefix;
             }
 
-            List<Language> languages = GetAllLanguages(Path.Combine(Constants.StruCadPath, Constants.Files.LanguageConfigFile));
+            List<Language> languages = GetAllLanguages(Path.Combine(Constants.Directories.StruCadPath, Constants.Files.LanguageConfigFile));
 
             // Now find the culture info for the current language
             if (languages.Count > 0)

@@ -51,7 +51,7 @@ namespace TALLENEX.Shared.StruCad
 			MemberGrid = 70000,
 		}
 
-		private static string mHelpFile = Path.Combine(Constants.StruCadPath, Constants.Files.StruCadHelpFile); 
+		private static string mHelpFile = Path.Combine(Constants.Directories.StruCadPath, Constants.Files.StruCadHelpFile); 
 
 		#region Methods
 		/// <summary>

@@ -291,6 +291,22 @@ namespace TALLENEX.Shared.StruCad
             Mail32,
             Sidebar_Icon,
             Server,
+            Information_32,
+            AboutBluePanel,
+            AboutBluePanelLogo,
+            AboutSilverPanel,
+            AboutSilverPanelLogo,
+            AboutBlackPanel,
+            AboutBlackPanelLogo,
+            AquaMarble,
+            Black,
+            AquaRightPanel,
+            BlueRightPanel,
+            SilverRightPanel,
+            BlueGradientBanner,
+            SilverGradientBanner,
+            BlackGradientBanner,
+            ResizeOptionGrid,
         }
 
         /// <summary>

@@ -158,22 +158,22 @@ namespace TALLENEX.Shared.Utility
             {
                 if (nthPowerUnits == UnitsOfNthPower.MillimetersToPowerN)
                 {
-                    return UnitsOfNthPower.MillimetersToPowerN.ToString(NthPower.FloatingPointFormat);    
+                    return this.Millimeters.ToString(NthPower.FloatingPointFormat);    
                 }
                 else
                 {
-                    return UnitsOfNthPower.MetersToPowerN.ToString(NthPower.FloatingPointFormat);
+                    return this.Meters.ToString(NthPower.FloatingPointFormat);
                 }   
             }
             else
             {
                 if (nthPowerUnits == UnitsOfNthPower.InchesToPowerN)
                 {
-                    return UnitsOfNthPower.InchesToPowerN.ToString(NthPower.FloatingPointFormat);
+                    return this.TotalInches.ToString(NthPower.FloatingPointFormat);
                 }
                 else
                 {
-                    return UnitsOfNthPower.FeetToPowerN.ToString(NthPower.FloatingPointFormat);
+                    return this.TotalFeet.ToString(NthPower.FloatingPointFormat);
                 } 
             }
         }

@@ -3,7 +3,6 @@ namespace TALLENEX.Shared.Geometry.Boolean2D
     using System;
     using System.Linq;
 
-    using Arcsecond.Metric.Mathematics.Basic3D;
 
     /// <summary>
     /// A directed edge in a doubly linked chain. Edges are linked only through SetNext, which keeps

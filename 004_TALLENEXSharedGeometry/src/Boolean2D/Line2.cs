@@ -1,6 +1,5 @@
 namespace TALLENEX.Shared.Geometry.Boolean2D
 {
-    using Arcsecond.Metric.Mathematics.Basic3D;
 
     public struct Line2
     {

@@ -3,7 +3,6 @@ namespace TALLENEX.Shared.Geometry.Boolean2D
     using System;
     using System.Collections.Generic;
 
-    using Arcsecond.Metric.Mathematics.Basic3D;
 
     public class LineEdge2 : Edge2
     {

@@ -4,7 +4,6 @@ namespace TALLENEX.Shared.Geometry.Boolean2D
     using System.Collections.Generic;
     using System.Linq;
 
-    using Arcsecond.Metric.Mathematics.Basic3D;
 
     /// <summary>
     /// A chain of edges reached from FirstEdge. The chain is closed when FirstEdge has a

@@ -1,6 +1,5 @@
 namespace TALLENEX.Shared.Geometry.Boolean2D
 {
-    using Arcsecond.Metric.Mathematics.Basic3D;
 
     /// <summary>
     /// A position with a classification status. Edges compare vertices by reference, so shared

@@ -1,4 +1,3 @@
-using TALLENEX.Shared.Geometry.SolidModel.Surfaces;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

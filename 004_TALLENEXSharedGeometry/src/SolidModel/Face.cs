@@ -135,6 +135,13 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
       return ret;
     }
 
+    /// <summary>
+    /// The normal of the outer loop.
+    /// </summary>
+    public Vector3 CalculateNormal() {
+      return CalculateNormal(0);
+    }
+
     public Vector3 CalculateNormal(int loopIndex) {
       // Returns a zero vector when the index is out of range.
       if (mLoopList != null && mLoopList.Count > loopIndex) {

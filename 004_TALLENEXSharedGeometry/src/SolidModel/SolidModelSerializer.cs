@@ -37,6 +37,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel
             MemoryStream output = new MemoryStream();
             ms.Position = 0;
             ms.CopyTo(output);
+            output.Position = 0;
             mWriter.Close();
             mWriter = null;
             return output;

@@ -25,7 +25,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel
         /// vector, throws NotSupportedException.
         /// </summary>
         public static TALLENEX.Shared.Geometry.SolidModel.Surface SweepCurve(TALLENEX.Shared.Geometry.SolidModel.Curve curve, 
-                                                                       TALLENEX.Shared.Geometry.SolidModel.Vector3 vector,
+                                                                       TALLENEX.Shared.Geometry.Vector3 vector,
                                                                        double coneAngle = 90.0)
         {
             if (curve is Line)
@@ -36,7 +36,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel
                 // swept plane. It is negated so the side face points outward for the coedge
                 // winding used by the callers. A vector parallel to the line gives a zero cross
                 // product, so the normal is undefined.
-                TALLENEX.Shared.Geometry.SolidModel.Vector3 normal = -(line.Direction * vector).GetNormalizedCopy();
+                TALLENEX.Shared.Geometry.Vector3 normal = -(line.Direction * vector).GetNormalizedCopy();
                 return new TALLENEX.Shared.Geometry.SolidModel.Plane(line.Position, normal);
             }
             else if (curve is Arc)

@@ -146,7 +146,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel.BooleanableBReps
                         int edgeIndex;
                         bool forward;
                         occBRep.GetEdgeInLoop(i, edgeCount, out edgeIndex, out forward);
-                        Coedge.Direction direction = forward ? Coedge.Direction.Forward : Coedge.Direction.Reverse;
+                        Coedge.Direction direction = forward ? Coedge.Direction.Forward : Coedge.Direction.Reversed;
                         // Coedges are created with a null first argument. The Loop built from them
                         // receives the coedges in the order the engine reports them.
                         coedges[edgeCount] = new Coedge(null, edges[edgeIndex], direction);

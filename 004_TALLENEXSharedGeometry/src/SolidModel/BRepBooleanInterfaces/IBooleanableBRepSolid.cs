@@ -1,0 +1,6 @@
+namespace TALLENEX.Shared.Geometry.SolidModel.BRepBooleanInterfaces
+{
+    public interface IBooleanableBRepSolid : IEnumeratedBRepSolid
+    {
+    }
+}
