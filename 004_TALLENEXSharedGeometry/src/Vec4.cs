@@ -38,6 +38,11 @@ namespace TALLENEX.Shared.Geometry
             return new Vec4(X / divisor, Y / divisor, Z / divisor, W / divisor);
         }
 
+        public static Vec4 operator /(Vec4 v, float divisor)
+        {
+            return v.Divide(divisor);
+        }
+
         public static Vec4 operator +(Vec4 v1, Vec4 v2)
         {
             return new Vec4(v1.X + v2.X, v1.Y + v2.Y, v1.Z + v2.Z, v1.W + v2.W);
@@ -48,7 +53,7 @@ namespace TALLENEX.Shared.Geometry
             return new Vec4(v1.X * v2.X, v1.Y * v2.Y, v1.Z * v2.Z, v1.W * v2.W);
         }
 
-        public static explicit operator Vec4(Color color)
+        public static implicit operator Vec4(Color color)
         {
             return new Vec4(color);
         }

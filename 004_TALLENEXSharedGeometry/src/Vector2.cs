@@ -221,7 +221,8 @@ namespace TALLENEX.Shared.Geometry
 
         public override int GetHashCode()
         {
-            return X.GetHashCode() ^ (Y.GetHashCode() << 7);
+            // Adding zero turns -0 into +0, which == treats as equal.
+            return (X + 0d).GetHashCode() ^ ((Y + 0d).GetHashCode() << 7);
         }
 
         public override string ToString()

@@ -301,7 +301,8 @@ namespace TALLENEX.Shared.Geometry
 
         public override int GetHashCode()
         {
-            return X.GetHashCode() ^ (Y.GetHashCode() << 7) ^ (Z.GetHashCode() << 14);
+            // Adding zero turns -0 into +0, which == treats as equal.
+            return (X + 0d).GetHashCode() ^ ((Y + 0d).GetHashCode() << 7) ^ ((Z + 0d).GetHashCode() << 14);
         }
 
         public override string ToString()

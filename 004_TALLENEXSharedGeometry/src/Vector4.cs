@@ -63,7 +63,7 @@ namespace TALLENEX.Shared.Geometry
             return new float[] { (float)X, (float)Y, (float)Z, (float)W };
         }
 
-        public static explicit operator Vec4(Vector4 vector)
+        public static implicit operator Vec4(Vector4 vector)
         {
             return new Vec4((float)vector.X, (float)vector.Y, (float)vector.Z, (float)vector.W);
         }

@@ -214,12 +214,12 @@ namespace TALLENEX.Shared.Geometry.SolidModel
     }
 
     /// <summary>
-    /// Fills the holes: the inner loops of the faces are removed, and with removeHoleFaces so are
-    /// the faces that line the holes (those reached across the edges of an inner loop).
+    /// Fills the holes: the inner loops of the plane faces are removed, and with removeHoleFaces
+    /// so are the faces that line the holes (those reached across the edges of an inner loop).
     /// </summary>
     public void RemoveHoles(bool removeHoleFaces)
     {
-      List<Loop> innerLoops = FaceList.SelectMany(x => x.LoopList.Skip(1)).ToList();
+      List<Loop> innerLoops = FaceList.Where(x => x.Surface is Plane).SelectMany(x => x.LoopList.Skip(1)).ToList();
       HashSet<Edge> boundary = new HashSet<Edge>(innerLoops.SelectMany(x => x.CoedgeList).Select(x => x.Edge));
 
       HashSet<Face> holeFaces = new HashSet<Face>();
