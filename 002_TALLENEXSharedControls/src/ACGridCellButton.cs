@@ -40,7 +40,7 @@ namespace TALLENEX.Shared.Controls
         /// </summary>
         public void CreateColumnCellEditor(UltraGridRow row, string columnKey)
         {
-            row.Cells[columnKey].Style = ColumnStyle.Button;
+            row.Cells[columnKey].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.Button;
             //Create the Cell Editor
             row.Cells[columnKey].Activated = true;
             // The button face stays light grey under every scheme. Only the border colour follows

@@ -6,6 +6,7 @@ using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
 
 using TALLENEX.Shared.StruCad;
+using Constants = TALLENEX.Shared.StruCad.Constants;
 
 namespace TALLENEX.Shared.Controls
 {

@@ -9,6 +9,7 @@ using Microsoft.Win32;
 using TALLENEX.Shared.Controls.BaseControls;
 using TALLENEX.Shared.Controls.Forms;
 using TALLENEX.Shared.StruCad;
+using Constants = TALLENEX.Shared.StruCad.Constants;
 using TALLENEX.Shared.Utility;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinGrid;

@@ -78,7 +78,7 @@ namespace TALLENEX.Shared.Controls
                 // Decimal display is used when the style is Decimal. It is also used when the
                 // style is DecimalIfNotEven and the value rounded to sixty-fourths differs from
                 // Inches by more than Tolerance.
-                bool displayDecimal = (Math.Abs(length.Inches - rawInches) > Tolerance && mInchDisplayStyle == InchDisplayStyle.DecimalIfNotEven) || 
+                bool displayDecimal = (Math.Abs(length.Inches - rawInches) > Tolerance && mInchDisplayStyle == InchDisplayStyle.FractionOrDecimal) || 
                                        mInchDisplayStyle == InchDisplayStyle.Decimal ;
 
                 if(feet != 0)
@@ -154,7 +154,7 @@ namespace TALLENEX.Shared.Controls
         #region Designer Generated Code
 
         private ACUltraLabel mTextLabel;
-        private InchDisplayStyle mInchDisplayStyle = InchDisplayStyle.Fractional;
+        private InchDisplayStyle mInchDisplayStyle = InchDisplayStyle.Fraction;
 
         /// <summary> 
         /// Required designer variable.

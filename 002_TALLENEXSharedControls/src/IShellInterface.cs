@@ -4,7 +4,6 @@ using Infragistics.Win;
 using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinDock;
 using Infragistics.Win.UltraWinTabbedMdi;
-using TALLENEX.StruCad;
 
 namespace TALLENEX.Shared.Controls
 {

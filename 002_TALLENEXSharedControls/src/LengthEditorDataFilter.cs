@@ -18,7 +18,7 @@ namespace TALLENEX.Shared.Controls
         /// Millimeters takes the plain-number path in Convert. Any other unit reads and writes
         /// feet-and-inches text.
         /// </summary>
-        private UnitsOfMeasurement mUnits = UnitsOfMeasurement.Millimeters;
+        private UnitsOfMeasurement mUnits = UnitsOfMeasurement.Metric;
         private int mImperialPrecision = 16;
         private bool mUseMaskedEdit = true;
         private IFormatProvider mFormatProvider = null;
@@ -104,7 +104,7 @@ namespace TALLENEX.Shared.Controls
         /// </summary>
         public object Convert(EditorDataFilterConvertArgs conversionArgs) 
         {
-            if (mUnits == UnitsOfMeasurement.Millimeters)
+            if (mUnits == UnitsOfMeasurement.Metric)
             {
                 // this method will get called when the text is read from the control
                 //

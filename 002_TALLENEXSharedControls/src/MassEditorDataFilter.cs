@@ -71,16 +71,16 @@ namespace TALLENEX.Shared.Controls
                         case UnitsOfMass.Kilograms:
                             mass.Kilograms = val;
                             break;
-                        case UnitsOfMass.MetricTon:
+                        case UnitsOfMass.MetricTons:
                             mass.MetricTons = val;
                             break;
                         case UnitsOfMass.Pounds:
                             mass.Pounds = val;
                             break;
-                        case UnitsOfMass.ShortTon:
+                        case UnitsOfMass.ShortTons:
                             mass.ShortTons = val;
                             break;
-                        case UnitsOfMass.LongTon:
+                        case UnitsOfMass.LongTons:
                             mass.LongTons = val;
                             break;
                     }
@@ -108,13 +108,13 @@ namespace TALLENEX.Shared.Controls
                     {
                         case UnitsOfMass.Kilograms:
                             return mass.Kilograms.ToString("#0.000");
-                        case UnitsOfMass.MetricTon:
+                        case UnitsOfMass.MetricTons:
                             return mass.MetricTons.ToString("#0.000");
                         case UnitsOfMass.Pounds:
                             return mass.Pounds.ToString("#0.000");
-                        case UnitsOfMass.ShortTon:
+                        case UnitsOfMass.ShortTons:
                             return mass.ShortTons.ToString("#0.000");
-                        case UnitsOfMass.LongTon:
+                        case UnitsOfMass.LongTons:
                             return mass.LongTons.ToString("#0.000");
                     }
                 }

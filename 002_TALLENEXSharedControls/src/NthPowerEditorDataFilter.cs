@@ -14,7 +14,7 @@ namespace TALLENEX.Shared.Controls
         /// <summary>
         /// Square millimetres is used when only the measurement system is given to the constructor.
         /// </summary>
-        private UnitsOfNthPower mUnitsOfNthPower = UnitsOfNthPower.SquareMillimeters;
+        private UnitsOfNthPower mUnitsOfNthPower = UnitsOfNthPower.MillimetersToPowerN;
 
         public NthPowerEditorDataFilter(UnitsOfMeasurement units)
         {
@@ -65,7 +65,7 @@ namespace TALLENEX.Shared.Controls
                         case UnitsOfMeasurement.Metric:
                             // Under Metric, any unit other than square millimetres is treated as
                             // square metres.
-                            if (mUnitsOfNthPower == UnitsOfNthPower.SquareMillimeters)
+                            if (mUnitsOfNthPower == UnitsOfNthPower.MillimetersToPowerN)
                             {
                                 nthPower.Millimeters = result;
                             }
@@ -74,10 +74,10 @@ namespace TALLENEX.Shared.Controls
                                 nthPower.Meters = result;
                             }
                             break;
-                        case UnitsOfMeasurement.US:
+                        case UnitsOfMeasurement.Imperial:
                             // Under US, any unit other than square inches is treated as square
                             // feet.
-                            if (mUnitsOfNthPower == UnitsOfNthPower.SquareInches)
+                            if (mUnitsOfNthPower == UnitsOfNthPower.InchesToPowerN)
                             {
                                 nthPower.TotalInches = result;
                             }
@@ -103,15 +103,15 @@ namespace TALLENEX.Shared.Controls
                     switch (mUnits)
                     {
                         case UnitsOfMeasurement.Metric:
-                            if (mUnitsOfNthPower == UnitsOfNthPower.SquareMillimeters)
+                            if (mUnitsOfNthPower == UnitsOfNthPower.MillimetersToPowerN)
                             {
                                 // The format "g6" keeps six significant digits, so 1234567.8 shows
                                 // as 1.23457E+06.
                                 return nthPower.Millimeters.ToString("g6");
                             }
                             return nthPower.Meters.ToString("g6");
-                        case UnitsOfMeasurement.US:
-                            if (mUnitsOfNthPower == UnitsOfNthPower.SquareInches)
+                        case UnitsOfMeasurement.Imperial:
+                            if (mUnitsOfNthPower == UnitsOfNthPower.InchesToPowerN)
                             {
                                 return nthPower.TotalInches.ToString("g6");
                             }

@@ -6,9 +6,7 @@ using Infragistics.Win;
 using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinEditors;
 using TALLENEX.Shared.Controls.Forms;
-using TALLENEX.Shared.Controls.Properties;
 using Infragistics.Win.UltraWinGrid;
-using TALLENEX.Shared.Controls.ToolTips;
 using System.Drawing;
 using TALLENEX.Shared.StruCad;
 using TALLENEX.Shared.StruCad.Constants;
@@ -283,7 +281,7 @@ namespace TALLENEX.Shared.Controls
 
     private void mOptionGrid_ClickCell(object sender, ClickCellEventArgs e)
     {
-      if (e.Cell.Style == ColumnStyle.Image)
+      if (e.Cell.Style == Infragistics.Win.UltraWinGrid.ColumnStyle.Image)
       {
         if (mGroupPicker.ActiveIndex == 6 && OptionButtonPressed != null)
         {
@@ -419,7 +417,7 @@ namespace TALLENEX.Shared.Controls
                     valueListCollection.ValueListItems.Add(lookupValue.LookupValueKey, lookupValue.Name) ;
                   }
 
-                  mOptionGrid.Rows[rowsIndex].Cells[OptionColumns.ValueColumnKey].Style = ColumnStyle.DropDownList ;
+                  mOptionGrid.Rows[rowsIndex].Cells[OptionColumns.ValueColumnKey].Style = Infragistics.Win.UltraWinGrid.ColumnStyle.DropDownList ;
                   mOptionGrid.Rows[rowsIndex].Cells[OptionColumns.ValueColumnKey].ValueList = valueListCollection ;
                 }
 

@@ -1,8 +1,8 @@
 using System;
 
 using TALLENEX.Shared.StruCad;
+using Constants = TALLENEX.Shared.StruCad.Constants;
 using TALLENEX.Shared.Controls.Forms;
-using TALLENEX.Shared.Controls.Association;
 
 using System.Drawing;
 using System.Windows.Forms;
@@ -375,7 +375,7 @@ namespace TALLENEX.Shared.Controls
 					catch
 					{
 						// Report the error
-						ErrorHandler.Instance.ReportErrorMessageBoxNoLog("FailedToPrintError", null, ErrorHandler.ErrorLevel.High);
+						ErrorHandler.Instance.ReportErrorMessageBoxNoLog("FailedToPrintError", null, ErrorHandler.ErrorLevel.Error);
 					}
 					break;
 

@@ -5,6 +5,7 @@ using Infragistics.Win.UltraWinToolTip;
 using Infragistics.Win.Misc; 
 
 using TALLENEX.Shared.StruCad;
+using Constants = TALLENEX.Shared.StruCad.Constants;
 
 namespace TALLENEX.Shared.Controls
 {

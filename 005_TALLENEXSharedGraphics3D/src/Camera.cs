@@ -380,7 +380,7 @@ namespace TALLENEX.Shared.Graphics3D
 
         public bool IsVisible(Box box)
         {
-            return (mViewFrustum.GetIntersection(box) != Frustum.Intersection.Outside);
+            return (mViewFrustum.GetIntersection(box) != Frustum.Intersection.NotIntersecting);
         }
 
         /// <summary>
@@ -496,7 +496,7 @@ namespace TALLENEX.Shared.Graphics3D
                 boundingBox.MaxPoint = Vector3.One;
             }
 
-            Vector3[] vertexArray = boundingBox.GetBoundaryVertices();
+            var vertexArray = boundingBox.GetBoundaryVertices();
             foreach (Vector3 v in vertexArray)
             {
                 toPoint = v - centre;

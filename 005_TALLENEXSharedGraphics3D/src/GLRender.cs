@@ -183,18 +183,18 @@ namespace TALLENEX.Shared.Graphics3D
 
         public static void InitializeAbstraction()
         {
-            GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.Lines] = GL_LINES;
+            GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.LineList] = GL_LINES;
             GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.LineStrip] = GL_LINE_STRIP;
             GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.LineLoop] = GL_LINE_LOOP;
-            GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.Points] = GL_POINTS;
-            GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.TriangleFan] = GL_TRIANGLE_FAN;
-            GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.Triangles] = GL_TRIANGLES;
+            GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.PointList] = GL_POINTS;
+            GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.TriangleFan_SLOWINDIRECTX] = GL_TRIANGLE_FAN;
+            GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.TriangleList] = GL_TRIANGLES;
             GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.TriangleStrip] = GL_TRIANGLE_STRIP;
-            GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.NotSet] = (uint)RenderConst.INVALID_VALUE;
+            GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType._Invalid] = (uint)RenderConst.INVALID_VALUE;
 
             GLRender.mTextureTypeLookup[(int)RenderConst.TextureType.Texture1D] = GL_TEXTURE_1D;
             GLRender.mTextureTypeLookup[(int)RenderConst.TextureType.Texture2D] = GL_TEXTURE_2D;
-            GLRender.mTextureTypeLookup[(int)RenderConst.TextureType.NotSet] = (uint)RenderConst.INVALID_VALUE;
+            GLRender.mTextureTypeLookup[(int)RenderConst.TextureType._Invalid] = (uint)RenderConst.INVALID_VALUE;
 			
 			// Before 1.2 only GL_CLAMP exists, so both Clamp and ClampToBorder map to it. From 1.2
 			// on they map to the edge and border clamps. The version check reads the value set in
@@ -202,34 +202,34 @@ namespace TALLENEX.Shared.Graphics3D
 			// the 1.1 branch.
 			if (GLVersion > 1.1)
             {
-                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.Clamp] = GL_CLAMP_TO_EDGE;
-                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.ClampToBorder] = GL_CLAMP_TO_BORDER;
+                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.ClampEdge] = GL_CLAMP_TO_EDGE;
+                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.ClampBorder] = GL_CLAMP_TO_BORDER;
                 GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.Repeat] = GL_REPEAT;
-                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.NotSet] = (uint)RenderConst.INVALID_VALUE;
+                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap._Invalid] = (uint)RenderConst.INVALID_VALUE;
             }
             else
             {
-                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.Clamp] = GL_CLAMP;
-                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.ClampToBorder] = GL_CLAMP;
+                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.ClampEdge] = GL_CLAMP;
+                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.ClampBorder] = GL_CLAMP;
                 GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.Repeat] = GL_REPEAT;
-                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.NotSet] = (uint)RenderConst.INVALID_VALUE;
+                GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap._Invalid] = (uint)RenderConst.INVALID_VALUE;
             }
 			
             GLRender.mFunctionLookup[(int)RenderConst.Function.Never] = GL_NEVER;
             GLRender.mFunctionLookup[(int)RenderConst.Function.Less] = GL_LESS;
             GLRender.mFunctionLookup[(int)RenderConst.Function.Equal] = GL_EQUAL;
-            GLRender.mFunctionLookup[(int)RenderConst.Function.LessOrEqual] = GL_LEQUAL;
+            GLRender.mFunctionLookup[(int)RenderConst.Function.LessEqual] = GL_LEQUAL;
             GLRender.mFunctionLookup[(int)RenderConst.Function.Greater] = GL_GREATER;
             GLRender.mFunctionLookup[(int)RenderConst.Function.NotEqual] = GL_NOTEQUAL;
-            GLRender.mFunctionLookup[(int)RenderConst.Function.GreaterOrEqual] = GL_GEQUAL;
+            GLRender.mFunctionLookup[(int)RenderConst.Function.GreaterEqual] = GL_GEQUAL;
             GLRender.mFunctionLookup[(int)RenderConst.Function.Always] = GL_ALWAYS;
-            GLRender.mFunctionLookup[(int)RenderConst.Function.NotSet] = (uint)RenderConst.INVALID_VALUE;
+            GLRender.mFunctionLookup[(int)RenderConst.Function._Invalid] = (uint)RenderConst.INVALID_VALUE;
 
             GLRender.mStencilOpLookup[(int)RenderConst.StencilOp.Keep] = GL_KEEP;
             GLRender.mStencilOpLookup[(int)RenderConst.StencilOp.Replace] = GL_REPLACE;
-            GLRender.mStencilOpLookup[(int)RenderConst.StencilOp.Incr] = GL_INCR;
-            GLRender.mStencilOpLookup[(int)RenderConst.StencilOp.Decr] = GL_DECR;
-            GLRender.mStencilOpLookup[(int)RenderConst.StencilOp.NotSet] = (uint)RenderConst.INVALID_VALUE;
+            GLRender.mStencilOpLookup[(int)RenderConst.StencilOp.Increment] = GL_INCR;
+            GLRender.mStencilOpLookup[(int)RenderConst.StencilOp.Decrement] = GL_DECR;
+            GLRender.mStencilOpLookup[(int)RenderConst.StencilOp._Invalid] = (uint)RenderConst.INVALID_VALUE;
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace TALLENEX.Shared.Graphics3D
             }
             else
             {
-                return GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType.NotSet];
+                return GLRender.mPrimitiveTypeLookup[(int)RenderConst.PrimitiveType._Invalid];
             }
         }
 
@@ -256,7 +256,7 @@ namespace TALLENEX.Shared.Graphics3D
             }
             else
             {
-                return GLRender.mTextureTypeLookup[(int)RenderConst.TextureType.NotSet];
+                return GLRender.mTextureTypeLookup[(int)RenderConst.TextureType._Invalid];
             }
         }
 
@@ -268,7 +268,7 @@ namespace TALLENEX.Shared.Graphics3D
             }
             else
             {
-                return GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap.NotSet];
+                return GLRender.mTextureWrapLookup[(int)RenderConst.TextureWrap._Invalid];
             }
         }
 
@@ -280,7 +280,7 @@ namespace TALLENEX.Shared.Graphics3D
             }
             else
             {
-                return GLRender.mFunctionLookup[(int)RenderConst.Function.NotSet];
+                return GLRender.mFunctionLookup[(int)RenderConst.Function._Invalid];
             }
         }
 
@@ -292,7 +292,7 @@ namespace TALLENEX.Shared.Graphics3D
             }
             else
             {
-                return GLRender.mStencilOpLookup[(int)RenderConst.StencilOp.NotSet];
+                return GLRender.mStencilOpLookup[(int)RenderConst.StencilOp._Invalid];
             }
         }
 		

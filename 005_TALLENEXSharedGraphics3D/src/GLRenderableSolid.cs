@@ -78,8 +78,8 @@ namespace TALLENEX.Shared.Graphics3D
             {
                 SetDrawColor(faceColor);
 
-                bool hasUV1 = mVertexFieldMask.HasFields(VertexFieldMask.UVs1);
-                bool hasVertexColor = mVertexFieldMask.HasFields(VertexFieldMask.Color);
+                bool hasUV1 = mVertexFieldMask.HasFields(VertexField.UV1);
+                bool hasVertexColor = mVertexFieldMask.HasFields(VertexField.COLOR);
 
                 Render.Impl.BeginPrimitive(mPrimitiveType);
 
@@ -196,8 +196,8 @@ namespace TALLENEX.Shared.Graphics3D
             {
                 SetDrawColor(faceColor);
 
-                bool hasUV1 = mVertexFieldMask.HasFields(VertexFieldMask.UVs1);
-                bool hasVertexColor = mVertexFieldMask.HasFields(VertexFieldMask.Color);
+                bool hasUV1 = mVertexFieldMask.HasFields(VertexField.UV1);
+                bool hasVertexColor = mVertexFieldMask.HasFields(VertexField.COLOR);
 
                 OpenGLExtensions.BindBufferARB(OpenGL.GL_ARRAY_BUFFER_ARB, mVBO[0]);
 
@@ -311,8 +311,8 @@ namespace TALLENEX.Shared.Graphics3D
             {
                 SetDrawColor(faceColor);
 												
-                bool hasUV1 = mVertexFieldMask.HasFields(VertexFieldMask.UVs1);
-                bool hasVertexColor = mVertexFieldMask.HasFields(VertexFieldMask.Color);
+                bool hasUV1 = mVertexFieldMask.HasFields(VertexField.UV1);
+                bool hasVertexColor = mVertexFieldMask.HasFields(VertexField.COLOR);
 
                 // With a second UV set, four floats are read from the UV0 offset so UV0 and UV1 go
                 // through one texture coordinate array; this relies on UV1 directly following UV0

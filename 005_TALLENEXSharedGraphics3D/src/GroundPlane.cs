@@ -125,7 +125,7 @@ namespace TALLENEX.Shared.Graphics3D
                 if (!Render.Impl.IsMultiTexturingSupported() || mSubTexture == null)
                 {
                     Render.Impl.SetBlendMode(RenderConst.BlendMode.Translucent);
-                    mMainTexture.Bind(0);
+                    mMainTexture.Bind(0u);
                 }
                 else
                 {

@@ -111,7 +111,7 @@ namespace TALLENEX.Shared.Graphics3D
                 impl.SetColor4d(1.0, 1.0, 1.0, intensity);
 
                 // draw the halo lens reflections (ghosts)
-                mHaloTexture.Bind(0);
+                mHaloTexture.Bind(0u);
                 if (mHaloTexture.Image != null)
                 {
                     Vector2 size = new Vector2(mHaloTexture.Image.Width, mHaloTexture.Image.Height);
@@ -125,7 +125,7 @@ namespace TALLENEX.Shared.Graphics3D
                 mHaloTexture.UnBind();
 
                 // draw the lens flare burst
-                mBurstTexture.Bind(0);
+                mBurstTexture.Bind(0u);
                 if (mBurstTexture.Image != null)
                 {
                     Vector2 size = new Vector2(mBurstTexture.Image.Width, mBurstTexture.Image.Height);

@@ -9,7 +9,6 @@ using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Utility;
 using TALLENEX.Shared.StruCad;
 
-using Utilities;
 
 namespace TALLENEX.Shared.Graphics3D
 {

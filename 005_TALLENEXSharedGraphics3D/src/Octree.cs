@@ -141,11 +141,11 @@ namespace TALLENEX.Shared.Graphics3D {
                                     Frustum frustum,
                                     int counter ) {
          Frustum.Intersection thisOctreeIntersectsFrustum = frustum.GetIntersection(BoundingBox);
-         if ( thisOctreeIntersectsFrustum == Frustum.Intersection.Intersecting ) {
+         if ( thisOctreeIntersectsFrustum == Frustum.Intersection.PartlyIntersecting ) {
             if ( mChildren == null ) {
                foreach ( T item in mItems ) {
                   // Leaves that only partly intersect test each item individually.
-                  if ( frustum.GetIntersection(item.BoundingBox) != Frustum.Intersection.Outside && item.OctreeCounter != counter ) {
+                  if ( frustum.GetIntersection(item.BoundingBox) != Frustum.Intersection.NotIntersecting && item.OctreeCounter != counter ) {
                      visibleItems.Add(item);
                      item.OctreeCounter = counter;
                   }
@@ -159,7 +159,7 @@ namespace TALLENEX.Shared.Graphics3D {
                }
             }
          }
-         else if ( thisOctreeIntersectsFrustum == Frustum.Intersection.Inside ) {
+         else if ( thisOctreeIntersectsFrustum == Frustum.Intersection.EntirelyEncompassed ) {
             // A node fully inside takes all its items without testing; its list holds every item
             // below it.
             foreach ( T item in mItems ) {

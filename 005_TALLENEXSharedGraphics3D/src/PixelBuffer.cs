@@ -4,7 +4,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 
-using Utilities;
 
 using TALLENEX.Shared.Utility;
 using TALLENEX.Shared.Geometry;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using TALLENEX.Shared.Geometry;
 
 namespace TALLENEX.Shared.Graphics3D
 {

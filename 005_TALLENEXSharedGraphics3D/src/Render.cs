@@ -3723,7 +3723,7 @@ namespace TALLENEX.Shared.Graphics3D
             OpenGL.glEnable(OpenGL.GL_ALPHA_TEST);
 
             // set up the texture ready for rendering
-            texture.Bind(0);
+            texture.Bind(0u);
             // Icons are treated as square: only the texture width is used for both sides.
             int iconWidth = (int)texture.ImageWidth;
             Point iconOffsets = GetRectangleOffsets(iconWidth, origin);
@@ -3789,7 +3789,7 @@ namespace TALLENEX.Shared.Graphics3D
             SetBlendMode(RenderConst.BlendMode.Translucent);
 
             // set up the texture ready for rendering
-            texture.Bind(0);
+            texture.Bind(0u);
             Size size = texture.Image.Size;
 
             // adjust the centre origin depending on the icons origin value - (direct replacement of GetRectangleOffsets with floats instead of conversions ints)

@@ -14,6 +14,25 @@ namespace TALLENEX.Shared.Graphics3D
     /// </summary>
     public class RenderConst
     {
+        /// <summary>
+        /// What a lookup gives for a value the graphics API has no match for (GL_INVALID_VALUE).
+        /// </summary>
+        public const int INVALID_VALUE = 0x0501;
+
+        /// <summary>
+        /// OpenGL values the shader and query code passes to the extension entry points.
+        /// </summary>
+        public class OpenGLConst
+        {
+            public const uint GL_TRUE = 1;
+            public const uint GL_QUERY_RESULT_ARB = 0x8866;
+            public const uint GL_SAMPLES_PASSED_ARB = 0x8914;
+            public const uint GL_FRAGMENT_SHADER = 0x8B30;
+            public const uint GL_VERTEX_SHADER = 0x8B31;
+            public const uint GL_COMPILE_STATUS = 0x8B81;
+            public const uint GL_INFO_LOG_LENGTH_ARB = 0x8B84;
+        }
+
         public enum BlendMode
         {
             None = 0,
@@ -81,6 +100,7 @@ namespace TALLENEX.Shared.Graphics3D
             Color = 0x0001,
             Depth = 0x0002,
             Stencil = 0x0004,
+            All = Color | Depth | Stencil,
             _Invalid = 0x0008
         }
 

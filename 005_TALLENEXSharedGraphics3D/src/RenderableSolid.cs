@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 using TALLENEX.Shared.Utility;
 
 using VertexArray = System.Collections.Generic.List<TALLENEX.Shared.Geometry.Vector3>;
@@ -812,7 +813,7 @@ namespace TALLENEX.Shared.Graphics3D
         }
 
         protected void SetEdgeVertexPos( uint index, Vector3 pos ) {
-            if( mEdgeVertexFieldMask.HasFields( VertexField.Position ) ) {
+            if( mEdgeVertexFieldMask.HasFields( VertexField.POSITION ) ) {
                 Marshal.Copy( pos.ToFloatArray(), 0, GetEdgeVertexPositionPtr( index ), 3 );
             }
         }
@@ -836,19 +837,19 @@ namespace TALLENEX.Shared.Graphics3D
         protected IntPtr GetVertexUV1Ptr( uint index ) { return IntPtr.Add( mVertices, mSizeOfVertexType * (int)index + mVertexFieldOffsetUV1 ); }
 
         protected void SetVertexPos( uint index, Vector3 pos ) {
-            if( mVertexFieldMask.HasFields( VertexField.Position ) ) {
+            if( mVertexFieldMask.HasFields( VertexField.POSITION ) ) {
                 Marshal.Copy( pos.ToFloatArray(), 0, GetVertexPositionPtr( index ), 3 );
             }
         }
 
         protected void SetVertexNormal( uint index, Vector3 normal ) {
-            if( mVertexFieldMask.HasFields( VertexField.Normal ) ) {
+            if( mVertexFieldMask.HasFields( VertexField.NORMAL ) ) {
                 Marshal.Copy( normal.ToFloatArray(), 0, GetVertexNormalPtr( index ), 3 );
             }
         }
 
         protected void SetVertexColor( uint index, System.Drawing.Color color ) {
-            if( mVertexFieldMask.HasFields( VertexField.Color ) ) {
+            if( mVertexFieldMask.HasFields( VertexField.COLOR ) ) {
                 Marshal.Copy( OpenGL.ToArray( color ), 0, GetVertexColorPtr( index ), 4 );
             }
         }
@@ -1106,13 +1107,13 @@ namespace TALLENEX.Shared.Graphics3D
 
             // When the matching flag is set, the struct must have fields named X, NX, R, U0 and
             // U1, or Marshal.OffsetOf throws. An offset stays -1 when its field is absent.
-            if( mVertexFieldMask.HasFields( VertexField.Position ) )
+            if( mVertexFieldMask.HasFields( VertexField.POSITION ) )
                 mVertexFieldOffsetPosition = Marshal.OffsetOf( mVertexType, "X" ).ToInt32();
 
-            if( mVertexFieldMask.HasFields( VertexField.Normal ) )
+            if( mVertexFieldMask.HasFields( VertexField.NORMAL ) )
                 mVertexFieldOffsetNormal = Marshal.OffsetOf( mVertexType, "NX" ).ToInt32();
 
-            if( mVertexFieldMask.HasFields( VertexField.Color ) )
+            if( mVertexFieldMask.HasFields( VertexField.COLOR ) )
                 mVertexFieldOffsetColor = Marshal.OffsetOf( mVertexType, "R" ).ToInt32();
 
             if( mVertexFieldMask.HasFields( VertexField.UV0 ) )
@@ -1130,13 +1131,13 @@ namespace TALLENEX.Shared.Graphics3D
                 mEdgeVertexFieldMask = (VertexField)getVertexFieldMask.Invoke( null, null );
             }
 
-            if( mEdgeVertexFieldMask.HasFields( VertexField.Position ) )
+            if( mEdgeVertexFieldMask.HasFields( VertexField.POSITION ) )
                 mEdgeVertexFieldOffsetPosition = Marshal.OffsetOf( mEdgeVertexType, "X" ).ToInt32();
 
-            if( mEdgeVertexFieldMask.HasFields( VertexField.Normal ) )
+            if( mEdgeVertexFieldMask.HasFields( VertexField.NORMAL ) )
                 mEdgeVertexFieldOffsetNormal = Marshal.OffsetOf( mEdgeVertexType, "NX" ).ToInt32();
 
-            if( mEdgeVertexFieldMask.HasFields( VertexField.Color ) )
+            if( mEdgeVertexFieldMask.HasFields( VertexField.COLOR ) )
                 mEdgeVertexFieldOffsetColor = Marshal.OffsetOf( mEdgeVertexType, "R" ).ToInt32();
 
             if( mEdgeVertexFieldMask.HasFields( VertexField.UV0 ) )

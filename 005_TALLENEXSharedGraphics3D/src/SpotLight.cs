@@ -246,7 +246,7 @@ namespace TALLENEX.Shared.Graphics3D
             mUniformBlock.mSpotDirection = viewMatrixT * direction;
             // Stores the cosine of the cone angle. For example, 15 degrees gives about 0.966 and
             // 90 gives 0.
-            mUniformBlock.mSpotCosCutoff = (float) Math.Cos(ConeAngle * Constants.ModelManager.DegreesToRadians);
+            mUniformBlock.mSpotCosCutoff = (float) Math.Cos(ConeAngle * StruCad.Constants.ModelManager.DegreesToRadians);
             mUniformBlock.mSpotExponent = Exponent;
             
             base.RefreshUniformBlock();

@@ -1,3 +1,5 @@
+using TALLENEX.Shared.Geometry;
+
 namespace TALLENEX.Shared.Graphics3D
 {
     public abstract class Uniform

@@ -20,6 +20,11 @@ namespace TALLENEX.Shared.Graphics3D
 			mMask = mask;
 		}
 
+		public static implicit operator VertexField(int mask)
+		{
+			return new VertexField(mask);
+		}
+
 		public bool HasFields(int mask)
 		{
 			// True only when every requested bit is present. For example, with a mask of

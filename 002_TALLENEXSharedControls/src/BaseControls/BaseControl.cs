@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using Infragistics.Win;
 using TALLENEX.Shared.StruCad;
-using static TALLENEX.Shared.StruCad.Constants;
+using TALLENEX.Shared.StruCad.Constants;
 
 namespace TALLENEX.Shared.Controls.BaseControls
 {

@@ -286,7 +286,7 @@ namespace TALLENEX.Shared.Controls.Forms
             catch (Exception ex)
             {
                 // Any failure, including a bad path, is shown as a warning and not logged.
-                ErrorHandler.Instance.ReportErrorMessageBoxNoLog(string.Empty, ex, ErrorHandler.ErrorLevel.warning);
+                ErrorHandler.Instance.ReportErrorMessageBoxNoLog(string.Empty, ex, ErrorHandler.ErrorLevel.Warning);
             }
         }
 
@@ -584,7 +584,7 @@ namespace TALLENEX.Shared.Controls.Forms
             this.mDetailsGrid.ExcludeColumns = null;
             this.mDetailsGrid.GridAutoResize = false;
             this.mDetailsGrid.GridTranslate = true;
-            this.mDetailsGrid.InchesDisplayStyle = TALLENEX.Shared.Utility.InchDisplayStyle.Default;
+            this.mDetailsGrid.InchesDisplayStyle = TALLENEX.Shared.Utility.InchDisplayStyle.Fraction;
             this.mDetailsGrid.Name = "mDetailsGrid";
             // 
             // mNameValueDataSource

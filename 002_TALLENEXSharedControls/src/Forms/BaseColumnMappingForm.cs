@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using TALLENEX.Shared.Forms;
 
 namespace TALLENEX.Shared.Controls.Forms
 {

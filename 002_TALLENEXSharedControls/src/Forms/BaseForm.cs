@@ -8,6 +8,7 @@ namespace TALLENEX.Shared.Controls.Forms
 	using System.Windows.Forms;
 
     using TALLENEX.Shared.StruCad;
+    using Constants = TALLENEX.Shared.StruCad.Constants;
 	
 
 	/// <summary>

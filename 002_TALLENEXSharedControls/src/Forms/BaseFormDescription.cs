@@ -1,6 +1,7 @@
 namespace TALLENEX.Shared.Controls.Forms
 {
 	using TALLENEX.Shared.StruCad;
+	using Constants = TALLENEX.Shared.StruCad.Constants;
 	using System.ComponentModel;
 
 	/// <summary>

@@ -9,6 +9,7 @@ namespace TALLENEX.Shared.Controls.Forms
     using System;
     using System.Collections.Generic;
     using TALLENEX.Shared.StruCad;
+    using Constants = TALLENEX.Shared.StruCad.Constants;
     using TALLENEX.Shared.Imports;
 
     /// <summary>

@@ -361,10 +361,10 @@ namespace TALLENEX.Shared.Controls.Forms
 			Infragistics.Win.Appearance appearance1 = new Infragistics.Win.Appearance();
 			this.mProgress = new TALLENEX.Shared.Controls.Forms.ACSpinningProgress();
 			this.mTextBox = new TALLENEX.Shared.Controls.Forms.ACRichTextBox();
-			this.mOkButton = new TALLENEX.Shared.Controls.Forms.ACUltraButton();
-			this.mEndProcessButton = new TALLENEX.Shared.Controls.Forms.ACUltraButton();
-			this.mShowDetailsButton = new TALLENEX.Shared.Controls.Forms.ACUltraButton();
-			this.mMessageLabel = new TALLENEX.Shared.Controls.Forms.ACUltraLabel();
+			this.mOkButton = new TALLENEX.Shared.Controls.ACUltraButton();
+			this.mEndProcessButton = new TALLENEX.Shared.Controls.ACUltraButton();
+			this.mShowDetailsButton = new TALLENEX.Shared.Controls.ACUltraButton();
+			this.mMessageLabel = new TALLENEX.Shared.Controls.ACUltraLabel();
 			this.SuspendLayout();
 			// 
 			// mProgress

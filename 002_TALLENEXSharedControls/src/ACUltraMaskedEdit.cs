@@ -1,0 +1,31 @@
+namespace TALLENEX.Shared.Controls
+{
+    /// <summary>
+    /// Masked editor of the suite in the application font; ACUltraMaskedNumericEdit builds on it.
+    /// </summary>
+    public class ACUltraMaskedEdit : Infragistics.Win.UltraWinMaskedEdit.UltraMaskedEdit
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        public ACUltraMaskedEdit()
+        {
+            this.InitializeComponent();
+            // Set after InitializeComponent so designer defaults do not override it.
+            this.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+        }
+    }
+}
