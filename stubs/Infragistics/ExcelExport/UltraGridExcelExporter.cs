@@ -11,8 +11,6 @@ namespace Infragistics.Win.UltraWinGrid.ExcelExport
 {
     public class UltraGridExcelExporter : Component
     {
-        public UltraGridExcelExporter() { }
-
         public UltraGridExcelExporter(IContainer container)
         {
             if (container != null) container.Add(this);

@@ -40,10 +40,6 @@ namespace Infragistics.Win.Misc
 
         public DefaultableBoolean UseOsThemes { get; set; }
 
-        public bool ShowFocusRect { get; set; }
-
-        public Size ImageSize { get; set; }
-
         /// <summary>False keeps the button from taking the focus when clicked.</summary>
         public bool AcceptsFocus
         {
@@ -79,35 +75,9 @@ namespace Infragistics.Win.Misc
         void ISupportInitialize.EndInit() { }
     }
 
-    /// <summary>A button that shows a drop down menu when clicked.</summary>
+    /// <summary>A button whose arrow part drops down a menu; the callers set only its look.</summary>
     public class UltraDropDownButton : UltraButton
     {
-        /// <summary>What drops down: a ContextMenuStrip or any control.</summary>
-        public object PopupItem { get; set; }
-
-        public event CancelEventHandler DroppingDown;
-
-        protected override void OnClick(EventArgs e)
-        {
-            base.OnClick(e);
-            CancelEventArgs args = new CancelEventArgs();
-            DroppingDown?.Invoke(this, args);
-            if (args.Cancel) return;
-            Point below = new Point(0, Height);
-            ContextMenuStrip menu = PopupItem as ContextMenuStrip;
-            if (menu != null)
-            {
-                menu.Show(this, below);
-                return;
-            }
-            Control control = PopupItem as Control;
-            if (control != null)
-            {
-                ToolStripDropDown dropDown = new ToolStripDropDown();
-                dropDown.Items.Add(new ToolStripControlHost(control));
-                dropDown.Show(this, below);
-            }
-        }
     }
 
     /// <summary>A label that draws its appearance: background, image and aligned text.</summary>
@@ -210,52 +180,9 @@ namespace Infragistics.Win.Misc
         }
     }
 
-    public enum GroupBoxViewStyle { Default, Office2007, VisualStudio2005 }
-
-    public enum GroupBoxBorderStyle { Default, Rectangular, RectangularSolid }
-
-    /// <summary>A group box with a header appearance.</summary>
+    /// <summary>A group box of the suite; the callers use it as a plain group box.</summary>
     public class UltraGroupBox : GroupBox, ISupportInitialize
     {
-        private Appearance mAppearance, mHeaderAppearance, mContentAreaAppearance;
-
-        public Appearance Appearance
-        {
-            get { return mAppearance ?? (Appearance = new Appearance()); }
-            set
-            {
-                mAppearance = value ?? new Appearance();
-                mAppearance.Changed += delegate { ApplyAppearance(); };
-                ApplyAppearance();
-            }
-        }
-
-        public Appearance HeaderAppearance
-        {
-            get { return mHeaderAppearance ?? (HeaderAppearance = new Appearance()); }
-            set
-            {
-                mHeaderAppearance = value ?? new Appearance();
-                mHeaderAppearance.Changed += delegate { ApplyAppearance(); };
-                ApplyAppearance();
-            }
-        }
-
-        public Appearance ContentAreaAppearance { get { return mContentAreaAppearance ?? (mContentAreaAppearance = new Appearance()); } set { mContentAreaAppearance = value; } }
-
-        public GroupBoxViewStyle ViewStyle { get; set; }
-
-        public new GroupBoxBorderStyle BorderStyle { get; set; }
-
-        public DefaultableBoolean UseOsThemes { get; set; }
-
-        private void ApplyAppearance()
-        {
-            if (mAppearance != null && !mAppearance.BackColor.IsEmpty) BackColor = mAppearance.BackColor;
-            if (mHeaderAppearance != null && !mHeaderAppearance.ForeColor.IsEmpty) ForeColor = mHeaderAppearance.ForeColor;
-            else if (mAppearance != null && !mAppearance.ForeColor.IsEmpty) ForeColor = mAppearance.ForeColor;
-        }
-
         void ISupportInitialize.BeginInit() { }
 
         void ISupportInitialize.EndInit() { }
@@ -265,8 +192,6 @@ namespace Infragistics.Win.Misc
     public class UltraFlowLayoutManager : Component, ISupportInitialize
     {
         private Control mContainer;
-
-        public UltraFlowLayoutManager() { }
 
         public UltraFlowLayoutManager(IContainer container)
         {
@@ -299,8 +224,6 @@ namespace Infragistics.Win.Misc
 
         public DefaultableFlowLayoutAlignment VerticalAlignment { get; set; }
 
-        public int HorizontalGap { get; set; }
-
         public int VerticalGap { get; set; }
 
         private void OnContainerChanged(object sender, ControlEventArgs e) { PerformLayout(); }
@@ -308,7 +231,7 @@ namespace Infragistics.Win.Misc
         private void OnContainerLayout(object sender, LayoutEventArgs e) { PerformLayout(); }
 
         /// <summary>Places the visible children in rows: each row aligned horizontally, the rows aligned vertically.</summary>
-        public void PerformLayout()
+        internal void PerformLayout()
         {
             if (mContainer == null || mLayingOut) return;
             mLayingOut = true;
@@ -340,7 +263,7 @@ namespace Infragistics.Win.Misc
                     x = 0;
                 }
                 current.Add(c);
-                x += c.Width + HorizontalGap;
+                x += c.Width + 0;
             }
             if (current.Count > 0) rows.Add(current);
             int total = 0;
@@ -349,14 +272,14 @@ namespace Infragistics.Win.Misc
             if (VerticalAlignment == DefaultableFlowLayoutAlignment.Center) y += Math.Max(0, (area.Height - total) / 2);
             foreach (var row in rows)
             {
-                int width = -HorizontalGap;
-                foreach (Control c in row) width += c.Width + HorizontalGap;
+                int width = -0;
+                foreach (Control c in row) width += c.Width + 0;
                 int left = area.X;
                 if (HorizontalAlignment == DefaultableFlowLayoutAlignment.Center) left += Math.Max(0, (area.Width - width) / 2);
                 foreach (Control c in row)
                 {
                     c.Location = new Point(left, y);
-                    left += c.Width + HorizontalGap;
+                    left += c.Width + 0;
                 }
                 y += RowHeight(row) + VerticalGap;
             }

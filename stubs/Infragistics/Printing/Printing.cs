@@ -15,8 +15,6 @@ namespace Infragistics.Win.Printing
 
     public class UltraPrintDocument : PrintDocument
     {
-        public UltraPrintDocument() { }
-
         public UltraPrintDocument(IContainer container)
         {
             if (container != null) container.Add(this);
@@ -142,8 +140,6 @@ namespace Infragistics.Win.Printing
     /// <summary>A dialog that previews a document.</summary>
     public class UltraPrintPreviewDialog : Component
     {
-        public UltraPrintPreviewDialog() { }
-
         public UltraPrintPreviewDialog(IContainer container)
         {
             if (container != null) container.Add(this);
@@ -176,8 +172,6 @@ namespace Infragistics.Win.UltraWinGrid
     {
         private List<UltraGridRow> mRows;
         private int mNext;
-
-        public UltraGridPrintDocument() { }
 
         public UltraGridPrintDocument(IContainer container) : base(container) { }
 

@@ -68,13 +68,9 @@ namespace Infragistics.Win.UltraWinDataSource
 
         public DefaultableBoolean ReadOnly { get; set; }
 
-        public object DefaultValue { get; set; }
-
         public object Tag { get; set; }
 
-        public UltraDataBand Band { get; internal set; }
-
-        public int Index { get { return Band == null ? -1 : Band.Columns.IndexOf(this); } }
+        internal UltraDataBand Band { get; set; }
 
         public override string ToString() { return Key; }
     }
@@ -93,19 +89,16 @@ namespace Infragistics.Win.UltraWinDataSource
 
         public UltraDataColumn this[int index] { get { return mColumns[index]; } }
 
-        public UltraDataColumn this[string key]
+        internal UltraDataColumn this[string key]
         {
             get
             {
-                int index = IndexOf(key);
-                if (index < 0) throw new ArgumentException("No column with key " + key);
-                return mColumns[index];
+                foreach (UltraDataColumn c in mColumns)
+                {
+                    if (string.Equals(c.Key, key, StringComparison.OrdinalIgnoreCase)) return c;
+                }
+                throw new ArgumentException("No column with key " + key);
             }
-        }
-
-        public UltraDataColumn Add(string key)
-        {
-            return Add(key, typeof(string));
         }
 
         public UltraDataColumn Add(string key, Type dataType)
@@ -132,30 +125,6 @@ namespace Infragistics.Win.UltraWinDataSource
             }
         }
 
-        public bool Exists(string key) { return IndexOf(key) >= 0; }
-
-        public int IndexOf(string key)
-        {
-            for (int i = 0; i < mColumns.Count; i++)
-            {
-                if (string.Equals(mColumns[i].Key, key, StringComparison.OrdinalIgnoreCase)) return i;
-            }
-            return -1;
-        }
-
-        public int IndexOf(UltraDataColumn column) { return mColumns.IndexOf(column); }
-
-        public void Remove(UltraDataColumn column)
-        {
-            if (mColumns.Remove(column)) mBand.OnStructureChanged();
-        }
-
-        public void Clear()
-        {
-            mColumns.Clear();
-            mBand.OnStructureChanged();
-        }
-
         public IEnumerator GetEnumerator() { return mColumns.GetEnumerator(); }
     }
 
@@ -171,15 +140,17 @@ namespace Infragistics.Win.UltraWinDataSource
 
         public int Count { get { return mBands.Count; } }
 
-        public UltraDataBand this[int index] { get { return mBands[index]; } }
+        internal UltraDataBand this[int index] { get { return mBands[index]; } }
 
-        public UltraDataBand this[string key]
+        internal UltraDataBand this[string key]
         {
             get
             {
-                int index = IndexOf(key);
-                if (index < 0) throw new ArgumentException("No band with key " + key);
-                return mBands[index];
+                foreach (UltraDataBand b in mBands)
+                {
+                    if (string.Equals(b.Key, key, StringComparison.OrdinalIgnoreCase)) return b;
+                }
+                throw new ArgumentException("No band with key " + key);
             }
         }
 
@@ -206,19 +177,6 @@ namespace Infragistics.Win.UltraWinDataSource
             }
         }
 
-        public bool Exists(string key) { return IndexOf(key) >= 0; }
-
-        public int IndexOf(string key)
-        {
-            for (int i = 0; i < mBands.Count; i++)
-            {
-                if (string.Equals(mBands[i].Key, key, StringComparison.OrdinalIgnoreCase)) return i;
-            }
-            return -1;
-        }
-
-        public int IndexOf(UltraDataBand band) { return mBands.IndexOf(band); }
-
         public IEnumerator GetEnumerator() { return mBands.GetEnumerator(); }
     }
 
@@ -241,15 +199,13 @@ namespace Infragistics.Win.UltraWinDataSource
 
         public UltraDataBandsCollection ChildBands { get { return mChildBands; } }
 
-        public UltraDataBand ParentBand { get; internal set; }
+        internal UltraDataBand ParentBand { get; set; }
 
         public DefaultableBoolean ReadOnly { get; set; }
 
         public DefaultableBoolean AllowAdd { get; set; }
 
         public DefaultableBoolean AllowDelete { get; set; }
-
-        public object Tag { get; set; }
 
         public override string ToString() { return Key; }
 
@@ -355,11 +311,7 @@ namespace Infragistics.Win.UltraWinDataSource
 
         public UltraDataBand Band { get { return ParentCollection.Band; } }
 
-        public UltraDataRowsCollection ParentCollection { get; private set; }
-
-        public UltraDataRow ParentRow { get { return ParentCollection.ParentRow; } }
-
-        public int Index { get { return ParentCollection.IndexOf(this); } }
+        internal UltraDataRowsCollection ParentCollection { get; private set; }
 
         public object Tag { get; set; }
 
@@ -375,24 +327,18 @@ namespace Infragistics.Win.UltraWinDataSource
             set { SetCellValue(columnIndex, value); }
         }
 
-        public object this[UltraDataColumn column]
-        {
-            get { return GetCellValue(column); }
-            set { SetCellValue(column, value); }
-        }
-
-        public object GetCellValue(UltraDataColumn column)
+        internal object GetCellValue(UltraDataColumn column)
         {
             object value;
             if (mValues.TryGetValue(column, out value)) return value;
-            return column.DefaultValue ?? DBNull.Value;
+            return DBNull.Value;
         }
 
         public object GetCellValue(string columnKey) { return GetCellValue(Band.Columns[columnKey]); }
 
         public object GetCellValue(int columnIndex) { return GetCellValue(Band.Columns[columnIndex]); }
 
-        public void SetCellValue(UltraDataColumn column, object value)
+        internal void SetCellValue(UltraDataColumn column, object value)
         {
             if (value == null) value = DBNull.Value;
             if (value != DBNull.Value && column.DataType != null && !column.DataType.IsInstanceOfType(value))
@@ -419,9 +365,9 @@ namespace Infragistics.Win.UltraWinDataSource
 
         public void SetCellValue(string columnKey, object value) { SetCellValue(Band.Columns[columnKey], value); }
 
-        public void SetCellValue(int columnIndex, object value) { SetCellValue(Band.Columns[columnIndex], value); }
+        internal void SetCellValue(int columnIndex, object value) { SetCellValue(Band.Columns[columnIndex], value); }
 
-        public UltraDataRowsCollection GetChildRows(UltraDataBand childBand)
+        internal UltraDataRowsCollection GetChildRows(UltraDataBand childBand)
         {
             if (mChildRows == null) mChildRows = new Dictionary<UltraDataBand, UltraDataRowsCollection>();
             UltraDataRowsCollection rows;
@@ -449,9 +395,9 @@ namespace Infragistics.Win.UltraWinDataSource
             ParentRow = parentRow;
         }
 
-        public UltraDataBand Band { get; private set; }
+        internal UltraDataBand Band { get; private set; }
 
-        public UltraDataRow ParentRow { get; private set; }
+        internal UltraDataRow ParentRow { get; private set; }
 
         public event ListChangedEventHandler ListChanged;
 
@@ -475,7 +421,7 @@ namespace Infragistics.Win.UltraWinDataSource
             return Insert(mRows.Count, cellValues);
         }
 
-        public UltraDataRow Insert(int index, object[] cellValues)
+        private UltraDataRow Insert(int index, object[] cellValues)
         {
             UltraDataRow row = new UltraDataRow(this);
             if (cellValues != null)
@@ -490,25 +436,7 @@ namespace Infragistics.Win.UltraWinDataSource
             return row;
         }
 
-        public void Remove(UltraDataRow row)
-        {
-            int index = mRows.IndexOf(row);
-            if (index >= 0) RemoveAt(index);
-        }
-
-        public void RemoveAt(int index)
-        {
-            mRows.RemoveAt(index);
-            Raise(ListChangedType.ItemDeleted, index);
-        }
-
-        public void Clear()
-        {
-            mRows.Clear();
-            Raise(ListChangedType.Reset, -1);
-        }
-
-        public int IndexOf(UltraDataRow row) { return mRows.IndexOf(row); }
+        internal int IndexOf(UltraDataRow row) { return mRows.IndexOf(row); }
 
         public IEnumerator GetEnumerator() { return mRows.GetEnumerator(); }
 
@@ -545,7 +473,23 @@ namespace Infragistics.Win.UltraWinDataSource
         bool IList.Contains(object value) { return mRows.Contains(value as UltraDataRow); }
         int IList.IndexOf(object value) { return mRows.IndexOf(value as UltraDataRow); }
         void IList.Insert(int index, object value) { throw new NotSupportedException(); }
-        void IList.Remove(object value) { Remove(value as UltraDataRow); }
+        void IList.Remove(object value)
+        {
+            int index = mRows.IndexOf(value as UltraDataRow);
+            if (index < 0) return;
+            mRows.RemoveAt(index);
+            Raise(ListChangedType.ItemDeleted, index);
+        }
+        void IList.RemoveAt(int index)
+        {
+            mRows.RemoveAt(index);
+            Raise(ListChangedType.ItemDeleted, index);
+        }
+        void IList.Clear()
+        {
+            mRows.Clear();
+            Raise(ListChangedType.Reset, -1);
+        }
         void ICollection.CopyTo(Array array, int index) { ((ICollection)mRows).CopyTo(array, index); }
         bool IBindingList.AllowNew { get { return true; } }
         bool IBindingList.AllowEdit { get { return true; } }

@@ -8,8 +8,6 @@ namespace Infragistics.Win.UltraWinDock
 {
     public class UltraDockManager : Component, ISupportInitialize
     {
-        public UltraDockManager() { }
-
         public UltraDockManager(IContainer container)
         {
             if (container != null) container.Add(this);

@@ -15,22 +15,18 @@ namespace Infragistics.Win.UltraWinEditors
 
     public class EditorButtonEventArgs : EventArgs
     {
-        public EditorButtonEventArgs(EditorButton button, object context)
+        internal EditorButtonEventArgs(EditorButton button)
         {
             Button = button;
-            Context = context;
         }
 
         public EditorButton Button { get; private set; }
-        public object Context { get; private set; }
     }
 
     /// <summary>A button shown at the side of an editor; clicking it raises the editor's EditorButtonClick.</summary>
     public class EditorButton
     {
         private Appearance mAppearance;
-
-        public EditorButton() : this(string.Empty) { }
 
         public EditorButton(string key)
         {
@@ -39,7 +35,6 @@ namespace Infragistics.Win.UltraWinEditors
 
         public string Key { get; set; }
         public string Text { get; set; }
-        public object Tag { get; set; }
         public Appearance Appearance { get { return mAppearance ?? (mAppearance = new Appearance()); } set { mAppearance = value; } }
     }
 
@@ -49,28 +44,13 @@ namespace Infragistics.Win.UltraWinEditors
 
         internal event EventHandler Changed;
 
-        public int Count { get { return mButtons.Count; } }
-        public EditorButton this[int index] { get { return mButtons[index]; } }
-        public EditorButton this[string key]
-        {
-            get
-            {
-                foreach (EditorButton b in mButtons) if (b.Key == key) return b;
-                throw new ArgumentException("No button with key " + key);
-            }
-        }
+        internal EditorButtonsCollection() { }
 
         public int Add(EditorButton button)
         {
             mButtons.Add(button);
             Changed?.Invoke(this, EventArgs.Empty);
             return mButtons.Count - 1;
-        }
-
-        public void AddRange(EditorButton[] buttons)
-        {
-            mButtons.AddRange(buttons);
-            Changed?.Invoke(this, EventArgs.Empty);
         }
 
         public void Clear()
@@ -87,7 +67,6 @@ namespace Infragistics.Win.UltraWinEditors
     public abstract class EditorControlBase : UltraControlBase
     {
         private readonly EditorButtonsCollection mButtonsRight = new EditorButtonsCollection();
-        private readonly EditorButtonsCollection mButtonsLeft = new EditorButtonsCollection();
         private readonly List<Button> mButtonControls = new List<Button>();
         private readonly EmbeddableEditorBase mEditor = new EmbeddableEditorBase();
         private Control mInner;
@@ -95,19 +74,23 @@ namespace Infragistics.Win.UltraWinEditors
         protected EditorControlBase()
         {
             mButtonsRight.Changed += delegate { RebuildButtons(); };
-            mButtonsLeft.Changed += delegate { RebuildButtons(); };
-            mEditor.ExitingEditMode += delegate { CommitEdit(); };
+            mEditor.ExitingEditMode += delegate
+            {
+                CommitEdit();
+                AfterExitEditMode?.Invoke(this, EventArgs.Empty);
+            };
         }
 
         protected override Size DefaultSize { get { return new Size(100, 21); } }
 
         public EditorButtonsCollection ButtonsRight { get { return mButtonsRight; } }
 
-        public EditorButtonsCollection ButtonsLeft { get { return mButtonsLeft; } }
-
         public event EditorButtonEventHandler EditorButtonClick;
 
         public event EventHandler ValueChanged;
+
+        /// <summary>Raised when the user leaves the editor, after what was typed became the value.</summary>
+        public event EventHandler AfterExitEditMode;
 
         /// <summary>The editor, whose data filter converts values to text and back.</summary>
         public EmbeddableEditorBase Editor { get { return mEditor; } }
@@ -136,6 +119,7 @@ namespace Infragistics.Win.UltraWinEditors
                 mInner.MouseClick += (s, e) => OnClick(e);
                 mInner.DoubleClick += (s, e) => OnDoubleClick(e);
                 mInner.Validating += (s, e) => CommitEdit();
+                mInner.Leave += (s, e) => AfterExitEditMode?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -182,7 +166,6 @@ namespace Infragistics.Win.UltraWinEditors
             }
             mButtonControls.Clear();
             AddButtons(mButtonsRight, DockStyle.Right);
-            AddButtons(mButtonsLeft, DockStyle.Left);
             if (mInner != null) mInner.BringToFront();
         }
 
@@ -198,7 +181,7 @@ namespace Infragistics.Win.UltraWinEditors
                 b.Width = Math.Max(22, TextRenderer.MeasureText(b.Text, Font).Width + 8);
                 b.TabStop = false;
                 b.Enabled = Enabled;
-                b.Click += delegate { OnEditorButtonClick(new EditorButtonEventArgs(current, this)); };
+                b.Click += delegate { OnEditorButtonClick(new EditorButtonEventArgs(current)); };
                 mButtonControls.Add(b);
                 Controls.Add(b);
             }
@@ -295,13 +278,6 @@ namespace Infragistics.Win.UltraWinEditors
         public bool ReadOnly { get { return mTextBox.ReadOnly; } set { mTextBox.ReadOnly = value; } }
         public bool Multiline { get { return mTextBox.Multiline; } set { mTextBox.Multiline = value; } }
         public bool AcceptsTab { get { return mTextBox.AcceptsTab; } set { mTextBox.AcceptsTab = value; } }
-        public bool AcceptsReturn { get { return mTextBox.AcceptsReturn; } set { mTextBox.AcceptsReturn = value; } }
-        public int MaxLength { get { return mTextBox.MaxLength; } set { mTextBox.MaxLength = value; } }
-        public char PasswordChar { get { return mTextBox.PasswordChar; } set { mTextBox.PasswordChar = value; } }
-        public ScrollBars Scrollbars { get { return mTextBox.ScrollBars; } set { mTextBox.ScrollBars = value; } }
-        public string SelectedText { get { return mTextBox.SelectedText; } set { mTextBox.SelectedText = value; } }
-        public int SelectionStart { get { return mTextBox.SelectionStart; } set { mTextBox.SelectionStart = value; } }
-        public int SelectionLength { get { return mTextBox.SelectionLength; } set { mTextBox.SelectionLength = value; } }
 
         /// <summary>Shows that the text goes on beyond the box; the stand-in lets the box scroll instead.</summary>
         public bool ShowOverflowIndicator { get; set; }
@@ -315,54 +291,25 @@ namespace Infragistics.Win.UltraWinEditors
         }
     }
 
-    public enum DropDownStyle { Default, DropDown, DropDownList }
-
     /// <summary>A drop down list of value list items; the value is the data value of the selected item.</summary>
     public class UltraComboEditor : EditorControlBase
     {
         private readonly ComboBox mCombo = new ComboBox();
         private readonly ValueList mValueList = new ValueList();
-        private DropDownStyle mDropDownStyle;
         private int mItemCount = -1;
 
         public UltraComboEditor()
         {
             mCombo.DropDownStyle = ComboBoxStyle.DropDown;
             Inner = mCombo;
-            mCombo.SelectedIndexChanged += delegate
-            {
-                OnSelectionChanged(EventArgs.Empty);
-                OnValueChanged(EventArgs.Empty);
-            };
+            mCombo.SelectedIndexChanged += delegate { OnValueChanged(EventArgs.Empty); };
             mCombo.TextChanged += delegate { OnTextChanged(EventArgs.Empty); };
             mCombo.DropDown += delegate { SyncItems(); };
         }
 
         public ValueListItemsCollection Items { get { SyncItems(); return mValueList.ValueListItems; } }
 
-        public ValueList ValueList { get { return mValueList; } }
-
-        public event EventHandler SelectionChanged;
-
-        public DropDownStyle DropDownStyle
-        {
-            get { return mDropDownStyle; }
-            set
-            {
-                mDropDownStyle = value;
-                mCombo.DropDownStyle = value == DropDownStyle.DropDownList ? ComboBoxStyle.DropDownList : ComboBoxStyle.DropDown;
-            }
-        }
-
-        public AutoCompleteMode AutoCompleteMode
-        {
-            get { return mCombo.AutoCompleteMode == System.Windows.Forms.AutoCompleteMode.Append ? AutoCompleteMode.Append : AutoCompleteMode.None; }
-            set
-            {
-                mCombo.AutoCompleteMode = value == AutoCompleteMode.Append ? System.Windows.Forms.AutoCompleteMode.Append : System.Windows.Forms.AutoCompleteMode.None;
-                mCombo.AutoCompleteSource = value == AutoCompleteMode.Append ? AutoCompleteSource.ListItems : AutoCompleteSource.None;
-            }
-        }
+        internal ValueList ValueList { get { return mValueList; } }
 
         public int SelectedIndex
         {
@@ -370,50 +317,10 @@ namespace Infragistics.Win.UltraWinEditors
             set { SyncItems(); mCombo.SelectedIndex = value; }
         }
 
-        public ValueListItem SelectedItem
-        {
-            get
-            {
-                int i = SelectedIndex;
-                return i >= 0 && i < mValueList.ValueListItems.Count ? mValueList.ValueListItems[i] : null;
-            }
-            set
-            {
-                SyncItems();
-                int index = -1;
-                for (int i = 0; i < mValueList.ValueListItems.Count; i++) if (mValueList.ValueListItems[i] == value) index = i;
-                mCombo.SelectedIndex = index;
-            }
-        }
-
-        /// <summary>The data value of the selected item; setting it selects the item with that value.</summary>
-        public object Value
-        {
-            get
-            {
-                ValueListItem item = SelectedItem;
-                if (item != null) return item.DataValue;
-                return mCombo.DropDownStyle == ComboBoxStyle.DropDownList ? null : (object)mCombo.Text;
-            }
-            set
-            {
-                SyncItems();
-                ValueListItem item = mValueList.Find(value);
-                if (item != null) SelectedItem = item;
-                else if (mCombo.DropDownStyle != ComboBoxStyle.DropDownList) mCombo.Text = value == null ? string.Empty : value.ToString();
-                else mCombo.SelectedIndex = -1;
-            }
-        }
-
         public override string Text
         {
             get { return mCombo.Text; }
             set { mCombo.Text = value; }
-        }
-
-        protected virtual void OnSelectionChanged(EventArgs e)
-        {
-            SelectionChanged?.Invoke(this, e);
         }
 
         /// <summary>Shows the items added since the list was last shown.</summary>
@@ -453,18 +360,11 @@ namespace Infragistics.Win.UltraWinEditors
                 OnCheckedChanged(EventArgs.Empty);
                 OnValueChanged(EventArgs.Empty);
             };
-            mCheck.CheckStateChanged += delegate { CheckStateChanged?.Invoke(this, EventArgs.Empty); };
         }
 
         public event EventHandler CheckedChanged;
 
-        public event EventHandler CheckStateChanged;
-
         public bool Checked { get { return mCheck.Checked; } set { mCheck.Checked = value; } }
-
-        public CheckState CheckState { get { return mCheck.CheckState; } set { mCheck.CheckState = value; } }
-
-        public bool ThreeState { get { return mCheck.ThreeState; } set { mCheck.ThreeState = value; } }
 
         public ContentAlignment CheckAlign { get { return mCheck.CheckAlign; } set { mCheck.CheckAlign = value; } }
 
@@ -478,7 +378,7 @@ namespace Infragistics.Win.UltraWinEditors
             set { mCheck.Text = value; base.Text = value; }
         }
 
-        protected virtual void OnCheckedChanged(EventArgs e)
+        private void OnCheckedChanged(EventArgs e)
         {
             CheckedChanged?.Invoke(this, e);
         }
@@ -517,17 +417,8 @@ namespace Infragistics.Win.UltraWinEditors
                 mColor = value;
                 mSwatch.Invalidate();
                 OnValueChanged(EventArgs.Empty);
-                ColorChanged?.Invoke(this, EventArgs.Empty);
             }
         }
-
-        public object Value
-        {
-            get { return mColor; }
-            set { Color = value is Color ? (Color)value : Color.Empty; }
-        }
-
-        public event EventHandler ColorChanged;
 
         protected override void OnEditorButtonClick(EditorButtonEventArgs e)
         {
@@ -556,7 +447,7 @@ namespace Infragistics.Win.UltraWinEditors
         }
     }
 
-    public enum NumericType { Integer, Double, Decimal }
+    public enum NumericType { Integer, Double }
 
     /// <summary>A numeric editor with spin buttons, between MinValue and MaxValue.</summary>
     public class UltraNumericEditor : EditorControlBase
@@ -612,12 +503,8 @@ namespace Infragistics.Win.UltraWinEditors
 
         private object ToNumber(decimal d)
         {
-            switch (mNumericType)
-            {
-                case NumericType.Integer: return (int)Math.Max(int.MinValue, Math.Min(int.MaxValue, d));
-                case NumericType.Double: return (double)d;
-                default: return d;
-            }
+            if (mNumericType == NumericType.Double) return (double)d;
+            return (int)Math.Max(int.MinValue, Math.Min(int.MaxValue, d));
         }
     }
 
@@ -644,8 +531,6 @@ namespace Infragistics.Win.UltraWinEditors
 
         public int SmallChange { get { return mTrackBar.SmallChange; } set { mTrackBar.SmallChange = value; } }
 
-        public int LargeChange { get { return mTrackBar.LargeChange; } set { mTrackBar.LargeChange = value; } }
-
         public int Value
         {
             get { return mTrackBar.Value; }
@@ -653,23 +538,13 @@ namespace Infragistics.Win.UltraWinEditors
         }
     }
 
-    /// <summary>Lets a grid cell be shown and edited by a control: the rendering control draws the cell, the editing
-    /// control edits it. The stand-in grid keeps the controls and edits the cell as text.</summary>
+    /// <summary>Lets a grid cell be shown and edited by a hosted control. The options form only declares one; the stand-in
+    /// grid edits such cells as text.</summary>
     public class UltraControlContainerEditor : Component
     {
-        public UltraControlContainerEditor() { }
-
         public UltraControlContainerEditor(IContainer container)
         {
             if (container != null) container.Add(this);
         }
-
-        public Control EditingControl { get; set; }
-
-        public Control RenderingControl { get; set; }
-
-        public string EditingControlPropertyName { get; set; }
-
-        public string RenderingControlPropertyName { get; set; }
     }
 }

@@ -13,94 +13,52 @@ namespace Infragistics.Win.UltraWinGrid
     public delegate void InitializeLayoutEventHandler(object sender, InitializeLayoutEventArgs e);
     public delegate void InitializeRowEventHandler(object sender, InitializeRowEventArgs e);
     public delegate void CellEventHandler(object sender, CellEventArgs e);
-    public delegate void CancelableCellEventHandler(object sender, CancelableCellEventArgs e);
     public delegate void ClickCellEventHandler(object sender, ClickCellEventArgs e);
     public delegate void BeforeCellUpdateEventHandler(object sender, BeforeCellUpdateEventArgs e);
-    public delegate void DoubleClickRowEventHandler(object sender, DoubleClickRowEventArgs e);
-    public delegate void DoubleClickCellEventHandler(object sender, DoubleClickCellEventArgs e);
-    public delegate void AfterSelectChangeEventHandler(object sender, AfterSelectChangeEventArgs e);
-    public delegate void RowEventHandler(object sender, RowEventArgs e);
-    public delegate void CancelableRowEventHandler(object sender, CancelableRowEventArgs e);
     public delegate void AfterHeaderCheckStateChangedEventHandler(object sender, AfterHeaderCheckStateChangedEventArgs e);
 
     public enum UltraGridAction { CommitRow }
 
     public class AfterHeaderCheckStateChangedEventArgs : EventArgs
     {
-        public AfterHeaderCheckStateChangedEventArgs(UltraGridColumn column, RowsCollection rows) { Column = column; Rows = rows; }
+        internal AfterHeaderCheckStateChangedEventArgs(UltraGridColumn column, RowsCollection rows) { Column = column; Rows = rows; }
         public UltraGridColumn Column { get; private set; }
         public RowsCollection Rows { get; private set; }
     }
 
     public class InitializeLayoutEventArgs : EventArgs
     {
-        public InitializeLayoutEventArgs(UltraGridLayout layout) { Layout = layout; }
+        internal InitializeLayoutEventArgs(UltraGridLayout layout) { Layout = layout; }
         public UltraGridLayout Layout { get; private set; }
     }
 
     public class InitializeRowEventArgs : EventArgs
     {
-        public InitializeRowEventArgs(UltraGridRow row, bool reInitialize) { Row = row; ReInitialize = reInitialize; }
+        internal InitializeRowEventArgs(UltraGridRow row, bool reInitialize) { Row = row; ReInitialize = reInitialize; }
         public UltraGridRow Row { get; private set; }
         public bool ReInitialize { get; private set; }
     }
 
     public class CellEventArgs : EventArgs
     {
-        public CellEventArgs(UltraGridCell cell) { Cell = cell; }
-        public UltraGridCell Cell { get; private set; }
-    }
-
-    public class CancelableCellEventArgs : CancelEventArgs
-    {
-        public CancelableCellEventArgs(UltraGridCell cell) { Cell = cell; }
+        internal CellEventArgs(UltraGridCell cell) { Cell = cell; }
         public UltraGridCell Cell { get; private set; }
     }
 
     public class ClickCellEventArgs : EventArgs
     {
-        public ClickCellEventArgs(UltraGridCell cell) { Cell = cell; }
+        internal ClickCellEventArgs(UltraGridCell cell) { Cell = cell; }
         public UltraGridCell Cell { get; private set; }
     }
 
     public class BeforeCellUpdateEventArgs : CancelEventArgs
     {
-        public BeforeCellUpdateEventArgs(UltraGridCell cell, object newValue) { Cell = cell; NewValue = newValue; }
+        internal BeforeCellUpdateEventArgs(UltraGridCell cell, object newValue) { Cell = cell; NewValue = newValue; }
         public UltraGridCell Cell { get; private set; }
         public object NewValue { get; private set; }
     }
 
-    public class DoubleClickRowEventArgs : EventArgs
-    {
-        public DoubleClickRowEventArgs(UltraGridRow row) { Row = row; }
-        public UltraGridRow Row { get; private set; }
-    }
-
-    public class DoubleClickCellEventArgs : EventArgs
-    {
-        public DoubleClickCellEventArgs(UltraGridCell cell) { Cell = cell; }
-        public UltraGridCell Cell { get; private set; }
-    }
-
-    public class AfterSelectChangeEventArgs : EventArgs
-    {
-        public AfterSelectChangeEventArgs(Type type) { Type = type; }
-        public Type Type { get; private set; }
-    }
-
-    public class RowEventArgs : EventArgs
-    {
-        public RowEventArgs(UltraGridRow row) { Row = row; }
-        public UltraGridRow Row { get; private set; }
-    }
-
-    public class CancelableRowEventArgs : CancelEventArgs
-    {
-        public CancelableRowEventArgs(UltraGridRow row) { Row = row; }
-        public UltraGridRow Row { get; private set; }
-    }
-
-    /// <summary>A set of selected rows, cells or columns.</summary>
+    /// <summary>A set of selected rows or cells.</summary>
     public class SelectedItemsCollection<T> : IEnumerable<T> where T : class
     {
         private readonly List<T> mItems = new List<T>();
@@ -109,8 +67,7 @@ namespace Infragistics.Win.UltraWinGrid
         internal SelectedItemsCollection(UltraGridBase grid) { mGrid = grid; }
 
         public int Count { get { return mItems.Count; } }
-        public T this[int index] { get { return mItems[index]; } }
-        public bool Contains(T item) { return mItems.Contains(item); }
+        internal bool Contains(T item) { return mItems.Contains(item); }
 
         public void Add(T item)
         {
@@ -119,13 +76,7 @@ namespace Infragistics.Win.UltraWinGrid
             mGrid.OnSelectionChanged(typeof(T));
         }
 
-        public void AddRange(T[] items)
-        {
-            foreach (T item in items) if (item != null && !mItems.Contains(item)) mItems.Add(item);
-            mGrid.OnSelectionChanged(typeof(T));
-        }
-
-        public void Remove(T item)
+        internal void Remove(T item)
         {
             if (mItems.Remove(item)) mGrid.OnSelectionChanged(typeof(T));
         }
@@ -157,23 +108,16 @@ namespace Infragistics.Win.UltraWinGrid
         internal SelectedCellsCollection(UltraGridBase grid) : base(grid) { }
     }
 
-    public class SelectedColsCollection : SelectedItemsCollection<ColumnHeader>
-    {
-        internal SelectedColsCollection(UltraGridBase grid) : base(grid) { }
-    }
-
     public class Selected
     {
         internal Selected(UltraGridBase grid)
         {
             Rows = new SelectedRowsCollection(grid);
             Cells = new SelectedCellsCollection(grid);
-            Columns = new SelectedColsCollection(grid);
         }
 
         public SelectedRowsCollection Rows { get; private set; }
-        public SelectedCellsCollection Cells { get; private set; }
-        public SelectedColsCollection Columns { get; private set; }
+        internal SelectedCellsCollection Cells { get; private set; }
     }
 
     /// <summary>Builds bands and columns from a bound list, reads lists of child rows and turns values into text.</summary>
@@ -333,12 +277,6 @@ namespace Infragistics.Win.UltraWinGrid
                 return converted == null ? string.Empty : converted.ToString();
             }
             if (value == null || value == DBNull.Value) return string.Empty;
-            string format = cell.Column.Format;
-            IFormattable formattable = value as IFormattable;
-            if (!string.IsNullOrEmpty(format) && formattable != null)
-            {
-                return formattable.ToString(format, cell.Column.FormatInfo ?? CultureInfo.CurrentCulture);
-            }
             if (value is Color) return ((Color)value).Name;
             return Convert.ToString(value, CultureInfo.CurrentCulture);
         }
@@ -416,13 +354,6 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        public void SetDataBinding(object dataSource, string dataMember)
-        {
-            mDataSource = dataSource;
-            mDataMember = dataMember ?? string.Empty;
-            Rebind();
-        }
-
         public virtual UltraGridRow ActiveRow
         {
             get { return mActiveRow; }
@@ -435,7 +366,7 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        public virtual UltraGridCell ActiveCell
+        internal UltraGridCell ActiveCell
         {
             get { return mActiveCell; }
             set
@@ -485,7 +416,7 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         /// <summary>Builds the bands and rows of the data source again and raises InitializeLayout.</summary>
-        protected void Rebind()
+        private void Rebind()
         {
             if (mInit > 0) return;
             mRows.Detach();
@@ -503,14 +434,9 @@ namespace Infragistics.Win.UltraWinGrid
                     list = new ArrayList();
                     foreach (object o in (IEnumerable)mDataSource) list.Add(o);
                 }
-                if (list != null)
-                {
-                    string name = ListBindingHelper.GetListName(mDataSource, null);
-                    if (!string.IsNullOrEmpty(mDataMember)) name = mDataMember;
-                    if (!string.IsNullOrEmpty(name) && list is ITypedList) listName = name;
-                    else if (list is ITypedList) listName = ((ITypedList)list).GetListName(null);
-                    if (string.IsNullOrEmpty(listName)) listName = "Band 0";
-                }
+                // The first band is named after the data member, or after the list itself (a table or a data source band).
+                string name = !string.IsNullOrEmpty(mDataMember) ? mDataMember : list is ITypedList ? ((ITypedList)list).GetListName(null) : null;
+                if (!string.IsNullOrEmpty(name)) listName = name;
             }
             GridBinding.BuildBands(mLayout, list, listName);
             mRows = new RowsCollection(this, mLayout.Bands.Count > 0 ? mLayout.Bands[0] : null, null, list);
@@ -553,10 +479,6 @@ namespace Infragistics.Win.UltraWinGrid
         internal virtual void OnActiveRowChanged() { OnDisplayChanged(); }
 
         internal virtual void EndEdit() { }
-
-        internal virtual void BeginEditActiveCell() { }
-
-        internal virtual bool IsCellInEditMode(UltraGridCell cell) { return false; }
 
         internal void ResortBand(UltraGridBand band)
         {
@@ -638,17 +560,11 @@ namespace Infragistics.Win.UltraWinGrid
                 layers.Add(mLayout.Override.PeekRowAlternateAppearance);
                 layers.Add(band.Override.PeekRowAlternateAppearance);
             }
-            layers.Add(row.PeekAppearance);
             layers.Add(mLayout.Override.PeekCellAppearance);
             layers.Add(band.Override.PeekCellAppearance);
             layers.Add(cell.Column.PeekCellAppearance);
             layers.Add(row.PeekCellAppearance);
             layers.Add(cell.PeekAppearance);
-            if (row.Selected)
-            {
-                layers.Add(mLayout.Override.PeekSelectedRowAppearance);
-                layers.Add(band.Override.PeekSelectedRowAppearance);
-            }
             if (row == mActiveRow)
             {
                 layers.Add(mLayout.Override.PeekActiveRowAppearance);

@@ -48,7 +48,7 @@ namespace Infragistics.Win.UltraWinGrid
 
     public enum RowFilterMode { Default, AllRowsInBand }
 
-    public enum ExcludeFromColumnChooser { Default, False, True }
+    public enum ExcludeFromColumnChooser { Default, True }
 
     public enum MergedCellStyle { Default, Never, Always }
 
@@ -66,13 +66,12 @@ namespace Infragistics.Win.UltraWinGrid
 
     public enum CellDisplayStyle { Default, FullEditorDisplay }
 
-    public enum SortIndicator { None, Ascending, Descending, Disabled }
+    internal enum SortIndicator { None, Ascending, Descending }
 
     /// <summary>Which parts of a layout Save and Load carry.</summary>
     [Flags]
     public enum PropertyCategories
     {
-        None = 0,
         ColumnFilters = 1,
         All = -1,
     }

@@ -19,7 +19,7 @@ namespace Infragistics.Win.UltraWinGrid
         private Appearance mActiveCellAppearance, mActiveCellColumnHeaderAppearance, mActiveCellRowSelectorAppearance,
             mActiveRowAppearance, mCardAreaAppearance, mCellAppearance, mFixedHeaderAppearance, mGroupByRowAppearance,
             mHeaderAppearance, mHotTrackHeaderAppearance, mHotTrackRowSelectorAppearance, mRowAlternateAppearance,
-            mRowAppearance, mRowSelectorAppearance, mTemplateAddRowAppearance, mSelectedRowAppearance;
+            mRowAppearance, mRowSelectorAppearance, mTemplateAddRowAppearance;
 
         public Appearance ActiveCellAppearance { get { return Get(ref mActiveCellAppearance); } set { mActiveCellAppearance = value; } }
         public Appearance ActiveCellColumnHeaderAppearance { get { return Get(ref mActiveCellColumnHeaderAppearance); } set { mActiveCellColumnHeaderAppearance = value; } }
@@ -36,7 +36,6 @@ namespace Infragistics.Win.UltraWinGrid
         public Appearance RowAppearance { get { return Get(ref mRowAppearance); } set { mRowAppearance = value; } }
         public Appearance RowSelectorAppearance { get { return Get(ref mRowSelectorAppearance); } set { mRowSelectorAppearance = value; } }
         public Appearance TemplateAddRowAppearance { get { return Get(ref mTemplateAddRowAppearance); } set { mTemplateAddRowAppearance = value; } }
-        public Appearance SelectedRowAppearance { get { return Get(ref mSelectedRowAppearance); } set { mSelectedRowAppearance = value; } }
 
         public AllowAddNew AllowAddNew { get; set; }
         public AllowColMoving AllowColMoving { get; set; }
@@ -77,7 +76,6 @@ namespace Infragistics.Win.UltraWinGrid
         internal Appearance PeekHeaderAppearance { get { return mHeaderAppearance; } }
         internal Appearance PeekActiveRowAppearance { get { return mActiveRowAppearance; } }
         internal Appearance PeekActiveCellAppearance { get { return mActiveCellAppearance; } }
-        internal Appearance PeekSelectedRowAppearance { get { return mSelectedRowAppearance; } }
     }
 
     public enum TipStyle { Default, Hide }
@@ -96,33 +94,23 @@ namespace Infragistics.Win.UltraWinGrid
             set { mHidden = value; Changed?.Invoke(this, EventArgs.Empty); }
         }
 
-        public string Prompt { get; set; }
         public UIElementBorderStyle BorderStyle { get; set; }
         public Appearance Appearance { get { return mAppearance ?? (mAppearance = new Appearance()); } set { mAppearance = value; } }
         public Appearance PromptAppearance { get { return mPromptAppearance ?? (mPromptAppearance = new Appearance()); } set { mPromptAppearance = value; } }
         public Appearance BandLabelAppearance { get { return mBandLabelAppearance ?? (mBandLabelAppearance = new Appearance()); } set { mBandLabelAppearance = value; } }
     }
 
-    /// <summary>A vertical scrolling region of the grid; the stand-in shows one region.</summary>
+    /// <summary>A vertical scrolling region of the grid; the stand-in shows the grid as one region.</summary>
     public class ColScrollRegion
     {
-        public ColScrollRegion(int width)
-        {
-            Width = width;
-        }
-
-        public int Width { get; set; }
-        public int Position { get; set; }
+        public ColScrollRegion(int width) { }
     }
 
-    public class ColScrollRegionsCollection : IEnumerable
+    public class ColScrollRegionsCollection
     {
-        private readonly List<ColScrollRegion> mRegions = new List<ColScrollRegion>();
+        internal ColScrollRegionsCollection() { }
 
-        public int Count { get { return mRegions.Count; } }
-        public ColScrollRegion this[int index] { get { return mRegions[index]; } }
-        public void Add(ColScrollRegion region) { mRegions.Add(region); }
-        public IEnumerator GetEnumerator() { return mRegions.GetEnumerator(); }
+        public void Add(ColScrollRegion region) { }
     }
 
     /// <summary>Bands that the designer describes; they shape the bands that binding creates.</summary>
@@ -192,30 +180,54 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>The element of the whole grid, for finding the row, cell or header under a point.</summary>
         public UIElement UIElement { get { return Grid == null ? null : Grid.CreateUIElement(); } }
 
-        /// <summary>The rows of the first band.</summary>
-        public RowsCollection Rows { get { return Grid == null ? null : Grid.Rows; } }
-
         internal void Changed()
         {
             if (Grid != null) Grid.OnLayoutChanged();
         }
 
-        // ---- Save and Load: the column settings of every band, as XML ----
+        // ---- Save and Load: the column settings of every band as XML; the column filters only with ColumnFilters ----
+
+        private static bool HasLayout(PropertyCategories categories) { return (categories & ~PropertyCategories.ColumnFilters) != 0; }
+
+        private static bool HasFilters(PropertyCategories categories) { return (categories & PropertyCategories.ColumnFilters) != 0; }
 
         public void Save(Stream stream, PropertyCategories propertyCategories)
         {
+            bool layout = HasLayout(propertyCategories), filters = HasFilters(propertyCategories);
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
             settings.CloseOutput = false;
             using (XmlWriter w = XmlWriter.Create(stream, settings))
             {
                 w.WriteStartElement("GridLayout");
-                w.WriteAttributeString("AutoFitStyle", mAutoFitStyle.ToString());
-                w.WriteAttributeString("GroupByBoxHidden", mGroupByBox.Hidden.ToString());
+                if (layout)
+                {
+                    w.WriteAttributeString("AutoFitStyle", mAutoFitStyle.ToString());
+                    w.WriteAttributeString("GroupByBoxHidden", mGroupByBox.Hidden.ToString());
+                }
                 foreach (UltraGridBand band in mBands)
                 {
                     w.WriteStartElement("Band");
                     w.WriteAttributeString("Key", band.Key ?? string.Empty);
+                    if (filters)
+                    {
+                        foreach (ColumnFilter filter in band.ColumnFilters.Filters)
+                        {
+                            foreach (FilterCondition condition in filter.FilterConditions)
+                            {
+                                w.WriteStartElement("Filter");
+                                w.WriteAttributeString("Column", filter.Column.Key);
+                                w.WriteAttributeString("Operator", condition.ComparisionOperator.ToString());
+                                w.WriteAttributeString("Value", Convert.ToString(condition.CompareValue, System.Globalization.CultureInfo.InvariantCulture));
+                                w.WriteEndElement();
+                            }
+                        }
+                    }
+                    if (!layout)
+                    {
+                        w.WriteEndElement();
+                        continue;
+                    }
                     foreach (UltraGridColumn column in band.Columns)
                     {
                         w.WriteStartElement("Column");
@@ -260,14 +272,26 @@ namespace Infragistics.Win.UltraWinGrid
             {
                 throw new InvalidDataException("The stream holds no grid layout.");
             }
+            bool layout = HasLayout(propertyCategories), filters = HasFilters(propertyCategories);
             AutoFitStyle fit;
-            if (Enum.TryParse(root.GetAttribute("AutoFitStyle"), out fit)) mAutoFitStyle = fit;
+            if (layout && Enum.TryParse(root.GetAttribute("AutoFitStyle"), out fit)) mAutoFitStyle = fit;
             bool hidden;
-            if (bool.TryParse(root.GetAttribute("GroupByBoxHidden"), out hidden)) mGroupByBox.Hidden = hidden;
+            if (layout && bool.TryParse(root.GetAttribute("GroupByBoxHidden"), out hidden)) mGroupByBox.Hidden = hidden;
             foreach (XmlElement bandElement in root.SelectNodes("Band"))
             {
                 UltraGridBand band = mBands.Find(bandElement.GetAttribute("Key"));
                 if (band == null) continue;
+                if (filters)
+                {
+                    band.ColumnFilters.ClearAllFilters();
+                    foreach (XmlElement f in bandElement.SelectNodes("Filter"))
+                    {
+                        UltraGridColumn column = band.Columns.Find(f.GetAttribute("Column"));
+                        FilterComparisionOperator op;
+                        if (column != null && Enum.TryParse(f.GetAttribute("Operator"), out op)) band.ColumnFilters[column].FilterConditions.Add(op, f.GetAttribute("Value"));
+                    }
+                }
+                if (!layout) continue;
                 foreach (XmlElement c in bandElement.SelectNodes("Column"))
                 {
                     UltraGridColumn column = band.Columns.Find(c.GetAttribute("Key"));
@@ -329,8 +353,6 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>Every band, for queries.</summary>
         public IEnumerable All { get { return mBands.ToArray(); } }
 
-        public bool Exists(string key) { return Find(key) != null; }
-
         internal UltraGridBand Find(string key)
         {
             foreach (UltraGridBand band in mBands)
@@ -368,7 +390,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         public object Tag { get; set; }
 
-        public abstract UltraGridBand Band { get; }
+        internal abstract UltraGridBand Band { get; }
 
         internal abstract string DefaultCaption { get; }
 
@@ -383,7 +405,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal BandHeader(UltraGridBand band) { mBand = band; }
 
-        public override UltraGridBand Band { get { return mBand; } }
+        internal override UltraGridBand Band { get { return mBand; } }
 
         internal override string DefaultCaption { get { return mBand.Key; } }
     }
@@ -394,9 +416,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal GroupHeader(UltraGridGroup group) { mGroup = group; }
 
-        public UltraGridGroup Group { get { return mGroup; } }
-
-        public override UltraGridBand Band { get { return mGroup.Band; } }
+        internal override UltraGridBand Band { get { return mGroup.Band; } }
 
         internal override string DefaultCaption { get { return mGroup.Key; } }
     }
@@ -408,9 +428,9 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal ColumnHeader(UltraGridColumn column) { mColumn = column; }
 
-        public UltraGridColumn Column { get { return mColumn; } }
+        internal UltraGridColumn Column { get { return mColumn; } }
 
-        public override UltraGridBand Band { get { return mColumn.Band; } }
+        internal override UltraGridBand Band { get { return mColumn.Band; } }
 
         /// <summary>The column's place among the band's columns, left to right.</summary>
         public int VisiblePosition
@@ -438,17 +458,15 @@ namespace Infragistics.Win.UltraWinGrid
     /// <summary>A named set of a band's columns shown under a common header.</summary>
     public class UltraGridGroup
     {
-        public UltraGridGroup(string key)
+        internal UltraGridGroup(string key)
         {
             Key = key;
             Header = new GroupHeader(this);
         }
 
-        public string Key { get; set; }
-        public UltraGridBand Band { get; internal set; }
+        public string Key { get; private set; }
+        internal UltraGridBand Band { get; set; }
         public GroupHeader Header { get; private set; }
-        public bool Hidden { get; set; }
-        public object Tag { get; set; }
     }
 
     public class GroupsCollection : IEnumerable
@@ -457,25 +475,6 @@ namespace Infragistics.Win.UltraWinGrid
         private readonly UltraGridBand mBand;
 
         internal GroupsCollection(UltraGridBand band) { mBand = band; }
-
-        public int Count { get { return mGroups.Count; } }
-        public UltraGridGroup this[int index] { get { return mGroups[index]; } }
-        public UltraGridGroup this[string key]
-        {
-            get
-            {
-                foreach (UltraGridGroup g in mGroups) if (g.Key == key) return g;
-                throw new ArgumentException("No group with key " + key);
-            }
-        }
-
-        public UltraGridGroup Add(string key)
-        {
-            UltraGridGroup group = new UltraGridGroup(key);
-            group.Band = mBand;
-            mGroups.Add(group);
-            return group;
-        }
 
         public IEnumerator GetEnumerator() { return mGroups.GetEnumerator(); }
     }
@@ -511,12 +510,12 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>Index of the parent band in the layout, -1 for the root band.</summary>
         internal int ParentIndex { get; set; }
 
-        public UltraGridLayout Layout { get; internal set; }
+        internal UltraGridLayout Layout { get; set; }
 
         public UltraGridBand ParentBand { get; internal set; }
 
         /// <summary>The chaptered column of the parent band whose values are this band's rows.</summary>
-        public UltraGridColumn ParentColumn { get; internal set; }
+        internal UltraGridColumn ParentColumn { get; set; }
 
         public ColumnsCollection Columns { get { return mColumns; } }
 
@@ -538,7 +537,7 @@ namespace Infragistics.Win.UltraWinGrid
             set { mColHeadersVisible = value; OnChanged(); }
         }
 
-        public bool Hidden
+        internal bool Hidden
         {
             get { return mHidden; }
             set { mHidden = value; OnChanged(); }
@@ -552,8 +551,6 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         private bool mHeaderVisible;
-
-        public object Tag { get; set; }
 
         private List<UltraGridColumn> mDesignedColumns;
 
@@ -651,7 +648,7 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>Every column, for queries.</summary>
         public IEnumerable All { get { return mColumns.ToArray(); } }
 
-        public bool Exists(string key) { return Find(key) != null; }
+        internal bool Exists(string key) { return Find(key) != null; }
 
         public int IndexOf(string key)
         {
@@ -659,23 +656,7 @@ namespace Infragistics.Win.UltraWinGrid
             return column == null ? -1 : mColumns.IndexOf(column);
         }
 
-        public int IndexOf(UltraGridColumn column) { return mColumns.IndexOf(column); }
-
-        /// <summary>Adds an unbound column, whose values the cells hold.</summary>
-        public UltraGridColumn Add(string key)
-        {
-            UltraGridColumn column = new UltraGridColumn(key);
-            Add(column);
-            mBand.OnChanged();
-            return column;
-        }
-
-        public UltraGridColumn Add(string key, string caption)
-        {
-            UltraGridColumn column = Add(key);
-            column.Header.Caption = caption;
-            return column;
-        }
+        internal int IndexOf(UltraGridColumn column) { return mColumns.IndexOf(column); }
 
         public void AddRange(object[] columns)
         {
@@ -684,11 +665,6 @@ namespace Infragistics.Win.UltraWinGrid
                 UltraGridColumn column = o as UltraGridColumn;
                 if (column != null) Add(column);
             }
-        }
-
-        public void Remove(UltraGridColumn column)
-        {
-            if (mColumns.Remove(column)) mBand.OnChanged();
         }
 
         internal void Add(UltraGridColumn column)
@@ -719,11 +695,10 @@ namespace Infragistics.Win.UltraWinGrid
     public class UltraGridColumn
     {
         private readonly ColumnHeader mHeader;
-        private Appearance mCellAppearance, mCellButtonAppearance;
+        private Appearance mCellAppearance;
         private bool mHidden;
         private int mWidth = -1;
         private Type mDataType;
-        private string mFormat;
         private ColumnStyle mStyle;
         private ValueList mValueList;
         private Activation mCellActivation = Activation.AllowEdit;
@@ -737,7 +712,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         public string Key { get; set; }
 
-        public int Index { get { return Band == null ? -1 : Band.Columns.IndexOf(this); } }
+        internal int Index { get { return Band == null ? -1 : Band.Columns.IndexOf(this); } }
 
         public UltraGridBand Band { get; internal set; }
 
@@ -777,22 +752,6 @@ namespace Infragistics.Win.UltraWinGrid
             OnChanged();
         }
 
-        /// <summary>Sizes the column to its header and the text of its cells.</summary>
-        public void PerformAutoResize()
-        {
-            UltraGridBase grid = Layout == null ? null : Layout.Grid;
-            Font font = grid != null ? grid.Font : Control.DefaultFont;
-            int width = TextRenderer.MeasureText(Header.Caption ?? string.Empty, font).Width + 12;
-            if (grid != null)
-            {
-                foreach (UltraGridRow row in grid.Rows.GetRowEnumerator(GridRowType.DataRow, Band, null))
-                {
-                    width = Math.Max(width, TextRenderer.MeasureText(row.Cells[this].Text ?? string.Empty, font).Width + 8);
-                }
-            }
-            Width = width;
-        }
-
         private int DefaultWidth { get { return 100; } }
 
         public Type DataType
@@ -805,10 +764,6 @@ namespace Infragistics.Win.UltraWinGrid
             }
             set { mDataType = value; }
         }
-
-        public string Format { get { return mFormat; } set { mFormat = value; OnChanged(); } }
-
-        public IFormatProvider FormatInfo { get; set; }
 
         public Nullable Nullable { get; set; }
 
@@ -828,8 +783,6 @@ namespace Infragistics.Win.UltraWinGrid
 
         public Appearance CellAppearance { get { return mCellAppearance ?? (mCellAppearance = new Appearance()); } set { mCellAppearance = value; OnChanged(); } }
 
-        public Appearance CellButtonAppearance { get { return mCellButtonAppearance ?? (mCellButtonAppearance = new Appearance()); } set { mCellButtonAppearance = value; } }
-
         public ButtonDisplayStyle ButtonDisplayStyle { get; set; }
 
         public CellDisplayStyle CellDisplayStyle { get; set; }
@@ -844,28 +797,25 @@ namespace Infragistics.Win.UltraWinGrid
         public MergedCellEvaluationType MergedCellEvaluationType { get; set; }
         public MergedCellContentArea MergedCellContentArea { get; set; }
 
-        public SortIndicator SortIndicator { get; internal set; }
+        internal SortIndicator SortIndicator { get; set; }
 
         /// <summary>Compares two cells of this column when the rows are sorted; null compares the values.</summary>
         public IComparer SortComparer { get; set; }
 
         /// <summary>A control that edits and shows the column's cells, such as a combo or a check box.</summary>
-        public Control EditorControl { get; set; }
+        /// <summary>The control or editor component that edits the column's cells.</summary>
+        public object EditorComponent { get; set; }
 
-        public object EditorComponent { get { return EditorControl; } set { EditorControl = value as Control; } }
+        internal Control EditorControl { get { return EditorComponent as Control; } }
 
         /// <summary>The editor of the column's cells, whose data filter converts values to text and back.</summary>
         public EmbeddableEditorBase Editor { get { return mEditor ?? (mEditor = new EmbeddableEditorBase()); } }
 
-        public UltraGridGroup Group { get; set; }
-
-        public UltraGridGroup GroupResolved { get { return Group; } }
+        /// <summary>The group whose header the column shows under; columns are in no group here.</summary>
+        public UltraGridGroup GroupResolved { get { return null; } }
 
         /// <summary>Holds the rows of a child band rather than a value.</summary>
         public bool IsChaptered { get; internal set; }
-
-        /// <summary>Reads its values from the bound list.</summary>
-        public bool IsBound { get { return PropertyDescriptor != null; } }
 
         public object Tag { get; set; }
 

@@ -10,9 +10,9 @@ using System.Windows.Forms;
 
 namespace Infragistics.Win.UltraWinGrid
 {
-    public enum ChildRow { First, Last }
+    public enum ChildRow { First }
 
-    public enum SiblingRow { First, Previous, Next, Last }
+    public enum SiblingRow { Next }
 
     /// <summary>The rows of one band under one parent row (or the grid's top rows), in sorted order.</summary>
     public class RowsCollection : IEnumerable<UltraGridRow>
@@ -32,24 +32,13 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal UltraGridBase Grid { get; private set; }
 
-        public UltraGridBand Band { get; private set; }
+        internal UltraGridBand Band { get; private set; }
 
-        public UltraGridRow ParentRow { get; private set; }
+        internal UltraGridRow ParentRow { get; private set; }
 
         public int Count { get { Sync(); return mRows.Count; } }
 
         public UltraGridRow this[int index] { get { Sync(); return mRows[index]; } }
-
-        /// <summary>The rows that no filter hides.</summary>
-        public int FilteredInRowCount
-        {
-            get
-            {
-                int n = 0;
-                foreach (UltraGridRow row in this) if (!row.IsFilteredOut) n++;
-                return n;
-            }
-        }
 
         public IEnumerator<UltraGridRow> GetEnumerator()
         {
@@ -59,7 +48,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
-        public int IndexOf(UltraGridRow row) { Sync(); return mRows.IndexOf(row); }
+        internal int IndexOf(UltraGridRow row) { Sync(); return mRows.IndexOf(row); }
 
         public void ExpandAll(bool recursive)
         {
@@ -101,18 +90,6 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        /// <summary>Makes the rows follow the list again and re-applies the sort.</summary>
-        public void Refresh(RefreshRow action)
-        {
-            mSynced = false;
-            Sync();
-            if (action == RefreshRow.FireInitializeRow)
-            {
-                foreach (UltraGridRow row in mRows) Grid.RaiseInitializeRow(row, true);
-            }
-            Grid.OnLayoutChanged();
-        }
-
         internal IList List { get { return mList; } }
 
         internal void SetList(IList list)
@@ -135,7 +112,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             if (e.ListChangedType == ListChangedType.ItemChanged && mSynced)
             {
-                Grid.OnLayoutChanged();
+                Grid.OnDisplayChanged();
                 return;
             }
             mSynced = false;
@@ -222,8 +199,6 @@ namespace Infragistics.Win.UltraWinGrid
         }
     }
 
-    public enum RefreshRow { RefreshDisplay, FireInitializeRow, ReloadData }
-
     /// <summary>The rows of one child band under one parent row.</summary>
     public class UltraGridChildBand
     {
@@ -236,9 +211,7 @@ namespace Infragistics.Win.UltraWinGrid
             Band = band;
         }
 
-        public UltraGridBand Band { get; private set; }
-
-        public UltraGridRow ParentRow { get { return mParentRow; } }
+        internal UltraGridBand Band { get; private set; }
 
         public RowsCollection Rows
         {
@@ -277,24 +250,7 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        public int Count { get { return mBands.Count; } }
-        public UltraGridChildBand this[int index] { get { return mBands[index]; } }
-        public UltraGridChildBand this[string key]
-        {
-            get
-            {
-                foreach (UltraGridChildBand b in mBands) if (string.Equals(b.Band.Key, key, StringComparison.OrdinalIgnoreCase)) return b;
-                throw new ArgumentException("No child band with key " + key);
-            }
-        }
-        public UltraGridChildBand this[UltraGridBand band]
-        {
-            get
-            {
-                foreach (UltraGridChildBand b in mBands) if (b.Band == band) return b;
-                throw new ArgumentException("No such child band");
-            }
-        }
+        internal int Count { get { return mBands.Count; } }
 
         public IEnumerator<UltraGridChildBand> GetEnumerator() { return mBands.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return mBands.GetEnumerator(); }
@@ -304,7 +260,7 @@ namespace Infragistics.Win.UltraWinGrid
     {
         private readonly CellsCollection mCells;
         private ChildBandsCollection mChildBands;
-        private Appearance mAppearance, mCellAppearance, mRowSelectorAppearance;
+        private Appearance mCellAppearance;
         private bool mExpanded, mHidden;
 
         internal UltraGridRow(RowsCollection parentCollection, object listObject)
@@ -318,32 +274,22 @@ namespace Infragistics.Win.UltraWinGrid
 
         public UltraGridBand Band { get { return ParentCollection.Band; } }
 
-        public RowsCollection ParentCollection { get; private set; }
+        internal RowsCollection ParentCollection { get; private set; }
 
         public UltraGridRow ParentRow { get { return ParentCollection.ParentRow; } }
 
         /// <summary>The object of the bound list that this row shows.</summary>
         public object ListObject { get; private set; }
 
-        public int ListIndex { get; internal set; }
+        internal int ListIndex { get; set; }
 
-        public int Index { get { return ParentCollection.IndexOf(this); } }
+        internal int Index { get { return ParentCollection.IndexOf(this); } }
 
         public CellsCollection Cells { get { return mCells; } }
 
         public ChildBandsCollection ChildBands { get { return mChildBands ?? (mChildBands = new ChildBandsCollection(this)); } }
 
         public bool IsDataRow { get { return true; } }
-
-        public bool IsGroupByRow { get { return false; } }
-
-        public bool IsAddRow { get { return false; } }
-
-        public object Tag { get; set; }
-
-        public string Description { get; set; }
-
-        public Activation Activation { get; set; }
 
         public bool Expanded
         {
@@ -356,7 +302,7 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        public bool Hidden
+        internal bool Hidden
         {
             get { return mHidden; }
             set
@@ -379,7 +325,7 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         /// <summary>Left out by the band's column filters.</summary>
-        public bool IsFilteredOut { get { return !Band.ColumnFilters.Passes(this); } }
+        internal bool IsFilteredOut { get { return !Band.ColumnFilters.Passes(this); } }
 
         public bool Selected
         {
@@ -401,13 +347,8 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        public Appearance Appearance { get { return mAppearance ?? (mAppearance = Watch(new Appearance())); } set { mAppearance = Watch(value); } }
-
         public Appearance CellAppearance { get { return mCellAppearance ?? (mCellAppearance = Watch(new Appearance())); } set { mCellAppearance = Watch(value); } }
 
-        public Appearance RowSelectorAppearance { get { return mRowSelectorAppearance ?? (mRowSelectorAppearance = new Appearance()); } set { mRowSelectorAppearance = value; } }
-
-        internal Appearance PeekAppearance { get { return mAppearance; } }
         internal Appearance PeekCellAppearance { get { return mCellAppearance; } }
 
         private Appearance Watch(Appearance a)
@@ -426,7 +367,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             foreach (UltraGridChildBand child in ChildBands)
             {
-                if (child.Rows.Count > 0) return which == ChildRow.First ? child.Rows[0] : child.Rows[child.Rows.Count - 1];
+                if (child.Rows.Count > 0) return child.Rows[0];
             }
             return null;
         }
@@ -435,57 +376,22 @@ namespace Infragistics.Win.UltraWinGrid
         {
             RowsCollection rows = ParentCollection;
             int index = rows.IndexOf(this);
-            switch (which)
-            {
-                case SiblingRow.First: return rows.Count > 0 ? rows[0] : null;
-                case SiblingRow.Last: return rows.Count > 0 ? rows[rows.Count - 1] : null;
-                case SiblingRow.Previous: return index > 0 ? rows[index - 1] : null;
-                default: return index >= 0 && index + 1 < rows.Count ? rows[index + 1] : null;
-            }
+            return index >= 0 && index + 1 < rows.Count ? rows[index + 1] : null;
         }
 
-        public void ExpandAll()
+        internal void ExpandAll()
         {
             Expanded = true;
             foreach (UltraGridChildBand child in ChildBands) child.Rows.ExpandAll(true);
         }
 
-        public void CollapseAll()
+        internal void CollapseAll()
         {
             Expanded = false;
             foreach (UltraGridChildBand child in ChildBands) child.Rows.CollapseAll(true);
         }
 
         public object GetCellValue(UltraGridColumn column) { return Cells[column].Value; }
-
-        public string GetCellText(UltraGridColumn column) { return Cells[column].Text; }
-
-        /// <summary>Shows the row's values again; FireInitializeRow also raises InitializeRow for it.</summary>
-        public void Refresh(RefreshRow action)
-        {
-            if (action == RefreshRow.FireInitializeRow) Grid.RaiseInitializeRow(this, true);
-            Grid.OnDisplayChanged();
-        }
-
-        public void Refresh() { Refresh(RefreshRow.RefreshDisplay); }
-
-        /// <summary>Ends any pending edit of the row; values are written as they change, so there is nothing else.</summary>
-        public bool Update()
-        {
-            Grid.EndEdit();
-            return true;
-        }
-
-        /// <summary>Removes the row's object from the bound list.</summary>
-        public bool Delete()
-        {
-            IList list = ParentCollection.List;
-            if (list == null || list.IsReadOnly || list.IsFixedSize) return false;
-            list.Remove(ListObject);
-            ParentCollection.Invalidate();
-            Grid.OnLayoutChanged();
-            return true;
-        }
 
         internal void DetachChildren()
         {
@@ -496,7 +402,7 @@ namespace Infragistics.Win.UltraWinGrid
     /// <summary>A row that heads rows grouped by a column's value; the stand-in grid groups no rows.</summary>
     public class UltraGridGroupByRow : UltraGridRow
     {
-        internal UltraGridGroupByRow(RowsCollection parentCollection) : base(parentCollection, null) { }
+        private UltraGridGroupByRow(RowsCollection parentCollection) : base(parentCollection, null) { }
     }
 
     public class CellsCollection : IEnumerable<UltraGridCell>
@@ -505,8 +411,6 @@ namespace Infragistics.Win.UltraWinGrid
         private readonly Dictionary<UltraGridColumn, UltraGridCell> mCells = new Dictionary<UltraGridColumn, UltraGridCell>();
 
         internal CellsCollection(UltraGridRow row) { mRow = row; }
-
-        public int Count { get { return mRow.Band.Columns.Count; } }
 
         public UltraGridCell this[UltraGridColumn column]
         {
@@ -525,8 +429,6 @@ namespace Infragistics.Win.UltraWinGrid
         public UltraGridCell this[string key] { get { return this[mRow.Band.Columns[key]]; } }
 
         public UltraGridCell this[int index] { get { return this[mRow.Band.Columns[index]]; } }
-
-        public bool Exists(string key) { return mRow.Band.Columns.Exists(key); }
 
         public IEnumerator<UltraGridCell> GetEnumerator()
         {
@@ -557,7 +459,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         public UltraGridColumn Column { get; private set; }
 
-        public UltraGridBand Band { get { return Row.Band; } }
+        internal UltraGridBand Band { get { return Row.Band; } }
 
         public object Tag { get; set; }
 
@@ -634,7 +536,6 @@ namespace Infragistics.Win.UltraWinGrid
             get
             {
                 Activation a = Column.CellActivation;
-                if ((int)Row.Activation > (int)a) a = Row.Activation;
                 if (mActivation.HasValue && (int)mActivation.Value > (int)a) a = mActivation.Value;
                 return a;
             }
@@ -647,16 +548,6 @@ namespace Infragistics.Win.UltraWinGrid
             {
                 if (value) Row.Grid.ActiveCell = this;
                 else if (Row.Grid.ActiveCell == this) Row.Grid.ActiveCell = null;
-            }
-        }
-
-        public bool Selected
-        {
-            get { return Row.Grid.Selected.Cells.Contains(this); }
-            set
-            {
-                if (value) Row.Grid.Selected.Cells.Add(this);
-                else Row.Grid.Selected.Cells.Remove(this);
             }
         }
 
@@ -687,17 +578,6 @@ namespace Infragistics.Win.UltraWinGrid
             set { mEditorControl = value; Row.Grid.OnDisplayChanged(); }
         }
 
-        public object EditorComponent { get { return EditorControl; } set { EditorControl = value as Control; } }
-
-        public bool IsInEditMode { get { return Row.Grid.IsCellInEditMode(this); } }
-
-        /// <summary>Starts editing the cell when the grid shows it.</summary>
-        public void EnterEditMode()
-        {
-            Activated = true;
-            Row.Grid.BeginEditActiveCell();
-        }
-
         public override string ToString() { return Text; }
     }
 
@@ -709,27 +589,14 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal SortedColumnsCollection(UltraGridBand band) { mBand = band; }
 
-        public int Count { get { return mColumns.Count; } }
+        internal int Count { get { return mColumns.Count; } }
 
-        public UltraGridColumn this[int index] { get { return mColumns[index]; } }
-
-        public int Add(UltraGridColumn column, bool descending)
+        internal int Add(UltraGridColumn column, bool descending)
         {
             if (!mColumns.Contains(column)) mColumns.Add(column);
             column.SortIndicator = descending ? SortIndicator.Descending : SortIndicator.Ascending;
             Resort();
             return mColumns.IndexOf(column);
-        }
-
-        public int Add(UltraGridColumn column, bool descending, bool groupBy) { return Add(column, descending); }
-
-        public void Remove(UltraGridColumn column)
-        {
-            if (mColumns.Remove(column))
-            {
-                column.SortIndicator = SortIndicator.None;
-                Resort();
-            }
         }
 
         public void Clear()
@@ -749,11 +616,11 @@ namespace Infragistics.Win.UltraWinGrid
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
-    public enum FilterComparisionOperator { Equals, NotEquals, LessThan, LessThanOrEqualTo, GreaterThan, GreaterThanOrEqualTo, Like, Contains, StartsWith }
+    /// <summary>How a filter condition compares a cell; the filter line of the grid filters by Contains.</summary>
+    internal enum FilterComparisionOperator { Contains }
 
-    public enum FilterLogicalOperator { And, Or }
-
-    public class FilterCondition
+    /// <summary>A cell passes when its text contains the compare value, ignoring case.</summary>
+    internal class FilterCondition
     {
         public FilterCondition(FilterComparisionOperator comparisionOperator, object compareValue)
         {
@@ -761,43 +628,17 @@ namespace Infragistics.Win.UltraWinGrid
             CompareValue = compareValue;
         }
 
-        public FilterComparisionOperator ComparisionOperator { get; set; }
-        public object CompareValue { get; set; }
+        public FilterComparisionOperator ComparisionOperator { get; private set; }
+        public object CompareValue { get; private set; }
 
         internal bool Matches(UltraGridCell cell)
         {
-            string text = cell.Text ?? string.Empty;
             string compare = CompareValue == null ? string.Empty : Convert.ToString(CompareValue, CultureInfo.CurrentCulture);
-            switch (ComparisionOperator)
-            {
-                case FilterComparisionOperator.Contains:
-                    return text.IndexOf(compare, StringComparison.CurrentCultureIgnoreCase) >= 0;
-                case FilterComparisionOperator.StartsWith:
-                    return text.StartsWith(compare, StringComparison.CurrentCultureIgnoreCase);
-                case FilterComparisionOperator.Like:
-                    return System.Text.RegularExpressions.Regex.IsMatch(text, "^" + System.Text.RegularExpressions.Regex.Escape(compare).Replace("\\*", ".*").Replace("\\?", ".") + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            }
-            int r;
-            object value = cell.Value;
-            double a, b;
-            if (value is IConvertible && CompareValue is IConvertible && !(value is string) && double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out a)
-                && double.TryParse(Convert.ToString(CompareValue, CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out b))
-                r = a.CompareTo(b);
-            else
-                r = string.Compare(text, compare, StringComparison.CurrentCultureIgnoreCase);
-            switch (ComparisionOperator)
-            {
-                case FilterComparisionOperator.Equals: return r == 0;
-                case FilterComparisionOperator.NotEquals: return r != 0;
-                case FilterComparisionOperator.LessThan: return r < 0;
-                case FilterComparisionOperator.LessThanOrEqualTo: return r <= 0;
-                case FilterComparisionOperator.GreaterThan: return r > 0;
-                default: return r >= 0;
-            }
+            return (cell.Text ?? string.Empty).IndexOf(compare, StringComparison.CurrentCultureIgnoreCase) >= 0;
         }
     }
 
-    public class FilterConditionsCollection : IEnumerable<FilterCondition>
+    internal class FilterConditionsCollection : IEnumerable<FilterCondition>
     {
         private readonly List<FilterCondition> mConditions = new List<FilterCondition>();
         private readonly ColumnFilter mFilter;
@@ -825,7 +666,7 @@ namespace Infragistics.Win.UltraWinGrid
         IEnumerator IEnumerable.GetEnumerator() { return mConditions.GetEnumerator(); }
     }
 
-    public class ColumnFilter
+    internal class ColumnFilter
     {
         private readonly FilterConditionsCollection mConditions;
 
@@ -839,22 +680,15 @@ namespace Infragistics.Win.UltraWinGrid
 
         public FilterConditionsCollection FilterConditions { get { return mConditions; } }
 
-        public FilterLogicalOperator LogicalOperator { get; set; }
-
-        public void ClearFilterConditions() { mConditions.Clear(); }
-
         internal bool Passes(UltraGridRow row)
         {
             if (mConditions.Count == 0) return true;
             UltraGridCell cell = row.Cells[Column];
-            bool any = false, all = true;
             foreach (FilterCondition c in mConditions)
             {
-                bool m = c.Matches(cell);
-                any |= m;
-                all &= m;
+                if (!c.Matches(cell)) return false;
             }
-            return LogicalOperator == FilterLogicalOperator.Or ? any : all;
+            return true;
         }
 
         internal void OnChanged()
@@ -864,14 +698,14 @@ namespace Infragistics.Win.UltraWinGrid
         }
     }
 
-    public class ColumnFiltersCollection : IEnumerable<ColumnFilter>
+    public class ColumnFiltersCollection
     {
         private readonly UltraGridBand mBand;
         private readonly Dictionary<UltraGridColumn, ColumnFilter> mFilters = new Dictionary<UltraGridColumn, ColumnFilter>();
 
         internal ColumnFiltersCollection(UltraGridBand band) { mBand = band; }
 
-        public ColumnFilter this[UltraGridColumn column]
+        internal ColumnFilter this[UltraGridColumn column]
         {
             get
             {
@@ -884,10 +718,6 @@ namespace Infragistics.Win.UltraWinGrid
                 return filter;
             }
         }
-
-        public ColumnFilter this[string key] { get { return this[mBand.Columns[key]]; } }
-
-        public int Count { get { return mFilters.Count; } }
 
         public void ClearAllFilters()
         {
@@ -903,33 +733,24 @@ namespace Infragistics.Win.UltraWinGrid
             return true;
         }
 
-        public IEnumerator<ColumnFilter> GetEnumerator() { return mFilters.Values.ToList().GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+        internal IEnumerable<ColumnFilter> Filters { get { return mFilters.Values.ToList(); } }
     }
 
     /// <summary>A value computed over a column of a band's rows (sum, average, count, minimum or maximum).</summary>
     public class SummarySettings
     {
-        private Appearance mAppearance;
-
-        internal SummarySettings(UltraGridBand band, string key, SummaryType summaryType, UltraGridColumn sourceColumn, SummaryPosition position)
+        internal SummarySettings(string key, SummaryType summaryType, UltraGridColumn sourceColumn)
         {
-            Band = band;
             Key = key;
             SummaryType = summaryType;
             SourceColumn = sourceColumn;
-            SummaryPosition = position;
         }
 
-        public UltraGridBand Band { get; private set; }
-        public string Key { get; set; }
-        public SummaryType SummaryType { get; set; }
-        public UltraGridColumn SourceColumn { get; set; }
-        public SummaryPosition SummaryPosition { get; set; }
+        public string Key { get; private set; }
+        public SummaryType SummaryType { get; private set; }
+        public UltraGridColumn SourceColumn { get; private set; }
         /// <summary>A composite format string such as "Sum = {0:#,##0.00}".</summary>
         public string DisplayFormat { get; set; }
-        public Appearance Appearance { get { return mAppearance ?? (mAppearance = new Appearance()); } set { mAppearance = value; } }
-        public object Tag { get; set; }
 
         /// <summary>The summary over the rows that no filter hides.</summary>
         internal object Compute(RowsCollection rows)
@@ -986,9 +807,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal SummarySettingsCollection(UltraGridBand band) { mBand = band; }
 
-        public int Count { get { return mSummaries.Count; } }
-
-        public SummarySettings this[int index] { get { return mSummaries[index]; } }
+        internal int Count { get { return mSummaries.Count; } }
 
         public SummarySettings this[string key]
         {
@@ -1001,15 +820,10 @@ namespace Infragistics.Win.UltraWinGrid
 
         public SummarySettings Add(string key, SummaryType summaryType, UltraGridColumn sourceColumn, SummaryPosition summaryPosition)
         {
-            SummarySettings s = new SummarySettings(mBand, key, summaryType, sourceColumn, summaryPosition);
+            SummarySettings s = new SummarySettings(key, summaryType, sourceColumn);
             mSummaries.Add(s);
             mBand.OnChanged();
             return s;
-        }
-
-        public SummarySettings Add(SummaryType summaryType, UltraGridColumn sourceColumn)
-        {
-            return Add(sourceColumn.Key + summaryType, summaryType, sourceColumn, SummaryPosition.UseSummaryPositionColumn);
         }
 
         public bool Exists(string key)

@@ -10,14 +10,6 @@ using Infragistics.Win.UltraWinEditors;
 
 namespace Infragistics.Win.UltraWinGrid
 {
-    public delegate void RowSelectedEventHandler(object sender, RowSelectedEventArgs e);
-
-    public class RowSelectedEventArgs : EventArgs
-    {
-        public RowSelectedEventArgs(UltraGridRow row) { Row = row; }
-        public UltraGridRow Row { get; private set; }
-    }
-
     public class UltraCombo : UltraGridBase
     {
         private readonly TextBox mText = new TextBox();
@@ -26,7 +18,6 @@ namespace Infragistics.Win.UltraWinGrid
         private readonly List<Button> mEditorButtons = new List<Button>();
         private UltraComboStyle mDropDownStyle;
         private UltraGridRow mSelectedRow;
-        private object mValue;
         private ToolStripDropDown mDropDown;
 
         public UltraCombo()
@@ -49,22 +40,11 @@ namespace Infragistics.Win.UltraWinGrid
 
         protected override Size DefaultSize { get { return new Size(100, 21); } }
 
-        public UltraCombo(IContainer container) : this()
-        {
-            if (container != null) container.Add(this);
-        }
-
         public EditorButtonsCollection ButtonsRight { get { return mButtonsRight; } }
 
         public event EditorButtonEventHandler EditorButtonClick;
 
         public event CancelEventHandler BeforeDropDown;
-
-        public event EventHandler AfterCloseUp;
-
-        public event EventHandler ValueChanged;
-
-        public event RowSelectedEventHandler RowSelected;
 
         public UIElementBorderStyle BorderStyle { get; set; }
 
@@ -92,35 +72,13 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         /// <summary>The row chosen in the drop down.</summary>
-        public UltraGridRow SelectedRow
+        internal UltraGridRow SelectedRow
         {
             get { return mSelectedRow; }
             set
             {
                 mSelectedRow = value;
-                mValue = value == null ? null : CellValue(value, ValueMember);
                 mText.Text = value == null ? string.Empty : Convert.ToString(CellValue(value, DisplayMember ?? ValueMember));
-                RowSelected?.Invoke(this, new RowSelectedEventArgs(value));
-                ValueChanged?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        /// <summary>The value member of the chosen row; setting it chooses the row with that value.</summary>
-        public object Value
-        {
-            get { return mSelectedRow != null ? mValue : (mDropDownStyle == UltraComboStyle.DropDownList ? mValue : mText.Text); }
-            set
-            {
-                UltraGridRow row = FindRow(value);
-                if (row != null)
-                {
-                    SelectedRow = row;
-                    return;
-                }
-                mSelectedRow = null;
-                mValue = value;
-                mText.Text = value == null || value == DBNull.Value ? string.Empty : value.ToString();
-                ValueChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -133,17 +91,6 @@ namespace Infragistics.Win.UltraWinGrid
                 list.ValueListItems.Add(CellValue(row, ValueMember), Convert.ToString(CellValue(row, DisplayMember ?? ValueMember)));
             }
             return list;
-        }
-
-        private UltraGridRow FindRow(object value)
-        {
-            if (value == null || value == DBNull.Value) return null;
-            foreach (UltraGridRow row in Rows)
-            {
-                object v = CellValue(row, ValueMember);
-                if (Equals(v, value) || (v != null && v.ToString() == value.ToString())) return row;
-            }
-            return null;
         }
 
         private static object CellValue(UltraGridRow row, string key)
@@ -168,7 +115,7 @@ namespace Infragistics.Win.UltraWinGrid
                 b.Dock = DockStyle.Right;
                 b.Width = Math.Max(22, TextRenderer.MeasureText(b.Text, Font).Width + 8);
                 b.TabStop = false;
-                b.Click += delegate { EditorButtonClick?.Invoke(this, new EditorButtonEventArgs(current, this)); };
+                b.Click += delegate { EditorButtonClick?.Invoke(this, new EditorButtonEventArgs(current)); };
                 mEditorButtons.Add(b);
                 Controls.Add(b);
             }
@@ -221,7 +168,6 @@ namespace Infragistics.Win.UltraWinGrid
             host.Margin = Padding.Empty;
             host.Padding = Padding.Empty;
             mDropDown.Items.Add(host);
-            mDropDown.Closed += delegate { AfterCloseUp?.Invoke(this, EventArgs.Empty); };
             mDropDown.Show(this, new Point(0, Height));
         }
     }

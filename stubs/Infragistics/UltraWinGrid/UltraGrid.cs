@@ -38,24 +38,11 @@ namespace Infragistics.Win.UltraWinGrid
 
         protected override Size DefaultSize { get { return new Size(300, 200); } }
 
-        public UltraGrid(IContainer container) : this()
-        {
-            if (container != null) container.Add(this);
-        }
-
         public event CellEventHandler ClickCellButton;
         public event ClickCellEventHandler ClickCell;
         public event CellEventHandler CellChange;
         public event CellEventHandler AfterCellUpdate;
-        public event EventHandler AfterCellActivate;
         public event BeforeCellUpdateEventHandler BeforeCellUpdate;
-        public event CancelableCellEventHandler BeforeEnterEditMode;
-        public event EventHandler AfterExitEditMode;
-        public event DoubleClickRowEventHandler DoubleClickRow;
-        public event DoubleClickCellEventHandler DoubleClickCell;
-        public event AfterSelectChangeEventHandler AfterSelectChange;
-        public event EventHandler AfterRowActivate;
-        public event CancelableRowEventHandler BeforeRowExpanded;
         public event AfterHeaderCheckStateChangedEventHandler AfterHeaderCheckStateChanged;
 
         /// <summary>Does what a key or button of the grid would: CommitRow writes the pending edit.</summary>
@@ -94,7 +81,6 @@ namespace Infragistics.Win.UltraWinGrid
             }
             return true;
         }
-        public event RowEventHandler AfterRowExpanded;
 
         internal DataGridView View { get { return mView; } }
 
@@ -173,34 +159,12 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal override void OnSelectionChanged(Type type)
         {
-            AfterSelectChange?.Invoke(this, new AfterSelectChangeEventArgs(type));
             if (!mRefreshing) Invalidate(true);
-        }
-
-        internal override void OnActiveRowChanged()
-        {
-            AfterRowActivate?.Invoke(this, EventArgs.Empty);
-            base.OnActiveRowChanged();
         }
 
         internal override void EndEdit()
         {
             if (mView.IsCurrentCellInEditMode) mView.EndEdit();
-        }
-
-        internal override void BeginEditActiveCell()
-        {
-            int line = LineOf(ActiveRow);
-            if (line < 0 || ActiveCell == null) return;
-            int col = ViewColumnOf(ActiveCell.Column);
-            if (col < 0) return;
-            mView.CurrentCell = mView.Rows[line].Cells[col];
-            mView.BeginEdit(true);
-        }
-
-        internal override bool IsCellInEditMode(UltraGridCell cell)
-        {
-            return mView.IsCurrentCellInEditMode && CellAt(mView.CurrentCellAddress.Y, mView.CurrentCellAddress.X) == cell;
         }
 
         internal override void OnBound()
@@ -217,12 +181,22 @@ namespace Infragistics.Win.UltraWinGrid
             try
             {
                 mUIElement = null;
+                int firstShown = mView.RowCount > 0 ? Math.Max(0, mView.FirstDisplayedScrollingRowIndex) : 0;
                 BuildLines();
                 BuildColumns();
                 ApplyOptions();
                 mView.RowCount = 0;
                 mView.RowCount = mLines.Count;
                 for (int i = 0; i < mLines.Count; i++) SetCellTypes(i);
+                // The rows shown, the active cell and the selection stay as they were.
+                if (mLines.Count > 0) mView.FirstDisplayedScrollingRowIndex = Math.Min(firstShown, mLines.Count - 1);
+                int activeLine = LineOf(ActiveRow);
+                if (activeLine >= 0)
+                {
+                    int column = ActiveCell != null ? ViewColumnOf(ActiveCell.Column) : -1;
+                    if (column < 0) column = Math.Min(mColumnOffset, mView.Columns.Count - 1);
+                    if (column >= 0 && mView.Columns[column].Visible) mView.CurrentCell = mView.Rows[activeLine].Cells[column];
+                }
                 SyncViewSelection();
                 mView.Invalidate();
             }
@@ -316,6 +290,11 @@ namespace Infragistics.Win.UltraWinGrid
                 {
                     UltraGridColumn column = rootColumns[i];
                     c.HeaderText = column.Header.Caption;
+                    Appearance header = ResolveHeaderAppearance(column.Header);
+                    if (!header.BackColor.IsEmpty && header.BackColor.A == 255) c.HeaderCell.Style.BackColor = header.BackColor;
+                    if (!header.ForeColor.IsEmpty) c.HeaderCell.Style.ForeColor = header.ForeColor;
+                    if (header.HasFont) c.HeaderCell.Style.Font = header.FontData.CreateFont(Font);
+                    if (header.TextHAlign != HAlign.Default) c.HeaderCell.Style.Alignment = (DataGridViewContentAlignment)(int)header.TextAlignment(ContentAlignment.MiddleLeft);
                     c.Width = Math.Max(2, column.Width);
                     c.Tag = column;
                     if (column.MinWidth > 0) c.MinimumWidth = column.MinWidth;
@@ -491,6 +470,7 @@ namespace Infragistics.Win.UltraWinGrid
                 AllowUserToAddRows = false;
                 AllowUserToDeleteRows = false;
                 RowHeadersWidth = 24;
+                EnableHeadersVisualStyles = false;
                 EditMode = DataGridViewEditMode.EditOnKeystrokeOrF2;
                 BackgroundColor = SystemColors.Window;
                 DoubleBuffered = true;
@@ -726,15 +706,6 @@ namespace Infragistics.Win.UltraWinGrid
                     e.Cancel = true;
                     return;
                 }
-                CancelableCellEventArgs args = new CancelableCellEventArgs(cell);
-                mGrid.BeforeEnterEditMode?.Invoke(mGrid, args);
-                e.Cancel = args.Cancel;
-            }
-
-            protected override void OnCellEndEdit(DataGridViewCellEventArgs e)
-            {
-                base.OnCellEndEdit(e);
-                mGrid.AfterExitEditMode?.Invoke(mGrid, EventArgs.Empty);
             }
 
             protected override void OnCurrentCellDirtyStateChanged(EventArgs e)
@@ -757,7 +728,6 @@ namespace Infragistics.Win.UltraWinGrid
                 if (cell != null)
                 {
                     mGrid.ActiveCell = cell;
-                    mGrid.AfterCellActivate?.Invoke(mGrid, EventArgs.Empty);
                 }
                 else
                 {
@@ -778,7 +748,6 @@ namespace Infragistics.Win.UltraWinGrid
                 }
                 rows.Sort((a, b) => mGrid.LineOf(a).CompareTo(mGrid.LineOf(b)));
                 mGrid.Selected.Rows.SetSilently(rows);
-                mGrid.AfterSelectChange?.Invoke(mGrid, new AfterSelectChangeEventArgs(typeof(UltraGridRow)));
             }
 
             protected override void OnCellMouseClick(DataGridViewCellMouseEventArgs e)
@@ -796,16 +765,7 @@ namespace Infragistics.Win.UltraWinGrid
                 if (line == null || line.Kind != LineKind.Data) return;
                 if (e.ColumnIndex >= 0 && e.ColumnIndex < mGrid.mColumnOffset)
                 {
-                    UltraGridRow row = line.Row;
-                    bool expand = !row.Expanded;
-                    if (expand)
-                    {
-                        CancelableRowEventArgs before = new CancelableRowEventArgs(row);
-                        mGrid.BeforeRowExpanded?.Invoke(mGrid, before);
-                        if (before.Cancel) return;
-                    }
-                    row.Expanded = expand;
-                    if (expand) mGrid.AfterRowExpanded?.Invoke(mGrid, new RowEventArgs(row));
+                    line.Row.Expanded = !line.Row.Expanded;
                     return;
                 }
                 UltraGridCell cell = mGrid.CellAt(e.RowIndex, e.ColumnIndex);
@@ -829,16 +789,6 @@ namespace Infragistics.Win.UltraWinGrid
                 {
                     mGrid.ClickCellButton?.Invoke(mGrid, new CellEventArgs(cell));
                 }
-            }
-
-            protected override void OnCellMouseDoubleClick(DataGridViewCellMouseEventArgs e)
-            {
-                base.OnCellMouseDoubleClick(e);
-                Line line = LineAt(e.RowIndex);
-                if (line == null || line.Kind != LineKind.Data) return;
-                UltraGridCell cell = mGrid.CellAt(e.RowIndex, e.ColumnIndex);
-                if (cell != null) mGrid.DoubleClickCell?.Invoke(mGrid, new DoubleClickCellEventArgs(cell));
-                mGrid.DoubleClickRow?.Invoke(mGrid, new DoubleClickRowEventArgs(line.Row));
             }
 
             protected override void OnColumnHeaderMouseClick(DataGridViewCellMouseEventArgs e)
@@ -905,24 +855,18 @@ namespace Infragistics.Win.UltraWinGrid
     /// <summary>The element of one grid cell; its context is the cell.</summary>
     public class CellUIElement : UIElement
     {
-        public CellUIElement(UIElement parent, Rectangle rect, UltraGridCell cell) : base(parent, rect, cell) { }
-
-        public UltraGridCell Cell { get { return (UltraGridCell)Context; } }
+        internal CellUIElement(UIElement parent, Rectangle rect, UltraGridCell cell) : base(parent, rect, cell) { }
     }
 
     /// <summary>The element of one row; its context is the row.</summary>
-    public class RowUIElement : UIElement
+    internal class RowUIElement : UIElement
     {
-        public RowUIElement(UIElement parent, Rectangle rect, UltraGridRow row) : base(parent, rect, row) { }
-
-        public UltraGridRow Row { get { return (UltraGridRow)Context; } }
+        internal RowUIElement(UIElement parent, Rectangle rect, UltraGridRow row) : base(parent, rect, row) { }
     }
 
     /// <summary>The element of one column header; its context is the header.</summary>
     public class HeaderUIElement : UIElement
     {
-        public HeaderUIElement(UIElement parent, Rectangle rect, ColumnHeader header) : base(parent, rect, header) { }
-
-        public ColumnHeader Header { get { return (ColumnHeader)Context; } }
+        internal HeaderUIElement(UIElement parent, Rectangle rect, ColumnHeader header) : base(parent, rect, header) { }
     }
 }

@@ -18,8 +18,7 @@ namespace Infragistics.Win.UltraWinListView
 
     public class ItemSelectionChangedEventArgs : EventArgs
     {
-        public ItemSelectionChangedEventArgs(UltraListViewSelectedItemsCollection selectedItems) { SelectedItems = selectedItems; }
-        public UltraListViewSelectedItemsCollection SelectedItems { get; private set; }
+        internal ItemSelectionChangedEventArgs() { }
     }
 
     public class UltraListViewItemSettings
@@ -39,16 +38,12 @@ namespace Infragistics.Win.UltraWinListView
     {
         private Appearance mSubItemAppearance;
 
-        public UltraListViewSubItemColumn() { }
-
         public UltraListViewSubItemColumn(string key) { Key = key; }
 
         public string Key { get; set; }
         public string Text { get; set; }
         public Type DataType { get; set; }
         public string Format { get; set; }
-        public int Width { get; set; } = 100;
-        public bool Visible { get; set; } = true;
         public Appearance SubItemAppearance { get { return mSubItemAppearance ?? (mSubItemAppearance = new Appearance()); } set { mSubItemAppearance = value; } }
     }
 
@@ -60,7 +55,7 @@ namespace Infragistics.Win.UltraWinListView
         internal UltraListViewSubItemColumnsCollection(UltraListView view) { mView = view; }
 
         public int Count { get { return mColumns.Count; } }
-        public UltraListViewSubItemColumn this[int index] { get { return mColumns[index]; } }
+        internal UltraListViewSubItemColumn this[int index] { get { return mColumns[index]; } }
         public UltraListViewSubItemColumn this[string key]
         {
             get
@@ -68,13 +63,6 @@ namespace Infragistics.Win.UltraWinListView
                 foreach (UltraListViewSubItemColumn c in mColumns) if (c.Key == key) return c;
                 throw new ArgumentException("No column with key " + key);
             }
-        }
-
-        public UltraListViewSubItemColumn Add(string key)
-        {
-            UltraListViewSubItemColumn column = new UltraListViewSubItemColumn(key);
-            AddRange(new[] { column });
-            return column;
         }
 
         public void AddRange(UltraListViewSubItemColumn[] columns)
@@ -91,8 +79,6 @@ namespace Infragistics.Win.UltraWinListView
     {
         public UltraListViewSubItem() { }
 
-        public UltraListViewSubItem(object value) { Value = value; }
-
         public object Value { get; set; }
     }
 
@@ -108,17 +94,14 @@ namespace Infragistics.Win.UltraWinListView
         }
 
         public object Value { get; set; }
-        public string Key { get; set; }
         public object Tag { get; set; }
         public Appearance Appearance { get { return mAppearance ?? (mAppearance = new Appearance()); } set { mAppearance = value; } }
 
-        public UltraListViewSubItem[] SubItems { get { return mSubItems; } }
+        internal UltraListViewSubItem[] SubItems { get { return mSubItems; } }
 
-        public string Text { get { return Value == null ? string.Empty : Value.ToString(); } }
+        internal string Text { get { return Value == null ? string.Empty : Value.ToString(); } }
 
-        public bool IsSelected { get { return ListView != null && ListView.SelectedItems.Contains(this); } }
-
-        public UltraListView ListView { get; internal set; }
+        internal Image PeekImage { get { return mAppearance == null ? null : mAppearance.ImageValue; } }
     }
 
     public class UltraListViewItemsCollection : IEnumerable<UltraListViewItem>
@@ -128,24 +111,11 @@ namespace Infragistics.Win.UltraWinListView
 
         internal UltraListViewItemsCollection(UltraListView view) { mView = view; }
 
-        public int Count { get { return mItems.Count; } }
-        public UltraListViewItem this[int index] { get { return mItems[index]; } }
-
-        public UltraListViewItem Add(string key, object value)
-        {
-            UltraListViewItem item = new UltraListViewItem(value, null);
-            item.Key = key;
-            AddRange(new[] { item });
-            return item;
-        }
-
         public void AddRange(UltraListViewItem[] items)
         {
             foreach (UltraListViewItem item in items)
             {
-                if (item == null) continue;
-                item.ListView = mView;
-                mItems.Add(item);
+                if (item != null) mItems.Add(item);
             }
             mView.RefreshView();
         }
@@ -164,9 +134,10 @@ namespace Infragistics.Win.UltraWinListView
     {
         private readonly List<UltraListViewItem> mItems = new List<UltraListViewItem>();
 
+        internal UltraListViewSelectedItemsCollection() { }
+
         public int Count { get { return mItems.Count; } }
         public UltraListViewItem this[int index] { get { return mItems[index]; } }
-        public bool Contains(UltraListViewItem item) { return mItems.Contains(item); }
 
         internal void Set(IEnumerable<UltraListViewItem> items)
         {
@@ -181,7 +152,7 @@ namespace Infragistics.Win.UltraWinListView
     /// <summary>The element of one item (for draw filters).</summary>
     public class UltraListViewItemUIElement : UIElement
     {
-        public UltraListViewItemUIElement(UIElement parent, Rectangle rect, UltraListViewItem item) : base(parent, rect, item) { }
+        internal UltraListViewItemUIElement(UIElement parent, Rectangle rect, UltraListViewItem item) : base(parent, rect, item) { }
 
         public UltraListViewItem Item { get { return (UltraListViewItem)Context; } }
     }
@@ -189,7 +160,7 @@ namespace Infragistics.Win.UltraWinListView
     /// <summary>The image area of an item in an icon view (for draw filters).</summary>
     public class UltraListViewIconicImageAreaUIElement : UIElement
     {
-        public UltraListViewIconicImageAreaUIElement(UIElement parent, Rectangle rect) : base(parent, rect, null) { }
+        internal UltraListViewIconicImageAreaUIElement(UIElement parent, Rectangle rect) : base(parent, rect, null) { }
     }
 
     public class UltraListView : UltraControlBase
@@ -249,18 +220,26 @@ namespace Infragistics.Win.UltraWinListView
             mList.MultiSelect = mItemSettings.SelectionType != SelectionType.Single;
             mList.BeginUpdate();
             mList.Columns.Clear();
-            mList.Columns.Add(string.IsNullOrEmpty(mMainColumn.Text) ? string.Empty : mMainColumn.Text, Math.Max(mMainColumn.Width, 200));
+            mList.Columns.Add(string.IsNullOrEmpty(mMainColumn.Text) ? string.Empty : mMainColumn.Text, 200);
             foreach (UltraListViewSubItemColumn c in mSubItemColumns)
             {
-                ColumnHeader header = mList.Columns.Add(string.IsNullOrEmpty(c.Text) ? c.Key : c.Text, c.Width);
+                ColumnHeader header = mList.Columns.Add(string.IsNullOrEmpty(c.Text) ? c.Key : c.Text, 100);
                 header.TextAlign = c.SubItemAppearance.TextHAlign == HAlign.Right ? HorizontalAlignment.Right
                     : c.SubItemAppearance.TextHAlign == HAlign.Center ? HorizontalAlignment.Center : HorizontalAlignment.Left;
             }
             mList.Items.Clear();
+            if (mList.SmallImageList != null) mList.SmallImageList.Images.Clear();
             foreach (UltraListViewItem item in mItems)
             {
                 ListViewItem lvi = new ListViewItem(item.Text);
                 lvi.Tag = item;
+                Image image = item.PeekImage;
+                if (image != null)
+                {
+                    if (mList.SmallImageList == null) mList.SmallImageList = new ImageList();
+                    mList.SmallImageList.Images.Add(image);
+                    lvi.ImageIndex = mList.SmallImageList.Images.Count - 1;
+                }
                 for (int i = 0; i < mSubItemColumns.Count; i++)
                 {
                     object v = i < item.SubItems.Length && item.SubItems[i] != null ? item.SubItems[i].Value : null;
@@ -285,7 +264,7 @@ namespace Infragistics.Win.UltraWinListView
             List<UltraListViewItem> selected = new List<UltraListViewItem>();
             foreach (ListViewItem lvi in mList.SelectedItems) selected.Add((UltraListViewItem)lvi.Tag);
             mSelectedItems.Set(selected);
-            ItemSelectionChanged?.Invoke(this, new ItemSelectionChangedEventArgs(mSelectedItems));
+            ItemSelectionChanged?.Invoke(this, new ItemSelectionChangedEventArgs());
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Infragistics.Win.UltraWinMaskedEdit
             };
         }
 
-        /// <summary>Made for an owner that embeds the editor; the stand-in needs nothing of it.</summary>
+            /// <summary>Made for an owner that embeds the editor; the stand-in needs nothing of it.</summary>
         public UltraMaskedEdit(object owner) : this() { }
 
         public string InputMask { get; set; }
@@ -37,8 +37,6 @@ namespace Infragistics.Win.UltraWinMaskedEdit
         public MaskMode DataMode { get; set; }
 
         public EditAsType EditAs { get; set; }
-
-        public object MinValue { get; set; }
 
         public object MaxValue { get; set; }
 
@@ -74,7 +72,6 @@ namespace Infragistics.Win.UltraWinMaskedEdit
         private double Clamp(double d)
         {
             if (MaxValue != null && d > Convert.ToDouble(MaxValue, CultureInfo.InvariantCulture)) d = Convert.ToDouble(MaxValue, CultureInfo.InvariantCulture);
-            if (MinValue != null && d < Convert.ToDouble(MinValue, CultureInfo.InvariantCulture)) d = Convert.ToDouble(MinValue, CultureInfo.InvariantCulture);
             return d;
         }
     }

@@ -40,9 +40,6 @@ namespace Infragistics.Win.UltraWinSchedule
             for (int i = 0; i < 7; i++) mDays.Add(new DayOfWeek((System.DayOfWeek)i));
         }
 
-        public int Count { get { return mDays.Count; } }
-        public DayOfWeek this[System.DayOfWeek day] { get { return mDays[(int)day]; } }
-
         public IEnumerator<DayOfWeek> GetEnumerator() { return mDays.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return mDays.GetEnumerator(); }
     }
@@ -58,7 +55,7 @@ namespace Infragistics.Win.UltraWinSchedule
             Date = date.Date;
         }
 
-        public DateTime Date { get; private set; }
+        internal DateTime Date { get; private set; }
 
         /// <summary>Clears what was set on the day: it stops being the calendar's active day.</summary>
         public void Reset()
@@ -69,6 +66,8 @@ namespace Infragistics.Win.UltraWinSchedule
 
     public class TaskBarSettings
     {
+        internal TaskBarSettings() { }
+
         private Appearance mBarAppearance;
 
         public Appearance BarAppearance { get { return mBarAppearance ?? (mBarAppearance = new Appearance()); } set { mBarAppearance = value; } }
@@ -76,6 +75,8 @@ namespace Infragistics.Win.UltraWinSchedule
 
     public class TaskTimelineSettings
     {
+        internal TaskTimelineSettings() { }
+
         private readonly TaskBarSettings mBarSettings = new TaskBarSettings();
         private readonly TaskBarSettings mBarSettingsSummary = new TaskBarSettings();
 
@@ -85,6 +86,8 @@ namespace Infragistics.Win.UltraWinSchedule
 
     public class TaskGridSettings
     {
+        internal TaskGridSettings() { }
+
         private Appearance mRowAppearance;
 
         public Appearance RowAppearance { get { return mRowAppearance ?? (mRowAppearance = new Appearance()); } set { mRowAppearance = value; } }
@@ -102,10 +105,8 @@ namespace Infragistics.Win.UltraWinSchedule
         public Task() { }
 
         public object Id { get; set; }
-        public string Name { get; set; }
         public DateTime StartDateTime { get; set; }
-        public TimeSpan Duration { get; set; }
-        public DateTime EndDateTime { get { return StartDateTime + Duration; } }
+        public DateTime EndDateTime { get; set; }
         public bool Milestone { get; set; }
         public bool IsSummary { get { return mTasks.Count > 0; } }
         /// <summary>The data source row the task was made from, when bound.</summary>
@@ -119,8 +120,9 @@ namespace Infragistics.Win.UltraWinSchedule
     {
         private readonly List<Task> mTasks = new List<Task>();
 
-        public int Count { get { return mTasks.Count; } }
-        public Task this[int index] { get { return mTasks[index]; } }
+        internal TasksCollection() { }
+
+        internal int Count { get { return mTasks.Count; } }
 
         public IEnumerator<Task> GetEnumerator() { return mTasks.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return mTasks.GetEnumerator(); }

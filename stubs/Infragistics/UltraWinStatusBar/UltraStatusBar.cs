@@ -18,7 +18,7 @@ namespace Infragistics.Win.UltraWinStatusBar
 
     public enum PanelSizingMode { Default, Fixed, Automatic, Spring }
 
-    public enum PanelStyle { Default, Text, Progress, Control }
+    public enum PanelStyle { Default, Progress, Control }
 
     public enum ViewStyle { Default, Office2007 }
 
@@ -30,22 +30,23 @@ namespace Infragistics.Win.UltraWinStatusBar
             Left = left; Top = top; Right = right; Bottom = bottom;
         }
 
-        public int Left { get; set; }
-        public int Top { get; set; }
-        public int Right { get; set; }
-        public int Bottom { get; set; }
+        internal int Left { get; set; }
+        internal int Top { get; set; }
+        internal int Right { get; set; }
+        internal int Bottom { get; set; }
     }
 
     /// <summary>The progress shown by a Progress panel.</summary>
     public class ProgressBarInfo
     {
-        private int mValue, mMaximum = 100, mMinimum;
+        private int mValue, mMaximum = 100;
         internal event EventHandler Changed;
 
         public int Value { get { return mValue; } set { mValue = value; OnChanged(); } }
         public int Maximum { get { return mMaximum; } set { mMaximum = value; OnChanged(); } }
-        public int Minimum { get { return mMinimum; } set { mMinimum = value; OnChanged(); } }
         public ProgressBarStyle Style { get; set; }
+
+        internal ProgressBarInfo() { }
 
         private void OnChanged() { Changed?.Invoke(this, EventArgs.Empty); }
     }
@@ -57,7 +58,6 @@ namespace Infragistics.Win.UltraWinStatusBar
         private bool mVisible = true;
         private Control mControl;
         private readonly ProgressBarInfo mProgressBarInfo = new ProgressBarInfo();
-        private Appearance mAppearance;
 
         public UltraStatusPanel()
         {
@@ -92,10 +92,6 @@ namespace Infragistics.Win.UltraWinStatusBar
 
         public ProgressBarInfo ProgressBarInfo { get { return mProgressBarInfo; } }
 
-        public Appearance Appearance { get { return mAppearance ?? (mAppearance = new Appearance()); } set { mAppearance = value; } }
-
-        public object Tag { get; set; }
-
         internal UltraStatusBar StatusBar { get; set; }
 
         internal Rectangle Bounds { get; set; }
@@ -113,8 +109,6 @@ namespace Infragistics.Win.UltraWinStatusBar
 
         internal UltraStatusPanelsCollection(UltraStatusBar bar) { mBar = bar; }
 
-        public int Count { get { return mPanels.Count; } }
-
         public UltraStatusPanel this[int index] { get { return mPanels[index]; } }
 
         public UltraStatusPanel this[string key]
@@ -130,14 +124,6 @@ namespace Infragistics.Win.UltraWinStatusBar
         {
             foreach (UltraStatusPanel p in mPanels) if (p.Key == key) return true;
             return false;
-        }
-
-        public UltraStatusPanel Add(string key)
-        {
-            UltraStatusPanel panel = new UltraStatusPanel();
-            panel.Key = key;
-            Add(panel);
-            return panel;
         }
 
         public int Add(UltraStatusPanel panel)
@@ -195,12 +181,6 @@ namespace Infragistics.Win.UltraWinStatusBar
         public void SetStatusBarText(Component component, string text)
         {
             mStatusBarTexts[component] = text;
-        }
-
-        public string GetStatusBarText(Component component)
-        {
-            string text;
-            return mStatusBarTexts.TryGetValue(component, out text) ? text : null;
         }
 
         internal void OnPanelsChanged()
@@ -283,8 +263,8 @@ namespace Infragistics.Win.UltraWinStatusBar
                     }
                     else
                     {
-                        int range = Math.Max(1, info.Maximum - info.Minimum);
-                        int w = (int)((long)(r.Width - 1) * Math.Max(0, Math.Min(range, info.Value - info.Minimum)) / range);
+                        int range = Math.Max(1, info.Maximum);
+                        int w = (int)((long)(r.Width - 1) * Math.Max(0, Math.Min(range, info.Value)) / range);
                         fill = new Rectangle(r.X + 1, r.Y + 1, w, r.Height - 1);
                     }
                     e.Graphics.FillRectangle(SystemBrushes.Highlight, fill);

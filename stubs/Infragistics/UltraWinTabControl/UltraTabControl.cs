@@ -11,19 +11,10 @@ namespace Infragistics.Win.UltraWinTabControl
 {
     public enum UltraTabControlStyle { Default, SingleRow }
 
-    public delegate void SelectedTabChangedEventHandler(object sender, SelectedTabChangedEventArgs e);
-
-    public class SelectedTabChangedEventArgs : EventArgs
-    {
-        public SelectedTabChangedEventArgs(UltraTab previousTab, UltraTab tab) { PreviousSelectedTab = previousTab; Tab = tab; }
-        public UltraTab PreviousSelectedTab { get; private set; }
-        public UltraTab Tab { get; private set; }
-    }
-
     /// <summary>The page a tab shows.</summary>
     public class UltraTabPageControl : Panel
     {
-        public UltraTab Tab { get; internal set; }
+        internal UltraTab Tab { get; set; }
     }
 
     /// <summary>The page whose controls show on every tab.</summary>
@@ -34,9 +25,7 @@ namespace Infragistics.Win.UltraWinTabControl
     public class UltraTab
     {
         private string mText;
-        private bool mVisible = true;
         private UltraTabPageControl mTabPage;
-        private Appearance mAppearance;
 
         public UltraTab() : this(string.Empty) { }
 
@@ -49,13 +38,6 @@ namespace Infragistics.Win.UltraWinTabControl
 
         public string Text { get { return mText ?? Key; } set { mText = value; Invalidate(); } }
 
-        public bool Visible { get { return mVisible; } set { mVisible = value; Invalidate(); } }
-
-        public bool Enabled { get; set; } = true;
-
-        public object Tag { get; set; }
-
-        public Appearance Appearance { get { return mAppearance ?? (mAppearance = new Appearance()); } set { mAppearance = value; } }
 
         public UltraTabPageControl TabPage
         {
@@ -70,13 +52,7 @@ namespace Infragistics.Win.UltraWinTabControl
 
         public int Index { get { return TabControl == null ? -1 : TabControl.Tabs.IndexOf(this); } }
 
-        public bool Selected
-        {
-            get { return TabControl != null && TabControl.SelectedTab == this; }
-            set { if (value && TabControl != null) TabControl.SelectedTab = this; }
-        }
-
-        public UltraTabControl TabControl { get; internal set; }
+        internal UltraTabControl TabControl { get; set; }
 
         internal Rectangle Bounds { get; set; }
 
@@ -104,22 +80,7 @@ namespace Infragistics.Win.UltraWinTabControl
             }
         }
 
-        public bool Exists(string key)
-        {
-            foreach (UltraTab t in mTabs) if (t.Key == key) return true;
-            return false;
-        }
-
-        public int IndexOf(UltraTab tab) { return mTabs.IndexOf(tab); }
-
-        public UltraTab Add(string key, string text)
-        {
-            UltraTab tab = new UltraTab(key);
-            tab.Text = text;
-            tab.TabPage = new UltraTabPageControl();
-            Add(tab);
-            return tab;
-        }
+        internal int IndexOf(UltraTab tab) { return mTabs.IndexOf(tab); }
 
         internal void Add(UltraTab tab)
         {
@@ -131,15 +92,6 @@ namespace Infragistics.Win.UltraWinTabControl
         public void AddRange(UltraTab[] tabs)
         {
             foreach (UltraTab t in tabs) Add(t);
-        }
-
-        public void Remove(UltraTab tab)
-        {
-            if (mTabs.Remove(tab))
-            {
-                tab.TabControl = null;
-                mControl.OnTabsChanged();
-            }
         }
 
         public IEnumerator<UltraTab> GetEnumerator() { return new List<UltraTab>(mTabs).GetEnumerator(); }
@@ -165,8 +117,6 @@ namespace Infragistics.Win.UltraWinTabControl
 
         public UltraTabControlStyle Style { get; set; }
 
-        public event SelectedTabChangedEventHandler SelectedTabChanged;
-
         public UltraTabSharedControlsPage SharedControlsPage
         {
             get { return mSharedControlsPage; }
@@ -183,17 +133,15 @@ namespace Infragistics.Win.UltraWinTabControl
             {
                 if (mSelectedTab == null || mSelectedTab.TabControl != this)
                 {
-                    foreach (UltraTab t in mTabs) if (t.Visible) return t;
+                    foreach (UltraTab t in mTabs) return t;
                     return null;
                 }
                 return mSelectedTab;
             }
             set
             {
-                UltraTab previous = SelectedTab;
                 mSelectedTab = value;
                 ShowSelectedPage();
-                if (previous != value) SelectedTabChanged?.Invoke(this, new SelectedTabChangedEventArgs(previous, value));
             }
         }
 
@@ -254,11 +202,6 @@ namespace Infragistics.Win.UltraWinTabControl
             int x = 2;
             foreach (UltraTab tab in mTabs)
             {
-                if (!tab.Visible)
-                {
-                    tab.Bounds = Rectangle.Empty;
-                    continue;
-                }
                 int w = TextRenderer.MeasureText(tab.Text ?? string.Empty, Font).Width + 16;
                 tab.Bounds = new Rectangle(x, 2, w, HeaderHeight - 2);
                 x += w;
@@ -285,7 +228,7 @@ namespace Infragistics.Win.UltraWinTabControl
                 if (tab == selected) r = new Rectangle(r.X, r.Y - 2, r.Width, r.Height + 3);
                 e.Graphics.FillRectangle(tab == selected ? SystemBrushes.Window : SystemBrushes.Control, r);
                 e.Graphics.DrawRectangle(SystemPens.ControlDark, r.X, r.Y, r.Width, r.Height - (tab == selected ? 1 : 0));
-                TextRenderer.DrawText(e.Graphics, tab.Text, Font, r, tab.Enabled ? ResolvedForeColor : SystemColors.GrayText, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix);
+                TextRenderer.DrawText(e.Graphics, tab.Text, Font, r, ResolvedForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix);
             }
         }
 
@@ -294,7 +237,7 @@ namespace Infragistics.Win.UltraWinTabControl
             base.OnMouseClick(e);
             foreach (UltraTab tab in mTabs)
             {
-                if (tab.Enabled && tab.Bounds.Contains(e.Location))
+                if (tab.Bounds.Contains(e.Location))
                 {
                     SelectedTab = tab;
                     break;

@@ -9,26 +9,16 @@ using Infragistics.Win.FormattedLinkLabel;
 
 namespace Infragistics.Win.UltraWinToolTip
 {
-    public enum ToolTipImage { Default, None, Info, Warning, Error }
+    public enum ToolTipImage { Default }
 
     public class UltraToolTipInfo
     {
         public UltraToolTipInfo() { }
 
-        public UltraToolTipInfo(string toolTipText, ToolTipImage toolTipImage, string toolTipTitle, DefaultableBoolean enabled)
-        {
-            ToolTipText = toolTipText;
-            ToolTipImage = toolTipImage;
-            ToolTipTitle = toolTipTitle;
-            Enabled = enabled;
-        }
-
         public string ToolTipText { get; set; }
         public string ToolTipTextFormatted { get; set; }
         public ToolTipTextStyle ToolTipTextStyle { get; set; }
-        public string ToolTipTitle { get; set; }
         public ToolTipImage ToolTipImage { get; set; }
-        public DefaultableBoolean Enabled { get; set; }
 
         /// <summary>The text shown: the plain text of the formatted text when the style is Formatted.</summary>
         internal string DisplayText
@@ -48,8 +38,6 @@ namespace Infragistics.Win.UltraWinToolTip
         private Control mShownOn;
         private Appearance mAppearance;
 
-        public UltraToolTipManager() { }
-
         public UltraToolTipManager(IContainer container)
         {
             if (container != null) container.Add(this);
@@ -66,18 +54,6 @@ namespace Infragistics.Win.UltraWinToolTip
         {
             get { return mToolTip.AutoPopDelay; }
             set { mToolTip.AutoPopDelay = value <= 0 ? 32767 : value; }
-        }
-
-        public int InitialDelay
-        {
-            get { return mToolTip.InitialDelay; }
-            set { mToolTip.InitialDelay = value; }
-        }
-
-        public bool Enabled
-        {
-            get { return mToolTip.Active; }
-            set { mToolTip.Active = value; }
         }
 
         /// <summary>The tool tip of <paramref name="control"/>, made empty the first time.</summary>
@@ -102,15 +78,13 @@ namespace Infragistics.Win.UltraWinToolTip
                 return;
             }
             mInfos[control] = info;
-            mToolTip.ToolTipTitle = info.ToolTipTitle ?? string.Empty;
-            mToolTip.SetToolTip(control, info.Enabled == DefaultableBoolean.False ? null : info.DisplayText);
+            mToolTip.SetToolTip(control, info.DisplayText);
         }
 
         /// <summary>Shows the tool tip of <paramref name="control"/> at <paramref name="screenLocation"/>.</summary>
         public void ShowToolTip(Control control, Point screenLocation)
         {
             UltraToolTipInfo info = GetUltraToolTip(control);
-            mToolTip.ToolTipTitle = info.ToolTipTitle ?? string.Empty;
             mToolTip.Show(info.DisplayText, control, control.PointToClient(screenLocation));
             mShownOn = control;
         }

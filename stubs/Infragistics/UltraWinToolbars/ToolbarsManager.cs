@@ -18,35 +18,36 @@ namespace Infragistics.Win.UltraWinToolbars
 
     public class BeforeToolDropdownEventArgs : CancelEventArgs
     {
-        public BeforeToolDropdownEventArgs(ToolBase tool) { Tool = tool; }
-        public ToolBase Tool { get; private set; }
+        internal BeforeToolDropdownEventArgs() { }
     }
 
     public class BeforeToolbarListDropdownEventArgs : CancelEventArgs
     {
+        internal BeforeToolbarListDropdownEventArgs() { }
     }
 
     public class QuickAccessToolbarModifiedEventArgs : EventArgs
     {
-        public QuickAccessToolbarModifiedEventArgs(ToolBase tool) { Tool = tool; }
-        public ToolBase Tool { get; private set; }
+        internal QuickAccessToolbarModifiedEventArgs() { }
     }
 
     public class BeforeRibbonTabSelectedEventArgs : CancelEventArgs
     {
-        public BeforeRibbonTabSelectedEventArgs(RibbonTab tab) { Tab = tab; }
+        internal BeforeRibbonTabSelectedEventArgs(RibbonTab tab) { Tab = tab; }
         public RibbonTab Tab { get; private set; }
     }
 
     /// <summary>The element of the ribbon's application menu button (for draw filters).</summary>
     public class ApplicationMenuButtonUIElement : UIElement
     {
-        public ApplicationMenuButtonUIElement(UIElement parent, Rectangle rect) : base(parent, rect, null) { }
+        internal ApplicationMenuButtonUIElement(UIElement parent, Rectangle rect) : base(parent, rect, null) { }
     }
 
     public class ToolbarSettings
     {
         private Appearance mAppearance;
+
+        internal ToolbarSettings() { }
 
         public DefaultableBoolean AllowCustomize { get; set; }
         public DefaultableBoolean AllowFloating { get; set; }
@@ -58,13 +59,14 @@ namespace Infragistics.Win.UltraWinToolbars
 
     public class MenuSettings
     {
+        internal MenuSettings() { }
+
         public bool ForceSerialization { get; set; }
     }
 
     public class UltraToolbar
     {
         private readonly ToolsCollection mTools;
-        private bool mVisible = true;
 
         public UltraToolbar(string key)
         {
@@ -73,18 +75,8 @@ namespace Infragistics.Win.UltraWinToolbars
         }
 
         public string Key { get; private set; }
-        public string Text { get; set; }
         public int DockedColumn { get; set; }
         public int DockedRow { get; set; }
-        public DockedPosition DockedPosition { get; set; }
-
-        public bool Visible
-        {
-            get { return mVisible; }
-            set { mVisible = value; if (Manager != null) Manager.OnChanged(); }
-        }
-
-        public ToolsCollection Tools { get { return mTools; } }
 
         /// <summary>The tools that belong to this toolbar itself.</summary>
         public ToolsCollection NonInheritedTools { get { return mTools; } }
@@ -98,17 +90,6 @@ namespace Infragistics.Win.UltraWinToolbars
         private readonly UltraToolbarsManager mManager;
 
         internal UltraToolbarsCollection(UltraToolbarsManager manager) { mManager = manager; }
-
-        public int Count { get { return mToolbars.Count; } }
-        public UltraToolbar this[int index] { get { return mToolbars[index]; } }
-        public UltraToolbar this[string key]
-        {
-            get
-            {
-                foreach (UltraToolbar t in mToolbars) if (t.Key == key) return t;
-                throw new ArgumentException("No toolbar with key " + key);
-            }
-        }
 
         public void AddRange(UltraToolbar[] toolbars)
         {
@@ -134,9 +115,8 @@ namespace Infragistics.Win.UltraWinToolbars
             mTools = new ToolsCollection(this);
         }
 
-        public string Key { get; private set; }
+        internal string Key { get; private set; }
         public string Caption { get; set; }
-        public bool Visible { get; set; } = true;
         public RibbonGroupLayoutAlignment LayoutAlignment { get; set; }
         public ToolsCollection Tools { get { return mTools; } }
 
@@ -152,8 +132,6 @@ namespace Infragistics.Win.UltraWinToolbars
 
         internal RibbonGroupCollection(RibbonTab tab) { mTab = tab; }
 
-        public int Count { get { return mGroups.Count; } }
-        public RibbonGroup this[int index] { get { return mGroups[index]; } }
         public RibbonGroup this[string key]
         {
             get
@@ -161,13 +139,6 @@ namespace Infragistics.Win.UltraWinToolbars
                 foreach (RibbonGroup g in mGroups) if (g.Key == key) return g;
                 throw new ArgumentException("No ribbon group with key " + key);
             }
-        }
-
-        public RibbonGroup Add(string key)
-        {
-            RibbonGroup group = new RibbonGroup(key);
-            AddRange(new[] { group });
-            return group;
         }
 
         public void AddRange(RibbonGroup[] groups)
@@ -178,12 +149,6 @@ namespace Infragistics.Win.UltraWinToolbars
                 mGroups.Add(g);
             }
             if (mTab.Manager != null) mTab.Manager.OnChanged();
-        }
-
-        public bool Exists(string key)
-        {
-            foreach (RibbonGroup g in mGroups) if (g.Key == key) return true;
-            return false;
         }
 
         public IEnumerator<RibbonGroup> GetEnumerator() { return mGroups.GetEnumerator(); }
@@ -202,7 +167,6 @@ namespace Infragistics.Win.UltraWinToolbars
 
         public string Key { get; private set; }
         public string Caption { get; set; }
-        public bool Visible { get; set; } = true;
         public int MergeOrder { get; set; }
         public ContextualTabGroup ContextualTabGroup { get; set; }
         public RibbonGroupCollection Groups { get { return mGroups; } }
@@ -217,8 +181,6 @@ namespace Infragistics.Win.UltraWinToolbars
 
         internal RibbonTabCollection(Ribbon ribbon) { mRibbon = ribbon; }
 
-        public int Count { get { return mTabs.Count; } }
-        public RibbonTab this[int index] { get { return mTabs[index]; } }
         public RibbonTab this[string key]
         {
             get
@@ -257,8 +219,7 @@ namespace Infragistics.Win.UltraWinToolbars
 
         internal ContextualTabGroup(string key) { Key = key; }
 
-        public string Key { get; private set; }
-        public string Caption { get; set; }
+        internal string Key { get; private set; }
         public Appearance CaptionAppearance { get { return mCaptionAppearance ?? (mCaptionAppearance = new Appearance()); } set { mCaptionAppearance = value; } }
     }
 
@@ -266,7 +227,8 @@ namespace Infragistics.Win.UltraWinToolbars
     {
         private readonly List<ContextualTabGroup> mGroups = new List<ContextualTabGroup>();
 
-        public int Count { get { return mGroups.Count; } }
+        internal ContextualTabGroupsCollection() { }
+
         public ContextualTabGroup this[string key]
         {
             get
@@ -279,7 +241,6 @@ namespace Infragistics.Win.UltraWinToolbars
         public ContextualTabGroup Add(string key)
         {
             ContextualTabGroup group = new ContextualTabGroup(key);
-            group.Caption = key;
             mGroups.Add(group);
             return group;
         }
@@ -342,15 +303,13 @@ namespace Infragistics.Win.UltraWinToolbars
 
         public Image ApplicationMenuButtonImage { get; set; }
 
-        public string Caption { get; set; }
-
         /// <summary>The tab whose groups are shown; the first visible tab until one is chosen.</summary>
         public RibbonTab SelectedTab
         {
             get
             {
                 if (mSelectedTab != null && mTabs.Find(mSelectedTab.Key) != null) return mSelectedTab;
-                foreach (RibbonTab t in mTabs) if (t.Visible) return t;
+                foreach (RibbonTab t in mTabs) return t;
                 return null;
             }
             set
@@ -375,13 +334,12 @@ namespace Infragistics.Win.UltraWinToolbars
         private bool mEnabled = true;
         private int mInit;
 
-        public UltraToolbarsManager()
+        private UltraToolbarsManager()
         {
             mTools = new RootToolsCollection(this);
             mToolbars = new UltraToolbarsCollection(this);
             mRibbon = new Ribbon(this);
             ImageSizeLarge = new Size(32, 32);
-            ImageSizeSmall = new Size(16, 16);
         }
 
         public UltraToolbarsManager(IContainer container) : this()
@@ -400,7 +358,6 @@ namespace Infragistics.Win.UltraWinToolbars
         public ContainerControl DockWithinContainer { get; set; }
         public Type DockWithinContainerBaseType { get; set; }
         public Size ImageSizeLarge { get; set; }
-        public Size ImageSizeSmall { get; set; }
         public bool Office2007UICompatibility { get; set; }
         public int ShowFullMenusDelay { get; set; }
         public ToolbarStyle Style { get; set; }
@@ -427,9 +384,9 @@ namespace Infragistics.Win.UltraWinToolbars
         }
 
         /// <summary>Raises BeforeToolDropdown; false when a handler cancels the drop down.</summary>
-        internal bool RaiseBeforeToolDropdown(ToolBase tool)
+        internal bool RaiseBeforeToolDropdown()
         {
-            BeforeToolDropdownEventArgs e = new BeforeToolDropdownEventArgs(tool);
+            BeforeToolDropdownEventArgs e = new BeforeToolDropdownEventArgs();
             BeforeToolDropdown?.Invoke(this, e);
             return !e.Cancel;
         }
@@ -447,16 +404,11 @@ namespace Infragistics.Win.UltraWinToolbars
         {
             PopupMenuTool popup = mTools.Find(key) as PopupMenuTool;
             if (popup == null) throw new ArgumentException("The manager has no popup menu tool with key " + key);
-            if (!RaiseBeforeToolDropdown(popup)) return;
+            if (!RaiseBeforeToolDropdown()) return;
             ContextMenuStrip menu = new ContextMenuStrip();
             ToolStripBuilder.FillMenu(menu.Items, popup.Tools, this);
             menu.Closed += delegate { menu.BeginInvoke((MethodInvoker)menu.Dispose); };
             menu.Show(screenPoint);
-        }
-
-        public void ShowPopup(string key)
-        {
-            ShowPopup(key, Cursor.Position);
         }
 
         /// <summary>Shows the merged tools again.</summary>
@@ -610,9 +562,9 @@ namespace Infragistics.Win.UltraWinToolbars
             if (mManager != null)
             {
                 if (mDockedPosition == DockedPosition.Top && mManager.Ribbon.Visible) strips.AddRange(BuildRibbon());
-                foreach (UltraToolbar toolbar in mManager.Toolbars)
+                if (mDockedPosition == DockedPosition.Top)
                 {
-                    if (toolbar.Visible && toolbar.DockedPosition == mDockedPosition) strips.Add(BuildToolbar(toolbar));
+                    foreach (UltraToolbar toolbar in mManager.Toolbars) strips.Add(BuildToolbar(toolbar));
                 }
             }
             bool vertical = mDockedPosition == DockedPosition.Left || mDockedPosition == DockedPosition.Right;
@@ -640,7 +592,6 @@ namespace Infragistics.Win.UltraWinToolbars
             ordered.Sort((a, b) => a.MergeOrder.CompareTo(b.MergeOrder));
             foreach (RibbonTab tab in ordered)
             {
-                if (!tab.Visible) continue;
                 RibbonTab current = tab;
                 ToolStripButton button = new ToolStripButton(string.IsNullOrEmpty(tab.Caption) ? tab.Key : tab.Caption);
                 button.Checked = tab == selected;
@@ -657,7 +608,6 @@ namespace Infragistics.Win.UltraWinToolbars
                 bool first = true;
                 foreach (RibbonGroup group in selected.Groups)
                 {
-                    if (!group.Visible) continue;
                     if (!first) groups.Items.Add(new ToolStripSeparator());
                     first = false;
                     ToolStripLabel label = new ToolStripLabel(string.IsNullOrEmpty(group.Caption) ? group.Key : group.Caption);
@@ -673,10 +623,10 @@ namespace Infragistics.Win.UltraWinToolbars
         {
             ToolStrip strip = new ToolStrip();
             strip.GripStyle = ToolStripGripStyle.Hidden;
-            strip.ImageScalingSize = mManager.ImageSizeSmall;
+            strip.ImageScalingSize = new Size(16, 16);
             Appearance a = mManager.ToolbarSettings.Appearance;
             if (!a.BackColor.IsEmpty && a.BackColor.A == 255) strip.BackColor = a.BackColor;
-            ToolStripBuilder.FillStrip(strip.Items, toolbar.Tools, mManager, false);
+            ToolStripBuilder.FillStrip(strip.Items, toolbar.NonInheritedTools, mManager, false);
             return strip;
         }
     }
@@ -709,7 +659,7 @@ namespace Infragistics.Win.UltraWinToolbars
                 button.DropDownOpening += delegate
                 {
                     button.DropDownItems.Clear();
-                    if (manager.RaiseBeforeToolDropdown(popup)) FillMenu(button.DropDownItems, popup.Tools, manager);
+                    if (manager.RaiseBeforeToolDropdown()) FillMenu(button.DropDownItems, popup.Tools, manager);
                 };
                 item = button;
             }
@@ -720,7 +670,7 @@ namespace Infragistics.Win.UltraWinToolbars
                 button.DropDownOpening += delegate
                 {
                     button.DropDownItems.Clear();
-                    if (manager.RaiseBeforeToolDropdown(gallery)) FillGallery(button.DropDownItems, gallery);
+                    if (manager.RaiseBeforeToolDropdown()) FillGallery(button.DropDownItems, gallery);
                 };
                 item = button;
             }
@@ -733,7 +683,7 @@ namespace Infragistics.Win.UltraWinToolbars
                 item = button;
             }
             item.Text = tool.DisplayCaption;
-            item.ToolTipText = string.IsNullOrEmpty(tool.SharedProps.ToolTipText) ? tool.DisplayCaption : tool.SharedProps.ToolTipText;
+            item.ToolTipText = tool.DisplayCaption;
             item.Enabled = tool.SharedProps.Enabled;
             item.Image = large ? tool.LargeImage : tool.SmallImage;
             item.DisplayStyle = item.Image == null ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
@@ -769,7 +719,7 @@ namespace Infragistics.Win.UltraWinToolbars
                     item.DropDownOpening += delegate
                     {
                         item.DropDownItems.Clear();
-                        if (manager.RaiseBeforeToolDropdown(popup)) FillMenu(item.DropDownItems, popup.Tools, manager);
+                        if (manager.RaiseBeforeToolDropdown()) FillMenu(item.DropDownItems, popup.Tools, manager);
                     };
                 }
                 else if (gallery != null)

@@ -25,14 +25,13 @@ namespace Infragistics.Win.UltraWinToolbars
 
     public class ToolClickEventArgs : EventArgs
     {
-        public ToolClickEventArgs(ToolBase tool) { Tool = tool; }
+        internal ToolClickEventArgs(ToolBase tool) { Tool = tool; }
         public ToolBase Tool { get; private set; }
     }
 
     public class GalleryToolItemEventArgs : EventArgs
     {
-        public GalleryToolItemEventArgs(PopupGalleryTool tool, GalleryToolItem item) { Tool = tool; Item = item; }
-        public PopupGalleryTool Tool { get; private set; }
+        internal GalleryToolItemEventArgs(GalleryToolItem item) { Item = item; }
         public GalleryToolItem Item { get; private set; }
     }
 
@@ -40,6 +39,8 @@ namespace Infragistics.Win.UltraWinToolbars
     public class AppearancesHolder
     {
         private Appearance mAppearance;
+
+        internal AppearancesHolder() { }
         internal event EventHandler Changed;
 
         public Appearance Appearance
@@ -79,9 +80,6 @@ namespace Infragistics.Win.UltraWinToolbars
         public string Caption { get { return mCaption; } set { mCaption = value; OnChanged(); } }
         public bool Enabled { get { return mEnabled; } set { mEnabled = value; OnChanged(); } }
         public bool Visible { get { return mVisible; } set { mVisible = value; OnChanged(); } }
-        public string ToolTipText { get; set; }
-        public string ToolTipTitle { get; set; }
-        public string Category { get; set; }
         public Shortcut Shortcut { get; set; }
         public AppearancesHolder AppearancesSmall { get { return mAppearancesSmall; } }
         public AppearancesHolder AppearancesLarge { get { return mAppearancesLarge; } }
@@ -92,12 +90,13 @@ namespace Infragistics.Win.UltraWinToolbars
     /// <summary>What belongs to one place a tool is shown in.</summary>
     public class InstanceProps
     {
+        internal InstanceProps() { }
+
         internal event EventHandler Changed;
         private bool mIsFirstInGroup;
 
         public bool IsFirstInGroup { get { return mIsFirstInGroup; } set { mIsFirstInGroup = value; Changed?.Invoke(this, EventArgs.Empty); } }
         public RibbonToolSize PreferredSizeOnRibbon { get; set; }
-        public string Caption { get; set; }
     }
 
     public abstract class ToolBase
@@ -105,7 +104,7 @@ namespace Infragistics.Win.UltraWinToolbars
         private readonly SharedProps mShared = new SharedProps();
         private InstanceProps mInstanceProps = new InstanceProps();
 
-        protected ToolBase(string key)
+        internal ToolBase(string key)
         {
             Key = key;
             mShared.Changed += delegate { OnChanged(); };
@@ -125,16 +124,12 @@ namespace Infragistics.Win.UltraWinToolbars
         /// <summary>Names of sub-objects that resources are applied to; kept only.</summary>
         public string ForceApplyResources { get; set; }
 
-        public object Tag { get; set; }
-
         public event ToolClickEventHandler ToolClick;
 
         /// <summary>The collection that holds this tool.</summary>
         internal ToolsCollectionBase Owner { get; set; }
 
-        public UltraToolbarsManager ToolbarsManager { get { return Owner == null ? null : Owner.Manager; } }
-
-        public bool IsRootTool { get { return RootTool == this; } }
+        internal UltraToolbarsManager ToolbarsManager { get { return Owner == null ? null : Owner.Manager; } }
 
         /// <summary>The manager's tool of the same key, or this tool when there is none.</summary>
         internal ToolBase RootTool
@@ -189,7 +184,6 @@ namespace Infragistics.Win.UltraWinToolbars
         {
             get
             {
-                if (!string.IsNullOrEmpty(mInstanceProps.Caption)) return mInstanceProps.Caption;
                 string caption = SharedProps.Caption;
                 if (string.IsNullOrEmpty(caption)) caption = mShared.Caption;
                 return string.IsNullOrEmpty(caption) ? Key : caption;
@@ -291,6 +285,8 @@ namespace Infragistics.Win.UltraWinToolbars
 
     public class GalleryToolItemSettings
     {
+        internal GalleryToolItemSettings() { }
+
         public SelectionDisplayStyle SelectionDisplayStyle { get; set; }
         public TextPlacement TextPlacement { get; set; }
     }
@@ -305,7 +301,6 @@ namespace Infragistics.Win.UltraWinToolbars
         public string Key { get; private set; }
         public string Title { get; set; }
         public string Description { get; set; }
-        public object Tag { get; set; }
     }
 
     public class GalleryToolItemCollection : IEnumerable<GalleryToolItem>
@@ -314,17 +309,6 @@ namespace Infragistics.Win.UltraWinToolbars
         private readonly PopupGalleryTool mTool;
 
         internal GalleryToolItemCollection(PopupGalleryTool tool) { mTool = tool; }
-
-        public int Count { get { return mItems.Count; } }
-        public GalleryToolItem this[int index] { get { return mItems[index]; } }
-        public GalleryToolItem this[string key]
-        {
-            get
-            {
-                foreach (GalleryToolItem item in mItems) if (item.Key == key) return item;
-                throw new ArgumentException("No gallery item with key " + key);
-            }
-        }
 
         public GalleryToolItem Add(string key)
         {
@@ -403,7 +387,7 @@ namespace Infragistics.Win.UltraWinToolbars
         {
             SelectedItem = item;
             PopupGalleryTool root = (PopupGalleryTool)RootTool;
-            GalleryToolItemEventArgs e = new GalleryToolItemEventArgs(this, item);
+            GalleryToolItemEventArgs e = new GalleryToolItemEventArgs(item);
             GalleryToolItemClick?.Invoke(this, e);
             if (root != this) root.GalleryToolItemClick?.Invoke(root, e);
         }
@@ -420,7 +404,7 @@ namespace Infragistics.Win.UltraWinToolbars
             AllowAllUp = true;
         }
 
-        public string Key { get; private set; }
+        internal string Key { get; private set; }
         public bool AllowAllUp { get; set; }
     }
 
@@ -428,8 +412,8 @@ namespace Infragistics.Win.UltraWinToolbars
     {
         private readonly List<OptionSet> mSets = new List<OptionSet>();
 
-        public int Count { get { return mSets.Count; } }
-        public OptionSet this[string key] { get { return Find(key); } }
+        internal OptionSetCollection() { }
+
         public void Add(OptionSet set) { mSets.Add(set); }
 
         internal OptionSet Find(string key)
@@ -447,6 +431,8 @@ namespace Infragistics.Win.UltraWinToolbars
     {
         private readonly List<ToolBase> mTools = new List<ToolBase>();
 
+        internal ToolsCollectionBase() { }
+
         public int Count { get { return mTools.Count; } }
 
         public ToolBase this[int index] { get { return mTools[index]; } }
@@ -454,24 +440,11 @@ namespace Infragistics.Win.UltraWinToolbars
         /// <summary>The tool with <paramref name="key"/>, or null.</summary>
         public ToolBase this[string key] { get { return Find(key); } }
 
-        public bool Exists(string key) { return Find(key) != null; }
-
-        public int IndexOf(ToolBase tool) { return mTools.IndexOf(tool); }
-
         public void Clear()
         {
             foreach (ToolBase t in mTools) t.Owner = null;
             mTools.Clear();
             OnChanged();
-        }
-
-        public void Remove(ToolBase tool)
-        {
-            if (mTools.Remove(tool))
-            {
-                tool.Owner = null;
-                OnChanged();
-            }
         }
 
         internal abstract UltraToolbarsManager Manager { get; }

@@ -12,25 +12,17 @@ namespace Infragistics.Win.UltraWinTree
 {
     public enum NodeStyle { Default, Standard, CheckBox }
 
-    public enum SelectType { Default, Single, Extended }
+    public enum SelectType { Default, Extended }
 
     public enum ScrollBounds { Default, None }
 
-    public enum NodePosition { First, Previous, Next, Last }
+    public enum NodePosition { Previous, Next }
 
     public delegate void AfterNodeChangedEventHandler(object sender, NodeEventArgs e);
 
-    public delegate void BeforeNodeChangedEventHandler(object sender, CancelableNodeEventArgs e);
-
     public class NodeEventArgs : EventArgs
     {
-        public NodeEventArgs(UltraTreeNode node) { TreeNode = node; }
-        public UltraTreeNode TreeNode { get; private set; }
-    }
-
-    public class CancelableNodeEventArgs : CancelEventArgs
-    {
-        public CancelableNodeEventArgs(UltraTreeNode node) { TreeNode = node; }
+        internal NodeEventArgs(UltraTreeNode node) { TreeNode = node; }
         public UltraTreeNode TreeNode { get; private set; }
     }
 
@@ -79,24 +71,11 @@ namespace Infragistics.Win.UltraWinTree
             mParent = parent;
         }
 
-        public int Count { get { return mNodes.Count; } }
-        public UltraTreeNode this[int index] { get { return mNodes[index]; } }
-        public UltraTreeNode this[string key]
-        {
-            get
-            {
-                foreach (UltraTreeNode n in mNodes) if (n.Key == key) return n;
-                throw new ArgumentException("No node with key " + key);
-            }
-        }
+        internal int Count { get { return mNodes.Count; } }
 
-        public bool Exists(string key)
-        {
-            foreach (UltraTreeNode n in mNodes) if (n.Key == key) return true;
-            return false;
-        }
+        internal UltraTreeNode this[int index] { get { return mNodes[index]; } }
 
-        public int IndexOf(UltraTreeNode node) { return mNodes.IndexOf(node); }
+        internal int IndexOf(UltraTreeNode node) { return mNodes.IndexOf(node); }
 
         public UltraTreeNode Add(string key, string text)
         {
@@ -110,7 +89,7 @@ namespace Infragistics.Win.UltraWinTree
             Insert(mNodes.Count, node);
         }
 
-        public void Insert(int index, UltraTreeNode node)
+        internal void Insert(int index, UltraTreeNode node)
         {
             if (node.ParentCollection != null) node.ParentCollection.RemoveSilently(node);
             node.ParentCollection = this;
@@ -118,13 +97,6 @@ namespace Infragistics.Win.UltraWinTree
             node.Attach(Tree);
             TreeNodeCollection view = ViewNodes;
             if (view != null) view.Insert(index, node.ViewNode);
-        }
-
-        public void Remove(UltraTreeNode node)
-        {
-            if (!mNodes.Contains(node)) return;
-            RemoveSilently(node);
-            node.ParentCollection = null;
         }
 
         public void Clear()
@@ -168,10 +140,6 @@ namespace Infragistics.Win.UltraWinTree
         private CheckState mCheckedState = CheckState.Unchecked;
         private string mText;
 
-        public UltraTreeNode() : this(null, null) { }
-
-        public UltraTreeNode(string key) : this(key, key) { }
-
         public UltraTreeNode(string key, string text)
         {
             Key = key;
@@ -200,32 +168,11 @@ namespace Infragistics.Win.UltraWinTree
 
         public Override Override { get { return mOverride; } }
 
-        public UltraTreeNode Parent { get { return ParentCollection == null ? null : ParentCollection.ParentNode; } }
+        internal UltraTree Control { get; private set; }
 
-        public UltraTree Control { get; private set; }
-
-        public int Index { get { return ParentCollection == null ? -1 : ParentCollection.IndexOf(this); } }
-
-        public bool Expanded
-        {
-            get { return mViewNode.IsExpanded; }
-            set { if (value) mViewNode.Expand(); else mViewNode.Collapse(); }
-        }
-
-        public bool Visible { get; set; } = true;
+        internal int Index { get { return ParentCollection == null ? -1 : ParentCollection.IndexOf(this); } }
 
         public Rectangle Bounds { get { return mViewNode.Bounds; } }
-
-        public bool Selected
-        {
-            get { return Control != null && Control.SelectedNodes.Contains(this); }
-            set
-            {
-                if (Control == null) return;
-                if (value) Control.SelectedNodes.Add(this);
-                else Control.SelectedNodes.Remove(this);
-            }
-        }
 
         /// <summary>Checked, unchecked or indeterminate; a change raises the tree's AfterCheck.</summary>
         public CheckState CheckedState
@@ -250,18 +197,8 @@ namespace Infragistics.Win.UltraWinTree
             if (ParentCollection != null) ParentCollection.RemoveSilently(this);
             ParentCollection = null;
             int index = target.IndexOf(node);
-            switch (position)
-            {
-                case NodePosition.First: index = 0; break;
-                case NodePosition.Last: index = target.Count; break;
-                case NodePosition.Next: index++; break;
-            }
+            if (position == NodePosition.Next) index++;
             target.Insert(index, this);
-        }
-
-        public void ExpandAll()
-        {
-            mViewNode.ExpandAll();
         }
 
         internal TreeNodesCollection ParentCollection { get; set; }
@@ -303,7 +240,7 @@ namespace Infragistics.Win.UltraWinTree
     /// <summary>The element of one node row (for draw filters); its context is the node.</summary>
     public class UltraTreeNodeUIElement : UIElement
     {
-        public UltraTreeNodeUIElement(UIElement parent, Rectangle rect, UltraTreeNode node) : base(parent, rect, node) { }
+        internal UltraTreeNodeUIElement(UIElement parent, Rectangle rect, UltraTreeNode node) : base(parent, rect, node) { }
 
         public UltraTreeNode Node { get { return (UltraTreeNode)Context; } }
     }
@@ -318,21 +255,21 @@ namespace Infragistics.Win.UltraWinTree
 
         public int Count { get { return mNodes.Count; } }
         public UltraTreeNode this[int index] { get { return mNodes[index]; } }
-        public bool Contains(UltraTreeNode node) { return mNodes.Contains(node); }
+        internal bool Contains(UltraTreeNode node) { return mNodes.Contains(node); }
 
-        public void Add(UltraTreeNode node)
+        internal void Add(UltraTreeNode node)
         {
             if (mNodes.Contains(node)) return;
             mNodes.Add(node);
             node.ApplyLook();
         }
 
-        public void Remove(UltraTreeNode node)
+        internal void Remove(UltraTreeNode node)
         {
             if (mNodes.Remove(node)) node.ApplyLook();
         }
 
-        public void Clear()
+        internal void Clear()
         {
             List<UltraTreeNode> old = new List<UltraTreeNode>(mNodes);
             mNodes.Clear();
@@ -397,8 +334,6 @@ namespace Infragistics.Win.UltraWinTree
             mView.Dock = DockStyle.Fill;
             mView.HideSelection = false;
             mView.AfterCheck += OnViewAfterCheck;
-            mView.BeforeExpand += OnViewBeforeExpand;
-            mView.AfterExpand += (s, e) => AfterExpand?.Invoke(this, new NodeEventArgs((UltraTreeNode)e.Node.Tag));
             mView.NodeMouseClick += OnViewNodeMouseClick;
             mView.MouseDown += (s, e) => { mMouseDownPoint = e.Location; mMouseDownNode = GetNodeFromPoint(e.Location); OnMouseDown(e); };
             mView.MouseUp += (s, e) => OnMouseUp(e);
@@ -440,23 +375,16 @@ namespace Infragistics.Win.UltraWinTree
 
         public override bool AllowDrop { get { return mView.AllowDrop; } set { mView.AllowDrop = value; base.AllowDrop = value; } }
 
-        public UltraTreeNode ActiveNode
+        /// <summary>Lets a filter draw over the nodes (for one, a drop position line).</summary>
+        public IUIElementDrawFilter DrawFilter
         {
-            get { return mView.SelectedNode == null ? null : (UltraTreeNode)mView.SelectedNode.Tag; }
-            set { mView.SelectedNode = value == null ? null : value.ViewNode; }
+            get { return mDrawFilter; }
+            set { mDrawFilter = value; mView.Invalidate(); }
         }
 
-        /// <summary>Lets a filter draw over the nodes (for one, a drop position line).</summary>
-        public new IUIElementDrawFilter DrawFilter
-        {
-            get { return base.DrawFilter; }
-            set { base.DrawFilter = value; mView.Invalidate(); }
-        }
+        private IUIElementDrawFilter mDrawFilter;
 
         public event AfterNodeChangedEventHandler AfterCheck;
-        public event AfterNodeChangedEventHandler AfterExpand;
-        public event BeforeNodeChangedEventHandler BeforeExpand;
-        public event EventHandler AfterSelect;
 
         /// <summary>Raised when the user starts dragging selected nodes.</summary>
         public event EventHandler SelectionDragStart;
@@ -469,25 +397,7 @@ namespace Infragistics.Win.UltraWinTree
             return n == null ? null : (UltraTreeNode)n.Tag;
         }
 
-        public UltraTreeNode GetNodeByKey(string key)
-        {
-            return Find(mNodes, key);
-        }
-
-        private static UltraTreeNode Find(TreeNodesCollection nodes, string key)
-        {
-            foreach (UltraTreeNode n in nodes)
-            {
-                if (n.Key == key) return n;
-                UltraTreeNode found = Find(n.Nodes, key);
-                if (found != null) return found;
-            }
-            return null;
-        }
-
         public void ExpandAll() { mView.ExpandAll(); }
-
-        public void CollapseAll() { mView.CollapseAll(); }
 
         public new DragDropEffects DoDragDrop(object data, DragDropEffects allowedEffects)
         {
@@ -537,13 +447,6 @@ namespace Infragistics.Win.UltraWinTree
             node.CheckedState = e.Node.Checked ? CheckState.Checked : CheckState.Unchecked;
         }
 
-        private void OnViewBeforeExpand(object sender, TreeViewCancelEventArgs e)
-        {
-            CancelableNodeEventArgs args = new CancelableNodeEventArgs((UltraTreeNode)e.Node.Tag);
-            BeforeExpand?.Invoke(this, args);
-            e.Cancel = args.Cancel;
-        }
-
         /// <summary>Click selects the node; with Extended selection Ctrl adds to the selection and Shift extends it.</summary>
         private void OnViewNodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
@@ -567,7 +470,6 @@ namespace Infragistics.Win.UltraWinTree
                 mSelectedNodes.Add(node);
             }
             mView.SelectedNode = e.Node;
-            AfterSelect?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>The TreeView that shows the nodes; after it paints, the draw filter may draw over each node.</summary>

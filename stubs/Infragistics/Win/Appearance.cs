@@ -14,24 +14,19 @@ namespace Infragistics.Win
     {
         private string mName;
         private float mSizeInPoints;
-        private DefaultableBoolean mBold, mItalic, mUnderline, mStrikeout;
+        private DefaultableBoolean mBold;
 
         internal event EventHandler Changed;
 
         public string Name { get { return mName; } set { mName = value; OnChanged(); } }
         public float SizeInPoints { get { return mSizeInPoints; } set { mSizeInPoints = value; OnChanged(); } }
         public DefaultableBoolean Bold { get { return mBold; } set { mBold = value; OnChanged(); } }
-        public DefaultableBoolean Italic { get { return mItalic; } set { mItalic = value; OnChanged(); } }
-        public DefaultableBoolean Underline { get { return mUnderline; } set { mUnderline = value; OnChanged(); } }
-        public DefaultableBoolean Strikeout { get { return mStrikeout; } set { mStrikeout = value; OnChanged(); } }
 
         internal bool IsDefault
         {
             get
             {
-                return string.IsNullOrEmpty(mName) && mSizeInPoints <= 0 && mBold == DefaultableBoolean.Default
-                    && mItalic == DefaultableBoolean.Default && mUnderline == DefaultableBoolean.Default
-                    && mStrikeout == DefaultableBoolean.Default;
+                return string.IsNullOrEmpty(mName) && mSizeInPoints <= 0 && mBold == DefaultableBoolean.Default;
             }
         }
 
@@ -44,9 +39,6 @@ namespace Infragistics.Win
             }
             FontStyle style = baseFont.Style;
             style = Apply(style, FontStyle.Bold, mBold);
-            style = Apply(style, FontStyle.Italic, mItalic);
-            style = Apply(style, FontStyle.Underline, mUnderline);
-            style = Apply(style, FontStyle.Strikeout, mStrikeout);
             string name = string.IsNullOrEmpty(mName) ? baseFont.FontFamily.Name : mName;
             float size = mSizeInPoints > 0 ? mSizeInPoints : baseFont.SizeInPoints;
             try
@@ -66,13 +58,6 @@ namespace Infragistics.Win
             return style;
         }
 
-        internal void CopyFrom(FontData other)
-        {
-            mName = other.mName; mSizeInPoints = other.mSizeInPoints; mBold = other.mBold;
-            mItalic = other.mItalic; mUnderline = other.mUnderline; mStrikeout = other.mStrikeout;
-            OnChanged();
-        }
-
         private void OnChanged()
         {
             Changed?.Invoke(this, EventArgs.Empty);
@@ -86,7 +71,7 @@ namespace Infragistics.Win
 
     /// <summary>Colours, font, images and alignment of an element. Unset colours are Color.Empty.</summary>
     [TypeConverter(typeof(ExpandableObjectConverter))]
-    public class Appearance : ICloneable
+    public class Appearance
     {
         private Color mBackColor = Color.Empty, mBackColor2 = Color.Empty, mBackColorDisabled = Color.Empty;
         private Color mForeColor = Color.Empty, mForeColorDisabled = Color.Empty, mBorderColor = Color.Empty;
@@ -105,13 +90,6 @@ namespace Infragistics.Win
         internal event EventHandler Changed;
 
         public Appearance() { }
-
-        public Appearance(string key)
-        {
-            Key = key;
-        }
-
-        public string Key { get; set; }
 
         public Color BackColor { get { return mBackColor; } set { mBackColor = value; OnChanged(); } }
         public Color BackColor2 { get { return mBackColor2; } set { mBackColor2 = value; OnChanged(); } }
@@ -163,23 +141,9 @@ namespace Infragistics.Win
         /// <summary>Names of sub-objects (such as "FontData|") that resources are applied to; kept only.</summary>
         public string ForceApplyResources { get; set; }
 
-        public object Tag { get; set; }
-
         public void ResetBackColor() { BackColor = Color.Empty; }
 
         public void ResetBackColor2() { BackColor2 = Color.Empty; }
-
-        public object Clone()
-        {
-            Appearance copy = (Appearance)MemberwiseClone();
-            copy.Changed = null;
-            copy.mFontData = null;
-            if (mFontData != null)
-            {
-                copy.FontData.CopyFrom(mFontData);
-            }
-            return copy;
-        }
 
         private void OnChanged()
         {
@@ -217,9 +181,6 @@ namespace Infragistics.Win
                     if (!string.IsNullOrEmpty(a.mFontData.Name)) f.Name = a.mFontData.Name;
                     if (a.mFontData.SizeInPoints > 0) f.SizeInPoints = a.mFontData.SizeInPoints;
                     if (a.mFontData.Bold != DefaultableBoolean.Default) f.Bold = a.mFontData.Bold;
-                    if (a.mFontData.Italic != DefaultableBoolean.Default) f.Italic = a.mFontData.Italic;
-                    if (a.mFontData.Underline != DefaultableBoolean.Default) f.Underline = a.mFontData.Underline;
-                    if (a.mFontData.Strikeout != DefaultableBoolean.Default) f.Strikeout = a.mFontData.Strikeout;
                 }
             }
             return result;
@@ -237,7 +198,7 @@ namespace Infragistics.Win
             if (mBackColorAlpha == Alpha.Transparent) back = Color.Empty;
             if (!back.IsEmpty && back.A > 0)
             {
-                if (!mBackColor2.IsEmpty && mBackGradientStyle != GradientStyle.None && mBackGradientStyle != GradientStyle.Default)
+                if (!mBackColor2.IsEmpty && mBackGradientStyle != GradientStyle.Default)
                 {
                     LinearGradientMode mode = mBackGradientStyle == GradientStyle.Horizontal ? LinearGradientMode.Horizontal : LinearGradientMode.Vertical;
                     using (LinearGradientBrush brush = new LinearGradientBrush(rect, back, mBackColor2, mode))
@@ -282,7 +243,7 @@ namespace Infragistics.Win
         internal static ContentAlignment ToContentAlignment(HAlign h, VAlign v, ContentAlignment fallback)
         {
             int col = h == HAlign.Center ? 1 : h == HAlign.Right ? 2 : h == HAlign.Left ? 0 : ((int)Math.Log((int)fallback, 2)) % 4;
-            int row = v == VAlign.Top ? 0 : v == VAlign.Bottom ? 2 : v == VAlign.Middle ? 1 : ((int)Math.Log((int)fallback, 2)) / 4;
+            int row = v == VAlign.Top ? 0 : v == VAlign.Middle ? 1 : ((int)Math.Log((int)fallback, 2)) / 4;
             return (ContentAlignment)(1 << (row * 4 + col));
         }
 
@@ -304,7 +265,7 @@ namespace Infragistics.Win
             Color fore = !enabled ? (!mForeColorDisabled.IsEmpty ? mForeColorDisabled : SystemColors.GrayText) : (!mForeColor.IsEmpty ? mForeColor : defaultForeColor);
             Font f = HasFont ? FontData.CreateFont(font) : font;
             TextFormatFlags flags = TextFormatFlags.NoPrefix | ToTextFlags(TextAlignment(defaultAlign));
-            flags |= mTextTrimming == TextTrimming.None ? TextFormatFlags.WordBreak : TextFormatFlags.EndEllipsis;
+            flags |= mTextTrimming == TextTrimming.EllipsisCharacter ? TextFormatFlags.EndEllipsis : TextFormatFlags.WordBreak;
             TextRenderer.DrawText(g, text, f, rect, fore, flags);
             if (!ReferenceEquals(f, font)) f.Dispose();
         }

@@ -13,7 +13,7 @@ namespace Infragistics.Win
 
     public class EditorDataFilterConvertArgs
     {
-        public EditorDataFilterConvertArgs(ConversionDirection direction, object value, Type destinationType, object context)
+        internal EditorDataFilterConvertArgs(ConversionDirection direction, object value, Type destinationType, object context)
         {
             Direction = direction;
             Value = value;
@@ -60,15 +60,14 @@ namespace Infragistics.Win
 
     public class ValueListItem
     {
-        public ValueListItem(object dataValue, string displayText)
+        internal ValueListItem(object dataValue, string displayText)
         {
             DataValue = dataValue;
             DisplayText = displayText;
         }
 
-        public object DataValue { get; set; }
-        public string DisplayText { get; set; }
-        public object Tag { get; set; }
+        internal object DataValue { get; set; }
+        internal string DisplayText { get; set; }
 
         public override string ToString()
         {
@@ -80,20 +79,17 @@ namespace Infragistics.Win
     {
         private readonly List<ValueListItem> mItems = new List<ValueListItem>();
 
-        public int Count { get { return mItems.Count; } }
+        internal ValueListItemsCollection() { }
 
-        public ValueListItem this[int index] { get { return mItems[index]; } }
+        internal int Count { get { return mItems.Count; } }
+
+        internal ValueListItem this[int index] { get { return mItems[index]; } }
 
         public ValueListItem Add(object dataValue, string displayText)
         {
             ValueListItem item = new ValueListItem(dataValue, displayText);
             mItems.Add(item);
             return item;
-        }
-
-        public void Clear()
-        {
-            mItems.Clear();
         }
 
         public IEnumerator<ValueListItem> GetEnumerator() { return mItems.GetEnumerator(); }

@@ -8,11 +8,11 @@ namespace Infragistics.Win
 
     public enum HAlign { Default, Left, Center, Right }
 
-    public enum VAlign { Default, Top, Middle, Bottom }
+    public enum VAlign { Default, Top, Middle }
 
-    public enum Alpha { Default, Opaque, Transparent }
+    public enum Alpha { Default, Transparent }
 
-    public enum GradientStyle { Default, None, Vertical, Horizontal, Elliptical }
+    public enum GradientStyle { Default, Vertical, Horizontal, Elliptical }
 
     public enum GradientAlignment { Default, Element }
 
@@ -24,7 +24,7 @@ namespace Infragistics.Win
 
     public enum AutoCompleteMode { Default, None, Append }
 
-    public enum TextTrimming { Default, None, EllipsisCharacter }
+    public enum TextTrimming { Default, EllipsisCharacter }
 
     public enum TextPlacement { Default, BottomCentered }
 

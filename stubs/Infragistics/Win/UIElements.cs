@@ -13,7 +13,7 @@ namespace Infragistics.Win
     {
         private readonly List<UIElement> mChildElements = new List<UIElement>();
 
-        public UIElement(UIElement parent, Rectangle rect, object context)
+        internal UIElement(UIElement parent, Rectangle rect, object context)
         {
             Parent = parent;
             Rect = rect;
@@ -24,7 +24,7 @@ namespace Infragistics.Win
             }
         }
 
-        public UIElement Parent { get; private set; }
+        internal UIElement Parent { get; private set; }
 
         public Rectangle Rect { get; set; }
 

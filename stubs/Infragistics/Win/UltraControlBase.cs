@@ -41,8 +41,6 @@ namespace Infragistics.Win
 
         public DefaultableBoolean UseOsThemes { get; set; }
 
-        public DefaultableBoolean UseFlatMode { get; set; }
-
         public EmbeddableElementDisplayStyle DisplayStyle { get; set; }
 
         /// <summary>The back colour behind the control's elements.</summary>
@@ -51,9 +49,6 @@ namespace Infragistics.Win
             get { return BackColor; }
             set { BackColor = value; }
         }
-
-        /// <summary>Lets a filter take over drawing parts of the control.</summary>
-        public IUIElementDrawFilter DrawFilter { get; set; }
 
         protected virtual void OnAppearanceChanged()
         {

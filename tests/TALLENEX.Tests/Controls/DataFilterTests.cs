@@ -8,15 +8,25 @@ namespace TALLENEX.Tests.Controls
 {
     public class DataFilterTests
     {
+        /// <summary>
+        /// The suite makes these arguments itself when an editor converts a value.
+        /// </summary>
+        private static EditorDataFilterConvertArgs Args(ConversionDirection direction, object value, Type type, object context)
+        {
+            return (EditorDataFilterConvertArgs)Activator.CreateInstance(typeof(EditorDataFilterConvertArgs),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public,
+                null, new object[] { direction, value, type, context }, null);
+        }
+
         private static object ToEditor(IEditorDataFilter filter, string text, out EditorDataFilterConvertArgs args)
         {
-            args = new EditorDataFilterConvertArgs(ConversionDirection.DisplayToEditor, text, typeof(object), null);
+            args = Args(ConversionDirection.DisplayToEditor, text, typeof(object), null);
             return filter.Convert(args);
         }
 
         private static object ToDisplay(IEditorDataFilter filter, object value)
         {
-            return filter.Convert(new EditorDataFilterConvertArgs(ConversionDirection.EditorToDisplay, value, typeof(string), null));
+            return filter.Convert(Args(ConversionDirection.EditorToDisplay, value, typeof(string), null));
         }
 
         [Fact]
@@ -61,7 +71,7 @@ namespace TALLENEX.Tests.Controls
                 cell.Column.Tag = (NthPower)4;
 
                 NthPowerEditorDataFilter filter = new NthPowerEditorDataFilter(UnitsOfMeasurement.Metric, UnitsOfNthPower.MetersToPowerN);
-                EditorDataFilterConvertArgs args = new EditorDataFilterConvertArgs(ConversionDirection.DisplayToEditor, "2", typeof(NthPower), cell);
+                EditorDataFilterConvertArgs args = Args(ConversionDirection.DisplayToEditor, "2", typeof(NthPower), cell);
                 NthPower value = (NthPower)filter.Convert(args);
                 Assert.Equal(2.0, value.Meters, 6);
                 Assert.Equal(value.Meters.ToString("g6"), ToDisplay(filter, value));
@@ -77,7 +87,7 @@ namespace TALLENEX.Tests.Controls
             EnumDataFilter filter = new EnumDataFilter();
             string text = (string)ToDisplay(filter, DayOfWeek.Tuesday);
             Assert.Equal(TALLENEX.Shared.StruCad.SystemStringHandler.GetLocalisedEnumValue(DayOfWeek.Tuesday), text);
-            EditorDataFilterConvertArgs args = new EditorDataFilterConvertArgs(ConversionDirection.DisplayToEditor, text, typeof(DayOfWeek), null);
+            EditorDataFilterConvertArgs args = Args(ConversionDirection.DisplayToEditor, text, typeof(DayOfWeek), null);
             Assert.Equal(DayOfWeek.Tuesday, filter.Convert(args));
             Assert.True(args.Handled);
         }

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Infragistics.Win.Printing;
+using Infragistics.Win.UltraWinGrid;
+using Infragistics.Win.UltraWinTree;
+using TALLENEX.Shared.Controls;
+using TALLENEX.Shared.Controls.Forms;
+using TALLENEX.Shared.StruCad.DataContainers;
+using TALLENEX.Shared.StruCad.Interfaces;
+using Xunit;
+
+namespace TALLENEX.Tests.Controls
+{
+    /// <summary>
+    /// The part's dialogs open with their data under a display, and close again.
+    /// </summary>
+    public class DialogTests
+    {
+        private class OptionGroup : IOptionGroup
+        {
+            public IList<IOption> IOptions { get; set; }
+            public string Name { get; set; }
+            public string Description { get; set; }
+            public int SystemOptionGroupID { get; set; }
+            public string NameKey { get; set; }
+            public string DescriptionKey { get; set; }
+            public int SortOrder { get; set; }
+            public byte System { get; set; }
+            public string IconKey { get; set; }
+            public bool Show { get; set; }
+        }
+
+        private static T Find<T>(Control parent) where T : Control
+        {
+            foreach (Control child in parent.Controls)
+            {
+                if (child is T) return (T)child;
+                T found = Find<T>(child);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        private static void ShowAndClose(Form form)
+        {
+            using (form)
+            {
+                form.Show();
+                Application.DoEvents();
+                Assert.True(form.Visible);
+                form.Close();
+                Application.DoEvents();
+            }
+        }
+
+        private static DataTable MakeTable()
+        {
+            DataTable table = new DataTable("Parts");
+            table.Columns.Add("Mark", typeof(string));
+            table.Columns.Add("Weight", typeof(double));
+            table.Rows.Add("A1", 12.5);
+            table.Rows.Add("B2", 3.0);
+            return table;
+        }
+
+        [Fact]
+        public void AboutFormShowsItsDetails()
+        {
+            AboutForm form = new AboutForm(null);
+            form.AddDetailsData("Version", "1.2.3");
+            form.AddDetailsData("Version", "ignored");
+            form.Show();
+            Application.DoEvents();
+            ACUltraGrid grid = Find<ACUltraGrid>(form);
+            Assert.Equal(1, grid.Rows.Count);
+            Assert.Equal("1.2.3", grid.Rows[0].Cells["Value"].Text);
+            ShowAndClose(form);
+        }
+
+        [Fact]
+        public void GridOptionsFormHidesTheUncheckedColumn()
+        {
+            using (UltraGrid grid = new UltraGrid())
+            {
+                grid.DataSource = MakeTable();
+                GridOptionsForm form = new GridOptionsForm(grid);
+                form.Show();
+                Application.DoEvents();
+                UltraTree tree = Find<UltraTree>(form);
+                UltraTreeNode node = tree.Nodes.First().Nodes.First(n => n.Key == grid.DisplayLayout.Bands[0].Key + "+Weight");
+                Assert.Equal(CheckState.Checked, node.CheckedState);
+                node.CheckedState = CheckState.Unchecked;
+                Assert.True(grid.DisplayLayout.Bands[0].Columns["Weight"].Hidden);
+                ShowAndClose(form);
+            }
+        }
+
+        [Fact]
+        public void GridColumnsShowHideHidesAllColumns()
+        {
+            using (ACUltraGrid grid = new ACUltraGrid())
+            {
+                grid.DataSource = MakeTable();
+                GridColumnsShowHide form = new GridColumnsShowHide(grid, false);
+                form.Show();
+                Application.DoEvents();
+                ACUltraGrid list = Find<ACUltraGrid>(form);
+                Assert.Equal(2, list.Rows.Count);
+                ACUltraButton hideAll = form.Controls.OfType<ACUltraButton>().First(b => b.Name == "mAllHideButton");
+                hideAll.PerformClick();
+                Assert.True(grid.DisplayLayout.Bands[0].Columns["Mark"].Hidden);
+                Assert.True(grid.DisplayLayout.Bands[0].Columns["Weight"].Hidden);
+                ShowAndClose(form);
+            }
+        }
+
+        [Fact]
+        public void GridSummaryDialogAddsTheTickedSummaries()
+        {
+            using (UltraGrid grid = new UltraGrid())
+            {
+                grid.DataSource = MakeTable();
+                UltraGridColumn weight = grid.DisplayLayout.Bands[0].Columns["Weight"];
+                GridSummaryDialog form = new GridSummaryDialog(weight);
+                form.Show();
+                Application.DoEvents();
+                form.Controls.OfType<ACUltraCheckBox>().First(c => c.Name == "mSumCheckBox").Checked = true;
+                form.Controls.OfType<ACUltraButton>().First(b => b.Name == "mOKButton").PerformClick();
+                Assert.True(weight.Band.Summaries.Exists("WeightSum"));
+                Assert.False(weight.Band.Summaries.Exists("WeightCount"));
+                Assert.True(form.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void ColorPickerFormReturnsTheClickedColour()
+        {
+            using (ColorPickerForm form = new ColorPickerForm(new Point(10, 10)))
+            {
+                form.Show();
+                Application.DoEvents();
+                ACColorPicker picker = Find<ACColorPicker>(form);
+                Panel red = picker.Controls.OfType<Panel>().First(p => p.BackColor == Color.Red);
+                red.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(red, new object[] { EventArgs.Empty });
+                Assert.Equal(Color.Red, form.SelectedColor);
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+            }
+        }
+    }
+}
