@@ -4,7 +4,7 @@ using System.Linq;
 using System.Globalization;
 using TALLENEX.Applications.StruWalker.Core.Properties;
 using TALLENEX.StruCam;
-using TALLENEX.DSTV.DstvUtility;
+using static TALLENEX.DSTV.DstvUtility;
 using TALLENEX.Applications.StruWalker.Controls.Welding;
 
 

@@ -1,6 +1,6 @@
 using TALLENEX.Shared.Geometry;
-using AC.DSTV;
-using AC.StruCam;
+using TALLENEX.DSTV;
+using TALLENEX.StruCam;
 
 namespace TALLENEX.Applications.StruWalker
 {

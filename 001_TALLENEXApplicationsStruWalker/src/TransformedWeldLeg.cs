@@ -4,7 +4,7 @@ using TALLENEX.Shared.Geometry;
 using weld = TALLENEX.Applications.StruWalker.Controls.Welding.Weld;
 using TALLENEX.Applications.StruWalker.Controls.Welding;
 using TALLENEX.Applications.StruWalker.Controls.WeldMarking;
-using TALLENEX.DSTV.DstvUtility;
+using static TALLENEX.DSTV.DstvUtility;
 using TALLENEX.StruCam;
 using DiagramSide = TALLENEX.Applications.StruWalker.DiagramSide;
 

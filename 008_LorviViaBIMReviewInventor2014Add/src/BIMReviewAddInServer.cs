@@ -15,10 +15,10 @@ using Inventor;
 using Application = Inventor.Application;
 using Assembly = TALLENEX.Applications.StruWalker.Controls.Assembly;
 using Color = System.Drawing.Color;
-using Constants = Inventor.Constants;
 using Matrix = Inventor.Matrix;
 using Path = System.IO.Path;
 using Point = Inventor.Point;
+using SolidModel = TALLENEX.Shared.Geometry.SolidModel;
 
 namespace LorviVia.BIMReview.Inventor2014Addin
 {
@@ -578,7 +578,7 @@ namespace LorviVia.BIMReview.Inventor2014Addin
 
                                 if (iEdge != null)
                                 {
-                                    SolidModel.Coedge.Direction iDirection = invEdgeUse.IsOpposedToEdge ? SolidModel.Coedge.Direction.Opposite : SolidModel.Coedge.Direction.Same;
+                                    SolidModel.Coedge.Direction iDirection = invEdgeUse.IsOpposedToEdge ? SolidModel.Coedge.Direction.Reversed : SolidModel.Coedge.Direction.Forward;
 
                                     iCoedges.Add(new SolidModel.Coedge(null, iEdge, iDirection));
                                 }

@@ -4,7 +4,6 @@ using StruMacFile;
 using StruMacFile.Records;
 using TALLENEX.Shared.Geometry;
 using BIMConnect.Tools;
-using TALLENEX.Shared.Clash;
 using TALLENEX.Shared.Geometry.SolidModel;
 
 namespace BIMConnect
@@ -194,7 +193,7 @@ namespace BIMConnect
                 Matrix4 matBeam2ColumnL = Matrix4.TranslationMatrix(new Vector3(-HeightColumn / 2, 0, OffsetZ + OffsetX));
                 matColumn2Beam = Matrix4.TranslationMatrix(new Vector3(0, 0, OffsetZ + OffsetX));
 
-                rbs = CalculateBoltLenTableEC3(RIB_BACKING_PLATE_CATEGORY.PLATE_TOP);
+                rbs = CalculateBoltLenTableEC3(RIB_BACKING_PLATE_CATEGORY.STIFFLEFT);
 
                 if (rbs == null)
                     rbs = new List<double>();
@@ -231,7 +230,7 @@ namespace BIMConnect
                 // Right beam parts sit on the +X side at the column face.
                 Matrix4 matBeam2ColumnR = Matrix4.TranslationMatrix(new Vector3(HeightColumn / 2, 0, OffsetZPlate));
 
-                rbs = CalculateBoltLenTableEC3(RIB_BACKING_PLATE_CATEGORY.PLATE_BOTTOM);
+                rbs = CalculateBoltLenTableEC3(RIB_BACKING_PLATE_CATEGORY.STIFFRIGHT);
 
                 if (rbs == null)
                     rbs = new List<double>();
@@ -505,7 +504,7 @@ namespace BIMConnect
             double tw, Matrix4 t)
         {
             // Bolts are created only for plates with STANDARD condition and an existing grid.
-            if (plate == null || plate.Condition != CONDITION_FLAGS.STANDARD || rec == null)
+            if (plate == null || plate.Condition != CONDITION_FLAGS.NORMAL_CONDITION || rec == null)
                 return false;
 
             // Grip length through the plates and the beam web. Example: plates 10 and web 8 give

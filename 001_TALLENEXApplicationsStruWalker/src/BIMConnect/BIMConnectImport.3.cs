@@ -1,16 +1,9 @@
 #region IMPORT(S)
 
 using TALLENEX.Applications.StruWalker.Controls;
-using TALLENEX.Applications.StruWalker.Controls.BIMConnect;
-using TALLENEX.Applications.StruWalker.Controls.BIMConnect.Records;
-using TALLENEX.AS3D.Logging;
-using TALLENEX.Geometry.SolidWrapper;
-using TALLENEX.IO.StandardFile;
-using TALLENEX.Math;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
 using TALLENEX.Shared.Graphics3D;
-using BIMConnect.Extensions;
 using BIMConnect.Tools;
 using StruMacFile;
 using StruMacFile.Entities;
@@ -40,11 +33,11 @@ namespace BIMConnect
             }
 
             // geometry
-            double tp = (plate.Side == WEB_SIDE_FLAG.BOTH ? 2 : 1) * plate.Plate.Thickness + tw;
+            double tp = (plate.Side == WEB_SIDE_FLAG.WEBS_RIGHT_LEFT ? 2 : 1) * plate.Plate.Thickness + tw;
             // f1 is +1 only for the upper web grid. f2 is +1 only for a right-side plate, so BOTH
             // is placed like LEFT.
             double f1 = rec is StruCntBoltgridColWebUpRec ? 1 : -1;
-            double f2 = plate.Side == WEB_SIDE_FLAG.RIGHT ? 1 : -1;
+            double f2 = plate.Side == WEB_SIDE_FLAG.WEB_RIGHT ? 1 : -1;
             Vector3 Xg = new Vector3(f1 * rec.Width / 2, 0, -f1 * rec.Height / 2);
             // Bolts sit at the outer face of the plate, one plate thickness plus half the web from
             // the web centre. Along z the grid starts at Dend for upper grids and at Dend - plate
@@ -311,9 +304,9 @@ namespace BIMConnect
             {
                 return false;
             }
-            BrepSolid b1 = rec.Side != WEB_SIDE_FLAG.RIGHT ? b.Clone() : null;
+            BrepSolid b1 = rec.Side != WEB_SIDE_FLAG.WEB_RIGHT ? b.Clone() : null;
             // The original is reused for the right side because it is not needed again.
-            BrepSolid b2 = rec.Side != WEB_SIDE_FLAG.LEFT ? b : null;
+            BrepSolid b2 = rec.Side != WEB_SIDE_FLAG.WEB_LEFT ? b : null;
             if (b1 != null)
             {
                 b1.TransformLocalToGlobal(cs1);

@@ -7,8 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using TALLENEX.Shared.Graphics3D.Visualization;
-using TALLENEX.Shared.Utility.Utils;
 
 
 namespace BIMConnect
@@ -67,7 +65,7 @@ namespace BIMConnect
             double tr = mrtop + Math.Abs(rtope);
             double br = mrbot - Math.Abs(rbote);
 
-            TRANS_REF_LINE ref_line = TRANS_REF_LINE.TLINE;
+            BrepSolidGenerator.TransverseOffsetLine ref_line = BrepSolidGenerator.TransverseOffsetLine.Upper;
             double yl = 0;
             double yr = 0;
             double ypl = 0;
@@ -78,23 +76,23 @@ namespace BIMConnect
                 case TRANSVERSE_CATEGORY.NONAME:
                     return;
                 case TRANSVERSE_CATEGORY.TSTIFF1LEFT:
-                    ref_line = TRANS_REF_LINE.TLINE;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.Upper;
                     yl = yr = tl;
                     break;
                 case TRANSVERSE_CATEGORY.TSTIFF1RIGHT:
-                    ref_line = TRANS_REF_LINE.TLINE;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.Upper;
                     yl = yr = tr;
                     break;
                 case TRANSVERSE_CATEGORY.TSTIFF2LEFT:
-                    ref_line = TRANS_REF_LINE.BLINE;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.Lower;
                     yl = yr = bl;
                     break;
                 case TRANSVERSE_CATEGORY.TSTIFF2RIGHT:
-                    ref_line = TRANS_REF_LINE.BLINE;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.Lower;
                     yl = yr = br;
                     break;
                 case TRANSVERSE_CATEGORY.SIDEPLATELT:
-                    ref_line = TRANS_REF_LINE.TLINE;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.Upper;
                     yl = tl;
                     yr = tr;
                     // When the two sides lie within 1E-3, Flush is ignored. Otherwise a Flush
@@ -104,7 +102,7 @@ namespace BIMConnect
                         switch (rec.Flush)
                         {
                             case TRANSVERSE_FLUSH.LEFT_RIGHT:
-                                ref_line = TRANS_REF_LINE.CENTERLINE;
+                                ref_line = BrepSolidGenerator.TransverseOffsetLine.Middle;
                                 // Max(a,b) - 0.5*|a-b| is the midpoint. For example, mltop=300 and
                                 // mrtop=280 give 290. This uses the raw tops, not tl/tr with their
                                 // extensions.
@@ -120,7 +118,7 @@ namespace BIMConnect
                     }
                     break;
                 case TRANSVERSE_CATEGORY.SIDEPLATELB:
-                    ref_line = TRANS_REF_LINE.BLINE;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.Lower;
                     yl = bl;
                     yr = br;
                     if (Math.Abs(yl - yr) > 1E-3)
@@ -128,7 +126,7 @@ namespace BIMConnect
                         switch (rec.Flush)
                         {
                             case TRANSVERSE_FLUSH.LEFT_RIGHT:
-                                ref_line = TRANS_REF_LINE.CENTERLINE;
+                                ref_line = BrepSolidGenerator.TransverseOffsetLine.Middle;
                                 yl = yr = Math.Max(mlbot, mrbot) - 0.5 * Math.Abs(mlbot - mrbot);
                                 break;
                             case TRANSVERSE_FLUSH.LEFT:
@@ -141,30 +139,30 @@ namespace BIMConnect
                     }
                     break;
                 case TRANSVERSE_CATEGORY.CASESIDEPLATELT:
-                    ref_line = TRANS_REF_LINE.CENTERLINE;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.Middle;
                     yl = yr = Math.Max(tl, br) - 0.5 * Math.Abs(tl - br);
                     break;
                 case TRANSVERSE_CATEGORY.CASESIDEPLATELB:
-                    ref_line = TRANS_REF_LINE.CENTERLINE;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.Middle;
                     yl = yr = Math.Max(bl, tr) - 0.5 * Math.Abs(bl - tr);
                     break;
                 case TRANSVERSE_CATEGORY.DIAGONAL1:
-                    ref_line = TRANS_REF_LINE.TLINE;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.Upper;
                     yl = tl;
                     yr = tr;
                     break;
                 case TRANSVERSE_CATEGORY.DIAGONAL2:
-                    ref_line = TRANS_REF_LINE.BLINE;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.Lower;
                     yl = bl;
                     yr = br;
                     break;
                 case TRANSVERSE_CATEGORY.DIAGONAL3:
-                    ref_line = TRANS_REF_LINE.CROSSEDTL;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.UpToLo;
                     yl = tl;
                     yr = br;
                     break;
                 case TRANSVERSE_CATEGORY.DIAGONAL4:
-                    ref_line = TRANS_REF_LINE.CROSSEDBL;
+                    ref_line = BrepSolidGenerator.TransverseOffsetLine.LoToUp;
                     yl = bl;
                     yr = tr;
                     break;
@@ -179,20 +177,20 @@ namespace BIMConnect
                         // BeamLeft exists.
                         yl = bl + Math.Abs(knlo_limit);
                         yr = tl - Math.Abs(knup_limit);
-                        ref_line = TRANS_REF_LINE.CROSSEDBL;
+                        ref_line = BrepSolidGenerator.TransverseOffsetLine.LoToUp;
                     }
                     else
                     {
                         yl = tr - Math.Abs(knup_limit);
                         yr = br + Math.Abs(knlo_limit);
-                        ref_line = TRANS_REF_LINE.CROSSEDTL;
+                        ref_line = BrepSolidGenerator.TransverseOffsetLine.UpToLo;
                     }
 
                     break;
                 case TRANSVERSE_CATEGORY.CASE90KNUCKLE:
                     if (mBIMConnectFile.BeamLeft != null)
                     {
-                        ref_line = TRANS_REF_LINE.CROSSEDTL;
+                        ref_line = BrepSolidGenerator.TransverseOffsetLine.UpToLo;
                         yl = tl - knup_limit;
                         ypl = bl + knlo_limit;
                         // The lower part starts at the bottom limit and the upper part ends midway
@@ -203,7 +201,7 @@ namespace BIMConnect
                     }
                     else
                     {
-                        ref_line = TRANS_REF_LINE.CROSSEDBL;
+                        ref_line = BrepSolidGenerator.TransverseOffsetLine.LoToUp;
                         yr = tr - knup_limit;
                         ypr = br + knlo_limit;
                         ypl = yl = yr - Math.Abs(yr - ypr) / 2.0;
@@ -292,13 +290,13 @@ namespace BIMConnect
             //
             if (((StruCntTransverseRec)rec).Flush == TRANSVERSE_FLUSH.RIGHT)
             {
-                ((StruCntTransverseRec)rec).Orient = TRANS_REF_LINE.CROSSEDBL;
+                ((StruCntTransverseRec)rec).Orient = BrepSolidGenerator.TransverseOffsetLine.LoToUp;
                 ((StruCntTransverseRec)rec).YOffsetLeft = refyshear;
                 ((StruCntTransverseRec)rec).YOffsetRight = yoff;
             }
             else
             {
-                ((StruCntTransverseRec)rec).Orient = TRANS_REF_LINE.CROSSEDTL;
+                ((StruCntTransverseRec)rec).Orient = BrepSolidGenerator.TransverseOffsetLine.UpToLo;
                 ((StruCntTransverseRec)rec).YOffsetLeft = yoff;
                 ((StruCntTransverseRec)rec).YOffsetRight = refyshear;
             }
@@ -548,8 +546,8 @@ namespace BIMConnect
             // A sloped plate covers more height than its thickness: 10 thick at cos=0.5 spans 20.
             // For a CENTERLINE stiffener only the half on one side of the line counts. The angle
             // is evaluated over the clear web depth, Height - 2*FlangeThickness.
-            double wthUpperLeft = (upper.Orient == TRANS_REF_LINE.CENTERLINE ? 0.5 * upper.Thickness : upper.Thickness) / (Math.Cos(upper.Angle(mBIMConnectFile.Column.Column.Section.Profile.Height - 2.0 * mBIMConnectFile.Column.Column.Section.Profile.FlangeThickness)));
-            double wthLowerLeft = (lower.Orient == TRANS_REF_LINE.CENTERLINE ? 0.5 * lower.Thickness : lower.Thickness) / (Math.Cos(upper.Angle(mBIMConnectFile.Column.Column.Section.Profile.Height - 2.0 * mBIMConnectFile.Column.Column.Section.Profile.FlangeThickness)));
+            double wthUpperLeft = (upper.Orient == BrepSolidGenerator.TransverseOffsetLine.Middle ? 0.5 * upper.Thickness : upper.Thickness) / (Math.Cos(upper.Angle(mBIMConnectFile.Column.Column.Section.Profile.Height - 2.0 * mBIMConnectFile.Column.Column.Section.Profile.FlangeThickness)));
+            double wthLowerLeft = (lower.Orient == BrepSolidGenerator.TransverseOffsetLine.Middle ? 0.5 * lower.Thickness : lower.Thickness) / (Math.Cos(upper.Angle(mBIMConnectFile.Column.Column.Section.Profile.Height - 2.0 * mBIMConnectFile.Column.Column.Section.Profile.FlangeThickness)));
 
             int dum = 1;
             //
@@ -578,16 +576,16 @@ namespace BIMConnect
             //
             #region Apply Offsets to transverse
 
-            if (upper.Orient != TRANS_REF_LINE.TLINE && upper.Orient != TRANS_REF_LINE.CROSSEDBL)
+            if (upper.Orient != BrepSolidGenerator.TransverseOffsetLine.Upper && upper.Orient != BrepSolidGenerator.TransverseOffsetLine.LoToUp)
                 pos_upper_l += dum * wthUpperLeft;
 
-            if (upper.Orient != TRANS_REF_LINE.TLINE && upper.Orient != TRANS_REF_LINE.CROSSEDTL)
+            if (upper.Orient != BrepSolidGenerator.TransverseOffsetLine.Upper && upper.Orient != BrepSolidGenerator.TransverseOffsetLine.UpToLo)
                 pos_upper_r += dum * wthUpperLeft;
 
-            if (lower.Orient != TRANS_REF_LINE.BLINE && lower.Orient != TRANS_REF_LINE.CROSSEDTL)
+            if (lower.Orient != BrepSolidGenerator.TransverseOffsetLine.Lower && lower.Orient != BrepSolidGenerator.TransverseOffsetLine.UpToLo)
                 pos_lower_l -= dum * wthLowerLeft;
 
-            if (lower.Orient != TRANS_REF_LINE.BLINE && lower.Orient != TRANS_REF_LINE.CROSSEDBL)
+            if (lower.Orient != BrepSolidGenerator.TransverseOffsetLine.Lower && lower.Orient != BrepSolidGenerator.TransverseOffsetLine.LoToUp)
                 pos_lower_r -= dum * wthLowerLeft;
 
             #endregion

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
-using StruCamSolidModel;
-using StruMacFile.BrepSolidTags;
 using StruMacFile.Records;
 namespace BIMConnect
 {
@@ -89,11 +87,11 @@ namespace BIMConnect
             double cl_up = 0f, cl_lo = 0f, cx = 0f, cy = 0f, yoff = 0f, front = 0f, back = 0f, align_y = 0f;
             switch (rec.Category)
             {
-                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.RIB_PLATE_LEFT:
+                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.STIFFLEFT:
                     cl_up = rec.Cl;
                     cx = -cwh / 2f;
                     break;
-                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.RIB_PLATE_RIGHT:
+                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.STIFFRIGHT:
                     cl_lo = rec.Cl;
                     cx = cwh / 2f - rec.Length;
                     break;
@@ -131,8 +129,8 @@ namespace BIMConnect
             double cx = 0;
             switch (rec.Category)
             {
-                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.RIB_BACKING_PLATE_LEFT: cx = (-cwh / 2f) + (rec.Thickness / 2f); break;
-                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.RIB_BACKING_PLATE_RIGHT: cx = (cwh / 2f) - (rec.Thickness / 2f); break;
+                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.STIFFLEFT: cx = (-cwh / 2f) + (rec.Thickness / 2f); break;
+                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.STIFFRIGHT: cx = (cwh / 2f) - (rec.Thickness / 2f); break;
                 default: return null;
             }
 
@@ -164,27 +162,27 @@ namespace BIMConnect
             switch(rec.Category)
             {
                 //●LU
-                case StruMacFile.TRANSVERSE_CATEGORY.UPLO_LEFT:
+                case StruMacFile.TRANSVERSE_CATEGORY.TSTIFF1LEFT:
                     transLine = BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Upper;
                     cyright = cyleft = myLeftTop;
                     break;
                 //●RU
-                case StruMacFile.TRANSVERSE_CATEGORY.UPLO_RIGHT:
+                case StruMacFile.TRANSVERSE_CATEGORY.TSTIFF1RIGHT:
                     transLine = BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Upper;
                     cyright = cyleft = myRightTop;
                     break;
                 //●LO
-                case StruMacFile.TRANSVERSE_CATEGORY.LOUP_LEFT:
+                case StruMacFile.TRANSVERSE_CATEGORY.TSTIFF2LEFT:
                     transLine = BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Lower;
                     cyright = cyleft = myLeftBot;
                     break;
                 //●RO
-                case StruMacFile.TRANSVERSE_CATEGORY.LOUP_RIGHT:
+                case StruMacFile.TRANSVERSE_CATEGORY.TSTIFF2RIGHT:
                     transLine = BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Lower;
                     cyright = cyleft = myRightBot;
                     break;
                 //●LU&RU
-                case StruMacFile.TRANSVERSE_CATEGORY.UPLO_BOTH:
+                case StruMacFile.TRANSVERSE_CATEGORY.SIDEPLATELT:
                     transLine = BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Upper;
                     cyleft = myLeftTop;
                     cyright = myRightTop;
@@ -194,7 +192,7 @@ namespace BIMConnect
                     {
                         switch(rec.Flush)
                         {
-                            case StruMacFile.TRANSVERSE_FLUSH.CENTER:
+                            case StruMacFile.TRANSVERSE_FLUSH.LEFT_RIGHT:
                                 transLine = BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Middle;
                                 // For any two levels, Max minus half their difference is their
                                 // midpoint: 300 and 280 give 300-10 = 290. The unextended levels
@@ -213,7 +211,7 @@ namespace BIMConnect
                     }
                     break;
                 //●LO&RO
-                case StruMacFile.TRANSVERSE_CATEGORY.LOUP_BOTH:
+                case StruMacFile.TRANSVERSE_CATEGORY.SIDEPLATELB:
                     transLine = BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Lower;
                     cyleft = myLeftBot;
                     cyright = myRightBot;
@@ -221,7 +219,7 @@ namespace BIMConnect
                     {
                         switch(rec.Flush)
                         {
-                            case StruMacFile.TRANSVERSE_FLUSH.CENTER:
+                            case StruMacFile.TRANSVERSE_FLUSH.LEFT_RIGHT:
                                 transLine = BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Middle;
                                 cyright = cyleft = Math.Max(mlbot, mrbot) - 0.5 * Math.Abs(mlbot - mrbot);
                                 break;
@@ -237,35 +235,35 @@ namespace BIMConnect
                     }
                     break;
                 //●LU→RO
-                case StruMacFile.TRANSVERSE_CATEGORY.LUTORO:
+                case StruMacFile.TRANSVERSE_CATEGORY.CASESIDEPLATELT:
                     transLine = BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Middle;
                     // This is the midpoint of the extended left top and right bottom levels, as in
                     // the CENTER flush case.
                     cyright = cyleft = Math.Max(myLeftTop, myRightBot) - 0.5 * Math.Abs(myLeftTop - myRightBot);
                     break;
                 //●RO→LU
-                case StruMacFile.TRANSVERSE_CATEGORY.LOTOLU:
+                case StruMacFile.TRANSVERSE_CATEGORY.CASESIDEPLATELB:
                     transLine = BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Middle;
                     cyright = cyleft = Math.Max(myLeftBot, myRightTop) - 0.5 * Math.Abs(myLeftBot - myRightTop);
                     break;
                 //●LU-RU
-                case StruMacFile.TRANSVERSE_CATEGORY.LU_RU:
+                case StruMacFile.TRANSVERSE_CATEGORY.DIAGONAL1:
                 //・LO-RO
-                case StruMacFile.TRANSVERSE_CATEGORY.LO_RO:
-                    transLine = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.LU_RU ? BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Upper : BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Lower);
-                    cyleft = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.LU_RU ? myLeftTop : myLeftBot);
-                    cyright = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.LU_RU ? myRightTop : myRightBot);
+                case StruMacFile.TRANSVERSE_CATEGORY.DIAGONAL2:
+                    transLine = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.DIAGONAL1 ? BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Upper : BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.Lower);
+                    cyleft = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.DIAGONAL1 ? myLeftTop : myLeftBot);
+                    cyright = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.DIAGONAL1 ? myRightTop : myRightBot);
                     break;
                 //●lu-ro
-                case StruMacFile.TRANSVERSE_CATEGORY.LUTORO_K:
+                case StruMacFile.TRANSVERSE_CATEGORY.DIAGONAL3:
                 //●lo-ru
-                case StruMacFile.TRANSVERSE_CATEGORY.LOTORU_K:
-                    transLine = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.LUTORO_K ? BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.UpToLo : BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.LoToUp);
-                    cyleft = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.LUTORO_K ? myLeftTop : myLeftBot);
-                    cyright = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.LUTORO_K ? myRightBot : myRightTop);
+                case StruMacFile.TRANSVERSE_CATEGORY.DIAGONAL4:
+                    transLine = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.DIAGONAL3 ? BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.UpToLo : BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine.LoToUp);
+                    cyleft = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.DIAGONAL3 ? myLeftTop : myLeftBot);
+                    cyright = (rec.Category == StruMacFile.TRANSVERSE_CATEGORY.DIAGONAL3 ? myRightBot : myRightTop);
                     break;
                   //●K
-                case StruMacFile.TRANSVERSE_CATEGORY.K_TYPE:
+                case StruMacFile.TRANSVERSE_CATEGORY.KNUCKLE:
                   // With a left beam the K stiffener runs between the left levels, from the bottom
                   // raised by knlo_limit to the top lowered by knup_limit. Otherwise the right
                   // levels are used and the direction is reversed.
@@ -283,7 +281,7 @@ namespace BIMConnect
                     }
                     break;
                 // The already extended levels are passed on, and the limits are applied there.
-                case StruMacFile.TRANSVERSE_CATEGORY.K_TYPE_UP_DOWN: return CreateTransverseStiffenerK(rec, cwh, cwt_gap, myLeftTop, myLeftBot, myRightTop, myRightBot, knup_limit, knlo_limit);
+                case StruMacFile.TRANSVERSE_CATEGORY.CASE90KNUCKLE: return CreateTransverseStiffenerK(rec, cwh, cwt_gap, myLeftTop, myLeftBot, myRightTop, myRightBot, knup_limit, knlo_limit);
                 case StruMacFile.TRANSVERSE_CATEGORY.CENTER_LINE_BASE:
                     //Ignore
                     return null;
@@ -303,7 +301,7 @@ namespace BIMConnect
             double ltop, double lbot, double rtop,double rbot,double knup_limit,double knlo_limit)
      
         {
-            if (rec == null || !rec.Present||rec.Category!=StruMacFile.TRANSVERSE_CATEGORY.K_TYPE_UP_DOWN) return null;
+            if (rec == null || !rec.Present||rec.Category!=StruMacFile.TRANSVERSE_CATEGORY.CASE90KNUCKLE) return null;
 
             //左上右下
             BIMConnect.Tools.BrepSolidGenerator.TransverseOffsetLine oflUp, oflLo;
@@ -435,11 +433,11 @@ namespace BIMConnect
             double cl_up = 0f, cl_lo = 0f, cx = 0f;
             switch (rec.Category)
             {
-                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.RIB_PLATE_LEFT:
+                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.STIFFLEFT:
                     cl_up = rec.Cl;
                     cx = -cwh / 2f;
                     break;
-                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.RIB_PLATE_RIGHT:
+                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.STIFFRIGHT:
                     cl_lo = rec.Cl;
                     cx = cwh / 2f - rec.Length;
                     break;
@@ -490,8 +488,8 @@ namespace BIMConnect
             double cx = 0;
             switch (rec.Category)
             {
-                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.RIB_BACKING_PLATE_LEFT: cx = (-cwh / 2f) + (rec.Thickness / 2f); break;
-                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.RIB_BACKING_PLATE_RIGHT: cx = (cwh / 2f) - (rec.Thickness / 2f); break;
+                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.STIFFLEFT: cx = (-cwh / 2f) + (rec.Thickness / 2f); break;
+                case StruMacFile.RIB_BACKING_PLATE_CATEGORY.STIFFRIGHT: cx = (cwh / 2f) - (rec.Thickness / 2f); break;
                 default: return null;
             }
 

@@ -4,13 +4,12 @@ using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
-using System.Numerics;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 using System.Management;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
 using TALLENEX.Shared.Graphics3D;
-using TALLENEX.Shared.Clash;
 using TALLENEX.Shared.StruCad;
 using StruMacFile;
 using StruMacFile.Entities;
@@ -554,7 +553,7 @@ namespace BIMConnect
             if (solid == null)
                 return null;
             
-            Entity ent = new Entity(this.mBIMConnectManager.Model, new Body(this.mBIMConnectManager.Model, solid,true,0) , transform);
+            Entity ent = new Entity(this.mBIMConnectManager.Model, new Body(this.mBIMConnectManager.Model, solid,true) , transform);
             if (parent != null)
                 ent.ParentEntity = parent;
             this.AddEntityAttributes(key, ent);

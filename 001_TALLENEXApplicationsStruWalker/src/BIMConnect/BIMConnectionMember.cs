@@ -1,4 +1,3 @@
-using TALLENEX.Shared.Clash;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.StruCad;
 using TALLENEX.Shared.Utility;

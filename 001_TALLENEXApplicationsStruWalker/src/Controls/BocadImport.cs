@@ -11,17 +11,10 @@ using System.Threading;
 using System.Globalization;
 
 using TALLENEX.Shared.StruCad;
-using TALLENEX.Shared.StruCam;
-using TALLENEX.Shared.Controls.Windows;
-using TALLENEX.Shared.CustomAttribute;
-using TALLENEX.Shared.CustomSetting;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
 using TALLENEX.Shared.Graphics3D;
-using TALLENEX.Shared.ModelObjects;
 using TALLENEX.Shared.Utility;
-using TALLENEX.Shared.Utility.Extensions;
-using TALLENEX.Applications.Imports;
 
 namespace TALLENEX.Applications.StruWalker.Controls
 {

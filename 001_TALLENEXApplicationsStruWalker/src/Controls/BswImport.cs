@@ -8,12 +8,12 @@ using System.Drawing;
 
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 using TALLENEX.Shared.Utility;
 using TALLENEX.Shared.ModelObjects.PieceImplementations.Fitting;
 using TALLENEX.Shared.StruCad;
 using TALLENEX.Shared.Graphics3D;
-using TALLENEX.Shared.Graphics3D.Render;
-using TALLENEX.Shared.Controls.GraphicsManipulation;
+using static TALLENEX.Shared.Graphics3D.Render;
 
 namespace TALLENEX.Applications.StruWalker.Controls
 {
@@ -1019,7 +1019,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
                         loop.AddCoedge(
                             edgeList[absEdgeIndex],
-                            edgeIndex > 0 ? Coedge.Direction.Forward : Coedge.Direction.Backward);
+                            edgeIndex > 0 ? Coedge.Direction.Forward : Coedge.Direction.Reversed);
 
                         if (loop.CoedgeList.Count == 1)
                         {

@@ -11,8 +11,6 @@ using TALLENEX.Shared.Utility;
 
 
 using System.Threading;
-using TALLENEX.Shared.StruCad.Xml;
-using TALLENEX.Shared.ModelObjects;
 
 namespace TALLENEX.Applications.StruWalker.Controls
 {

@@ -475,7 +475,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		/// </summary>
 		private RenderableSolid GetDrawSolid()
 		{
-			if (!mBody.RenderSolidsNeedGenerating && Render.CurrentDrawMode == Render.DrawMode.Normal)
+			if (!mBody.RenderSolidsNeedGenerating && Render.CurrentDrawMode == Render.DrawMode.Quick)
 			{
 				switch (mCurrentLevelOfDetail)
 				{
@@ -489,11 +489,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
 					return null;
 				}
 			}
-			if (mBody.RenderSolidsNeedGenerating && Render.CurrentDrawMode == Render.DrawMode.Normal)
+			if (mBody.RenderSolidsNeedGenerating && Render.CurrentDrawMode == Render.DrawMode.Quick)
 			{
 				return mBody.GetLowDetailSolid();
 			}
-			if (Render.CurrentDrawMode == Render.DrawMode.Highlight || Render.CurrentDrawMode == Render.DrawMode.Select)
+			if (Render.CurrentDrawMode == Render.DrawMode.FullDetail || Render.CurrentDrawMode == Render.DrawMode.Screenshot)
 			{
 				return mBody.GetHighDetailSolid();
 			}
@@ -599,9 +599,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		{
 			if (ShowFaces)
 			{
-				if (method == StencilShadowMethod.Z_Fail)
+				if (method == StencilShadowMethod.DepthFail)
 				{
-					Render.Impl.SetZOffset(RenderConst.ZOffset.UseCentroid, WorldCentre);
+					Render.Impl.SetZOffset(RenderConst.ZOffset.Shadow, WorldCentre);
 				}
 				mBody.GetMediumDetailSolid().DrawShadowVolumes(mParentModel.ModelTransform * EntityTransform, method, extrusionVector);
 			}

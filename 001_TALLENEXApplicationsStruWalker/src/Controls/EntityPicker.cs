@@ -80,7 +80,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                         // a solid, is not drawn here and cannot be picked.
                         if (entity.ShowFaces)
                         {
-                            Render.Impl.BeginPrimitive(RenderConst.PrimitiveType.Triangles);
+                            Render.Impl.BeginPrimitive(RenderConst.PrimitiveType.TriangleList);
                             for (int i = 0; i < renderableSolid.NumIndices / 3; i++)
                             {
                                 Render.Impl.Vertex3(renderableSolid.GetVertexPos(renderableSolid.GetIndex(i * 3)));
@@ -91,7 +91,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                         }
                         else if (entity.ShowEdges)
                         {
-                            Render.Impl.BeginPrimitive(RenderConst.PrimitiveType.Lines);
+                            Render.Impl.BeginPrimitive(RenderConst.PrimitiveType.LineList);
                             for (int i = 0; i < renderableSolid.NumEdgeVertices / 2; i++)
                             {
                                 Render.Impl.Vertex3(renderableSolid.GetEdgeVertex(i * 2));

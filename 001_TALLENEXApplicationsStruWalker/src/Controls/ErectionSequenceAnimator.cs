@@ -4,7 +4,6 @@ using System.Linq;
 using TALLENEX.Shared.Controls;
 using TALLENEX.Shared.Graphics3D;
 using TALLENEX.Shared.ModelObjects;
-using TALLENEX.Shared.ModelObjects.Data;
 using TALLENEX.Shared.Utility;
 
 namespace TALLENEX.Applications.StruWalker.Controls

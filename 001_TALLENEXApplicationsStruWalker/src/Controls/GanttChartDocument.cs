@@ -6,9 +6,6 @@ using System.Collections.Generic;
 using TALLENEX.Shared.Utility;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Graphics3D;
-using StruCad.Geometry;
-using StruCam;
-using StruCad.Camera;
 using Infragistics.Win.UltraWinSchedule;
 using DayOfWeek = Infragistics.Win.UltraWinSchedule.DayOfWeek;
 

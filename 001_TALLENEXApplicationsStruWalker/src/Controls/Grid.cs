@@ -96,7 +96,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			if (!mDisplay || this.Lines.Count == 0)
 				return;
 
-			Render.Impl.EnableLineDrawState (RenderConst.LineDrawState.Stipple);
+			Render.Impl.EnableLineDrawState (RenderConst.LineDrawState.LineStipple);
 			Render.Impl.SetLineStipplePattern (2, 0x5555);
 			Render.Impl.SetColor (gridColour);
 
@@ -262,8 +262,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				{
 					Vector3 enter = ray.GetPosition (actualEnter);
 					Vector3 textOffset = Vector3.Zero;
-					FontManager.HorizontalAlignment horizontalAlignment = FontManager.HorizontalAlignment.HorizontalCentre;
-					FontManager.VerticalAlignment verticalAlignment = FontManager.VerticalAlignment.VerticalMiddle;
+					FontManager.HorizontalAlignment horizontalAlignment = FontManager.HorizontalAlignment.Centre;
+					FontManager.VerticalAlignment verticalAlignment = FontManager.VerticalAlignment.Centre;
 
 					// The text is moved off the line and aligned to an edge only when a side plane
 					// pushed the entry point forward.
@@ -288,27 +288,27 @@ namespace TALLENEX.Applications.StruWalker.Controls
 						// set the vertical one. The other axis stays centred.
 						if (maxClipIndex == LEFT_CLIP)
 						{
-							horizontalAlignment = FontManager.HorizontalAlignment.HorizontalLeft;
+							horizontalAlignment = FontManager.HorizontalAlignment.Left;
 						}
 						else if (maxClipIndex == RIGHT_CLIP)
 						{
-							horizontalAlignment = FontManager.HorizontalAlignment.HorizontalRight;
+							horizontalAlignment = FontManager.HorizontalAlignment.Right;
 						}
 
 						if (maxClipIndex == TOP_CLIP)
 						{
-							verticalAlignment = FontManager.VerticalAlignment.VerticalBottom;
+							verticalAlignment = FontManager.VerticalAlignment.Bottom;
 						}
 						else if (maxClipIndex == BOTTOM_CLIP)
 						{
-							verticalAlignment = FontManager.VerticalAlignment.VerticalTop;
+							verticalAlignment = FontManager.VerticalAlignment.Top;
 						}
 					}
 
 					// The label is anchored at the entry point plus the offset, which is zero when
 					// no side plane clipped the line.
 					Vector3 textStart = enter + textOffset;
-					TALLENEX.Shared.Graphics3D.Render.Impl.DrawText (textStart, mLabel, Render.TextType.Model, horizontalAlignment, verticalAlignment);
+					TALLENEX.Shared.Graphics3D.Render.Impl.DrawText (textStart, mLabel, Render.TextType.Regular, horizontalAlignment, verticalAlignment);
 				}
 			}
 			Render.Impl.PopMatrix ();

@@ -164,8 +164,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     Vector3 watcherToTextPos = ray.GetPosition(distance);
                     Vector3 offsetVec = Vector3.Zero;
                     
-                    var alignmentH = FontManager.HorizontalAlignment.Center;
-                    var alignmentV = FontManager.VerticalAlignment.Center;
+                    var alignmentH = FontManager.HorizontalAlignment.Centre;
+                    var alignmentV = FontManager.VerticalAlignment.Centre;
                     // max above delta means a frustum plane clipped the line. In that case the
                     // text is pushed 500 units sideways and aligned so it reads inside the view.
                     if (max > delta)
@@ -204,7 +204,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 
                     var textPos = watcherToTextPos + offsetVec;
-                    Render.Impl.DrawText(textPos, mLabel, Render.TextType.Opaque, alignmentH, alignmentV);
+                    Render.Impl.DrawText(textPos, mLabel, Render.TextType.Regular, alignmentH, alignmentV);
                 }
 
 

@@ -2,7 +2,6 @@ using System.Drawing;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Graphics3D;
 using TALLENEX.Shared.Imports;
-using TALLENEX.Shared.ModelObjects;
 using TALLENEX.Shared.StruCad;
 using TALLENEX.Shared.Utility;
 

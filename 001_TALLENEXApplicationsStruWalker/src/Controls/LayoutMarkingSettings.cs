@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using TALLENEX.Applications.StruWalker.Core.Properties;
 using TALLENEX.DSTV;
-using TALLENEX.DSTV.DstvUtility;
+using static TALLENEX.DSTV.DstvUtility;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Utility;
 
@@ -162,7 +162,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
             // Any stored value other than SI, including numbers outside the enum, falls back to
             // PU.
-            ScribingStampMarkType = StruWalkerSettings.Default.WeldScribeMarkBlock == (int)WeldMarking.DstvScribeBlockEnum.SI
+            ScribingStampMarkType = StruWalkerSettings.Default.WeldScribeMarkBlock == WeldMarking.DstvScribeBlockEnum.SI
                 ? DstvScribeContour.MarkType.SI
                 : DstvScribeContour.MarkType.PU;
 

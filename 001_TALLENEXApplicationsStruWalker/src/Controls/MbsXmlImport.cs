@@ -11,6 +11,7 @@ using System.Xml.Linq;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.Boolean2D;
 using TALLENEX.Shared.Geometry.SolidModel;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 using TALLENEX.Shared.StruCad;
 using TALLENEX.Shared.Utility;
 using StruMIS.BIMReview.Interop;
@@ -140,7 +141,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         // Set unit of measurement
         mDocument.Units = mUnits;
         // Mass units are fixed to US tonnes whatever the length units of the file are.
-        mDocument.UnitsOfMass = UnitsOfMass.US_Tonnes;
+        mDocument.UnitsOfMass = UnitsOfMass.ShortTons;
 
         // Read grids and create data structure appropriately.
         this.CreateGridLines();
@@ -149,6 +150,15 @@ namespace TALLENEX.Applications.StruWalker.Controls
       }
       
       return null;
+    }
+
+    /// <summary>
+    /// Buildings are read as whole documents by LoadDocument, so loading a single model is
+    /// rejected.
+    /// </summary>
+    protected override StruWalkerModel LoadModel()
+    {
+      throw new NotSupportedException();
     }
 
     /// <summary>
@@ -252,12 +262,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
             
             // The caption is formatted with {0} as the file version that was found and {1} as the
             // highest supported version.
-            ErrorHandler.Instance.ReportErrorMessageBoxNoLog(string.Format(invalidVersionCaption, versionEx.VersionNumber, MaxSupportedFileVersion), null, ErrorHandler.ErrorLevel.High);
+            ErrorHandler.Instance.ReportErrorMessageBoxNoLog(string.Format(invalidVersionCaption, versionEx.VersionNumber, MaxSupportedFileVersion), null, ErrorHandler.ErrorLevel.Error);
             return false;
           }
           catch (Exception)
           {
-            ErrorHandler.Instance.ReportErrorMessageBoxNoLog(StruCadSystemStrings.InvalidMBSXMLFileCaption, null, ErrorHandler.ErrorLevel.High);
+            ErrorHandler.Instance.ReportErrorMessageBoxNoLog(StruCadSystemStrings.InvalidMBSXMLFileCaption, null, ErrorHandler.ErrorLevel.Error);
             return false;
           }
         }// End of using (XmlTextReader rdr = new XmlTextReader(stream))
@@ -311,12 +321,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
           invalidVersionCaption = invalidVersionCaption.Replace("bim-review", ProductData.ProductName, StringComparison.InvariantCultureIgnoreCase);
         }
 
-        ErrorHandler.Instance.ReportErrorMessageBoxNoLog(string.Format(invalidVersionCaption, versionEx.VersionNumber, MaxSupportedFileVersion), null, ErrorHandler.ErrorLevel.High);
+        ErrorHandler.Instance.ReportErrorMessageBoxNoLog(string.Format(invalidVersionCaption, versionEx.VersionNumber, MaxSupportedFileVersion), null, ErrorHandler.ErrorLevel.Error);
         return false;
       }
       catch (Exception)
       {
-        ErrorHandler.Instance.ReportErrorMessageBoxNoLog(StruCadSystemStrings.InvalidMBSXMLFileCaption, null, ErrorHandler.ErrorLevel.High);
+        ErrorHandler.Instance.ReportErrorMessageBoxNoLog(StruCadSystemStrings.InvalidMBSXMLFileCaption, null, ErrorHandler.ErrorLevel.Error);
         return false;
       }
     }
@@ -1212,8 +1222,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
           // Only the types "Hole" and "Slot" are cut. Any other type changes no geometry.
           if (tmpHole.Type == "Hole")
           {
-            Drill.Hole inetDrill = new Drill.Hole(Drill.Hole.HoleShape.Cylindrical, inet, normal, radius);
-            Drill.Hole outetDrill = new Drill.Hole(Drill.Hole.HoleShape.Cylindrical, outet, -normal, radius);
+            Drill.Hole inetDrill = new Drill.Hole(Drill.Hole.HoleShape.Round, inet, normal, radius);
+            Drill.Hole outetDrill = new Drill.Hole(Drill.Hole.HoleShape.Round, outet, -normal, radius);
             Drill.DrillHole(brep, inetDrill, outetDrill, false);
           }
           else if (tmpHole.Type == "Slot")
@@ -1225,9 +1235,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
             Vector3 distanceVector = outetPos - inet;
             double distToSlot = distanceVector.Length();
 
-            Drill.Hole inetDrill = new Drill.Hole(Drill.Hole.HoleShape.Cylindrical, inet, normal, radius);
+            Drill.Hole inetDrill = new Drill.Hole(Drill.Hole.HoleShape.Round, inet, normal, radius);
             inetDrill.SlotVector = direction * distToSlot;
-            Drill.Hole outetDrill = new Drill.Hole(Drill.Hole.HoleShape.Cylindrical, outet, -normal, radius);
+            Drill.Hole outetDrill = new Drill.Hole(Drill.Hole.HoleShape.Round, outet, -normal, radius);
             outetDrill.SlotVector = direction * distToSlot;
 
             Drill.DrillHole(brep, inetDrill, outetDrill, false);
@@ -1658,7 +1668,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         if (normal == -Vector3.ZAxis)
         {
           // Reverse values!
-          vertices = vertices.Reverse().ToArray();
+          vertices = Enumerable.Reverse(vertices).ToArray();
         }
         
         Loop2 outline = Loop2.From2DPositions(true, (from vert in vertices select new Vector2(vert.X, vert.Y)).ToArray());
@@ -1848,7 +1858,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
       FacetedSolid samich = new FacetedSolid(censoredPoints, polygonsOfLotsOfPoints);
       // Stitching tries to close the faceted shell when converting to a B-rep.
-      return samich.ConvertToBrepSolid(FacetedSolid.StitchAction.TryMakeClosed);
+      return samich.ConvertToBrepSolid(FacetedSolid.StitchAction.PerformStitching);
     }
 
     private Entity CreateWeldEntity(MBS.Weld weld)

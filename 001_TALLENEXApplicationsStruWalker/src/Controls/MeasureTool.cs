@@ -9,6 +9,7 @@ using TALLENEX.Applications.StruWalker.Controls.Measurements;
 using TALLENEX.Shared.Graphics3D;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
+using Plane = TALLENEX.Shared.Geometry.Plane;
 using TALLENEX.Shared.Utility;
 
 using TALLENEX.Shared.Controls.Forms;
@@ -1896,7 +1897,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                             if ((VertexSnapsMask & mSnaps) != 0)
                             {
                                 Render.Impl.PushName(2);
-                                Render.Impl.BeginPrimitive(TALLENEX.Shared.Graphics3D.RenderConst.PrimitiveType.Points);
+                                Render.Impl.BeginPrimitive(TALLENEX.Shared.Graphics3D.RenderConst.PrimitiveType.PointList);
                                 if (solid.NumVertices > 0)
                                 {
                                     for (int i = 0; i < solid.NumVertices; i++)
@@ -1921,7 +1922,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                             if ((EdgeSnapsMask & mSnaps) != 0)
                             {
                                 Render.Impl.PushName(1);
-                                Render.Impl.BeginPrimitive(TALLENEX.Shared.Graphics3D.RenderConst.PrimitiveType.Lines);
+                                Render.Impl.BeginPrimitive(TALLENEX.Shared.Graphics3D.RenderConst.PrimitiveType.LineList);
                                 // Edge i is named i and drawn from edge vertices 2i and 2i + 1,
                                 // matching the lookup in ProcessSolidPickResult.
                                 for (int i = 0; i < solid.NumEdgeVertices / 2; i++)
@@ -1937,7 +1938,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                             if ((FaceSnapsMask & mSnaps) != 0)
                             {
                                 Render.Impl.PushName(0);
-                                Render.Impl.BeginPrimitive(TALLENEX.Shared.Graphics3D.RenderConst.PrimitiveType.Triangles);
+                                Render.Impl.BeginPrimitive(TALLENEX.Shared.Graphics3D.RenderConst.PrimitiveType.TriangleList);
                                 for (int i = 0; i < solid.NumIndices / 3; i++)
                                 {
                                     Render.Impl.PushName((uint)i);
@@ -1953,7 +1954,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                             if (mSnaps == SnapsFlag.None)
                             {
                                 Render.Impl.PushName(3);
-                                Render.Impl.BeginPrimitive(TALLENEX.Shared.Graphics3D.RenderConst.PrimitiveType.Triangles);
+                                Render.Impl.BeginPrimitive(TALLENEX.Shared.Graphics3D.RenderConst.PrimitiveType.TriangleList);
                                 for (int i = 0; i < solid.NumIndices / 3; i++)
                                 {
                                     Render.Impl.PushName((uint)i);
@@ -2013,7 +2014,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                                 {
                                     Render.Impl.PushName((uint)i);
                                     Render.Impl.BeginPrimitive(
-                                        RenderConst.PrimitiveType.Triangles);
+                                        RenderConst.PrimitiveType.TriangleList);
                                     Render.Impl.Vertex3(
                                         solid.GetVertexPos(
                                             solid.GetIndex(i * 3)));
@@ -2036,7 +2037,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                                 {
                                     Render.Impl.PushName((uint)i);
                                     Render.Impl.BeginPrimitive(
-                                        RenderConst.PrimitiveType.Triangles);
+                                        RenderConst.PrimitiveType.TriangleList);
                                     Render.Impl.Vertex3(
                                         solid.GetVertexPos(
                                             solid.GetIndex(i * 3)));
@@ -2104,7 +2105,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                             {
                                 int index = 0;
                                 
-                                Render.Impl.BeginPrimitive(RenderConst.PrimitiveType.Triangles);
+                                Render.Impl.BeginPrimitive(RenderConst.PrimitiveType.TriangleList);
                                 for (var count = (solid.NumIndices / 3); index < count; ++index)
                                 {
                                     Render.Impl.PushName((uint)(index * 3));
@@ -2122,7 +2123,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                             for (var count = solid.NumIndices / 3; index < count; ++index)
                             {
                                 Render.Impl.PushName((uint)(index * 3));
-                                Render.Impl.BeginPrimitive(RenderConst.PrimitiveType.Triangles);
+                                Render.Impl.BeginPrimitive(RenderConst.PrimitiveType.TriangleList);
                                 Render.Impl.Vertex3(solid.GetVertexPos(solid.GetIndex(index * 3)));
                                 Render.Impl.Vertex3(solid.GetVertexPos(solid.GetIndex(index * 3 + 1)));
                                 Render.Impl.Vertex3(solid.GetVertexPos(solid.GetIndex(index * 3 + 2)));

@@ -604,7 +604,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
             {
                 if(pickNameMirroredInVertexW)
                 {
-                    Render.Impl.BeginPrimitive(RenderConst.PrimitiveType.Points);
+                    Render.Impl.BeginPrimitive(RenderConst.PrimitiveType.PointList);
 
                     // Solids with no face vertices fall back to edge vertices. The pick result
                     // handler makes the same choice, so an index always refers to the same list in

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using TALLENEX.Shared.Graphics3D;
 using TALLENEX.Shared.Utility;
-using TALLENEX.Shared.Graphics3D.Render;
+using static TALLENEX.Shared.Graphics3D.Render;
 using TALLENEX.Shared.Geometry;
 using System.ComponentModel;
 using TALLENEX.Shared.StruCad;
@@ -360,7 +360,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
             // states are reset afterwards so the blend mode does not carry into later drawing.
             Impl.DrawBoxOutline(mSectionBox, Color.Black);
 
-            Impl.SetBlendMode(RenderConst.BlendMode.ALPHA);
+            Impl.SetBlendMode(RenderConst.BlendMode.Translucent);
             Impl.DrawBoxSolid(mSectionBox, Color.FromArgb(32, Color.Black));
             Impl.ResetRenderStates();
         }

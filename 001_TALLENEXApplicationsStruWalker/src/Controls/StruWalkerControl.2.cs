@@ -8,31 +8,18 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using TALLENEX.Applications.StruWalker.Controls.Camera;
 using TALLENEX.Applications.StruWalker.Controls.Properties;
 using TALLENEX.Shared.Controls;
 using TALLENEX.Shared.Controls.BaseControls;
 using TALLENEX.Shared.Graphics3D;
 using TALLENEX.Shared.Utility;
-using StruCam;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
-using TALLENEX.Shared.ModelObjects.Clash;
-using TALLENEX.Applications.StruWalker.Controls.Annotations;
-using TALLENEX.Shared.Cad;
-using TALLENEX.Applications.StruWalker.Controls.Redlining;
-using TALLENEX.Applications.StruWalker.Controls.WatermarkModifier;
-using TALLENEX.Shared.Geometry.LinearAlgebra;
-using TALLENEX.Shared.Geometry.Planes;
-using TALLENEX.Shared.Graphics3D.Annotations;
-using TALLENEX.Shared.Graphics3D.Text;
 using TALLENEX.Shared.ModelObjects;
 using TALLENEX.Shared.StruCad;
 using Font = System.Drawing.Font;
 using Rectangle = System.Drawing.Rectangle;
-using DstvImport = TALLENEX.Applications.StruWalker.Controls.Importers.DstvImport;
 using BIMConnect;
-using TALLENEX.Shared.ModelObjects.UoBImportExport;
 using System.Xml.Serialization;
 
 namespace TALLENEX.Applications.StruWalker.Controls
@@ -42,73 +29,45 @@ namespace TALLENEX.Applications.StruWalker.Controls
     /// </summary>
     public partial class StruWalkerControl : BaseControl, IUnitsProvider
     {
-        #region "Private Data"
-
-        private Form mFullScreenForm;
-        private Control mPreviousParent;
-
-        private Texture mCentreOfGravityTexture;
-
-        private bool mSavedSingleTabMode;
-
-        private StruWalkerDocument mStruWalkerDocument;
-
-        private Texture mClashImage;
-        private Texture mSelectedClashImage;
-
-        //Enumerate all of the different clashes and the icon for each
-        private Dictionary<StruWalkerClash.ClashType, Texture> mClashIcons;
-        private Tuple<string, bool, bool, bool> mTempDWGInput;
-
-        private View3DControl mView3DControl;
-        #endregion
-
         #region "Public Events"
 
-        public event EventHandler SelectionChangedEvent;
+        public event EventHandler SelectionChangedEvent { add { ur += value; } remove { ur -= value; } }
 
-        public event EventHandler ModelChanged;
+        public event EventHandler ModelChanged { add { us += value; } remove { us -= value; } }
 
-        public event EventHandler ModelLoadFailed;
+        public event EventHandler ModelLoadFailed { add { ut += value; } remove { ut -= value; } }
 
-        public event EventHandler<AnnotationEventArgs> AnnotationAdded;
-        public event EventHandler<AnnotationEventArgs> AnnotationRemoved;
-        public event EventHandler<AnnotationEventArgs> AnnotationChanged;
+        public event EventHandler<AnnotationEventArgs> AnnotationAdded { add { uu += value; } remove { uu -= value; } }
+        public event EventHandler<AnnotationEventArgs> AnnotationRemoved { add { uv += value; } remove { uv -= value; } }
+        public event EventHandler<AnnotationEventArgs> AnnotationChanged { add { uw += value; } remove { uw -= value; } }
 
-        public event EventHandler AnnotationTranslationsChanged;
+        public event EventHandler AnnotationTranslationsChanged { add { ux += value; } remove { ux -= value; } }
 
-        public event EventHandler<MarkUpEventArgs> MarkUpAdded;
-        public event EventHandler<MarkUpEventArgs> MarkUpRemoved;
-        public event EventHandler<MarkUpEventArgs> MarkUpChanged;
-        public event EventHandler<MarkUpEventArgs> OnMarkUpCompleted;
-        public event EventHandler<MarkUpEventArgs> OnRedLineDeleted;
+        public event EventHandler<MarkUpEventArgs> MarkUpAdded { add { uy += value; } remove { uy -= value; } }
+        public event EventHandler<MarkUpEventArgs> MarkUpRemoved { add { uz += value; } remove { uz -= value; } }
+        public event EventHandler<MarkUpEventArgs> MarkUpChanged { add { va += value; } remove { va -= value; } }
+        public event EventHandler<MarkUpEventArgs> OnMarkUpCompleted { add { vb += value; } remove { vb -= value; } }
+        public event EventHandler<MarkUpEventArgs> OnRedLineDeleted { add { vc += value; } remove { vc -= value; } }
 
-        public event EventHandler<MarkUpEventArgs> MarkUpTextChanged;
+        public event EventHandler<MarkUpEventArgs> MarkUpTextChanged { add { vd += value; } remove { vd -= value; } }
 
-        public event EventHandler UnitsChanged;
+        public event EventHandler UnitsChanged { add { ve += value; } remove { ve -= value; } }
 
-        public event EventHandler DocumentImported;
+        public event EventHandler DocumentImported { add { vf += value; } remove { vf -= value; } }
 
-        public event EventHandler<TaskEventArgs> TaskUpdated;
+        public event EventHandler<TaskEventArgs> TaskUpdated { add { vg += value; } remove { vg -= value; } }
 
-        public event EventHandler<LoadFileEventArgs> ShowDrawingFile;
+        public event EventHandler<LoadFileEventArgs> ShowDrawingFile { add { vh += value; } remove { vh -= value; } }
 
-        public event EventHandler<LoadFileEventArgs> ShowCamFile;
+        public event EventHandler<LoadFileEventArgs> ShowCamFile { add { vi += value; } remove { vi -= value; } }
 
-        public event EventHandler<ClashResultEventArgs> ClashResultEdited;
+        public event EventHandler<ClashResultEventArgs> ClashResultEdited { add { vj += value; } remove { vj -= value; } }
 
-        public event EventHandler DrawComplete;
+        public event EventHandler DrawComplete { add { vk += value; } remove { vk -= value; } }
 
-        public event EventHandler<ModelImportCompleteEventArgs> AlternateModelImportCompleted;
+        public event EventHandler<ModelImportCompleteEventArgs> AlternateModelImportCompleted { add { vl += value; } remove { vl -= value; } }
 
-        public View3DControl
-View3DControl { get { return mView3DControl; } }
         #endregion
-
-        public bool FullScreen
-        {
-            get { return mFullScreenForm != null; }
-        }
 
         /// <summary>
         /// Set this control to be full screen

@@ -7,34 +7,21 @@ using System.Windows.Forms;
 using TALLENEX.Shared.Controls;
 using TALLENEX.Shared.Controls.BaseControls;
 using TALLENEX.Shared.Controls.Forms;
-using TALLENEX.Shared.Controls.SchedulerControls;
-using TALLENEX.Shared.Controls.TreeControls;
-using TALLENEX.Shared.CustomisationRules;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
 using TALLENEX.Shared.Graphics3D;
-using TALLENEX.Shared.Graphics3D.Controls;
-using TALLENEX.Shared.Graphics3D.Render;
-using TALLENEX.Shared.Language;
-using TALLENEX.Shared.Schedules;
+using static TALLENEX.Shared.Graphics3D.Render;
 using TALLENEX.Shared.StruCad;
 using TALLENEX.Shared.Utility;
-using TALLENEX.Shared.Graphics3D.X3D;
-using TALLENEX.Applications.StruWalker.Controls.Attributes;
-using TALLENEX.Applications.StruWalker.Controls.Custom;
 using TALLENEX.Applications.StruWalker.Controls.Forms;
-using TALLENEX.Applications.StruWalker.Controls.PropertyGridComponents;
-using TALLENEX.Applications.StruWalker.Controls.Sections;
-using TALLENEX.Applications.StruWalker.Controls.StruCadInterface;
-using TALLENEX.Applications.StruWalker.Controls.Updating;
 using TALLENEX.Applications.StruWalker.Controls.Properties;
+using TALLENEX.Applications.StruWalker.Core.Properties;
 using TALLENEX.Applications.StruWalker.Controls.Clash;
 using TALLENEX.Applications.StruWalker.Controls.ViewPoints;
 using Infragistics.Win.Layout;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinSchedule;
 using Infragistics.Win.UltraWinTree;
-using X3D = TALLENEX.Shared.Graphics3D.X3D;
 
 namespace TALLENEX.Applications.StruWalker.Controls
 {
@@ -571,7 +558,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     FacetedSolid mFacetedSolid = lSolid as FacetedSolid;
                     // Faceted solids are turned into B-rep form without stitching, so faces are
                     // exported as they are.
-                    BrepSolid lBrepSolid = mFacetedSolid.ConvertToBrepSolid(FacetedSolid.StitchAction.None);
+                    BrepSolid lBrepSolid = mFacetedSolid.ConvertToBrepSolid(FacetedSolid.StitchAction.NoStitch);
 
                     // The matrices multiply as model, then entity, then scale, which places each
                     // solid in world coordinates before export.

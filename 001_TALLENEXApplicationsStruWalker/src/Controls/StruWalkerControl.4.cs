@@ -21,14 +21,6 @@ using TALLENEX.Shared.Imports;
 using Bentley.IModel.Core;
 
 
-using TALLENEX.Shared.Controls.PropertiesGrid;
-using TALLENEX.Shared.StruCam;
-using TALLENEX.Shared.Controls.Tools;
-using TALLENEX.Applications.StruWalker.Controls.ToolDirectory;
-using TALLENEX.Applications.StruWalker.Controls.Macros;
-using TALLENEX.Shared.Controls.Tools.MacroDirectory;
-using TALLENEX.Shared.Utility.WinForms;
-using TALLENEX.Applications.StruWalker.Controls.Macros.PropEditHandlers;
 
 
 
@@ -109,7 +101,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
             {
                 failMsg = failMsg + " : " + errorMessage;
             }
-            ErrorHandler.Instance.ReportErrorMessageBoxNoLog(failMsg, null, ErrorHandler.ErrorLevel.Info);
+            ErrorHandler.Instance.ReportErrorMessageBoxNoLog(failMsg, null, ErrorHandler.ErrorLevel.Information);
 
             if (ut != null)
 			{
@@ -226,7 +218,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 								// Select the picked entities
 								switch (this.CurrentSelectionMode)
 								{
-									case SelectionMode.Standard:
+									case SelectionMode.Part:
 										{
 											// just using the entity nearest to the pick point
 											foreach (Entity pickedEntity in this.mStruWalkerDocument.GetPickedEntities(entityPickResult))
@@ -259,7 +251,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 											}
 											break;
 										}
-									case SelectionMode.AssemblyHierarchy:
+									case SelectionMode.TopAssembly:
 										{
 											// using the highest level assembly of the entity nearest to pick point
 											List<Assembly> closestAssemblies = new List<Assembly>();
@@ -345,7 +337,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 								// Select the entities in the buffer
 								switch (this.CurrentSelectionMode)
 								{
-									case SelectionMode.Standard:
+									case SelectionMode.Part:
 										{
 											// just using the entity nearest to the pick point
 											foreach (Entity windowEntity in this.mWindowSelectEntityBuffer)
@@ -383,7 +375,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 											break;
 										}
-									case SelectionMode.AssemblyHierarchy:
+									case SelectionMode.TopAssembly:
 										{
 											// using the highest level assembly of the entity nearest to pick point
 											List<Assembly> closestAssemblies = new List<Assembly>();
@@ -472,7 +464,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 								{
 									switch (this.CurrentSelectionMode)
 									{
-										case SelectionMode.Standard:
+										case SelectionMode.Part:
 											{
 												// just using the entity nearest to the pick point
 												pickEntity.Selected = !pickEntity.Selected;
@@ -505,7 +497,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 												break;
 											}
-										case SelectionMode.AssemblyHierarchy:
+										case SelectionMode.TopAssembly:
 											{
 												// using the highest level assembly of the entity nearest to pick point
 												List<Assembly> closestAssemblies = new List<Assembly>();
@@ -595,7 +587,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 							switch (this.CurrentSelectionMode)
 							{
-								case SelectionMode.Standard:
+								case SelectionMode.Part:
 									{
 										// just using the entity nearest to the pick point
 										pickEntity.Selected = true;
@@ -628,7 +620,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 										break;
 									}
-								case SelectionMode.AssemblyHierarchy:
+								case SelectionMode.TopAssembly:
 									{
 										// using the highest level assembly of the entity nearest to pick point
 										List<Assembly> closestAssemblies = new List<Assembly>();

@@ -10,18 +10,9 @@ using Infragistics.Win;
 using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinSchedule;
 using Infragistics.Win.UltraWinToolbars;
-using TALLENEX.Applications.StruWalker.Controls.Animation;
-using TALLENEX.Applications.StruWalker.Controls.BIM;
-using TALLENEX.Applications.StruWalker.Controls.Comments;
-using TALLENEX.Applications.StruWalker.Controls.Drawings;
 using TALLENEX.Applications.StruWalker.Controls.Forms;
-using TALLENEX.Applications.StruWalker.Controls.Forms.RevisionChecker;
-using TALLENEX.Applications.StruWalker.Controls.Forms.Settings;
-using TALLENEX.Applications.StruWalker.Controls.Helpers;
 using TALLENEX.Applications.StruWalker.Controls.MarkUps;
 using TALLENEX.Applications.StruWalker.Controls.Printing;
-using TALLENEX.Applications.StruWalker.Controls.Schedule;
-using TALLENEX.Applications.StruWalker.Controls.TrueProgress;
 using TALLENEX.Shared.Controls.BaseControls;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Graphics3D;
@@ -30,18 +21,11 @@ using TALLENEX.Shared.ModelObjects;
 using TALLENEX.Shared.ModelObjects.PieceImplementations;
 using TALLENEX.Shared.Utility;
 using TALLENEX.Shared.StruCad.Constants;
-using TALLENEX.Applications.StruWalker.Controls.DXF;
-using TALLENEX.Applications.StruWalker.Controls.UndoRedo;
 using TALLENEX.Shared.Clash;
 using TALLENEX.Applications.StruWalker.Controls.Clash;
 using TALLENEX.Applications.StruWalker.Controls.Properties;
-using TALLENEX.Applications.StruWalker.Controls.Tree;
-using TALLENEX.Shared.ModelObjects.ModelProperties;
+using TALLENEX.Applications.StruWalker.Core.Properties;
 using TALLENEX.Shared.StruCad;
-using TALLENEX.Shared.Graphics3D.Scene;
-using TALLENEX.Applications.StruWalker.Controls.ImportReport;
-using TALLENEX.Shared.Graphics3D.Notifications;
-using TALLENEX.Shared.ModelObjects.CamFiles;
 
 #pragma warning disable 1591
 
@@ -373,11 +357,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			{
 				foreach (Entity childentity in entity.GetChildEntities(true))
 				{
-					Fitting.OwnershipType ownershipType;
+					TALLENEX.Shared.ModelObjects.PieceImplementations.Fitting.OwnershipType ownershipType;
 					// Ownership is read from the entity first and then from its body.
 					if (childentity.GetAttribute("Ownership", out ownershipType) || childentity.Body.GetAttribute("Ownership", out ownershipType))
 					{
-						if (ownershipType == Fitting.OwnershipType.Shop && !childentity.Selected)
+						if (ownershipType == TALLENEX.Shared.ModelObjects.PieceImplementations.Fitting.OwnershipType.Shop && !childentity.Selected)
 						{
 							childentity.Selected = true;
 							changesMade = true;

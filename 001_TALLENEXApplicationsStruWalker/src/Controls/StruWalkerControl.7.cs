@@ -13,26 +13,19 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using System.Xml;
 using Infragistics.Win.UltraWinSchedule;
-using TALLENEX.Applications.Cam.Flows;
 using TALLENEX.Shared.Clash;
 using TALLENEX.Shared.Controls;
 using TALLENEX.Shared.Controls.BaseControls;
-using TALLENEX.Shared.Controls.Dialogs;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Graphics3D;
 using TALLENEX.Shared.ModelObjects.PieceImplementations;
 using TALLENEX.Shared.ModelObjects.PieceImplementations.Fitting;
-using TALLENEX.Shared.ModelObjects.PieceImplementations.PlatformComponents;
-using TALLENEX.Shared.ModelObjects.PieceImplementations.SecondaryMembers;
 using TALLENEX.Shared.StruCad;
 using TALLENEX.Shared.Utility;
-using Documents = TALLENEX.Shared.ModelObjects.Documents;
 
 using TALLENEX.Applications.StruWalker.Controls.Clash;
-using TALLENEX.Applications.StruWalker.Controls.Helpers;
 using TALLENEX.Applications.StruWalker.Controls.ViewPoints;
 using Ionic.Zip;
-using BIMConnect.AssemblyImport.SourceCode.Download;
 
 namespace TALLENEX.Applications.StruWalker.Controls
 {

@@ -10,14 +10,14 @@ using System.Reflection;
 using System.IO.Packaging;
 using System.Xml.XPath;
 using System.Web;
-using Microsoft.Win32;
+using Point = System.Drawing.Point;
 using System.Security.Permissions;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
 using TALLENEX.Applications.StruWalker.Controls.AWS;
 using TALLENEX.Applications.StruWalker.Controls.Clash;
-using TALLENEX.Applications.StruWalker.Controls.Fabrication;
 using TALLENEX.Applications.StruWalker.Controls.Properties;
+using TALLENEX.Applications.StruWalker.Core.Properties;
 using TALLENEX.Applications.StruWalker.Controls.ViewPoints;
 using TALLENEX.Applications.StruWalker.Controls.Welding;
 using TALLENEX.Shared.Controls.BaseControls;
@@ -223,7 +223,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			// The editor is placed to the right of the clash label. The offset is converted from
 			// pixels to world units at the clash location, moved along the camera's right and up
 			// axes, and then projected back to client coordinates.
-			Point clashCircleOffset = result.GetLabelOffsets(22, Render.IconOrigin.Middle);
+			Point clashCircleOffset = result.GetLabelOffsets(22, Render.IconOrigin.Centre);
 			Double scalePerPixel = mView3DControl.Camera.GetScalePerPixel(result.Location);
 
 			var zeroPosition = result.Location + ((clashCircleOffset.X + Render.TextBoxPadding * 2) * scalePerPixel * mView3DControl.Camera.Right);
@@ -295,7 +295,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 					mView3DControl.MouseHoverTime = 400;
 					mView3DControl.Dock = DockStyle.Fill;
 					// The draw mode is static and applies globally, not only to this view.
-					Render.CurrentDrawMode = Render.DrawMode.NormalVerticesIndices;
+					Render.CurrentDrawMode = Render.DrawMode.Quick;
 					AttachView3DControlHandlers();
 					Controls.Add(mView3DControl);
 					mView3DControl.BringToFront();

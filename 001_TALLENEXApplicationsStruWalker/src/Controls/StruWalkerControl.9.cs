@@ -33,7 +33,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         /// <summary>
         /// Specifies a global variable as to whether the CAD views should be animated or not
         /// </summary>
-        public static bool AnimateViews = Properties.StruWalkerSettings.Default.CadViewAnimation;
+        public static bool AnimateViews = Core.Properties.StruWalkerSettings.Default.CadViewAnimation;
 
         /// <summary>
         /// Event raised when the model is changed 
@@ -264,7 +264,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
             if (e.PropertyName == "CadViewAnimation")
             {
                 // Keeps the static flag on both controls in step with the stored setting.
-                StruWalkerControl.AnimateViews = View3DControl.AnimateViews = Properties.StruWalkerSettings.Default.CadViewAnimation;
+                StruWalkerControl.AnimateViews = View3DControl.AnimateViews = Core.Properties.StruWalkerSettings.Default.CadViewAnimation;
             }
         }
         #endregion

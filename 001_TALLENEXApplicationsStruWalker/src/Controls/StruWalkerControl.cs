@@ -14,12 +14,9 @@ using System.Windows.Forms;
 using TALLENEX;
 using TALLENEX.Applications.Cam;
 using TALLENEX.Applications.StruWalker.Controls.Clash;
-using TALLENEX.Applications.StruWalker.Controls.Database;
 using TALLENEX.Applications.StruWalker.Controls.MarkUps;
 using TALLENEX.Applications.StruWalker.Controls.Properties;
-using TALLENEX.BIMConnect;
-using TALLENEX.BIMReview.Imports;
-using TALLENEX.BIMReview.Imports.Common;
+using TALLENEX.Applications.StruWalker.Core.Properties;
 using TALLENEX.Shared.Clash;
 using TALLENEX.Shared.Controls;
 using TALLENEX.Shared.Controls.BaseControls;
@@ -32,19 +29,11 @@ using TALLENEX.Shared.ModelObjects;
 using TALLENEX.Shared.StruCad;
 using TALLENEX.Shared.Utility;
 
-using Drawing = Infragistics.Drawing;
-using DstvReader;
-using DstvReader.Dstv;
-using DstvReader.Dstv.DstvReaderNC;
-using BIM = Bentley.Interfaces.Geometry3d;
 using GME = GraitecModelExchange;
 using Infragistics.Win.Printing;
 using Infragistics.Win.UltraWinToolTip;
 using Ionic.Zip;
 using Microsoft.Win32;
-using TeklaStructuresImport;
-using TeklaStructuresImport.xml;
-using TeklaStructuresModel;
 
 namespace TALLENEX.Applications.StruWalker.Controls
 {

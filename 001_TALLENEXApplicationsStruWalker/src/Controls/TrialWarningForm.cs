@@ -47,7 +47,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         private void BuyNowButton_Click(object sender, EventArgs e)
         {
             // Opens the configured purchase address with the system's default handler.
-            Process.Start(Properties.StruWalkerSettings.Default.BuyStruWalkerURL);
+            Process.Start(Core.Properties.StruWalkerSettings.Default.BuyStruWalkerURL);
         }
 
         /// <summary>

@@ -177,7 +177,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         {          
             if (isSolid)
             {
-                BrepSolid newSolid = new FacetedSolid(vertices, faces).ConvertToBrepSolid(FacetedSolid.StitchAction.Retain);
+                BrepSolid newSolid = new FacetedSolid(vertices, faces).ConvertToBrepSolid(FacetedSolid.StitchAction.NoStitch);
                 Body bd = new Body(mModel, newSolid, true);
                 return bd;
             }

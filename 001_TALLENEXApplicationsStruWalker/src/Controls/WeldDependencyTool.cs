@@ -187,10 +187,10 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 mPredictEntity.ShowEdges = true;
                 // always draw the entity solid (even if the entity is marked as fake
                 // for example fake beam or scrap)
-                Render.Impl.SetDepthFunction(RenderConst.Function.LEQUAL);
+                Render.Impl.SetDepthFunction(RenderConst.Function.LessEqual);
                 RenderableSolid solid = mPredictEntity.Body.GetHighDetailSolid();
                 solid.Draw(mPredictEntity.EntityTransform, mPredictEntity.ParentModel.ParentDocument.HighlightColor, System.Drawing.Color.Empty);
-                Render.Impl.SetDepthFunction(RenderConst.Function.LESS);
+                Render.Impl.SetDepthFunction(RenderConst.Function.Less);
             }
         }
     }

@@ -353,8 +353,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
             if (mPredictWeld != null)
             {
                 // The preview is drawn without a depth test so it stays visible through the parts.
-                Render.Impl.DisableDepthStencilState(RenderConst.DepthStencilState.ENABLE_DEPTH_TEST);
-                Render.Impl.EnableLineDrawState(RenderConst.LineDrawState.LINE_VISIBLE);
+                Render.Impl.DisableDepthStencilState(RenderConst.DepthStencilState.DepthTest);
+                Render.Impl.EnableLineDrawState(RenderConst.LineDrawState.LineSmooth);
                 if (mPredictWeld.Status == Weld.WeldStatusEnum.StatusOk)
                 {
                     Render.Impl.SetLineWidth(3.0f);
@@ -367,13 +367,13 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     // giving a dashed two-tone look. Pattern 0x5555 with factor 8 alternates
                     // 8-pixel on and off runs.
                     mPredictWeld.Draw(view3DControl, Color.Black, Color.Black);
-                    Render.Impl.EnableLineDrawState(RenderConst.LineDrawState.LINE_STIPPLED);
+                    Render.Impl.EnableLineDrawState(RenderConst.LineDrawState.LineStipple);
                     Render.Impl.SetLineStipplePattern(8, (ushort)0x5555);
                     mPredictWeld.Draw(view3DControl, Weld.ms_WeldErrorColor, Weld.ms_WeldErrorColor);
-                    Render.Impl.DisableLineDrawState(RenderConst.LineDrawState.LINE_STIPPLED);
+                    Render.Impl.DisableLineDrawState(RenderConst.LineDrawState.LineStipple);
                 }
-                Render.Impl.EnableDepthStencilState(RenderConst.DepthStencilState.ENABLE_DEPTH_TEST);
-                Render.Impl.DisableLineDrawState(RenderConst.LineDrawState.LINE_VISIBLE);
+                Render.Impl.EnableDepthStencilState(RenderConst.DepthStencilState.DepthTest);
+                Render.Impl.DisableLineDrawState(RenderConst.LineDrawState.LineSmooth);
             }
         }
     }

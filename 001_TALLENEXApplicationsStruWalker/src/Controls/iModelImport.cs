@@ -13,6 +13,8 @@ using Bentley.ECObjects.Instance;
 
 using Bentley.GeometryNET;
 using Bentley.GeometryNET.Common;
+using ISolid = Bentley.GeometryNET.Common.ISolid;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 
 namespace TALLENEX.Applications.StruWalker.Controls
 {

@@ -27,7 +27,7 @@ namespace Infragistics.Win.UltraWinMaskedEdit
             };
         }
 
-            /// <summary>Made for an owner that embeds the editor; the stand-in needs nothing of it.</summary>
+        /// <summary>Made for an owner that embeds the editor; the stand-in needs nothing of it.</summary>
         public UltraMaskedEdit(object owner) : this() { }
 
         public string InputMask { get; set; }

@@ -23,7 +23,7 @@ namespace BIMConnect.Tools
                 TALLENEX.Shared.Geometry.SolidModel.Edge edge = new TALLENEX.Shared.Geometry.SolidModel.Edge(vertex, vertex, arc);
                 loop = new TALLENEX.Shared.Geometry.SolidModel.Loop();
                 // Added Backward, opposite to the Forward coedges that the outer loops below use.
-                loop.AddCoedge(edge, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Backward);
+                loop.AddCoedge(edge, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Reversed);
             }
             catch (Exception ex)
             {

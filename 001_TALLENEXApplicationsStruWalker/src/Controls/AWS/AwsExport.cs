@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using BIMReview.Common.Core.Logging;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 
 namespace TALLENEX.Applications.StruWalker.Controls.AWS
 {

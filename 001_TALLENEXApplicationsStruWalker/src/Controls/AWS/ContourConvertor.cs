@@ -1,13 +1,10 @@
 using System;
 using System.Data;
 using System.Linq;
-using TALLENEX.Applications.Cam;
 using TALLENEX.Applications.Cam.Geometry;
 using TALLENEX.DSTV;
 using TALLENEX.StruCam.Profile;
-using TALLENEX.Shared.Collections;
 using TALLENEX.Shared.Utility;
-using TALLENEX.Shared.StruCad.Drawing;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.StruCam;
 using static TALLENEX.DSTV.DstvUtility;
@@ -47,7 +44,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
         /// <summary>
         /// Creates a CAM loop from a DSTV contour
         /// </summary>
-        public static Loop2D CreateDstvLoop(DstvContour webContour)
+        public static Loop2D CreateDstvLoop(this DstvContour webContour)
         {
             var bevel = new Bevel2D();
             var redLoop = new Loop2D(TALLENEX.StruCam.Profile.ProfileType.Maxi, TALLENEX.StruCam.ScribeType.None);

@@ -9,6 +9,8 @@ using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
 using TALLENEX.StruCam;
 using TALLENEX.StruCam.Profile;
+using Face = TALLENEX.Shared.Geometry.SolidModel.Face;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 
 namespace TALLENEX.Applications.StruWalker.Controls.AWS
 {
@@ -832,7 +834,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
             }
 
             // Any dstv hole other than round or slot rejects the match.
-            if (dstvHoles.Count(x => x.TypeofHole != Hole.HoleType.Round && x.TypeofHole != Hole.HoleType.Slot) > 0)
+            if (dstvHoles.Count(x => x.TypeofHole != Hole.HoleType.Normal && x.TypeofHole != Hole.HoleType.Slot) > 0)
             {
                 return false;
             }

@@ -19,6 +19,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.AwsExport
             Slot,
             Square,
             SquareSlot,
+            RectangularSlot,
             GeneralSlot
         }
         public HoleType TypeofHole { get; set; }

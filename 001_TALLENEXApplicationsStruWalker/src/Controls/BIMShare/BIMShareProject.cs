@@ -280,6 +280,15 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
                 ChangeDetected(this);
         }
 
+        /// <summary>
+        /// Called once the loaded document is in place: the models it ended up with get their
+        /// shared folders and controllers, and those it no longer has are dropped.
+        /// </summary>
+        public void Finalise()
+        {
+            Recompile();
+        }
+
         #endregion
     }
 }

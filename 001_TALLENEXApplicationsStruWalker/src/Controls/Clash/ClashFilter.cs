@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Body = DstvReader.Body;
+using Body = TALLENEX.Applications.StruWalker.Controls.Body;
 
 namespace TALLENEX.Applications.StruWalker.Controls.Clash
 {

@@ -659,7 +659,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Clash
         {
             Vector3 intersectionCentre = Vector3.Zero;
             string notes = string.Empty;
-            ClashResult.ResultType clashResultType = ClashResult.ResultType.None;
+            ClashResult.ResultType clashResultType = ClashResult.ResultType.NoResult;
             clashResultType = ClashBusinessLogic.ClashEntities(clashPackage, clashEntityCache, entityBoxA, entityBoxB, ref rawSolidA, out notes, out intersectionCentre, clashTolerance, clashttolerance);
 
             if ((clashResultType != ClashResult.ResultType.Overlap)

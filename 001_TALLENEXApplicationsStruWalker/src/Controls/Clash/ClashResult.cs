@@ -435,7 +435,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Clash
             int offSetX = 0, offSetY = 0;
             switch (origin)
             {
-                case Render.IconOrigin.Center:
+                case Render.IconOrigin.Centre:
                     offSetX = iconSize / 2;
                     offSetY = iconSize / 2;
                     break;
@@ -472,7 +472,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Clash
 
             Vector3 wLoc = mLocation + (offset.X + Render.TextBoxPadding * 2) * scalePerPixel * view3DControl.Camera.Right;
             wLoc += offset.Y / 2 * scalePerPixel * view3DControl.Camera.Up;
-            return Render.Impl.GetTextRectangle(wLoc, mNotes, FontManager.HorizontalAlignment.Left, FontManager.VerticalAlignment.Middle);
+            return Render.Impl.GetTextRectangle(wLoc, mNotes, FontManager.HorizontalAlignment.Left, FontManager.VerticalAlignment.Centre);
         }
 
         #endregion

@@ -859,7 +859,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
                 switch (mDocument.Units)
                 {
                     case UnitsOfMeasurement.Metric:
-                        if (mDocument.UnitsOfArea == UnitsOfArea.SquareMillimetres)
+                        if (mDocument.UnitsOfArea == UnitsOfArea.MillimetersSquared)
                         {
                             unitsString = "mm²";
                         }
@@ -869,7 +869,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
                         }
                         break;
                     case UnitsOfMeasurement.Imperial:
-                        if (mDocument.UnitsOfArea == UnitsOfArea.SquareInches)
+                        if (mDocument.UnitsOfArea == UnitsOfArea.InchesSquared)
                         {
                             unitsString = "in²";
                         }
@@ -885,7 +885,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
                 switch (mDocument.Units)
                 {
                     case UnitsOfMeasurement.Metric:
-                        if (mDocument.UnitsOfVolume == UnitsOfVolume.CubicMillimetres)
+                        if (mDocument.UnitsOfVolume == UnitsOfVolume.MillimetersCubed)
                         {
                             unitsString = "mm³";
                         }
@@ -895,7 +895,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
                         }
                         break;
                     case UnitsOfMeasurement.Imperial:
-                        if (mDocument.UnitsOfVolume == UnitsOfVolume.CubicInches)
+                        if (mDocument.UnitsOfVolume == UnitsOfVolume.InchesCubed)
                         {
                             unitsString = "in³";
                         }
@@ -913,16 +913,16 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
                     case UnitsOfMass.Kilograms:
                         unitsString = "kg";
                         break;
-                    case UnitsOfMass.Tonnes:
+                    case UnitsOfMass.MetricTons:
                         unitsString = "t";
                         break;
                     case UnitsOfMass.Pounds:
                         unitsString = "lb";
                         break;
-                    case UnitsOfMass.ShortTon:
+                    case UnitsOfMass.ShortTons:
                         unitsString = "S/T";
                         break;
-                    case UnitsOfMass.LongTon:
+                    case UnitsOfMass.LongTons:
                         unitsString = "L/T";
                         break;
                 }
@@ -1320,7 +1320,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
             this.mFilterGrid.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.mFilterGrid.GridAutoResize = false;
             this.mFilterGrid.GridTranslate = true;
-            this.mFilterGrid.InchesDisplayStyle = TALLENEX.Shared.Utility.InchDisplayStyle.Default;
+            this.mFilterGrid.InchesDisplayStyle = TALLENEX.Shared.Utility.InchDisplayStyle.Fraction;
             this.mFilterGrid.Location = new System.Drawing.Point(3, 92);
             this.mFilterGrid.Name = "mFilterGrid";
             this.mFilterGrid.Size = new System.Drawing.Size(797, 461);

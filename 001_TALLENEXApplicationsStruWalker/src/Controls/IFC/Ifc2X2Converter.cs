@@ -7,7 +7,6 @@ using StruMIS.BIMReview.Interop.IFC.IFC2X2;
 using System.ComponentModel;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
-using TALLENEX.Shared.ModelObjects;
 
 namespace TALLENEX.Applications.StruWalker.Controls.IFC
 {
@@ -2237,7 +2236,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     {
                         fb.Orientation = true;
 
-                        ifcPolyLoop.Polygon = ifcPolyLoop.Polygon.Reverse().ToArray(); 
+                        ifcPolyLoop.Polygon = Enumerable.Reverse(ifcPolyLoop.Polygon).ToArray(); 
                     }
 
                     for (int p = 0; p < ifcPolyLoop.Polygon.Length; p++)
@@ -2305,7 +2304,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                         {
                             if (edge.ReversedCoedge == null)
                             {
-                                ce = new Coedge(loop, edge, Coedge.Direction.Reverse);
+                                ce = new Coedge(loop, edge, Coedge.Direction.Reversed);
                             }
                             else // The forward of the call edge has been defined before, therefore we re-create an edge with the right order of IfcCartesianPoint
                             {
@@ -2316,7 +2315,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
 
                                 edgeMap.Add(key, edge);
 
-                                ce = new Coedge(loop, edge, Coedge.Direction.Reverse);
+                                ce = new Coedge(loop, edge, Coedge.Direction.Reversed);
                             }
                         }
 
@@ -2523,7 +2522,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     {
                         IfcPolyLoop ifcPolyLoop = fb.Bound as IfcPolyLoop;
 
-                        IfcCartesianPoint[] orderedPts = fb.Orientation ? ifcPolyLoop.Polygon : ifcPolyLoop.Polygon.Reverse().ToArray();
+                        IfcCartesianPoint[] orderedPts = fb.Orientation ? ifcPolyLoop.Polygon : Enumerable.Reverse(ifcPolyLoop.Polygon).ToArray();
 
                         bool hasExtremeX = false;
 
@@ -2591,7 +2590,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 {
                     IfcPolyLoop ifcPolyLoop = ifcLoop as IfcPolyLoop;
 
-                    IfcCartesianPoint[] orderedPts = fb.Orientation ? ifcPolyLoop.Polygon : ifcPolyLoop.Polygon.Reverse().ToArray();
+                    IfcCartesianPoint[] orderedPts = fb.Orientation ? ifcPolyLoop.Polygon : Enumerable.Reverse(ifcPolyLoop.Polygon).ToArray();
 
                     for (int p = 0; p < orderedPts.Length; p++)
                     {
@@ -2777,6 +2776,25 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
 
             return null;
         }
+
+        /// <summary>
+        /// Converts an IfcShellBasedSurfaceModel into a BrepSolid: each open or closed shell is
+        /// first given consistent face orientations, then becomes one shell of a single lump.
+        /// </summary>
+        private BrepSolid ConvertShellBasedSurfaceModel(IfcShellBasedSurfaceModel sbsm)
+        {
+            List<TALLENEX.Shared.Geometry.SolidModel.Shell> shellList = new List<TALLENEX.Shared.Geometry.SolidModel.Shell>();
+            foreach (IfcConnectedFaceSet connectedFaceSet in sbsm.SbsmBoundary)
+            {
+                FixShell(connectedFaceSet.CfsFaces);
+                TALLENEX.Shared.Geometry.SolidModel.Shell shell = ConvertConnectedFaceSet(connectedFaceSet);
+                if (shell != null)
+                    shellList.Add(shell);
+            }
+            if (shellList.Count > 0)
+                return new BrepSolid(new Lump(shellList.ToArray()));
+            return null;
+        }
        
         /// <summary>
         /// Convert IfcTrimmedCurve to TALLENEX.Shared.Geometry.SolidModel.Edge.
@@ -2846,7 +2864,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             }
             else // we assume that its ifc parameter value
             {
-                double temp = (first as IfcParameterValue).Value;
+                double temp = ((IfcParameterValue)first).Value;
 
                 if (curve is TALLENEX.Shared.Geometry.SolidModel.Arc)
                 {
@@ -2869,7 +2887,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             }
             else // we assume that its ifc parameter value
             {
-                double temp = (second as IfcParameterValue).Value;
+                double temp = ((IfcParameterValue)second).Value;
 
                 if (curve is TALLENEX.Shared.Geometry.SolidModel.Arc)
                 {
@@ -2926,7 +2944,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
 
                             TALLENEX.Shared.Geometry.SolidModel.Edge edge = new TALLENEX.Shared.Geometry.SolidModel.Edge(v0, v1);
 
-                            TALLENEX.Shared.Geometry.SolidModel.Coedge ce = new TALLENEX.Shared.Geometry.SolidModel.Coedge(null, edge, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Reverse);
+                            TALLENEX.Shared.Geometry.SolidModel.Coedge ce = new TALLENEX.Shared.Geometry.SolidModel.Coedge(null, edge, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Reversed);
 
                             coedgeList.Add(ce);
                         }
@@ -2938,7 +2956,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
 
                     TALLENEX.Shared.Geometry.SolidModel.Coedge ce = seg.SameSense
                         ? new TALLENEX.Shared.Geometry.SolidModel.Coedge(null, edge, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Forward)
-                        : new TALLENEX.Shared.Geometry.SolidModel.Coedge(null, edge, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Reverse);
+                        : new TALLENEX.Shared.Geometry.SolidModel.Coedge(null, edge, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Reversed);
 
                     coedgeList.Add(ce);
                 }
@@ -3294,11 +3312,11 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
 
                 if (isOuter && Functions.IsClockwise(points))
                 {
-                    points = points.Reverse().ToArray();
+                    points = Enumerable.Reverse(points).ToArray();
                 }
                 else if (!isOuter && !Functions.IsClockwise(points))
                 {
-                    points = points.Reverse().ToArray();
+                    points = Enumerable.Reverse(points).ToArray();
                 }
 
                 TALLENEX.Shared.Geometry.SolidModel.Construct.MakePolygonLoop(points, out loop);

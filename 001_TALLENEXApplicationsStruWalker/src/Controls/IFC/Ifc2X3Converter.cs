@@ -8,6 +8,7 @@ using System.Drawing;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Utility;
 using TALLENEX.Shared.Geometry.SolidModel;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 using System.Reflection;
 using TALLENEX.Applications.StruWalker.Controls.Profiles;
 
@@ -1498,7 +1499,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     if (!fbd.Orientation)
                     {
                         fbd.Orientation = true;
-                        pl.Polygon = pl.Polygon.Reverse().ToArray();
+                        pl.Polygon = Enumerable.Reverse(pl.Polygon).ToArray();
                     }
                     for (int i = 0; i < pl.Polygon.Length; i++)
                     {
@@ -1681,7 +1682,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                         var pLoop = fb.Bound as IFC2X3.IfcPolyLoop;
                         // Walks each loop in its effective direction, honouring Orientation, so
                         // the normal reflects the current flips.
-                        var polygon = (fb.Orientation) ? pLoop.Polygon : pLoop.Polygon.Reverse().ToArray();
+                        var polygon = (fb.Orientation) ? pLoop.Polygon : Enumerable.Reverse(pLoop.Polygon).ToArray();
                         bool clockwise = false;
                         foreach (var point in polygon)
                         {
@@ -1734,7 +1735,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 if (l is IFC2X3.IfcPolyLoop)
                 {
                     var pLoop = l as IFC2X3.IfcPolyLoop;
-                    var polygon = fb.Orientation ? pLoop.Polygon : pLoop.Polygon.Reverse().ToArray();
+                    var polygon = fb.Orientation ? pLoop.Polygon : Enumerable.Reverse(pLoop.Polygon).ToArray();
                     for (int i = 0; i < polygon.Length; i++)
                     {
                         var id1 = polygon[i].Number;
@@ -1880,6 +1881,25 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 var bs = new BrepSolid(b);
                 return new Tuple<BrepSolid, Nullable<Matrix4>>(bs, null);
             }
+            return null;
+        }
+
+        /// <summary>
+        /// Converts an IfcShellBasedSurfaceModel into a BrepSolid: each open or closed shell is
+        /// first given consistent face orientations, then becomes one shell of a single lump.
+        /// </summary>
+        Tuple<BrepSolid, Nullable<Matrix4>> ConvertShellBasedSurfaceModel(IFC2X3.IfcShellBasedSurfaceModel sbsm)
+        {
+            List<Shell> shells = new List<Shell>();
+            foreach (var cfs in sbsm.SbsmBoundary)
+            {
+                FixShell(cfs.CfsFaces);
+                var s = ConvertConnectedFaceSet(cfs);
+                if (s != null)
+                    shells.Add(s);
+            }
+            if (shells.Count > 0)
+                return new Tuple<BrepSolid, Nullable<Matrix4>>(new BrepSolid(new Lump(shells.ToArray())), null);
             return null;
         }
 
@@ -2390,9 +2410,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 // Polylines are reoriented by winding: outer loops counter-clockwise, inner loops
                 // clockwise. The 2D points are scaled to millimetres first.
                 if (isOuter && TALLENEX.Shared.Geometry.Functions.IsClockwise(points))
-                    points = points.Reverse().ToArray();
+                    points = Enumerable.Reverse(points).ToArray();
                 else if (!isOuter && !TALLENEX.Shared.Geometry.Functions.IsClockwise(points))
-                    points = points.Reverse().ToArray();
+                    points = Enumerable.Reverse(points).ToArray();
                 TALLENEX.Shared.Geometry.SolidModel.Construct.MakePolygonLoop(points, out l);
             }
             else if (curve is IFC2X3.IfcCompositeCurve)

@@ -1693,7 +1693,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     if (!fb.Orientation)
                     {
                         fb.Orientation = true;
-                        pl.Polygon = pl.Polygon.Reverse().ToArray();
+                        pl.Polygon = Enumerable.Reverse(pl.Polygon).ToArray();
                     }
                     for (int i = 0; i < pl.Polygon.Length; ++i)
                     {
@@ -1725,7 +1725,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                         {
                             if (e.ForwardCoedge == null)
                             {
-                                ce = new Coedge(loop, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_SAME);
+                                ce = new Coedge(loop, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Forward);
                             }
                             else
                             {
@@ -1736,14 +1736,14 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                                 edgeMap.Remove(edgeName);
                                 e = new TALLENEX.Shared.Geometry.SolidModel.Edge(vS, vE);
                                 edgeMap.Add(edgeName, e);
-                                ce = new Coedge(loop, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_SAME);
+                                ce = new Coedge(loop, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Forward);
                             }
                         }
                         else
                         {
                             if (e.ReversedCoedge == null)
                             {
-                                ce = new Coedge(loop, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_REVERSE);
+                                ce = new Coedge(loop, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Reversed);
                             }
                             else
                             {
@@ -1752,7 +1752,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                                 edgeMap.Remove(edgeName);
                                 e = new TALLENEX.Shared.Geometry.SolidModel.Edge(vS, vE);
                                 edgeMap.Add(edgeName, e);
-                                ce = new Coedge(loop, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_REVERSE);
+                                ce = new Coedge(loop, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Reversed);
                             }
                         }
                         coedgeList.Add(ce);
@@ -1910,7 +1910,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     {
                         IfcPolyLoop pl = fb.Bound as IfcPolyLoop;
                         IfcCartesianPoint[] npa = (fb.Orientation) ? pl.Polygon :
-                            pl.Polygon.Reverse().ToArray();
+                            Enumerable.Reverse(pl.Polygon).ToArray();
                         bool containsPivotPoint = false;
                         foreach (IfcCartesianPoint cp in npa)
                         {
@@ -1967,7 +1967,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 if (l is IfcPolyLoop)
                 {
                     IfcPolyLoop pl = l as IfcPolyLoop;
-                    IfcCartesianPoint[] cpl = fb.Orientation ? pl.Polygon : pl.Polygon.Reverse().ToArray();
+                    IfcCartesianPoint[] cpl = fb.Orientation ? pl.Polygon : Enumerable.Reverse(pl.Polygon).ToArray();
                     for (int i = 0; i < cpl.Length; ++i)
                     {
                         int v0 = (cpl[i]).Number;
@@ -2112,6 +2112,25 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             return null;
         }
 
+        /// <summary>
+        /// Converts an IfcShellBasedSurfaceModel into a BrepSolid: each open or closed shell is
+        /// first given consistent face orientations, then becomes one shell of a single lump.
+        /// </summary>
+        private BrepSolid ConvertShellBasedSurfaceModel(IfcShellBasedSurfaceModel sbsm)
+        {
+            List<Shell> shellList = new List<Shell>();
+            foreach (IfcConnectedFaceSet connectedFaceSet in sbsm.SbsmBoundary)
+            {
+                FixShell(connectedFaceSet.CfsFaces);
+                Shell shell = ConvertConnectedFaceSet(connectedFaceSet);
+                if (shell != null)
+                    shellList.Add(shell);
+            }
+            if (shellList.Count > 0)
+                return new BrepSolid(new Lump(shellList.ToArray()));
+            return null;
+        }
+
         private TALLENEX.Shared.Geometry.SolidModel.Edge ConvertTrimmedCurve(IfcTrimmedCurve tc)
         {
             TALLENEX.Shared.Geometry.SolidModel.Curve curve = null;
@@ -2206,7 +2225,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                             Vertex v0 = new Vertex(ConvertCartesianPoint3(pl.Points[i]));
                             Vertex v1 = new Vertex(ConvertCartesianPoint3(pl.Points[i + 1]));
                             Edge e = new Edge(v0, v1);
-                            Coedge coedge = new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_SAME);
+                            Coedge coedge = new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Forward);
                             coedgeList.Add(coedge);
                         }
                     }
@@ -2219,7 +2238,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                             Vertex v0 = new Vertex(ConvertCartesianPoint3(pl.Points[i - 1]));
                             Vertex v1 = new Vertex(ConvertCartesianPoint3(pl.Points[i]));
                             Edge e = new Edge(v0, v1);
-                            Coedge coedge = new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_REVERSE);
+                            Coedge coedge = new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Reversed);
                             coedgeList.Add(coedge);
                         }
                     }
@@ -2227,8 +2246,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 else if (ccs.ParentCurve is IfcTrimmedCurve)
                 {
                     Edge e = ConvertTrimmedCurve(ccs.ParentCurve as IfcTrimmedCurve);
-                    Coedge coedge = (ccs.SameSense) ? new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_SAME) :
-                        new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_REVERSE);
+                    Coedge coedge = (ccs.SameSense) ? new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Forward) :
+                        new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Reversed);
                     coedgeList.Add(coedge);
                 }
                 else
@@ -2253,7 +2272,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     {
                         // For a reversed coedge, its start is the edge's end vertex, so the shared
                         // vertex goes on the end.
-                        if (c1.Orientation == TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_SAME)
+                        if (c1.Orientation == TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Forward)
                         {
                             c1.Edge.StartVertex = c0.EndVertex;
                         }
@@ -2527,11 +2546,11 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 // regardless of how the file lists the points.
                 if (isOuter && Functions.IsClockwise(vertices))
                 {
-                    vertices = vertices.Reverse().ToArray();
+                    vertices = Enumerable.Reverse(vertices).ToArray();
                 }
                 else if (!isOuter && !Functions.IsClockwise(vertices))
                 {
-                    vertices = vertices.Reverse().ToArray();
+                    vertices = Enumerable.Reverse(vertices).ToArray();
                 }
 
                 Construct.MakePolygonLoop(vertices, out l);
@@ -2693,7 +2712,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             {
                 coedges = new List<Coedge>();
                 Edge e = ConvertTrimmedCurve(c as IfcTrimmedCurve);
-                coedges.Add(new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_SAME));
+                coedges.Add(new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Forward));
             }
             else if (c is IfcPolyline)
             {
@@ -2704,7 +2723,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     Vertex v0 = new Vertex(ConvertCartesianPoint3(pl.Points[i]));
                     Vertex v1 = new Vertex(ConvertCartesianPoint3(pl.Points[i + 1]));
                     Edge e = new Edge(v0, v1);
-                    Coedge coedge = new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_SAME);
+                    Coedge coedge = new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Forward);
                     coedges.Add(coedge);
                 }
             }
@@ -2768,7 +2787,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                         if (prevVertex != null)
                         {
                             Edge e = new Edge(prevVertex, v);
-                            coedgeList.Add(new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_SAME));
+                            coedgeList.Add(new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Forward));
                         }
                         prevVertex = v;
                     }
@@ -2777,7 +2796,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 else if(scsas.Directrix is IfcTrimmedCurve)
                 {
                     Edge e = ConvertTrimmedCurve(scsas.Directrix as IfcTrimmedCurve);
-                    Coedge c = new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.EDGE_SAME);
+                    Coedge c = new Coedge(null, e, TALLENEX.Shared.Geometry.SolidModel.Coedge.Direction.Forward);
                     coedgeList = new List<Coedge>();
                     coedgeList.Add(c);
                     Sweep.SweepAlongPaths(profile, coedgeList, out brepSolid);

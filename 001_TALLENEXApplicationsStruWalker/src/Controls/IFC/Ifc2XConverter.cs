@@ -7,6 +7,7 @@ using StruMIS.BIMReview.Interop.IFC;
 using StruMIS.BIMReview.Interop.IFC.IFC2X;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 using TALLENEX.Shared.Utility;
 using LorviVia.BIMConnect;
 using TALLENEX.Shared.StruCad;
@@ -1448,7 +1449,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                         // face sees the reversed polygon with Orientation true, and the reversal
                         // is not applied twice.
                         fb.Orientation = true;
-                        poly.Polygon = poly.Polygon.Reverse().ToArray();
+                        poly.Polygon = Enumerable.Reverse(poly.Polygon).ToArray();
                     }
                     for (int i = 0; i < poly.Polygon.Length; i++)
                     {
@@ -1482,7 +1483,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                             {
                                 // The loop is still null here because Loop is only built from the
                                 // finished coedge list further down.
-                                coedge = new Coedge(loop, edge, Coedge.Direction.FORWARD);
+                                coedge = new Coedge(loop, edge, Coedge.Direction.Forward);
                             }
                             else
                             {
@@ -1493,21 +1494,21 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                                 edgeMap.Remove(edgeKey);
                                 edge = new Edge(v0, v1);
                                 edgeMap.Add(edgeKey, edge);
-                                coedge = new Coedge(loop, edge, Coedge.Direction.FORWARD);
+                                coedge = new Coedge(loop, edge, Coedge.Direction.Forward);
                             }
                         }
                         else
                         {
                             if (edge.ReversedCoedge == null)
                             {
-                                coedge = new Coedge(loop, edge, Coedge.Direction.REVERSE);
+                                coedge = new Coedge(loop, edge, Coedge.Direction.Reversed);
                             }
                             else
                             {
                                 edgeMap.Remove(edgeKey);
                                 edge = new Edge(v0, v1);
                                 edgeMap.Add(edgeKey, edge);
-                                coedge = new Coedge(loop, edge, Coedge.Direction.REVERSE);
+                                coedge = new Coedge(loop, edge, Coedge.Direction.Reversed);
                             }
                                 
                         }
@@ -1671,7 +1672,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     if (loop is IfcPolyLoop)
                     {
                         IfcPolyLoop polyLoop = loop as IfcPolyLoop;
-                        IfcCartesianPoint[] points = fb.Orientation ? polyLoop.Polygon : polyLoop.Polygon.Reverse().ToArray();
+                        IfcCartesianPoint[] points = fb.Orientation ? polyLoop.Polygon : Enumerable.Reverse(polyLoop.Polygon).ToArray();
                         bool found = false;
                         foreach (IfcCartesianPoint cp in points)
                         {
@@ -1727,7 +1728,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 if (loop is IfcPolyLoop)
                 {
                     IfcPolyLoop polyLoop = loop as IfcPolyLoop;
-                    IfcCartesianPoint[] points = fb.Orientation ? polyLoop.Polygon : polyLoop.Polygon.Reverse().ToArray();
+                    IfcCartesianPoint[] points = fb.Orientation ? polyLoop.Polygon : Enumerable.Reverse(polyLoop.Polygon).ToArray();
                     for (int i = 0; i < points.Length; i++)
                     {
                         int edgeNumber0 = points[i].Number;
@@ -1872,6 +1873,25 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             return null;
         }
 
+        /// <summary>
+        /// Converts an IfcShellBasedSurfaceModel into a BrepSolid: each open or closed shell is
+        /// first given consistent face orientations, then becomes one shell of a single lump.
+        /// </summary>
+        private BrepSolid ConvertShellBasedSurfaceModel(IfcShellBasedSurfaceModel sbsm)
+        {
+            List<Shell> shellList = new List<Shell>();
+            foreach (IfcConnectedFaceSet connectedFaceSet in sbsm.SbsmBoundary)
+            {
+                FixShell(connectedFaceSet.CfsFaces);
+                Shell shell = ConvertConnectedFaceSet(connectedFaceSet);
+                if (shell != null)
+                    shellList.Add(shell);
+            }
+            if (shellList.Count > 0)
+                return new BrepSolid(new Lump(shellList.ToArray()));
+            return null;
+        }
+
         private Edge ConvertTrimmedCurve(IfcTrimmedCurve tc)
         {
             // Define curve
@@ -1969,7 +1989,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                             Vertex v0 = new Vertex(ConvertCartesianPoint3(ifcPolyline.Points[i]));
                             Vertex v1 = new Vertex(ConvertCartesianPoint3(ifcPolyline.Points[i + 1]));
                             Edge edge = new Edge(v0, v1);
-                            Coedge coedge = new Coedge(null, edge, Coedge.Direction.FORWARD);
+                            Coedge coedge = new Coedge(null, edge, Coedge.Direction.Forward);
                             coedgeList.Add(coedge);
                         }
                     }
@@ -1980,7 +2000,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                             Vertex v0 = new Vertex(ConvertCartesianPoint3(ifcPolyline.Points[i - 1]));
                             Vertex v1 = new Vertex(ConvertCartesianPoint3(ifcPolyline.Points[i]));
                             Edge edge = new Edge(v0, v1);
-                            Coedge coedge = new Coedge(null, edge, Coedge.Direction.REVERSE);
+                            Coedge coedge = new Coedge(null, edge, Coedge.Direction.Reversed);
                             coedgeList.Add(coedge);
                         }
                     }
@@ -1989,8 +2009,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 {
                     Edge edge = ConvertTrimmedCurve(cs.ParentCurve as IfcTrimmedCurve);
                     Coedge coedge = cs.SameSense
-                                        ? new Coedge(null, edge, Coedge.Direction.FORWARD)
-                                        : new Coedge(null, edge, Coedge.Direction.REVERSE);
+                                        ? new Coedge(null, edge, Coedge.Direction.Forward)
+                                        : new Coedge(null, edge, Coedge.Direction.Reversed);
                     coedgeList.Add(coedge);
                 }
                 else
@@ -2013,7 +2033,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     // the per-element error list.
                     if ((ce0.EndVertex.Position - ce1.StartVertex.Position).LengthSquared() < 0.5 * 0.5)
                     {
-                        if (ce1.Orientation == Coedge.Direction.FORWARD)
+                        if (ce1.Orientation == Coedge.Direction.Forward)
                             ce1.Edge.StartVertex = ce0.EndVertex;
                         else
                             ce1.Edge.EndVertex = ce0.EndVertex;
@@ -2159,9 +2179,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
 
                 // Ensure loop ordered counter-clockwise for outer loops and clockwise for inner loops
                 if (isOuter && Functions.IsClockwise(points))
-                    points = points.Reverse().ToArray();
+                    points = Enumerable.Reverse(points).ToArray();
                 else if (!isOuter && !Functions.IsClockwise(points))
-                    points = points.Reverse().ToArray();
+                    points = Enumerable.Reverse(points).ToArray();
 
                 Construct.MakePolygonLoop(points, out loop);
             }
@@ -2327,7 +2347,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             {
                 coedgeList = new List<Coedge>();
                 Edge edge = ConvertTrimmedCurve(c as IfcTrimmedCurve);
-                coedgeList.Add(new Coedge(null, edge, Coedge.Direction.FORWARD));
+                coedgeList.Add(new Coedge(null, edge, Coedge.Direction.Forward));
             }
             else if (c is IfcPolyline)
             {
@@ -2338,7 +2358,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     Vertex v0 = new Vertex(ConvertCartesianPoint3(poly.Points[i]));
                     Vertex v1 = new Vertex(ConvertCartesianPoint3(poly.Points[i + 1]));
                     Edge edge = new Edge(v0, v1);
-                    coedgeList.Add(new Coedge(null, edge, Coedge.Direction.FORWARD));
+                    coedgeList.Add(new Coedge(null, edge, Coedge.Direction.Forward));
                 }
             }
             else

@@ -1,7 +1,7 @@
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
 using TALLENEX.Applications.StruWalker.Controls.Importers.ACIS;
-using TALLENEX.Shared.Geometry.Renderer;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -398,7 +398,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Importers
                     {
                         coedges.Add(coedge.ID, new Coedge(null, edges[coedge.EdgeID], coedge.Direction));
                     }
-                    if (coedge.Direction == Coedge.Direction.FORWARD)
+                    if (coedge.Direction == Coedge.Direction.Forward)
                     {
                         edges[coedge.EdgeID].ForwardCoedge = coedges[coedge.ID];
                     }
@@ -417,7 +417,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Importers
                         {
                             coedges.Add(partner.ID, new Coedge(null, edges[coedge.EdgeID], partner.Direction));
                         }
-                        if (partner.Direction == Coedge.Direction.FORWARD)
+                        if (partner.Direction == Coedge.Direction.Forward)
                         {
                             edges[coedge.EdgeID].ForwardCoedge = coedges[partner.ID];
                         }
@@ -426,11 +426,11 @@ namespace TALLENEX.Applications.StruWalker.Controls.Importers
                             edges[coedge.EdgeID].ReversedCoedge = coedges[partner.ID];
                         }
                     }
-                    else if (partner.Direction != Coedge.Direction.FORWARD)
+                    else if (partner.Direction != Coedge.Direction.Forward)
                     {
                         if (coedges.ContainsKey(partner.ID) == false)
                         {
-                            coedges.Add(partner.ID, new Coedge(null, edges[coedge.EdgeID], Coedge.Direction.FORWARD));
+                            coedges.Add(partner.ID, new Coedge(null, edges[coedge.EdgeID], Coedge.Direction.Forward));
                         }
                         edges[coedge.EdgeID].ForwardCoedge = coedges[partner.ID];
                     }
@@ -438,7 +438,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Importers
                     {
                         if (coedges.ContainsKey(partner.ID) == false)
                         {
-                            coedges.Add(partner.ID, new Coedge(null, edges[coedge.EdgeID], Coedge.Direction.REVERSED));
+                            coedges.Add(partner.ID, new Coedge(null, edges[coedge.EdgeID], Coedge.Direction.Reversed));
                         }
                         edges[coedge.EdgeID].ReversedCoedge = coedges[partner.ID];
                     }
@@ -517,11 +517,11 @@ namespace TALLENEX.Applications.StruWalker.Controls.Importers
             ACISCoEdge prev = FindCoEdge(coedge.PreviousCoEdgeID);
             ACISCoEdge next = FindCoEdge(coedge.NextCoEdgeID);
             Vector3 thisend, thisstart, nextend, nextstart, prevend, prevstart;
-            if (coedge.Direction == Coedge.Direction.FORWARD) FindEdgePositions(coedge, out thisstart, out thisend);
+            if (coedge.Direction == Coedge.Direction.Forward) FindEdgePositions(coedge, out thisstart, out thisend);
             else FindEdgePositions(coedge, out thisend, out thisstart);
-            if (next.Direction == Coedge.Direction.FORWARD) FindEdgePositions(next, out nextstart, out nextend);
+            if (next.Direction == Coedge.Direction.Forward) FindEdgePositions(next, out nextstart, out nextend);
             else FindEdgePositions(next, out nextend, out nextstart);
-            if (prev.Direction == Coedge.Direction.FORWARD) FindEdgePositions(prev, out prevstart, out prevend);
+            if (prev.Direction == Coedge.Direction.Forward) FindEdgePositions(prev, out prevstart, out prevend);
             else FindEdgePositions(prev, out prevstart, out prevend);
             if (thisend != nextstart)
             {
@@ -598,7 +598,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Importers
             ACISVertice v1 = FindVertice(edge.StartPointID);
             ACISVertice v2 = FindVertice(edge.EndPointID);
             ACISPoint start, end;
-            if (direction == Coedge.Direction.REVERSED)
+            if (direction == Coedge.Direction.Reversed)
             {
                 end = FindPoint(v1.PointID);
                 start = FindPoint(v2.PointID);
@@ -639,12 +639,12 @@ namespace TALLENEX.Applications.StruWalker.Controls.Importers
             {
                 if(edges.ElementAt(i).Value.Edge.ForwardCoedge == null)
                 {
-                    edges.Add(i.ToString() + "forward", new Coedge(null,edges.ElementAt(i).Value.Edge, Coedge.Direction.FORWARD));
+                    edges.Add(i.ToString() + "forward", new Coedge(null,edges.ElementAt(i).Value.Edge, Coedge.Direction.Forward));
                     edges.ElementAt(i).Value.Edge.ForwardCoedge = edges[i.ToString() + "forward"];
                 }
                 if (edges.ElementAt(i).Value.Edge.ReversedCoedge == null)
                 {
-                    edges.Add(i.ToString() + "reversed", new Coedge(null, edges.ElementAt(i).Value.Edge, Coedge.Direction.REVERSED));
+                    edges.Add(i.ToString() + "reversed", new Coedge(null, edges.ElementAt(i).Value.Edge, Coedge.Direction.Reversed));
                     edges.ElementAt(i).Value.Edge.ReversedCoedge = edges[i.ToString() + "reversed"];
                 }
             }

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using TALLENEX.Applications.StruWalker.Controls.MarkUps;
 using TALLENEX.Applications.StruWalker.Controls.Resources;
-using TALLENEX.Shared.Collections;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Graphics3D;
 

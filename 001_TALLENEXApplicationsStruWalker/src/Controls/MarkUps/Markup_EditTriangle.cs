@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using TALLENEX.Applications.StruWalker.Controls.MarkUps;
 using TALLENEX.Applications.StruWalker.Controls.Resources;
-using TALLENEX.Shared.Collections;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Graphics3D;
 

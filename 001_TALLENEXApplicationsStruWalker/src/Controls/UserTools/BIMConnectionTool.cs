@@ -2,7 +2,11 @@ using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Graphics3D;
 using System;
 using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using BIMConnect;
 
 namespace TALLENEX.Applications.StruWalker.Controls.UserTools
 {
@@ -152,6 +156,49 @@ namespace TALLENEX.Applications.StruWalker.Controls.UserTools
             }
         }
 
+        /// <summary>
+        /// Enter asks for a connection file and imports it onto the selected members.
+        /// </summary>
+        public override void OnKeyDown(KeyEventArgs e)
+        {
+            if (e.KeyCode != Keys.Enter)
+                return;
+            using (OpenFileDialog dialog = new OpenFileDialog())
+            {
+                dialog.Title = BIMConnectionStrings.BIMConnectCaption;
+                if (dialog.ShowDialog(mControl) == DialogResult.OK)
+                    ImportConnection(dialog.FileName);
+            }
+        }
+
+        /// <summary>
+        /// Builds the connection of the file into the model at the joint of the selected members,
+        /// under a connection named after the file, and redraws. The model's connections are
+        /// kept from one import to the next, so each joint gets a group id of its own.
+        /// </summary>
+        public bool ImportConnection(string fileName)
+        {
+            var members = mStruWalkerControl.GetSelectedEntities().ToList();
+            if (members.Count == 0)
+                return false;
+            var manager = sManagers.GetValue(members[0].ParentModel, model => new BIMConnectManager(model));
+            var name = Path.GetFileNameWithoutExtension(fileName);
+            if (name.Length > BIMConnectManager.MaxConnectionNameLength)
+            {
+                if (MessageBox.Show(BIMConnectionStrings.BIMConnectNameMaxLengthErrorQuestion, BIMConnectionStrings.BIMConnectCaption, MessageBoxButtons.YesNo) != DialogResult.Yes)
+                    return false;
+                name = name.Substring(0, BIMConnectManager.MaxConnectionNameLength);
+            }
+            if (manager.ImportConnection(fileName, name, members) == null)
+            {
+                MessageBox.Show(BIMConnectionStrings.BIMConnectConnectionNotSupported, BIMConnectionStrings.BIMConnectCaption);
+                return false;
+            }
+            mStruWalkerControl.UpdateModel();
+            return true;
+        }
+
+        private static readonly ConditionalWeakTable<StruWalkerModel, BIMConnectManager> sManagers = new ConditionalWeakTable<StruWalkerModel, BIMConnectManager>();
         private StruWalkerControl mStruWalkerControl;
         private Point? mMouseDownPosition = null;
         private bool mWindowSelect;

@@ -2,7 +2,8 @@ using TALLENEX.Shared.Controls.Forms;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
 using TALLENEX.Shared.Graphics3D;
-using TALLENEX.Shared.Graphics3D.Render;
+using static TALLENEX.Shared.Graphics3D.Render;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 using TALLENEX.Shared.StruCad;
 using System;
 using System.Drawing;
@@ -161,9 +162,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.UserTools
                 // Depth testing is off so the quad is not hidden by the face it lies on. Alpha
                 // blending makes the 75/255 grey translucent, and culling is off so the quad shows
                 // from either side.
-                Impl.DisableDepthStencilState(RenderConst.DepthStencilState.DepthReadWrite);
-                Impl.SetBlendMode(RenderConst.BlendMode.ALPHA);
-                Impl.SetCullFace(RenderConst.CullFace.Off);
+                Impl.DisableDepthStencilState(RenderConst.DepthStencilState.DepthTest | RenderConst.DepthStencilState.DepthWriteMask);
+                Impl.SetBlendMode(RenderConst.BlendMode.Translucent);
+                Impl.SetCullFace(RenderConst.CullFace.None);
 
                 Vector3 zAxis = Vector3.ZAxis;
                 // Local Z is rotated onto the plane normal, so a quad drawn in local XY lies in
@@ -184,7 +185,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.UserTools
 
                 Impl.SetColor(Color.FromArgb(75, Color.DarkGray));
                 double squareSize = mmsPerPixel * 1000;
-                Impl.BeginPrimitive(RenderConst.PrimitiveType.QUADS);
+                Impl.BeginPrimitive(RenderConst.PrimitiveType.TriangleStrip);
                 Impl.Vertex3(squareSize, squareSize, 0);
                 Impl.Vertex3(squareSize, -squareSize, 0);
                 Impl.Vertex3(-squareSize, squareSize, 0);
@@ -192,7 +193,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.UserTools
                 Impl.EndPrimitive();
 
                 Impl.SetColor(Color.Black);
-                Impl.BeginPrimitive(RenderConst.PrimitiveType.LINE_LOOP);
+                Impl.BeginPrimitive(RenderConst.PrimitiveType.LineLoop);
                 Impl.Vertex3(squareSize, squareSize, 0);
                 Impl.Vertex3(squareSize, -squareSize, 0);
                 Impl.Vertex3(-squareSize, -squareSize, 0);
@@ -201,7 +202,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.UserTools
 
                 // Depth testing is turned back on so the normal arrow is hidden correctly by the
                 // model.
-                Impl.EnableDepthStencilState(RenderConst.DepthStencilState.DepthReadWrite);
+                Impl.EnableDepthStencilState(RenderConst.DepthStencilState.DepthTest | RenderConst.DepthStencilState.DepthWriteMask);
                 Impl.SetLightingEnabled(true);
                 Impl.Draw3DArrow(Vector3.Zero, Vector3.ZAxis, mmsPerPixel * 100.0, mmsPerPixel * 2.0, mmsPerPixel * 8.0, mmsPerPixel * 40.0, Color.Red);
 

@@ -5,6 +5,9 @@ using System.Text;
 using TALLENEX.Applications.StruWalker.Controls.Welding;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Utility;
+using ElectrodeType = TALLENEX.Applications.StruWalker.Controls.Welding.Weld.WeldElectrodeClassificationEnum;
+using NDTInspection = TALLENEX.Applications.StruWalker.Controls.Welding.Weld.WeldNDTInspectionEnum;
+using WeldProcessEnum = TALLENEX.Applications.StruWalker.Controls.Welding.Weld.WeldProcessEnum;
 
 namespace TALLENEX.Applications.StruWalker.Controls.WeldMarking
 {

@@ -23,6 +23,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding
             /// Use the slant edges in the corner for welding
             /// </summary>
             SharedCorner = 0,
+            ToCornersIfSucceded = SharedCorner,
+            AsOriginal = SharedCorner,
+            Cut = SharedCorner,
 
             /// <summary>
             /// Move the corner lines to the flanges for calculations and weld path

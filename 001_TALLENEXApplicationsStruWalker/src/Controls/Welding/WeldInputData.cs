@@ -417,7 +417,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding
         {
             // Mass, area, volume, nth power and inch style are fixed and do not follow
             // _LengthUnits.
-            get { return UnitsOfMass.kg; }
+            get { return UnitsOfMass.Kilograms; }
         }
 
 
@@ -434,7 +434,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding
         [Browsable(false)]
         public UnitsOfArea UnitsOfArea
         {
-            get { return UnitsOfArea.mm2; }
+            get { return UnitsOfArea.MillimetersSquared; }
         }
 
         /// <summary>
@@ -444,7 +444,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding
         [Browsable(false)]
         public UnitsOfVolume UnitsOfVolume
         {
-            get { return UnitsOfVolume.m3; }
+            get { return UnitsOfVolume.MetersCubed; }
         }
 
 
@@ -455,14 +455,14 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding
         [Browsable(false)]
         public UnitsOfNthPower UnitsOfNthPower
         {
-            get { return UnitsOfNthPower.mm;}
+            get { return UnitsOfNthPower.MillimetersToPowerN;}
         }
 
 
         [Browsable(false)]
         public InchDisplayStyle InchesDisplayStyle
         {
-            get { return InchDisplayStyle.FormFractions; }
+            get { return InchDisplayStyle.Fraction; }
         }
 
 

@@ -3,7 +3,7 @@ using TALLENEX.Applications.StruWalker.Controls.WeldMarking.Marking;
 using System;
 using System.Collections.Generic;
 
-namespace WeldMarking.Marking
+namespace TALLENEX.Applications.StruWalker.Controls.WeldMarking.Marking
 {
     static class TransformationUtilities
     {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TALLENEX.Applications.StruWalker.Controls.Annotations;
 using System.IO;
 using TALLENEX.Shared.Utility;
 using System.Security.Cryptography;

@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using TALLENEX.Shared.Controls;
+using TALLENEX.Shared.Geometry;
+using TALLENEX.Shared.Graphics3D;
+
+namespace TALLENEX.Applications.StruWalker.Controls.MarkUps
+{
+	/// <summary>
+	/// One mark of a markup: a shape drawn over the view, kept in the pixels of the view as it was
+	/// when the mark was made, and fitted to the view as it is when drawn.
+	/// </summary>
+	public class RedLine
+	{
+		private Shapes mRedLineShape;
+		private Markup_Shape mShape;
+		private Rectangle mClientRectangle;
+
+		public RedLine(Shapes shape, Rectangle clientRectangle)
+		{
+			mRedLineShape = shape;
+			mShape = Markup_Shape.Create(shape);
+			mClientRectangle = clientRectangle;
+		}
+
+		/// <summary>
+		/// A text mark in the font of the text control.
+		/// </summary>
+		public RedLine(Shapes shape, MarkUpTextControl textControl, Rectangle clientRectangle)
+			: this(shape, clientRectangle)
+		{
+			Markup_TextShape textShape = mShape as Markup_TextShape;
+			if (textShape != null && textControl != null)
+			{
+				textShape.Font = textControl.MarkUpFont;
+				textShape.Text = textControl.MarkUpText;
+			}
+		}
+
+		internal RedLine()
+		{
+		}
+
+		public Shapes RedLineShape => mRedLineShape;
+
+		public Markup_Shape Shape => mShape;
+
+		public List<Point> MousePoints => mShape.MousePoints;
+
+		/// <summary>
+		/// True while the mark's grips are shown for editing.
+		/// </summary>
+		public bool Editing { get; set; }
+
+		/// <summary>
+		/// True while the mark is still being drawn.
+		/// </summary>
+		public bool Creating { get; set; }
+
+		/// <summary>
+		/// How the stored pixels map to the view now: X and Y offsets and, in Z, the scale that
+		/// fits the view the mark was made in to the present one, keeping its proportions and
+		/// centring it.
+		/// </summary>
+		public Vector4 GetWindowModifier(View3DControl view3DControl)
+		{
+			Rectangle now = view3DControl.ClientRectangle;
+			if (mClientRectangle.Width <= 0 || mClientRectangle.Height <= 0 || now.Width <= 0 || now.Height <= 0)
+			{
+				return new Vector4(0.0, 0.0, 1.0, 0.0);
+			}
+			double scale = System.Math.Min((double)now.Width / mClientRectangle.Width, (double)now.Height / mClientRectangle.Height);
+			double x = (now.Width - mClientRectangle.Width * scale) / 2.0;
+			double y = (now.Height - mClientRectangle.Height * scale) / 2.0;
+			return new Vector4(x, y, scale, 0.0);
+		}
+
+		public void Draw(View3DControl view3DControl)
+		{
+			mShape.Draw(GetWindowModifier(view3DControl));
+		}
+
+		internal void Serialize(BinaryWriter writer)
+		{
+			writer.Write((int)mRedLineShape);
+			writer.Write(mClientRectangle.X);
+			writer.Write(mClientRectangle.Y);
+			writer.Write(mClientRectangle.Width);
+			writer.Write(mClientRectangle.Height);
+			mShape.Serialize(writer);
+		}
+
+		internal void Deserialize(BinaryReader reader)
+		{
+			mRedLineShape = (Shapes)reader.ReadInt32();
+			mClientRectangle = new Rectangle(reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32());
+			mShape = Markup_Shape.Create(mRedLineShape);
+			mShape.Deserialize(reader);
+		}
+	}
+}
