@@ -41,13 +41,5 @@ namespace TALLENEX.Applications.StruWalker
 				options.ShowDialog(this);
 			}
 		}
-
-		partial void ShowRegistrationPrompt()
-		{
-			using (RegistrationPromptForm prompt = new RegistrationPromptForm())
-			{
-				prompt.ShowDialog(this);
-			}
-		}
 	}
 }

@@ -67,8 +67,8 @@ namespace TALLENEX.Applications.StruWalker
 		#region Start and close
 
 		/// <summary>
-		/// Sets up the control's view and recent files, asks the licensing service about the
-		/// licence, then opens the files named on the command line.
+		/// Sets up the control's view and recent files, then opens the files named on the command
+		/// line.
 		/// </summary>
 		protected override void OnLoad(EventArgs e)
 		{
@@ -77,15 +77,23 @@ namespace TALLENEX.Applications.StruWalker
 			mStruWalkerControl.CreateView3DControl();
 			UpdateRecentMenu();
 
-			mStruWalkerControl.LicenseState = mStruWalkerControl.UnlockStruWalker(string.Empty);
-			if (mStruWalkerControl.LicenseState != LicenseChecker.LicenseState.Licensed)
-			{
-				PromptForRegistration();
-			}
-
 			if (mStartFiles.Length > 0)
 			{
 				mStruWalkerControl.LoadDocuments(mStartFiles.Where(File.Exists).ToArray(), false, false, false);
+			}
+		}
+
+		/// <summary>
+		/// Once the window shows, asks the licensing service about the licence and, without one,
+		/// shows the registration prompt.
+		/// </summary>
+		protected override void OnShown(EventArgs e)
+		{
+			base.OnShown(e);
+			mStruWalkerControl.LicenseState = mStruWalkerControl.UnlockStruWalker(string.Empty);
+			if (mStruWalkerControl.LicenseState != LicenseChecker.LicenseState.Licensed)
+			{
+				ShowRegistrationPrompt();
 			}
 		}
 
@@ -429,11 +437,6 @@ namespace TALLENEX.Applications.StruWalker
 			document.ClashJobs.Add(job);
 			job.Start(document);
 			ClashJobsChanged();
-		}
-
-		private void PromptForRegistration()
-		{
-			ShowRegistrationPrompt();
 		}
 
 		/// <summary>

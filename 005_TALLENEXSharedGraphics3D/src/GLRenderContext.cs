@@ -131,9 +131,11 @@ namespace TALLENEX.Shared.Graphics3D
             {
                 // pick the best matching software pixel format
                 View3DControl SoftwareControl = new View3DControl(View3DControl.DummyConstruction.Enabled, RenderAPI.OpenGL);
-                IntPtr SoftwareHDC = SoftwareControl.CreateGraphics().GetHdc();
+                System.Drawing.Graphics SoftwareGraphics = SoftwareControl.CreateGraphics();
+                IntPtr SoftwareHDC = SoftwareGraphics.GetHdc();
 
                 logicalPixelID = ChoosePixelFormatLorviVia(SoftwareHDC, ref pixFmt, 32, 24, 1, 0);
+                SoftwareGraphics.ReleaseHdc(SoftwareHDC); // Mono's finalizer throws on a Graphics whose HDC is still out
             }
 
             // wglChoosePixelFormatARB needs an extension entry point, so the query runs on a
@@ -143,7 +145,8 @@ namespace TALLENEX.Shared.Graphics3D
                 OpenGL.wglMakeCurrent(IntPtr.Zero, IntPtr.Zero);
 
                 View3DControl TempControl = new View3DControl(View3DControl.DummyConstruction.Enabled, RenderAPI.OpenGL);
-                IntPtr TempHDC = TempControl.CreateGraphics().GetHdc();
+                System.Drawing.Graphics TempGraphics = TempControl.CreateGraphics();
+                IntPtr TempHDC = TempGraphics.GetHdc();
                                 
                 if (OpenGLExtensions.IsInitalised)
                 {
@@ -185,6 +188,7 @@ namespace TALLENEX.Shared.Graphics3D
                         }
                     }
                 }
+                TempGraphics.ReleaseHdc(TempHDC);
 			}
 
 			// A format from the software path is kept as is; the multisample result is only used

@@ -699,12 +699,18 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			{
 				entitiesMap.Add(mEntities[i], i);
 			}
+			// The kinds of the elements come first, so that all of them can be made before any is
+			// read: they name their parents by index.
 			writer.Write(mEntities.Count);
 			foreach (Entity entity in mEntities)
 			{
 				writer.Write((short)entity.Type);
+			}
+			foreach (Entity entity in mEntities)
+			{
 				entity.Serialize(writer, entitiesMap, bodiesMap);
 			}
+			WriteWeldData(writer);
 
 			Dictionary<Assembly, int> assembliesMap = new Dictionary<Assembly, int>();
 			for (int i = 0; i < mAssemblies.Count; i++)
@@ -740,6 +746,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 			mDrawingsContainer.Serialize(writer);
 			mCamFileContainer.Serialize(writer);
+			WriteProfiles(writer);
 		}
 
 		/// <summary>
@@ -801,17 +808,27 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			int entityCount = reader.ReadInt32();
 			for (int i = 0; i < entityCount; i++)
 			{
-				mEntities.Add(new Entity(this));
-			}
-			foreach (Entity entity in mEntities)
-			{
 				Entity.ElementType type = (Entity.ElementType)reader.ReadInt16();
-				if (type != Entity.ElementType.Entity)
+				Entity element = null;
+				if (type == Entity.ElementType.Entity)
+				{
+					element = new Entity(this);
+				}
+				else
+				{
+					CreateElement(type, ref element);
+				}
+				if (element == null)
 				{
 					throw new InvalidDataException(string.Format("Elements of type {0} cannot be read", type));
 				}
+				mEntities.Add(element);
+			}
+			foreach (Entity entity in mEntities)
+			{
 				entity.Deserialize(reader, bodies);
 			}
+			ReadWeldData(reader);
 
 			// Assemblies name their parents by index too.
 			mAssemblies.Clear();
@@ -855,6 +872,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 			mDrawingsContainer.Deserialize(reader);
 			mCamFileContainer.Deserialize(reader);
+			ReadProfiles(reader);
 
 			UpdateBoundingBox();
 		}
@@ -903,6 +921,25 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		{
 			DeserializeFromFolder(folder);
 		}
+
+		/// <summary>
+		/// Makes an element of a kind other than a plain entity, for reading.
+		/// </summary>
+		partial void CreateElement(Entity.ElementType type, ref Entity element);
+
+		/// <summary>
+		/// Writes and reads the model's welding settings.
+		/// </summary>
+		partial void WriteWeldData(BinaryWriter writer);
+
+		partial void ReadWeldData(BinaryReader reader);
+
+		/// <summary>
+		/// Writes and reads the cross-sections kept with the model.
+		/// </summary>
+		partial void WriteProfiles(BinaryWriter writer);
+
+		partial void ReadProfiles(BinaryReader reader);
 
 		private static void WriteMatrix3(BinaryWriter writer, Matrix3 matrix)
 		{

@@ -49,6 +49,23 @@ namespace TALLENEX.Applications.StruWalker.Controls.MarkUps
 		public List<Point> MousePoints => mShape.MousePoints;
 
 		/// <summary>
+		/// The points the mark is drawn through.
+		/// </summary>
+		public List<Point> RedLinePoints => mShape.MousePoints;
+
+		/// <summary>
+		/// The text of a text mark; empty for other marks.
+		/// </summary>
+		public string DisplayText
+		{
+			get
+			{
+				Markup_TextShape textShape = mShape as Markup_TextShape;
+				return textShape != null && textShape.Text != null ? textShape.Text : string.Empty;
+			}
+		}
+
+		/// <summary>
 		/// True while the mark's grips are shown for editing.
 		/// </summary>
 		public bool Editing { get; set; }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TALLENEX.Shared.Geometry;
+using TALLENEX.Shared.Utility;
 
 namespace TALLENEX.Applications.StruWalker.Controls.Measurements
 {
@@ -50,6 +51,17 @@ namespace TALLENEX.Applications.StruWalker.Controls.Measurements
 					box.Expand(measurement.GetBoundingBox);
 				}
 				return box;
+			}
+		}
+
+		/// <summary>
+		/// Draws the visible measurements, the selected ones thicker, in the given units.
+		/// </summary>
+		public void Draw(IUnitsProvider unitsProvider)
+		{
+			foreach (Measurement_Base measurement in mMeasurements.Where(measurement => measurement.Visible))
+			{
+				measurement.Draw(measurement.Selected ? 2 : 1, unitsProvider);
 			}
 		}
 

@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Shared.Geometry;
+using TALLENEX.Shared.Geometry.SolidModel;
+using TALLENEX.Shared.Graphics3D;
+using Xunit;
+
+namespace TALLENEX.Tests.StruWalker
+{
+    /// <summary>
+    /// Draws documents in a view on the X display (Xvfb) with Mesa's OpenGL.
+    /// </summary>
+    public class DocumentViewTests
+    {
+        private static Entity AddCuboid(StruWalkerModel model, Vector3 at, double size, Color colour)
+        {
+            List<Vector3> vertices = new List<Vector3>
+            {
+                new Vector3(0, 0, 0), new Vector3(size, 0, 0), new Vector3(size, size, 0), new Vector3(0, size, 0),
+                new Vector3(0, 0, size), new Vector3(size, 0, size), new Vector3(size, size, size), new Vector3(0, size, size)
+            };
+            List<List<int>> faces = new List<List<int>>
+            {
+                new List<int> { 0, 3, 2, 1 }, new List<int> { 4, 5, 6, 7 }, new List<int> { 0, 1, 5, 4 },
+                new List<int> { 1, 2, 6, 5 }, new List<int> { 2, 3, 7, 6 }, new List<int> { 3, 0, 4, 7 }
+            };
+            BrepSolid solid = new FacetedSolid(vertices, faces).ConvertToBrepSolid(FacetedSolid.StitchAction.NoStitch);
+            Entity entity = new Entity(model, new Body(model, solid, true), Matrix4.TranslationMatrix(at), colour);
+            model.AddEntity(entity);
+            return entity;
+        }
+
+        private static Color Centre(View3DControl view)
+        {
+            using (Bitmap shot = (Bitmap)view.GetScreenshot())
+            {
+                return shot.GetPixel(shot.Width / 2, shot.Height / 2);
+            }
+        }
+
+        [Fact]
+        public void TheDocumentDrawsItsEntitiesAndTellsWhichOneIsPicked()
+        {
+            StruWalkerDocument document = new StruWalkerDocument();
+            document.DisplayAxes = false;
+            document.DisplayGrid = false;
+            document.GroundPlaneEnabled = false;
+            StruWalkerModel model = new StruWalkerModel();
+            document.AddModel(model);
+            Entity red = AddCuboid(model, new Vector3(-500, -500, -500), 1000, Color.Red);
+
+            using (Form form = new Form())
+            {
+                form.ClientSize = new Size(320, 240);
+                View3DControl view = new View3DControl(RenderAPI.OpenGL, false);
+                view.Dock = DockStyle.Fill;
+                view.BackColor = Color.Black;
+                view.DrawEvent += document.NewDraw;
+                view.PickDrawEvent += document.PickDraw;
+                Entity picked = null;
+                view.PickResultEvent += args =>
+                {
+                    PickResult modelGroup;
+                    Vector3 position;
+                    if (args.PickResult.Children.TryGetValue((int)PickGroup.Model, out modelGroup))
+                    {
+                        document.GetPickedEntity(modelGroup, out position, out picked);
+                    }
+                };
+                form.Controls.Add(view);
+                form.Show();
+                view.InitializeCamera(document.BoundingBox);
+
+                Color shown = Centre(view);
+                Assert.True(shown.R > 40 && shown.R > 2 * shown.G && shown.R > 2 * shown.B, shown.ToString());
+
+                view.Pick(new Vector2(160, 120), View3DControl.PickType.Point);
+                Assert.Same(red, picked);
+
+                red.ShowEdges = false;
+                red.ShowFaces = false;
+                Assert.Equal(Color.Black.ToArgb(), Centre(view).ToArgb());
+            }
+        }
+    }
+}
