@@ -485,7 +485,7 @@ namespace TALLENEX.Shared.Controls
                     }
                     catch (Exception x)
                     {
-                        MessageBox.Show(String.Format(ErrorStringHandler.GetPresetString(ErrorStringHandler.Preset.UnableToSaveGridLayoutChangesMessageFormatString), x.Message), StruCadSystemStrings.StruCadWarningCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        MessageBox.Show(String.Format(ErrorStringHandler.GetPresetString(ErrorStringHandler.Preset.CannotSaveGridLayoutError), x.Message), StruCadSystemStrings.StruCadWarningCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }
                 }
             }
@@ -558,7 +558,7 @@ namespace TALLENEX.Shared.Controls
                         }
                         catch (Exception x)
                         {
-                            MessageBox.Show(String.Format(ErrorStringHandler.GetPresetString(ErrorStringHandler.Preset.UnableToLoadGridLayoutChangesMessageFormatString), x.Message), StruCadSystemStrings.StruCadWarningCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            MessageBox.Show(String.Format(ErrorStringHandler.GetPresetString(ErrorStringHandler.Preset.CannotLoadGridLayoutError), x.Message), StruCadSystemStrings.StruCadWarningCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         }
                     }
                 }
@@ -640,7 +640,7 @@ namespace TALLENEX.Shared.Controls
             //Check for excel installed
             if (InstalledExcelVersion() == 0)
             {
-                MessageBox.Show(ErrorStringHandler.GetPresetString(ErrorStringHandler.Preset.MicrosoftExcelMustBeInstalledForExportGridMessage), StruCadSystemStrings.StruCadWarningCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(ErrorStringHandler.GetPresetString(ErrorStringHandler.Preset.ExcelNotInstalledError), StruCadSystemStrings.StruCadWarningCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -1106,7 +1106,7 @@ namespace TALLENEX.Shared.Controls
                 }
                 catch (Exception x)
                 {
-                    MessageBox.Show(String.Format(ErrorStringHandler.GetPresetString(ErrorStringHandler.Preset.UnableToSetGridOptionMessageFormatString), x.Message), StruCadSystemStrings.StruCadWarningCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(String.Format(ErrorStringHandler.GetPresetString(ErrorStringHandler.Preset.UnknownGridOptionsError), x.Message), StruCadSystemStrings.StruCadWarningCaption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     TALLENEX.Shared.Utility.EventLog.LogError(this, "Unable to set grid option " + e.Tool.Key.ToString() + " with " + x.Message);
                 }
             }

@@ -30,6 +30,6 @@ namespace TALLENEX.Shared.StruCad.Constants
     {
         public const string ChildTextPanel = "ChildTextPanel";
         public const string SharedProgressbarPanel = "SharedProgressbarPanel";
-        public const string SharedTrackbarPanel = "SharedTrackbarPanel";
+        public const string SharedTrackbarPanel = "TrackbarPanel";
     }
 }

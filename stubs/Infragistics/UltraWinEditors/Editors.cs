@@ -28,6 +28,10 @@ namespace Infragistics.Win.UltraWinEditors
     {
         private Appearance mAppearance;
 
+        public EditorButton()
+        {
+        }
+
         public EditorButton(string key)
         {
             Key = key;

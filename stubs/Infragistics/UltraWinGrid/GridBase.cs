@@ -440,7 +440,8 @@ namespace Infragistics.Win.UltraWinGrid
             }
             GridBinding.BuildBands(mLayout, list, listName);
             mRows = new RowsCollection(this, mLayout.Bands.Count > 0 ? mLayout.Bands[0] : null, null, list);
-            OnInitializeLayout(new InitializeLayoutEventArgs(mLayout));
+            // The layout is initialized once a list is bound; an unbound grid has no bands to lay out.
+            if (list != null) OnInitializeLayout(new InitializeLayoutEventArgs(mLayout));
             mRows.Sync();
             OnBound();
             OnLayoutChanged();

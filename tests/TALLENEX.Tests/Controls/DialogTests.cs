@@ -137,6 +137,38 @@ namespace TALLENEX.Tests.Controls
         }
 
         [Fact]
+        public void OptionsFormListsTheOptionsOfTheGroup()
+        {
+            List<IOption> options = new List<IOption>
+            {
+                new Option { Label = "Second", Value = "2", SortOrder = 2, ControlType = 1 },
+                new Option { Label = "First", Value = "1", SortOrder = 1, ControlType = 1 },
+                new Option { Label = "Hidden", Value = "0", SortOrder = 0, Hidden = true, ControlType = 1 },
+            };
+            OptionGroup group = new OptionGroup { Name = "General", Description = "General settings", IOptions = options, IconKey = "Options" };
+
+            Options form = new Options(new List<IOptionGroup> { group });
+            form.Show();
+            Application.DoEvents();
+            ACUltraGrid grid = Find<ACUltraGrid>(form);
+            Assert.Equal(2, grid.Rows.Count);
+            Assert.Equal("First", grid.Rows[0].Cells["Label"].Text);
+            ShowAndClose(form);
+        }
+
+
+        [Fact]
+        public void PrintPreviewFormShowsTheDocument()
+        {
+            using (UltraPrintDocument document = new UltraPrintDocument(null))
+            {
+                PrintPreviewForm form = new PrintPreviewForm(document);
+                Assert.Same(document, form.PreviewControl.Document);
+                ShowAndClose(form);
+            }
+        }
+
+        [Fact]
         public void ColorPickerFormReturnsTheClickedColour()
         {
             using (ColorPickerForm form = new ColorPickerForm(new Point(10, 10)))
