@@ -574,7 +574,8 @@ namespace TALLENEX.Applications.StruWalker
 		}
 
 		/// <summary>
-		/// Selects the assembly's entities, when one is given, for welding.
+		/// Selects the assembly's entities, when one is given, and opens the welding environment
+		/// on it, or else on the first selected assembly.
 		/// </summary>
 		public void OpenWeldingEnvironment(Assembly selectedAssembly = null)
 		{
@@ -583,6 +584,11 @@ namespace TALLENEX.Applications.StruWalker
 				mStruWalkerControl.ClearSelection();
 				selectedAssembly.Selected = true;
 				mStruWalkerControl.OnSelectionChanged();
+			}
+			Assembly assembly = selectedAssembly ?? mStruWalkerControl.GetSelectedAssemblies().FirstOrDefault();
+			if (assembly != null)
+			{
+				new Controls.Welding.WeldingEnvironmentForm(mStruWalkerControl, assembly).Show(this);
 			}
 		}
 

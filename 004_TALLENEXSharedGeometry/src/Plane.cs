@@ -73,6 +73,23 @@ namespace TALLENEX.Shared.Geometry
         }
 
         /// <summary>
+        /// The plane moved by the matrix: its point nearest the origin goes through the whole
+        /// matrix, its normal through the inverse transpose of the 3x3 part (which keeps it square
+        /// to the plane under scaling). The result is normalised.
+        /// </summary>
+        public static Plane operator *(Matrix4 m, Plane plane)
+        {
+            Vector3 normal = plane.Normal;
+            Vector3 point = normal * (-plane.D / (normal % normal));
+            Matrix3 normalMatrix;
+            m.Matrix3.GetInverse(out normalMatrix);
+            normalMatrix.Transpose();
+            Plane result = new Plane(normalMatrix * normal, m * point);
+            result.Normalise();
+            return result;
+        }
+
+        /// <summary>
         /// Where the ray meets the plane; distance is the ray parameter there. A ray parallel to
         /// the plane gives false.
         /// </summary>

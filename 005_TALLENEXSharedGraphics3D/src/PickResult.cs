@@ -8,6 +8,13 @@ namespace TALLENEX.Shared.Graphics3D {
    /// of all hits beneath it.
    /// </summary>
    public class PickResult {
+      /// <summary>
+      /// The groups at the top of a pick result.
+      /// </summary>
+      public enum PickItemType {
+         WORLD = (int)PickGroup.Model
+      }
+
       private readonly Dictionary<int, PickResult> mChildren = new Dictionary<int, PickResult>();
       private double mMinDepth = double.PositiveInfinity;
       private double mMaxDepth = double.NegativeInfinity;

@@ -237,6 +237,7 @@ namespace TALLENEX.Shared.Graphics3D
 
                 if (!Render.Impl.Initialize(mContext))
                     throw new OpenGLException("The 3D view could not create an OpenGL context.");
+                Render.Impl.SetFontAndSize(Font.FontFamily.Name, Font.SizeInPoints);
             }
             else
             {
@@ -552,6 +553,14 @@ namespace TALLENEX.Shared.Graphics3D
         }
 
         /// <summary>
+        /// A pick of the model, drawn under the model group, whose results go to the caller alone.
+        /// </summary>
+        public void CustomPick(Vector2 centre, Vector2 size, PickResultEventHandler pickResultHandler)
+        {
+            CustomPick(centre, size, new PickDrawEventHandler(ModelPickDraw), pickResultHandler);
+        }
+
+        /// <summary>
         /// As CustomPick, with the caller drawing in window pixels rather than in the scene.
         /// </summary>
         public void CustomPick2D(Vector2 centre, Vector2 size, PickDrawEventHandler pickDrawHandler, PickResultEventHandler pickResultHandler)
@@ -779,9 +788,9 @@ namespace TALLENEX.Shared.Graphics3D
             base.OnMouseDown(e);
             Focus();
             mLastViewMouse = e.Location;
-            if (mCurrentUserTool != null && mCurrentUserTool.OnMouseDown(e))
+            if (mCurrentUserTool != null && mCurrentUserTool.OnMouseDown(e) && mCurrentUserTool.TemporaryTool)
             {
-                // The tool has finished.
+                // A temporary tool has finished.
                 RestorePreviousTool();
             }
         }

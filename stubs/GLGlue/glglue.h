@@ -1,9 +1,10 @@
 /*
- * libGLGlue: a stand-in for the Windows-only calls that the 3D view makes into opengl32.dll (wgl*),
- * gdi32.dll (pixel formats, SwapBuffers, fonts), user32.dll (GetKeyState) and kernel32.dll
- * (LoadLibrary). It runs them over GLX and Xlib on the X11 window behind a control: under Mono a
- * Control.Handle is the X window id. The gl* and glu* calls themselves go to the machine's libGL and
- * libGLU through Mono dllmap entries, and only the names listed in those entries come here.
+ * libGLGlue: a stand-in for the Windows-only calls that the parts make into opengl32.dll (wgl*),
+ * gdi32.dll (pixel formats, SwapBuffers, fonts), user32.dll (keys, the foreground window, messages)
+ * and kernel32.dll (LoadLibrary, volume and file compression). It runs the graphics calls over GLX
+ * and Xlib on the X11 window behind a control: under Mono a Control.Handle is the X window id. The
+ * gl* and glu* calls themselves go to the machine's libGL and libGLU through Mono dllmap entries,
+ * and only the names listed in those entries come here.
  *
  * This header holds what the files share: the Windows types, the pixel format list and the device
  * context records.

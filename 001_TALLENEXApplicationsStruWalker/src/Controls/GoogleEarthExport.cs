@@ -133,6 +133,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
             // Spaces in the scene file name become underscores, because the name is reused below
             // as a package part URI.
             string colladaFileLocation = Path.Combine(toDeleteDir, filenameWithoutExt.Replace(' ', '_') + ColladaExtension);
+            Directory.CreateDirectory(toDeleteDir);
             if (ManualWriteColladaFile(colladaFileLocation, struWalkerControl.StruWalkerDocument))
             {
                 // The package path is rebuilt from the folder name, so whatever extension the user

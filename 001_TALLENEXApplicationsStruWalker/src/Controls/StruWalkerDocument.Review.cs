@@ -34,7 +34,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			set { mViewPoints = value; }
 		}
 
-		public List<MarkUp> MarkUps => mMarkUps;
+		public List<MarkUp> MarkUps
+		{
+			get { return mMarkUps; }
+			set { mMarkUps = value; }
+		}
 
 		partial void OnModelRemoved(StruWalkerModel model)
 		{

@@ -673,7 +673,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 		/// <summary>
 		/// Writes the document as a shared project: the project file (master.asproj, the document
-		/// with the models' headers) in the folder, and each model in Models\&lt;identifier&gt;.
+		/// with the models' headers) in the folder, each model in Models\&lt;identifier&gt;, and
+		/// the files the shared project's item sets watch (see WriteBIMShareItemFiles).
 		/// </summary>
 		public void SerializeToFolder(string folder, FileFormat format, AdditionalSerialisedData additionalData)
 		{
@@ -682,6 +683,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			{
 				model.SerializeToFolder(Path.Combine(folder, "Models", model.Identifier), format != FileFormat.Binary);
 			}
+			WriteBIMShareItemFiles(folder);
 		}
 
 		/// <summary>
@@ -708,7 +710,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		}
 
 		/// <summary>
-		/// Reads a shared project from its project file and the models' folders beside it.
+		/// Reads a shared project from its project file, the models' folders beside it and the
+		/// markups, viewpoints and clashes its item sets share.
 		/// </summary>
 		public static StruWalkerDocument DeserializeFromFolder(string fileName, BackgroundWorker backgroundWorker)
 		{
@@ -720,6 +723,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				StruWalkerModel model = document.mModels[i];
 				model.DeserializeFromFolder(Path.Combine(folder, "Models", model.Identifier));
 			}
+			document.ReadBIMShareItemFiles(folder);
 			document.UpdateBoundingBox();
 			document.DocumentPath = fileName;
 			ReportProgress(backgroundWorker, 100);

@@ -76,6 +76,16 @@ namespace TALLENEX.Applications.StruWalker.Controls
 					chsProfile.Deserialize(reader);
 					mProfiles.Add(chsProfile);
 					break;
+				case Profile.ShapeEnum.L:
+					LProfile lProfile = new LProfile(name);
+					lProfile.Deserialize(reader);
+					mProfiles.Add(lProfile);
+					break;
+				case Profile.ShapeEnum.RHS:
+					RHSProfile rhsProfile = new RHSProfile(name);
+					rhsProfile.Deserialize(reader);
+					mProfiles.Add(rhsProfile);
+					break;
 			}
 		}
 	}

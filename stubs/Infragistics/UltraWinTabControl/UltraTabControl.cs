@@ -100,7 +100,8 @@ namespace Infragistics.Win.UltraWinTabControl
 
     public class UltraTabControl : UltraControlBase
     {
-        private const int HeaderHeight = 22;
+        private const int RowHeight = 20;
+        private int mHeaderHeight = RowHeight + 2;
         private readonly UltraTabsCollection mTabs;
         private UltraTab mSelectedTab;
         private UltraTabSharedControlsPage mSharedControlsPage;
@@ -157,7 +158,7 @@ namespace Infragistics.Win.UltraWinTabControl
             get
             {
                 Rectangle r = ClientRectangle;
-                return new Rectangle(r.X + 1, r.Y + HeaderHeight, Math.Max(0, r.Width - 2), Math.Max(0, r.Height - HeaderHeight - 1));
+                return new Rectangle(r.X + 1, r.Y + mHeaderHeight, Math.Max(0, r.Width - 2), Math.Max(0, r.Height - mHeaderHeight - 1));
             }
         }
 
@@ -197,15 +198,33 @@ namespace Infragistics.Win.UltraWinTabControl
             Invalidate();
         }
 
+        /// <summary>Places the tabs in a row; those that do not fit the width wrap to further rows, unless the style keeps one row.</summary>
         private void LayoutTabs()
         {
-            int x = 2;
+            int x = 2, y = 2;
             foreach (UltraTab tab in mTabs)
             {
                 int w = TextRenderer.MeasureText(tab.Text ?? string.Empty, Font).Width + 16;
-                tab.Bounds = new Rectangle(x, 2, w, HeaderHeight - 2);
+                if (Style != UltraTabControlStyle.SingleRow && x > 2 && x + w > Width - 2)
+                {
+                    x = 2;
+                    y += RowHeight;
+                }
+                tab.Bounds = new Rectangle(x, y, w, RowHeight);
                 x += w;
             }
+            if (mHeaderHeight != y + RowHeight)
+            {
+                mHeaderHeight = y + RowHeight;
+                PerformLayout();
+            }
+        }
+
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            LayoutTabs();
+            Invalidate();
         }
 
         protected override void OnFontChanged(EventArgs e)
@@ -218,7 +237,7 @@ namespace Infragistics.Win.UltraWinTabControl
         {
             base.OnPaint(e);
             Appearance.DrawBackground(e.Graphics, ClientRectangle, Enabled);
-            Rectangle body = new Rectangle(0, HeaderHeight - 1, Width - 1, Height - HeaderHeight);
+            Rectangle body = new Rectangle(0, mHeaderHeight - 1, Width - 1, Height - mHeaderHeight);
             e.Graphics.DrawRectangle(SystemPens.ControlDark, body);
             UltraTab selected = SelectedTab;
             foreach (UltraTab tab in mTabs)

@@ -347,6 +347,7 @@ namespace Infragistics.Win.UltraWinTree
             mView.QueryContinueDrag += (s, e) => OnQueryContinueDrag(e);
             mView.GiveFeedback += (s, e) => OnGiveFeedback(e);
             Controls.Add(mView);
+            mOverride.Changed += delegate { ApplyOverride(); };
             ApplyOverride();
         }
 

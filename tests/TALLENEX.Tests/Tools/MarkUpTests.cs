@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Applications.StruWalker.Controls.MarkUps;
 using TALLENEX.Shared.Geometry;
@@ -62,6 +63,40 @@ namespace TALLENEX.Tests.Tools
 			Annotation annotation = Assert.Single(opened.Models[0].Annotations);
 			Assert.Equal("Check base plate", annotation.OriginalText);
 			Assert.Same(opened.Models[0].Entities[0], annotation.Entity);
+		}
+
+		[Fact]
+		public void ALineDrawnWithTheMarkUpToolEndsWithBothPointsAndIsKept()
+		{
+			SmallModel small = new SmallModel();
+			small.AddBox("C1", Vector3.Zero, 200, 200, 3000);
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				using (Form form = new Form())
+				{
+					StruWalkerControl control = small.Open(form, folder);
+					MarkUpTool tool = new MarkUpTool(control);
+					control.View3DControl.SelectUserTool(tool);
+					tool.ChangeDrawShapeTool(Shapes.LINE);
+					int height = control.View3DControl.ClientRectangle.Height;
+
+					tool.OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 40, 50, 0));
+					tool.OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, 120, 90, 0));
+					tool.OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, 200, 130, 0));
+					tool.OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, 200, 130, 0));
+
+					// Points are kept with Y counted up from the bottom of the view.
+					MarkUp markUp = Assert.Single(control.StruWalkerDocument.MarkUps);
+					RedLine line = Assert.Single(markUp.RedLines);
+					Assert.Equal(new[] { new Point(40, height - 50), new Point(200, height - 130) }, line.Shape.MousePoints);
+				}
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
 		}
 	}
 }

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
@@ -36,6 +39,32 @@ namespace TALLENEX.Tests.Tools
 				new List<int> { 1, 2, 6, 5 }, new List<int> { 2, 3, 7, 6 }, new List<int> { 3, 0, 4, 7 }
 			};
 			return new FacetedSolid(vertices, faces);
+		}
+
+		/// <summary>
+		/// Opens the document, saved as .bswx in the folder, in a viewer control on the form.
+		/// </summary>
+		public StruWalkerControl Open(Form form, string folder)
+		{
+			string file = Path.Combine(folder, "small.bswx");
+			Document.SerializeToFile(file, StruWalkerDocument.FileFormat.Default, new AdditionalSerialisedData());
+			StruWalkerControl control = new StruWalkerControl();
+			control.Dock = DockStyle.Fill;
+			form.ClientSize = new Size(320, 240);
+			form.Controls.Add(control);
+			form.Show();
+			control.CreateView3DControl();
+			control.LoadDocumentFromFile(file, false, true, false);
+			Application.DoEvents();
+			return control;
+		}
+
+		/// <summary>
+		/// The entity of the given mark among those a control shows.
+		/// </summary>
+		public static Entity Find(StruWalkerControl control, string mark)
+		{
+			return control.GetAllEntities().Single(entity => entity.Attributes.GetAttributeValue<string>("Mark") == mark);
 		}
 
 		/// <summary>

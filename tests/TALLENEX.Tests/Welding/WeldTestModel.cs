@@ -48,7 +48,8 @@ namespace TALLENEX.Tests.Welding
             BrepSolid solid;
             Sweep.SweepFace(face, new Vector3(0, 0, size.Z), out solid);
             solid.Transform(Matrix4.TranslationMatrix(offset));
-            var entity = new Entity(Model, new Body(Model, solid, true), placement);
+            // Held unpacked, as an importer's solid is: what a caller extracts must be its own.
+            var entity = new Entity(Model, new Body(Model, solid), placement);
             entity.SetAttribute("Part Number", partNumber);
             entity.SetAttribute("Mark", partNumber);
             entity.SetAttribute("GUID", entity.InstanceID);

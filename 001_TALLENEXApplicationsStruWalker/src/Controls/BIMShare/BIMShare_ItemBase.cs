@@ -131,8 +131,10 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
                 // still be checked.
                 FileStream fs = new FileStream(files[i], FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 BinaryReader br = new BinaryReader(fs);
+                // Named as the item sets name their files (folder + "\\" + name), so lookups by
+                // name match on any platform.
                 if (((BIMShareFileHeaders)br.ReadInt32()) == filetype)
-                    sharefiles.Add(new BIMShare_File(files[i]));
+                    sharefiles.Add(new BIMShare_File(folder + "\\" + Path.GetFileName(files[i])));
                 br.Dispose();
                 fs.Dispose();
             }

@@ -38,7 +38,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
 				List<MarkUp> markups = LoadMarkupsFile(filename, document.DocumentFileVersion);
 				if (markups != null)
 				{
-					BIMShare_File fileversion = sharefiles.Where((BIMShare_File x) => x.FileTitle == bimShareFile.Filename)
+					BIMShare_File fileversion = sharefiles.Where((BIMShare_File x) => x.Filename == bimShareFile.Filename)
 						.FirstOrDefault();
 					List<MarkUp> originalMarkUps = new List<MarkUp>();
 					if (fileversion != null)

@@ -37,7 +37,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
 				List<ViewPoint> viewpoints = LoadViewPointsFile(filename, document);
 				if (viewpoints != null)
 				{
-					BIMShare_File fileversion = sharefiles.Where((BIMShare_File x) => x.FileTitle == bimShareFile.Filename)
+					BIMShare_File fileversion = sharefiles.Where((BIMShare_File x) => x.Filename == bimShareFile.Filename)
 						.FirstOrDefault();
 					List<ViewPoint> originalViewPoints = new List<ViewPoint>();
 					if (fileversion != null)

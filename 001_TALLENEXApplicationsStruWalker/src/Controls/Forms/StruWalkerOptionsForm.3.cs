@@ -1,11 +1,11 @@
 using System;
 
 using TALLENEX.Applications.StruWalker.Controls.Properties;
+using TALLENEX.Applications.StruWalker.Core.Properties;
 
 using TALLENEX.Shared;
 using TALLENEX.Shared.Controls;
 using TALLENEX.Shared.Geometry;
-using TALLENEX.Shared.CodeAnalysis;
 using TALLENEX.Shared.Controls.Forms;
 using TALLENEX.Shared.Utility;
 

@@ -11,9 +11,7 @@ using TALLENEX.Shared.Controls;
 using TALLENEX.Shared.Controls.Forms;
 using TALLENEX.Shared.Utility;
 using TALLENEX.Shared.StruCad;
-using TALLENEX.Shared.StruCad.Forms;
 using TALLENEX.Shared.Graphics3D;
-using TALLENEX.Shared.Geometry.CoordinateSystems;
 
 using Infragistics.Win;
 using Infragistics.Win.UltraWinDataSource;

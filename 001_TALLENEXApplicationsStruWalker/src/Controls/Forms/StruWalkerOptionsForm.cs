@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Windows.Forms;
 using TALLENEX.Applications.StruWalker.Controls.Properties;
+using TALLENEX.Applications.StruWalker.Core.Properties;
 using TALLENEX.Applications.StruWalker.Controls.WeldMarking;
 using TALLENEX.Shared.Controls;
 using TALLENEX.Shared.StruCad;

@@ -335,15 +335,20 @@ namespace TALLENEX.Applications.StruWalker.Controls.MarkUps
 			{
 				return;
 			}
+			// The view's font is swapped for the note's only when they differ, and put back after.
 			string family = Render.Impl.CurrentFontFamily;
 			float size = Render.Impl.CurrentFontSize;
-			Render.Impl.SetFontAndSize(Font.FontFamily.Name, Font.SizeInPoints);
+			bool ownFont = family != Font.FontFamily.Name || size != Font.SizeInPoints;
+			if (ownFont)
+			{
+				Render.Impl.SetFontAndSize(Font.FontFamily.Name, Font.SizeInPoints);
+			}
 			Render.Impl.PushScreenSpace(true);
 			Render.Impl.SetColor(Colour);
 			Vector2 position = new Vector2(TextPoints.X * windowmod.Z + windowmod.X, TextPoints.Y * windowmod.Z + windowmod.Y);
 			Render.Impl.DrawText(position, Text, Render.TextType.Regular, FontManager.HorizontalAlignment.Left, FontManager.VerticalAlignment.Top);
 			Render.Impl.PopScreenSpace();
-			if (!string.IsNullOrEmpty(family))
+			if (ownFont && !string.IsNullOrEmpty(family))
 			{
 				Render.Impl.SetFontAndSize(family, size);
 			}

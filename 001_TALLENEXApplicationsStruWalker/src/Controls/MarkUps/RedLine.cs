@@ -16,6 +16,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.MarkUps
 		private Shapes mRedLineShape;
 		private Markup_Shape mShape;
 		private Rectangle mClientRectangle;
+		private List<Point> mMousePoints = new List<Point>();
 
 		public RedLine(Shapes shape, Rectangle clientRectangle)
 		{
@@ -46,7 +47,11 @@ namespace TALLENEX.Applications.StruWalker.Controls.MarkUps
 
 		public Markup_Shape Shape => mShape;
 
-		public List<Point> MousePoints => mShape.MousePoints;
+		/// <summary>
+		/// The points the mouse was pressed at while the mark was made; the shape builds its own
+		/// points from them.
+		/// </summary>
+		public List<Point> MousePoints => mMousePoints;
 
 		/// <summary>
 		/// The points the mark is drawn through.
@@ -98,6 +103,19 @@ namespace TALLENEX.Applications.StruWalker.Controls.MarkUps
 			mShape.Draw(GetWindowModifier(view3DControl));
 		}
 
+		/// <summary>
+		/// Draws the mark and, while it is edited and no longer being drawn, its grips.
+		/// </summary>
+		public void Draw(View3DControl view3DControl, bool editing, bool creating)
+		{
+			Vector4 windowModifier = GetWindowModifier(view3DControl);
+			mShape.Draw(windowModifier);
+			if (editing && !creating)
+			{
+				mShape.EditTool.Draw(view3DControl.ClientRectangle, view3DControl, windowModifier);
+			}
+		}
+
 		internal void Serialize(BinaryWriter writer)
 		{
 			writer.Write((int)mRedLineShape);
@@ -106,6 +124,12 @@ namespace TALLENEX.Applications.StruWalker.Controls.MarkUps
 			writer.Write(mClientRectangle.Width);
 			writer.Write(mClientRectangle.Height);
 			mShape.Serialize(writer);
+			writer.Write(mMousePoints.Count);
+			foreach (Point point in mMousePoints)
+			{
+				writer.Write(point.X);
+				writer.Write(point.Y);
+			}
 		}
 
 		internal void Deserialize(BinaryReader reader)
@@ -114,6 +138,12 @@ namespace TALLENEX.Applications.StruWalker.Controls.MarkUps
 			mClientRectangle = new Rectangle(reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32());
 			mShape = Markup_Shape.Create(mRedLineShape);
 			mShape.Deserialize(reader);
+			int count = reader.ReadInt32();
+			for (int i = 0; i < count; i++)
+			{
+				int x = reader.ReadInt32();
+				mMousePoints.Add(new Point(x, reader.ReadInt32()));
+			}
 		}
 	}
 }

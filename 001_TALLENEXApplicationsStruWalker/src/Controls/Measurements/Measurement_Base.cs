@@ -269,6 +269,23 @@ namespace TALLENEX.Applications.StruWalker.Controls.Measurements
 		/// </summary>
 		public void IsolateMeasurement(StruWalkerDocument document)
 		{
+			IsolateMeasurement(document, true);
+		}
+
+		/// <summary>
+		/// With <paramref name="isolate"/> false the entities all show as they were made again.
+		/// </summary>
+		public void IsolateMeasurement(StruWalkerDocument document, bool isolate)
+		{
+			if (!isolate)
+			{
+				foreach (Entity entity in document.Models.SelectMany(model => model.Entities))
+				{
+					entity.ResetDisplayToDefault(false);
+				}
+				return;
+			}
+
 			Visible = true;
 			foreach (Entity entity in document.Models.SelectMany(model => model.Entities))
 			{

@@ -14,7 +14,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.Profiles
             I,
             U,
             T,
-            CHS
+            CHS,
+            L,
+            RHS
         }
 
         protected Profile(string name)

@@ -16,6 +16,24 @@ namespace TALLENEX.Applications.StruWalker.Core.Properties
             }
         }
 
+        /// <summary>
+        /// Mono's settings provider writes a setting that still holds its default as an empty
+        /// value, which reads back as nothing on the next start; so each such setting is first
+        /// given its default value explicitly.
+        /// </summary>
+        public override void Save()
+        {
+            foreach (global::System.Configuration.SettingsProperty property in Properties)
+            {
+                object current = this[property.Name];
+                if (PropertyValues[property.Name].UsingDefaultValue)
+                {
+                    this[property.Name] = current;
+                }
+            }
+            base.Save();
+        }
+
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("Metric")]
         public global::TALLENEX.Shared.Utility.UnitsOfMeasurement Units
@@ -563,7 +581,8 @@ namespace TALLENEX.Applications.StruWalker.Core.Properties
         }
 
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("<?xml version=\"1.0\" encoding=\"utf-16\"?>\r\n<ArrayOfString xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" />")]
+        // One entry per Weld.WeldTailInformationEnum member, none ticked: the options form lists them.
+        [global::System.Configuration.DefaultSettingValueAttribute("<?xml version=\"1.0\" encoding=\"utf-16\"?>\r\n<ArrayOfString xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">\r\n  <string>WeldProcess_0</string>\r\n  <string>ElectrodeClassification_0</string>\r\n  <string>ElectrodeStrength_0</string>\r\n  <string>ElectrodeCoefficient_0</string>\r\n  <string>NDTInspection_0</string>\r\n  <string>ReferenceText_0</string>\r\n</ArrayOfString>")]
         public global::System.Collections.Specialized.StringCollection WeldTailInformationValues
         {
             get
@@ -1023,6 +1042,5 @@ namespace TALLENEX.Applications.StruWalker.Core.Properties
                 this["ToolSafetyMargin"] = value;
             }
         }
-
     }
 }

@@ -60,7 +60,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare.Models
                         }
                         else
                         {
-                            var cachedFe = sharefiles.Where(x => x.FileTitle == shareFile.Filename).FirstOrDefault();
+                            var cachedFe = sharefiles.Where(x => x.Filename == shareFile.Filename).FirstOrDefault();
 
                             // An annotation with no checksum entry was not in the last loaded
                             // file, so it is treated as local-only and appended after the incoming

@@ -59,7 +59,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare.Models
                         }
                         else
                         {
-                            var cachedFe = sharefiles.Where(x => x.FileTitle == shareFile.Filename).FirstOrDefault();
+                            var cachedFe = sharefiles.Where(x => x.Filename == shareFile.Filename).FirstOrDefault();
 
                             // Groups with no checksum entry are appended after the incoming ones.
                             // Without a cached entry, the file replaces all groups.

@@ -1,0 +1,118 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Ionic.Zip;
+using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Shared.Geometry;
+using Xunit;
+
+namespace TALLENEX.Tests.Ifc
+{
+    public class IfcImportTests
+    {
+        /// <summary>
+        /// Runs the import on its background worker as the control does and waits for its result.
+        /// </summary>
+        static ImportResult Import(string fileName)
+        {
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                var import = new IfcImport(fileName, false);
+                ImportResult result = null;
+                using (var done = new ManualResetEvent(false))
+                {
+                    import.BackgroundWorker.RunWorkerCompleted += (sender, e) => { result = (ImportResult)e.Result; done.Set(); };
+                    import.AsynchronousRead();
+                    Assert.True(done.WaitOne(TimeSpan.FromMinutes(2)));
+                }
+                return result;
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
+
+        static string TempFile(string name)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "TALLENEX.Tests.Ifc");
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, name);
+        }
+
+        static T Attribute<T>(Entity entity, string key)
+        {
+            T value;
+            Assert.True(entity.GetAttribute(key, out value), key);
+            return value;
+        }
+
+        static void AssertBox(Box box, double x0, double y0, double z0, double x1, double y1, double z1)
+        {
+            Assert.Equal(new[] { x0, y0, z0, x1, y1, z1 },
+                new[] { box.MinPoint.X, box.MinPoint.Y, box.MinPoint.Z, box.MaxPoint.X, box.MaxPoint.Y, box.MaxPoint.Z }.Select(v => Math.Round(v, 3)).ToArray());
+        }
+
+        [Theory]
+        [InlineData("IFC2X3")]
+        [InlineData("IFC4")]
+        public void FrameOpensAsAModelWithItsElementsAttributesColourAndSolids(string schema)
+        {
+            var fileName = TempFile("frame" + schema + ".ifc");
+            File.WriteAllText(fileName, schema == "IFC4" ? IfcSamples.Frame4 : IfcSamples.Frame2X3);
+
+            var result = Import(fileName);
+
+            Assert.Null(result.ErrorMessage);
+            var model = Assert.Single(result.Document.Models);
+            Assert.Equal("frame" + schema, model.Name);
+            Assert.Equal(StruWalkerModel.ModelSource.IFC, model.Source);
+            Assert.Equal(IfcSamples.ProjectGuid, model.Identifier);
+            Assert.Equal(2, model.Entities.Count);
+
+            var column = model.Entities.Single(e => e.Name == "C1");
+            Assert.Equal("IfcColumn", Attribute<string>(column, "ElementType"));
+            Assert.Equal("0A6omz0010080000000001", Attribute<string>(column, "GlobalId"));
+            Assert.Equal("HEA200", Attribute<string>(column, "ProfileDefName"));
+            Assert.Equal("S355", Attribute<string>(column, "Grade" + typeof(string)));
+            Assert.Equal(BaseImport.MemberColor.ToArgb(), column.InitialColor.ToArgb());
+            AssertBox(column.WorldBoundingBox, 900, -95, 0, 1100, 95, 3000);
+
+            var beam = model.Entities.Single(e => e.Name == "B1");
+            Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), beam.InitialColor.ToArgb());
+            AssertBox(beam.WorldBoundingBox, 1000, -100, 3050, 6000, 100, 3150);
+        }
+
+        [Fact]
+        public void IfcZipOpensFromTheIfcFileItHolds()
+        {
+            var fileName = TempFile("frame.ifczip");
+            using (var zip = new ZipFile())
+            {
+                zip.AddEntry("frame.ifc", IfcSamples.Frame2X3);
+                zip.Save(fileName);
+            }
+
+            var result = Import(fileName);
+
+            Assert.Null(result.ErrorMessage);
+            Assert.Equal(2, result.Document.Models.Single().Entities.Count);
+        }
+
+        [Fact]
+        public void FileWithAnUnknownSchemaIsRefused()
+        {
+            var fileName = TempFile("unknown.ifc");
+            File.WriteAllText(fileName, IfcSamples.UnknownSchema);
+
+            var result = Import(fileName);
+
+            Assert.Null(result.Document);
+            Assert.Contains("IFC4X3_ADD2", result.ErrorMessage);
+        }
+    }
+}

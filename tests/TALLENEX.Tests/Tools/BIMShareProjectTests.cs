@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Applications.StruWalker.Controls.BIMShare;
+using TALLENEX.Applications.StruWalker.Controls.MarkUps;
+using TALLENEX.Shared.Geometry;
+using Xunit;
+
+namespace TALLENEX.Tests.Tools
+{
+	public class BIMShareProjectTests
+	{
+		private static MarkUp Markup(StruWalkerModel model, string text)
+		{
+			Rectangle view = new Rectangle(0, 0, 800, 600);
+			MarkUp markUp = new MarkUp(new List<string> { model.Identifier }, view);
+			RedLine note = new RedLine(Shapes.TEXT, view);
+			((Markup_TextShape)note.Shape).Text = text;
+			markUp.RedLines.Add(note);
+			return markUp;
+		}
+
+		[Fact]
+		public void ASharedProjectsMarkupShowsInASecondCopyAfterAReload()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			try
+			{
+				SmallModel small = new SmallModel();
+				small.AddBox("C1", Vector3.Zero, 200, 200, 3000);
+				BIMShareProject first = new BIMShareProject();
+				Assert.True(first.NewBimShareProject(small.Document, folder));
+
+				StruWalkerDocument copy = StruWalkerDocument.DeserializeFromFolder(Path.Combine(folder, "master.asproj"), null);
+				BIMShareProject second = new BIMShareProject(Path.Combine(folder, "master.asproj"), false, false, false, copy);
+
+				// A markup of the second copy that is not shared yet stays through the merge.
+				MarkUp local = Markup(copy.Models[0], "local only");
+				copy.MarkUps.Add(local);
+				using (ManualResetEventSlim changed = new ManualResetEventSlim())
+				{
+					second.ChangeDetected += sender => { if (second.Markups.Changed) changed.Set(); };
+					small.Document.MarkUps.Add(Markup(small.Model, "check the splice"));
+					first.Save();
+					// The item sets check a written file 10 s after the last write and count it 5 s later.
+					Assert.True(changed.Wait(60000));
+				}
+				Assert.True(second.RefreshRequired());
+				second.Reload();
+
+				Assert.Equal(2, copy.MarkUps.Count);
+				Assert.Equal("check the splice", ((Markup_TextShape)copy.MarkUps[0].RedLines[0].Shape).Text);
+				Assert.Same(local, copy.MarkUps[1]);
+
+				// A copy opened now reads the shared markup with the project.
+				StruWalkerDocument opened = StruWalkerDocument.DeserializeFromFolder(Path.Combine(folder, "master.asproj"), null);
+				Assert.Equal("check the splice", ((Markup_TextShape)Assert.Single(opened.MarkUps).RedLines[0].Shape).Text);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+	}
+}

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Shared.Geometry;
+using Xunit;
+
+namespace TALLENEX.Tests.Tools
+{
+	public class ErectionSequenceTests
+	{
+		[Fact]
+		public void TheErectionSequenceShowsPartsInTheOrderOfAnAttributesValues()
+		{
+			SmallModel small = new SmallModel();
+			small.Model.AddAttributeDefinition("Phase", typeof(int));
+			Entity roof = small.AddBox("R1", new Vector3(0, 0, 6000), 6000, 200, 400);
+			Entity column = small.AddBox("C1", Vector3.Zero, 200, 200, 3000);
+			Entity beam = small.AddBox("B1", new Vector3(0, 0, 3000), 6000, 200, 400);
+			roof.SetAttribute("Phase", 3);
+			column.SetAttribute("Phase", 1);
+			beam.SetAttribute("Phase", 2);
+
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				using (Form form = new Form())
+				{
+					StruWalkerControl control = small.Open(form, folder);
+					ErectionSequenceAnimator animator = new ErectionSequenceAnimator(control);
+					Assert.True(animator.GenerateErectionSequenceFromAttribute(control.StruWalkerDocument.Models[0].GetAttributeDefinitionByName("Phase")));
+					animator.Enabled = true;
+
+					// Each value gets three seconds, in ascending order of the values.
+					animator.Update(TimeSpan.FromSeconds(4.5));
+
+					Assert.Equal(255, SmallModel.Find(control, "C1").Transparency);
+					Assert.Equal(127, SmallModel.Find(control, "B1").Transparency);
+					Assert.Equal(0, SmallModel.Find(control, "R1").Transparency);
+				}
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+	}
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.IO.Packaging;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Shared.Geometry;
+using Xunit;
+
+namespace TALLENEX.Tests.Tools
+{
+	public class GoogleEarthExportTests
+	{
+		[Fact]
+		public void TheKmzHoldsTheModelOfTheVisibleParts()
+		{
+			SmallModel small = new SmallModel();
+			small.AddBox("C1", Vector3.Zero, 200, 200, 3000);
+			small.AddBox("C2", new Vector3(5000, 0, 0), 300, 300, 3000);
+			Entity hidden = small.AddBox("B1", new Vector3(0, 0, 3000), 6000, 200, 400);
+			hidden.DisplayFlags = 0;
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				using (Form form = new Form())
+				{
+					StruWalkerControl control = small.Open(form, folder);
+					GoogleEarthExport export = new GoogleEarthExport(control);
+					MethodInfo work = typeof(GoogleEarthExport).GetMethod("ExportWorker_DoWork", BindingFlags.Instance | BindingFlags.NonPublic);
+					work.Invoke(export, new object[] { null, new DoWorkEventArgs(new List<object> { Path.Combine(folder, "Small Frame.kmz"), control }) });
+				}
+
+				using (Package kmz = Package.Open(Path.Combine(folder, "Small Frame.kmz"), FileMode.Open, FileAccess.Read))
+				{
+					PackagePart model = kmz.GetParts().Single(part => part.Uri.OriginalString == "/Small_Frame.dae");
+					XDocument collada;
+					using (Stream stream = model.GetStream())
+					{
+						collada = XDocument.Load(stream);
+					}
+					XNamespace ns = "http://www.collada.org/2005/11/COLLADASchema";
+					Assert.Equal(2, collada.Descendants(ns + "geometry").Count());
+					Assert.Equal(2, collada.Descendants(ns + "instance_geometry").Count());
+				}
+				Assert.False(Directory.Exists(Path.Combine(folder, "Small Frame")));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+	}
+}
