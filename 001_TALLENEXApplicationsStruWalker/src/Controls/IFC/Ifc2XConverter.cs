@@ -9,7 +9,7 @@ using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
 using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 using TALLENEX.Shared.Utility;
-using LorviVia.BIMConnect;
+using BIMConnect;
 using TALLENEX.Shared.StruCad;
 using System.ComponentModel;
 

@@ -1,6 +1,6 @@
 using System;
 
-namespace LorviVia.BIMConnect
+namespace BIMConnect
 {
     /// <summary>
     /// Factors between the angle units.
