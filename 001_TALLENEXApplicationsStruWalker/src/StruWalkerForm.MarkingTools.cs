@@ -1,5 +1,8 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Applications.StruWalker.Controls.Measurements;
 
 namespace TALLENEX.Applications.StruWalker
 {
@@ -8,11 +11,33 @@ namespace TALLENEX.Applications.StruWalker
 		partial void AddMarkingToolItems(ToolStripMenuItem tools)
 		{
 			StruWalkerControl control = mStruWalkerControl;
+			ToolStripMenuItem saveGroup = Item("Save measurements as group", (s, e) => SaveMeasurementGroup());
+			ToolStripMenuItem groups = new ToolStripMenuItem("Measurement groups");
 			tools.DropDownItems.AddRange(new ToolStripItem[]
 			{
-				Item("&Measure", (s, e) => SelectTool(() => StartMeasuring(new MeasureTool(control) { Snaps = MeasureTool.SnapsFlag.Vertex | MeasureTool.SnapsFlag.End | MeasureTool.SnapsFlag.Midpoint | MeasureTool.SnapsFlag.Centre }))),
+				Item("&Measure", (s, e) => SelectTool(() => StartMeasuring(NewMeasureTool()))),
+				saveGroup,
+				groups,
 				Item("&Annotate", (s, e) => SelectTool(() => new AnnotateTool(control)))
 			});
+			tools.DropDownOpening += (s, e) =>
+			{
+				saveGroup.Enabled = control.View3DControl != null && control.View3DControl.CurrentUserTool is MeasureTool;
+				groups.DropDownItems.Clear();
+				foreach (Measurement_Group group in MeasurementGroups())
+				{
+					Measurement_Group recalled = group;
+					groups.DropDownItems.Add(Item(recalled.GroupName, (s2, e2) => RecallMeasurementGroup(recalled)));
+				}
+				groups.Enabled = groups.DropDownItems.Count > 0;
+			};
+		}
+
+		private MeasureTool NewMeasureTool()
+		{
+			MeasureTool tool = new MeasureTool(mStruWalkerControl) { Snaps = MeasureTool.SnapsFlag.Vertex | MeasureTool.SnapsFlag.End | MeasureTool.SnapsFlag.Midpoint | MeasureTool.SnapsFlag.Centre };
+			tool.MeasureGroupsChanged += sender => mStruWalkerControl.ChangesMade = true;
+			return tool;
 		}
 
 		/// <summary>
@@ -23,6 +48,46 @@ namespace TALLENEX.Applications.StruWalker
 		{
 			tool.CreateNew();
 			return tool;
+		}
+
+		/// <summary>
+		/// The saved groups, each once: the tool adds one group to every model.
+		/// </summary>
+		private List<Measurement_Group> MeasurementGroups()
+		{
+			return mStruWalkerControl.StruWalkerDocument.Models.SelectMany(model => model.MeasurementGroups).GroupBy(group => group.IDAsString).Select(same => same.First()).ToList();
+		}
+
+		/// <summary>
+		/// Keeps the measure tool's measurements as a group, named like the viewpoints.
+		/// </summary>
+		private void SaveMeasurementGroup()
+		{
+			WithView(view =>
+			{
+				MeasureTool tool = view.CurrentUserTool as MeasureTool;
+				if (tool != null)
+				{
+					tool.SaveGroup(string.Format("Measurements {0}", MeasurementGroups().Count + 1));
+				}
+			});
+		}
+
+		/// <summary>
+		/// Shows a saved group through the measure tool, which is picked if it is not the tool.
+		/// </summary>
+		private void RecallMeasurementGroup(Measurement_Group group)
+		{
+			WithView(view =>
+			{
+				MeasureTool tool = view.CurrentUserTool as MeasureTool;
+				if (tool == null)
+				{
+					tool = NewMeasureTool();
+					view.SelectUserTool(tool);
+				}
+				tool.MeasureSelectRequest(group.IDAsString);
+			});
 		}
 	}
 }
