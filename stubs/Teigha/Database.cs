@@ -113,11 +113,6 @@ namespace Teigha.TD
             mObject = target;
         }
 
-        public bool isNull()
-        {
-            return mObject == null;
-        }
-
         /// <summary>Opens the object; throws when the id refers to nothing.</summary>
         public OdDbObject safeOpenObject()
         {
@@ -161,11 +156,6 @@ namespace Teigha.TD
         {
             mName = name;
             mDxfName = "BLOCK_RECORD";
-        }
-
-        public string getName()
-        {
-            return mName;
         }
 
         public OdDbObjectIterator newIterator()

@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinGrid;
+using TALLENEX.Applications.StruWalker.Controls.Forms;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
@@ -12,9 +15,9 @@ namespace TALLENEX.Tests.Importers
     public class BswxImportTests
     {
         /// <summary>
-        /// A saved document of one model: a member carrying a user attribute (EUA) and a bolt.
+        /// A document of one model: a member carrying a user attribute (EUA) and a bolt.
         /// </summary>
-        static string SavedDocument()
+        static StruWalkerDocument Document()
         {
             StruWalkerModel model = new StruWalkerModel(StruWalkerModel.ModelSource.StruwalkerBswx);
             model.Name = "Frame";
@@ -31,9 +34,13 @@ namespace TALLENEX.Tests.Importers
             }
             StruWalkerDocument document = new StruWalkerDocument();
             document.AddModel(model);
+            return document;
+        }
 
+        static string SavedDocument()
+        {
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".bswx");
-            document.SerializeToFile(path, StruWalkerDocument.FileFormat.Default, null);
+            Document().SerializeToFile(path, StruWalkerDocument.FileFormat.Default, null);
             return path;
         }
 
@@ -89,6 +96,51 @@ namespace TALLENEX.Tests.Importers
             string finish;
             Assert.False(member.GetAttribute("EUA Finish", out finish));
             Assert.Null(model.GetAttributeDefinition("EUA Finish"));
+        }
+
+        [Fact]
+        public void SharedProjectOpensWithItsModelsAndProject()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Document().SerializeToFolder(folder, StruWalkerDocument.FileFormat.Binary, new AdditionalSerialisedData());
+            BIMSharedImport importer = new BIMSharedImport(false);
+            ImportResult result = ImportRunner.Run(importer, () => importer.AsynchronousReadBswxFile(Path.Combine(folder, "master.asproj")));
+
+            StruWalkerModel model = Assert.Single(result.Document.Models);
+            Assert.Equal(2, model.Entities.Count);
+            Assert.NotNull(result.Document.BIMShareProject);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void FilterFormDropsTheEntitiesUntickedInItsGrid()
+        {
+            StruWalkerDocument document = Document();
+            using (ModelImportFilterForm form = new ModelImportFilterForm(document))
+            {
+                form.Show();
+                Application.DoEvents();
+                UltraGrid grid = Descendants(form).OfType<UltraGrid>().First();
+                // The rows list the entities in their model's order; the second is the bolt.
+                grid.Rows[1].Cells[0].Value = false;
+
+                StruWalkerModel model = Assert.Single(form.FilteredDocument.Models);
+                Body.BodyType type;
+                Assert.True(Assert.Single(model.Entities).Body.GetAttribute("BodyType", out type));
+                Assert.Equal(Body.BodyType.Member, type);
+            }
+        }
+
+        static IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Descendants(child))
+                {
+                    yield return grandChild;
+                }
+            }
         }
     }
 }

@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Shared.Utility;
+using TALLENEX.Tests.Ifc;
+using Xunit;
+
+namespace TALLENEX.Tests.Importers
+{
+    /// <summary>
+    /// Bocad and SDS/2 XML files take their geometry from the IFC file beside them (the hand-made
+    /// frame of a column and a beam) and add their own attributes to what it holds.
+    /// </summary>
+    public class BocadSds2ImportTests
+    {
+        const string ColumnGuid = "0A6omz0010080000000001";
+
+        static string Folder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "frame.ifc"), IfcSamples.Frame2X3);
+            return folder;
+        }
+
+        [Fact]
+        public void BocadPartsAddTheirAttributesToTheIfcEntitiesOfTheirGuid()
+        {
+            string folder = Folder();
+            string xml = Path.Combine(folder, "job.xml");
+            File.WriteAllText(xml, "<bocad><Config><Units><Length>Inches</Length></Units><IFC>frame.ifc</IFC></Config>"
+                + "<Part><ID>10</ID><Mark>c1</Mark><Name>Column</Name><MaterialGrade>S355</MaterialGrade><Length>100</Length></Part>"
+                + "<PartInstance><IfcGUID>" + ColumnGuid + "</IfcGUID><BaseID>10</BaseID><GUID>pi-1</GUID><Phase>2</Phase></PartInstance></bocad>");
+            BocadImport importer = new BocadImport(false);
+            ImportResult result = ImportRunner.Run(importer, () => importer.AsynchronousReadFiles(xml));
+            Directory.Delete(folder, true);
+
+            StruWalkerModel model = Assert.Single(result.Document.Models);
+            Assert.Equal(StruWalkerModel.ModelSource.Bocad, model.Source);
+            Assert.Equal("job", model.Name);
+            Assert.Equal(2, model.Entities.Count);
+            Entity column = model.Entities.Single(e => e.Attributes.GetAttributeValue<string>("IFC GUID") == ColumnGuid);
+            Assert.Equal("S355", column.Attributes.GetAttributeValue<string>("Grade"));
+            Assert.Equal("2", column.Attributes.GetAttributeValue<string>("Phase"));
+            Assert.Equal(2540.0, column.Attributes.GetAttributeValue<Length>("Length").Millimeters, 6);
+        }
+
+        [Fact]
+        public void Sds2MembersBecomeAssembliesOverTheIfcModel()
+        {
+            string folder = Folder();
+            string xml = Path.Combine(folder, "job.xml");
+            File.WriteAllText(xml, "<SDS2DataTransfer><MetaData><Job>Warehouse</Job><IFCFileName>frame.ifc</IFCFileName></MetaData>"
+                + "<Members><Member><IfcGUID>none</IfcGUID><Piecemark>B7</Piecemark><MemberNumber>7</MemberNumber><ActualLength>10</ActualLength></Member></Members></SDS2DataTransfer>");
+            List<string> dialogs = new List<string>();
+            SDS2Import importer = new SDS2Import(false);
+            ImportResult result = ImportRunner.Run(importer, () => importer.AsynchronousReadFiles(xml), dialogs);
+            Directory.Delete(folder, true);
+
+            // The custom properties dialog is shown once, and closing it imports none.
+            Assert.Single(dialogs);
+            StruWalkerModel model = Assert.Single(result.Document.Models);
+            Assert.Equal(StruWalkerModel.ModelSource.SDSTwo, model.Source);
+            Assert.Equal("Warehouse", model.Name);
+            Assert.Equal(2, model.Entities.Count);
+            Assembly member = model.Assemblies.Single(a => a.Attributes.GetAttributeValue<string>("Piecemark") == "B7");
+            Assert.Equal(254.0, member.Attributes.GetAttributeValue<Length>("Length").Millimeters, 6);
+        }
+    }
+}
