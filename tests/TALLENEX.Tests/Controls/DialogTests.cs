@@ -166,6 +166,9 @@ namespace TALLENEX.Tests.Controls
                 Assert.Same(document, form.PreviewControl.Document);
                 ShowAndClose(form);
             }
+            // Mono's print status dialog can outlive the preview; it must not stay open for later tests.
+            foreach (Form status in Application.OpenForms.Cast<Form>().Where(f => f.Text == "Printing").ToList())
+                status.Close();
         }
 
         [Fact]

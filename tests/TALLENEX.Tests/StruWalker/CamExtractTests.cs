@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.IO.Packaging;
+using System.Linq;
+using System.Windows.Forms;
+using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Shared.Geometry;
+using TALLENEX.Shared.Geometry.SolidModel;
+using Xunit;
+
+namespace TALLENEX.Tests.StruWalker
+{
+    /// <summary>
+    /// The control's "extract all CAM files" command, with its save dialog and its question
+    /// answered as a user would.
+    /// </summary>
+    public class CamExtractTests
+    {
+        [Fact]
+        public void AllCamFilesAreExtractedToAZip()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string zip = Path.Combine(folder, "cam.zip");
+            using (Form form = new Form())
+            {
+                StruWalkerControl control = OpenBox(form, folder);
+                StruWalkerModel model = control.StruWalkerDocument.Models[0];
+                File.WriteAllText(Path.Combine(folder, "B1.nc"), "N10 G00 X0");
+                File.WriteAllText(Path.Combine(folder, "C 1.nc"), "N10 G01 Y5");
+                model.CamFileContainer.AddCamFile(folder, "B1.nc");
+                model.CamFileContainer.AddCamFile(folder, "C 1.nc");
+
+                int answered = 0;
+                using (Timer timer = new Timer { Interval = 50 })
+                {
+                    timer.Tick += (sender, e) =>
+                    {
+                        Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                        if (dialog == null)
+                        {
+                            return;
+                        }
+                        if (answered++ == 0)
+                        {
+                            // The save dialog: the file name, then Save.
+                            dialog.ActiveControl.Text = zip;
+                            dialog.AcceptButton.PerformClick();
+                        }
+                        else
+                        {
+                            // "Remove the CAM files from the model?": No.
+                            timer.Stop();
+                            dialog.DialogResult = DialogResult.No;
+                        }
+                    };
+                    timer.Start();
+                    control.ExtractAllCamFilesToZip();
+                }
+                Assert.Equal(2, answered);
+                Assert.Equal(2, model.CamFileContainer.CamFiles.Count);
+            }
+
+            using (Package package = Package.Open(zip, FileMode.Open, FileAccess.Read))
+            {
+                Dictionary<string, string> parts = package.GetParts().ToDictionary(
+                    part => part.Uri.OriginalString, part => new StreamReader(part.GetStream()).ReadToEnd());
+                Assert.Equal("N10 G00 X0", parts["/B1.nc"]);
+                Assert.Equal("N10 G01 Y5", parts["/C_1.nc"]);
+                Assert.Equal(2, parts.Count);
+            }
+        }
+
+        /// <summary>Opens a model of one box, saved as .bswx, in a control on a form.</summary>
+        private static StruWalkerControl OpenBox(Form form, string folder)
+        {
+            StruWalkerDocument document = new StruWalkerDocument();
+            StruWalkerModel model = new StruWalkerModel(StruWalkerModel.ModelSource.StruwalkerBswx) { Name = "Box" };
+            document.AddModel(model);
+            List<Vector3> vertices = new List<Vector3>
+            {
+                new Vector3(0, 0, 0), new Vector3(300, 0, 0), new Vector3(300, 300, 0), new Vector3(0, 300, 0),
+                new Vector3(0, 0, 300), new Vector3(300, 0, 300), new Vector3(300, 300, 300), new Vector3(0, 300, 300)
+            };
+            List<List<int>> faces = new List<List<int>>
+            {
+                new List<int> { 0, 3, 2, 1 }, new List<int> { 4, 5, 6, 7 }, new List<int> { 0, 1, 5, 4 },
+                new List<int> { 1, 2, 6, 5 }, new List<int> { 2, 3, 7, 6 }, new List<int> { 3, 0, 4, 7 }
+            };
+            BrepSolid solid = new FacetedSolid(vertices, faces).ConvertToBrepSolid(FacetedSolid.StitchAction.NoStitch);
+            model.AddEntity(new Entity(model, new Body(model, solid, true), Matrix4.Identity, Color.Red));
+            string file = Path.Combine(folder, "box.bswx");
+            document.SerializeToFile(file, StruWalkerDocument.FileFormat.Default, new AdditionalSerialisedData());
+
+            StruWalkerControl control = new StruWalkerControl { Dock = DockStyle.Fill };
+            form.ClientSize = new Size(320, 240);
+            form.Controls.Add(control);
+            form.Show();
+            control.CreateView3DControl();
+            control.LoadDocumentFromFile(file, false, true, false);
+            Application.DoEvents();
+            return control;
+        }
+    }
+}
