@@ -76,6 +76,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		public StruWalkerModel()
 		{
 			AddAttributeDefinition(ModelAttributeKey, typeof(string));
+			// The importers set file attachments on entities without defining them first.
+			AddAttributeDefinition("FileAttachments", typeof(FileListAttribute));
 		}
 
 		public StruWalkerModel(ModelSource source)

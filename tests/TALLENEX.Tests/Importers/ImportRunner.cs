@@ -38,10 +38,9 @@ namespace TALLENEX.Tests.Importers
                     {
                         dialogs.Add(form.Text);
                     }
-                    form.BeginInvoke((Action)(() => form.Close()));
+                    form.BeginInvoke((Action)(() => form.DialogResult = DialogResult.Cancel));
                 }
                 Thread.Sleep(10);
-                Application.DoEvents();
             }
 
             Assert.True(completed, "The import did not finish");

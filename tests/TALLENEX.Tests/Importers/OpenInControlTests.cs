@@ -31,7 +31,7 @@ namespace TALLENEX.Tests.Importers
                 Timer closer = new Timer { Interval = 200 };
                 closer.Tick += (sender, e) =>
                 {
-                    foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                    foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != form && !f.InvokeRequired).ToList())
                     {
                         dialogs.Add(open.Text);
                         open.Close();

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Shared.Geometry.SolidModel;
+using TALLENEX.Shared.Utility;
+using Xunit;
+
+namespace TALLENEX.Tests.Importers
+{
+    public class MbsXmlImportTests
+    {
+        static string Point(int id, double x, double y)
+        {
+            return string.Format("<Point><Id>{0}</Id><X>{1}</X><Y>{2}</Y><Z>0</Z></Point>", id, x, y);
+        }
+
+        // One building with one framing system, one piece and one 100 x 200 x 10 plate.
+        internal static string Project(string version)
+        {
+            return "<MBSProject><Version>" + version + "</Version><Units>Metric</Units>"
+                + "<GridSystem><XGrid><Id>1</Id><Name>A</Name><Locate>0</Locate></XGrid><YGrid><Id>1</Id><Name>1</Name><Locate>0</Locate></YGrid></GridSystem>"
+                + "<Profiles/><Colors><Color><Name>Red</Name><Red>255</Red><Green>0</Green><Blue>0</Blue></Color></Colors>"
+                + "<Buildings><Building><Id>1</Id><Name>Shed</Name><FramingSystems><FramingSystem><Id>7</Id><Name>Frame</Name><Kind>Rigid</Kind><NumberOfPieces>1</NumberOfPieces>"
+                + "<Pieces><Piece><Id>3</Id><Mark>C1</Mark><Kind>Column</Kind><Color>Red</Color><Type>Built</Type><NumberOfPlates>1</NumberOfPlates>"
+                + "<Plates><Plate><Id>1</Id><Partname>PLT</Partname><Mark>p1</Mark><Kind>Web</Kind><Width>100</Width><Length>200</Length><Thickness>10</Thickness>"
+                + "<ThicknessVector><X>0</X><Y>0</Y><Z>1</Z></ThicknessVector><NumberOfPoints>4</NumberOfPoints>"
+                + "<Points>" + Point(1, 0, 0) + Point(2, 100, 0) + Point(3, 100, 200) + Point(4, 0, 200) + "</Points>"
+                + "<Holes/><Platemarks/><Welds/><Cuts/></Plate></Plates></Piece></Pieces></FramingSystem></FramingSystems></Building></Buildings></MBSProject>";
+        }
+
+        static ImportResult Import(string input, string text)
+        {
+            MbsXmlImport importer = new MbsXmlImport(false);
+            if (input == "file")
+            {
+                string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml");
+                File.WriteAllText(path, text);
+                ImportResult fileResult = ImportRunner.Run(importer, () => importer.AsynchronousReadMbsXmlFile(path));
+                File.Delete(path);
+                return fileResult;
+            }
+            if (input == "stream")
+            {
+                MemoryStream stream = new MemoryStream(Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes(text)).ToArray());
+                return ImportRunner.Run(importer, () => importer.AsynchronousReadMbsXmlMemoryStream(stream));
+            }
+            return ImportRunner.Run(importer, () => importer.AsynchronousReadMbsTextXml(text));
+        }
+
+        [Theory]
+        [InlineData("file")]
+        [InlineData("text")]
+        [InlineData("stream")]
+        public void BuildingBecomesAModelOfAssembliesAndPlates(string input)
+        {
+            ImportResult result = Import(input, Project("2.5"));
+
+            Assert.Equal(UnitsOfMeasurement.Metric, result.Document.Units);
+            StruWalkerModel model = Assert.Single(result.Document.Models);
+            Assert.Equal("Shed", model.Name);
+            Assert.Equal(2, model.Assemblies.Count);
+
+            Entity plate = Assert.Single(model.Entities);
+            string mark;
+            Assert.True(plate.GetAttribute("Mark", out mark));
+            Assert.Equal("p1", mark);
+            Assert.Equal(255, plate.InitialColor.R);
+            BrepSolid solid = (BrepSolid)plate.Body.SourceSolid;
+            Assert.True(solid.IsClosed);
+            Assert.Equal(6, solid.FaceList.Count());
+            Assert.Equal(2, model.Grid.Lines.Count);
+        }
+    }
+}
