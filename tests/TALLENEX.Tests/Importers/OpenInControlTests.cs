@@ -18,7 +18,6 @@ namespace TALLENEX.Tests.Importers
         {
             string sat = AcisModelImporterTests.WriteSat(AcisModelImporterTests.Tetrahedron);
             string wrl = VrmlParserTests.WriteFile(VrmlParserTests.TwoSquares, ".wrl");
-            List<string> dialogs = new List<string>();
             using (Form form = new Form())
             {
                 StruWalkerControl control = new StruWalkerControl();
@@ -28,24 +27,15 @@ namespace TALLENEX.Tests.Importers
                 form.Show();
                 control.CreateView3DControl();
                 // A dialog would stop the test; any that shows is noted and closed.
-                Timer closer = new Timer { Interval = 200 };
-                closer.Tick += (sender, e) =>
-                {
-                    foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != form && !f.InvokeRequired).ToList())
-                    {
-                        dialogs.Add(open.Text);
-                        open.Close();
-                    }
-                };
-                closer.Start();
+                DialogAnswers closer = DialogAnswers.Closing(open => open != form && !open.InvokeRequired);
 
                 control.LoadDocument(sat, false, true, false);
                 Application.DoEvents();
                 control.LoadDocument(wrl, true, true, false);
                 Application.DoEvents();
-                closer.Stop();
+                closer.Dispose();
 
-                Assert.Empty(dialogs);
+                Assert.Empty(closer.Closed.Select(open => open.Text));
                 Assert.Equal(new[] { 1, 2 }, control.StruWalkerDocument.Models.Select(m => m.Entities.Count));
             }
             File.Delete(sat);

@@ -94,19 +94,8 @@ namespace TALLENEX.Tests.InventorAddin
             ButtonDefinition exportButton = application.UserInterfaceManager.Ribbons["Assembly"].RibbonTabs["id_AddInsTab"]
                 .RibbonPanels.SelectMany(panel => panel.CommandControls).Single();
 
-            using (var timer = new Timer { Interval = 50 })
+            using (var answers = new DialogAnswers(DialogAnswers.FileName(fileName)))
             {
-                timer.Tick += (sender, e) =>
-                {
-                    Form dialog = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Modal);
-                    if (dialog != null)
-                    {
-                        timer.Stop();
-                        dialog.ActiveControl.Text = fileName;
-                        dialog.AcceptButton.PerformClick();
-                    }
-                };
-                timer.Start();
                 exportButton.Execute();
             }
 

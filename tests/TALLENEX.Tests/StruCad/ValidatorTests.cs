@@ -14,20 +14,10 @@ namespace TALLENEX.Tests.StruCad
         /// </summary>
         private static bool RunClosingDialogs(Func<bool> check, out int dialogs)
         {
-            int shown = 0;
-            using (Timer timer = new Timer { Interval = 100 })
+            using (DialogAnswers closer = DialogAnswers.Closing(form => form.Modal))
             {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                    {
-                        shown++;
-                        form.Close();
-                    }
-                };
-                timer.Start();
                 bool result = check();
-                dialogs = shown;
+                dialogs = closer.Closed.Count;
                 return result;
             }
         }

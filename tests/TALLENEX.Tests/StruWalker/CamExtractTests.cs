@@ -32,33 +32,12 @@ namespace TALLENEX.Tests.StruWalker
                 model.CamFileContainer.AddCamFile(folder, "B1.nc");
                 model.CamFileContainer.AddCamFile(folder, "C 1.nc");
 
-                int answered = 0;
-                using (Timer timer = new Timer { Interval = 50 })
+                // The save dialog: the file name, then Save; "Remove the CAM files from the model?": No.
+                using (DialogAnswers answers = new DialogAnswers(DialogAnswers.FileName(zip), DialogAnswers.Result(DialogResult.No)))
                 {
-                    timer.Tick += (sender, e) =>
-                    {
-                        Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
-                        if (dialog == null)
-                        {
-                            return;
-                        }
-                        if (answered++ == 0)
-                        {
-                            // The save dialog: the file name, then Save.
-                            dialog.ActiveControl.Text = zip;
-                            dialog.AcceptButton.PerformClick();
-                        }
-                        else
-                        {
-                            // "Remove the CAM files from the model?": No.
-                            timer.Stop();
-                            dialog.DialogResult = DialogResult.No;
-                        }
-                    };
-                    timer.Start();
                     control.ExtractAllCamFilesToZip();
+                    Assert.Equal(2, answers.Answered);
                 }
-                Assert.Equal(2, answered);
                 Assert.Equal(2, model.CamFileContainer.CamFiles.Count);
             }
 

@@ -75,18 +75,9 @@ namespace TALLENEX.Tests.StruWalker
             string original = Settings.Default.AC_Applications_StruWalker_Controls_StruWalkerWeb_StruWalkerWebService;
             string url;
             HttpListener listener = StartRefusingService(out url);
-            List<Form> prompts = new List<Form>();
             // The prompt is modal: it is noted and closed as soon as it shows.
-            Timer closer = new Timer { Interval = 100 };
-            closer.Tick += (s, e) =>
-            {
-                foreach (Form open in Application.OpenForms.OfType<RegistrationPromptForm>().ToList())
-                {
-                    prompts.Add(open);
-                    open.Close();
-                }
-            };
-            closer.Start();
+            DialogAnswers closer = DialogAnswers.Closing(open => open is RegistrationPromptForm);
+            List<Form> prompts = closer.Closed;
             try
             {
                 Settings.Default[ServiceSetting] = url;
@@ -103,7 +94,7 @@ namespace TALLENEX.Tests.StruWalker
             }
             finally
             {
-                closer.Stop();
+                closer.Dispose();
                 listener.Close();
                 Settings.Default[ServiceSetting] = original;
             }

@@ -52,13 +52,7 @@ namespace TALLENEX.Tests.StruWalker
             // Nothing listens here, so the licence check is refused at once.
             Settings.Default[ServiceSetting] = "http://localhost:1/StruWalkerWebService/StruWalkerWebService.asmx";
             // The registration prompt that follows the refusal is closed as soon as it shows.
-            Timer closer = new Timer { Interval = 100 };
-            closer.Tick += (s, e) =>
-            {
-                foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => !(f is StruWalkerForm)).ToList())
-                    open.Close();
-            };
-            closer.Start();
+            DialogAnswers closer = DialogAnswers.Closing(open => !(open is StruWalkerForm));
             try
             {
                 using (StruWalkerForm form = new StruWalkerForm(new[] { file }))
@@ -77,7 +71,7 @@ namespace TALLENEX.Tests.StruWalker
             }
             finally
             {
-                closer.Stop();
+                closer.Dispose();
                 Settings.Default[ServiceSetting] = original;
             }
         }
