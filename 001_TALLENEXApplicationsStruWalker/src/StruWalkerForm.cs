@@ -125,12 +125,12 @@ namespace TALLENEX.Applications.StruWalker
 			return item;
 		}
 
-		private ToolStripMenuItem Toggle(string text, Func<bool> get, Action<bool> set)
+		private ToolStripMenuItem Toggle(ToolStripMenuItem menu, string text, Func<bool> get, Action<bool> set)
 		{
 			ToolStripMenuItem item = new ToolStripMenuItem(text);
 			item.CheckOnClick = true;
 			item.CheckedChanged += (sender, e) => { if (get() != item.Checked) set(item.Checked); };
-			item.DropDownOpening += (sender, e) => item.Checked = get();
+			menu.DropDownOpening += (sender, e) => item.Checked = get();
 			return item;
 		}
 
@@ -198,16 +198,25 @@ namespace TALLENEX.Applications.StruWalker
 				Item("Centre of gravity of parts", (s, e) => { control.DisplayCentreOfGravity = true; control.DisplaySelectedEntitiesCentreOfGravity(false); }),
 				Item("Centre of gravity of assemblies", (s, e) => { control.DisplayCentreOfGravity = true; control.DisplaySelectedEntitiesCentreOfGravity(true); }),
 				new ToolStripSeparator(),
-				Toggle("Axes", () => control.DisplayAxes, value => control.DisplayAxes = value),
-				Toggle("Grid", () => control.DisplayGrid, value => control.DisplayGrid = value),
-				Toggle("Ground plane", () => control.DisplayGroundPlane, value => control.DisplayGroundPlane = value),
-				Toggle("Clashes", () => control.DisplayClashes, value => control.DisplayClashes = value),
-				Toggle("Clip planes", () => control.DisplayPlanes, value => control.DisplayPlanes = value),
-				Toggle("Shadows", () => control.DisplayShadows, value => control.DisplayShadows = value),
-				Toggle("Centres of gravity", () => control.DisplayCentreOfGravity, value => control.DisplayCentreOfGravity = value),
+				Toggle(view, "Axes", () => control.DisplayAxes, value => control.DisplayAxes = value),
+				Toggle(view, "Grid", () => control.DisplayGrid, value => control.DisplayGrid = value),
+				Toggle(view, "Ground plane", () => control.DisplayGroundPlane, value => control.DisplayGroundPlane = value),
+				Toggle(view, "Clashes", () => control.DisplayClashes, value => control.DisplayClashes = value),
+				Toggle(view, "Clip planes", () => control.DisplayPlanes, value => control.DisplayPlanes = value),
+				Toggle(view, "Shadows", () => control.DisplayShadows, value => control.DisplayShadows = value),
+				Toggle(view, "Centres of gravity", () => control.DisplayCentreOfGravity, value => control.DisplayCentreOfGravity = value),
 				new ToolStripSeparator(),
 				Item("&Fit view", (s, e) => control.FitViewToTransformedClippedBox(), Keys.Control | Keys.F),
 				Item("Full &screen", (s, e) => control.SetFullScreen(!control.FullScreen), Keys.F11)
+			});
+
+			ToolStripMenuItem cameraPath = new ToolStripMenuItem("Camera path");
+			cameraPath.DropDownItems.AddRange(new ToolStripItem[]
+			{
+				Item("Add key frame", (s, e) => WithCameraPathTool(tool => tool.AddKeyFrame())),
+				Item("Play", (s, e) => WithCameraPathTool(tool => tool.PlayCameraPathAnimation())),
+				Item("Stop", (s, e) => WithCameraPathTool(tool => tool.StopCameraPathAnimation())),
+				Item("Clear key frames", (s, e) => WithCameraPathTool(tool => tool.ClearKeyFrames()))
 			});
 
 			ToolStripMenuItem camera = new ToolStripMenuItem("&Camera");
@@ -219,8 +228,8 @@ namespace TALLENEX.Applications.StruWalker
 				Item("Zoom", (s, e) => WithView(v => v.SelectUserTool(new ZoomTool(v)))),
 				Item("Zoom to window", (s, e) => WithView(v => v.SelectUserTool(new WindowInTool(v)))),
 				Item("Target", (s, e) => WithView(v => v.SelectUserTool(new TargetCameraTool(v)))),
-				Item("Camera path", (s, e) => WithView(v => v.SelectUserTool(new CameraPathTool(v)))),
-				Item("Lights", (s, e) => WithView(v => v.SelectUserTool(new LightTool(v)))),
+				cameraPath,
+				Item("Lights", (s, e) => WithView(v => v.SelectUserTool(new LightTool(v) { CurrentLight = control.StruWalkerDocument.Lights.FirstOrDefault(), ModelBoundingBox = control.StruWalkerDocument.BoundingBox }))),
 				Item("Add clip plane", (s, e) => AddClipPlane())
 			});
 
@@ -371,6 +380,23 @@ namespace TALLENEX.Applications.StruWalker
 			{
 				action(mStruWalkerControl.View3DControl);
 			}
+		}
+
+		/// <summary>
+		/// Runs the command on the camera path tool, which is picked if it is not the tool.
+		/// </summary>
+		private void WithCameraPathTool(Action<CameraPathTool> action)
+		{
+			WithView(view =>
+			{
+				CameraPathTool tool = view.CurrentUserTool as CameraPathTool;
+				if (tool == null)
+				{
+					tool = new CameraPathTool(view);
+					view.SelectUserTool(tool);
+				}
+				action(tool);
+			});
 		}
 
 		/// <summary>

@@ -108,6 +108,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			UnitsOfArea = Units == UnitsOfMeasurement.Metric ? UnitsOfArea.MetersSquared : UnitsOfArea.FeetSquared;
 			UnitsOfVolume = Units == UnitsOfMeasurement.Metric ? UnitsOfVolume.MetersCubed : UnitsOfVolume.FeetCubed;
 			OriginalFileVersion = SaveIndexVersionMap.Count;
+			SetupDefaultLights();
 		}
 
 		/// <summary>

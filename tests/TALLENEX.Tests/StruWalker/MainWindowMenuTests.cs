@@ -1,0 +1,124 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using TALLENEX.Applications.StruWalker;
+using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Shared.Geometry;
+using TALLENEX.Shared.Graphics3D;
+using TALLENEX.Tests.Tools;
+using Xunit;
+using Settings = TALLENEX.Applications.StruWalker.Controls.Properties.Settings;
+
+namespace TALLENEX.Tests.StruWalker
+{
+    /// <summary>
+    /// The main window's View and Camera menus, on the window started with a model named as on the
+    /// command line.
+    /// </summary>
+    public class MainWindowMenuTests
+    {
+        private const string ServiceSetting = "AC_Applications_StruWalker_Controls_StruWalkerWeb_StruWalkerWebService";
+
+        private static void InMainWindow(Action<StruWalkerForm> job)
+        {
+            SmallModel small = new SmallModel();
+            small.AddBox("P1", Vector3.Zero, 2000, 500, 500);
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".bswx");
+            small.Document.SerializeToFile(file, StruWalkerDocument.FileFormat.Default, new AdditionalSerialisedData());
+            string original = Settings.Default.AC_Applications_StruWalker_Controls_StruWalkerWeb_StruWalkerWebService;
+            // Nothing listens here, so the licence check is refused at once, and the registration
+            // prompt that follows is closed as soon as it shows.
+            Settings.Default[ServiceSetting] = "http://localhost:1/StruWalkerWebService/StruWalkerWebService.asmx";
+            DialogAnswers closer = DialogAnswers.Closing(open => open is RegistrationPromptForm);
+            try
+            {
+                using (StruWalkerForm form = new StruWalkerForm(new[] { file }))
+                {
+                    form.Show();
+                    Stopwatch watch = Stopwatch.StartNew();
+                    while (watch.ElapsedMilliseconds < 5000 && (closer.Closed.Count == 0 || !form.StruWalkerControl.GetAllEntities().Any()))
+                        Application.DoEvents();
+                    job(form);
+                }
+            }
+            finally
+            {
+                closer.Dispose();
+                Settings.Default[ServiceSetting] = original;
+                File.Delete(file);
+            }
+        }
+
+        private static ToolStripMenuItem MenuItem(StruWalkerForm form, params string[] path)
+        {
+            ToolStripItemCollection items = form.MainMenuStrip.Items;
+            ToolStripMenuItem item = null;
+            foreach (string text in path)
+            {
+                item = items.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
+                items = item.DropDownItems;
+            }
+            return item;
+        }
+
+        [Fact]
+        public void TheLightsToolHoldsTheDocumentsLightAndTheModelsBox()
+        {
+            InMainWindow(form =>
+            {
+                MenuItem(form, "&Camera", "Lights").PerformClick();
+
+                LightTool tool = Assert.IsType<LightTool>(form.StruWalkerControl.View3DControl.CurrentUserTool);
+                StruWalkerDocument document = form.StruWalkerControl.StruWalkerDocument;
+                Assert.Same(document.Lights.First(), tool.CurrentLight);
+                Assert.Equal(document.BoundingBox, tool.ModelBoundingBox);
+            });
+        }
+
+        [Fact]
+        public void ACameraPathOfTwoKeyFramesPlaysToItsEnd()
+        {
+            InMainWindow(form =>
+            {
+                Camera camera = form.StruWalkerControl.View3DControl.Camera;
+                Vector3 start = camera.Target;
+                Vector3 end = start + new Vector3(1000, 0, 0);
+                MenuItem(form, "&Camera", "Camera path", "Add key frame").PerformClick();
+                camera.SetTarget(end, false);
+                MenuItem(form, "&Camera", "Camera path", "Add key frame").PerformClick();
+                camera.SetTarget(start, false);
+
+                MenuItem(form, "&Camera", "Camera path", "Play").PerformClick();
+                Stopwatch watch = Stopwatch.StartNew();
+                while (watch.ElapsedMilliseconds < 10000 && camera.CameraPath.Enabled)
+                    Application.DoEvents();
+
+                Assert.IsType<CameraPathTool>(form.StruWalkerControl.View3DControl.CurrentUserTool);
+                Assert.False(camera.CameraPath.Enabled);
+                Assert.True((camera.Target - end).Length() < 1e-6, "the camera ends at the last key frame");
+                MenuItem(form, "&Camera", "Camera path", "Clear key frames").PerformClick();
+                Assert.Empty(camera.CameraPath.CameraKeyFrames);
+            });
+        }
+
+        [Fact]
+        public void TheViewTogglesShowTheStateWhenTheViewMenuOpens()
+        {
+            InMainWindow(form =>
+            {
+                form.StruWalkerControl.DisplayAxes = true;
+                form.StruWalkerControl.DisplayGroundPlane = true;
+                form.StruWalkerControl.DisplayShadows = false;
+
+                MenuItem(form, "&View").ShowDropDown();
+
+                Assert.True(MenuItem(form, "&View", "Axes").Checked);
+                Assert.True(MenuItem(form, "&View", "Ground plane").Checked);
+                Assert.False(MenuItem(form, "&View", "Shadows").Checked);
+                MenuItem(form, "&View").HideDropDown();
+            });
+        }
+    }
+}
