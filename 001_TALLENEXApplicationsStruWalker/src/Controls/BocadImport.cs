@@ -134,14 +134,16 @@ namespace TALLENEX.Applications.StruWalker.Controls
             try
             {
                 IfcImport ifcImport = new IfcImport(ifcFilePath, this.mImportToExistingDocument);
+                bool completed = false;
                 ifcImport.BackgroundWorker.RunWorkerCompleted += IFCBackgroundWorker_RunWorkerCompleted;
+                ifcImport.BackgroundWorker.RunWorkerCompleted += (sender, e) => completed = true;
                 ifcImport.AsynchronousRead();
 
-                // Waits for the IFC worker while pumping messages. RunWorkerCompleted is raised
-                // through the synchronization context of the thread that started the worker, so
-                // without DoEvents the completion handler that sets mIfcModel could not run before
-                // this method returns.
-                while (ifcImport.BackgroundWorker.IsBusy)
+                // Waits for the IFC worker's completion handler while pumping messages.
+                // RunWorkerCompleted is raised through the synchronization context of the thread
+                // that started the worker: on this worker thread that is the thread pool, where
+                // the worker is no longer busy before the handler that sets mIfcModel has run.
+                while (!completed)
                 {
                     Thread.Sleep(10);
                     Application.DoEvents();

@@ -232,12 +232,14 @@ namespace TALLENEX.Applications.StruWalker.Controls
             try
             {
                 IfcImport ifcImport = new IfcImport(ifcFilePath, mImportToExistingDocument);
+                bool completed = false;
                 ifcImport.BackgroundWorker.RunWorkerCompleted += IFCBackgroundWorker_RunWorkerCompleted;
+                ifcImport.BackgroundWorker.RunWorkerCompleted += (sender, e) => completed = true;
                 ifcImport.AsynchronousRead();
-                // The loop polls every 10 ms and pumps the message queue so that
-                // RunWorkerCompleted, which is raised through the message loop, can run while this
-                // method waits.
-                while(ifcImport.BackgroundWorker.IsBusy)
+                // The loop polls every 10 ms and pumps the message queue until RunWorkerCompleted
+                // has run: raised through the thread pool when this method runs on a worker, it
+                // may still be running after the worker is no longer busy.
+                while(!completed)
                 {
                     System.Threading.Thread.Sleep(10);
                     System.Windows.Forms.Application.DoEvents();
