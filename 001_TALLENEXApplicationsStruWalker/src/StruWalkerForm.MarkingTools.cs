@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Applications.StruWalker.Controls.MarkUps;
 using TALLENEX.Applications.StruWalker.Controls.Measurements;
 
 namespace TALLENEX.Applications.StruWalker
@@ -13,12 +14,14 @@ namespace TALLENEX.Applications.StruWalker
 			StruWalkerControl control = mStruWalkerControl;
 			ToolStripMenuItem saveGroup = Item("Save measurements as group", (s, e) => SaveMeasurementGroup());
 			ToolStripMenuItem groups = new ToolStripMenuItem("Measurement groups");
+			ToolStripMenuItem markUps = new ToolStripMenuItem("Markups");
 			tools.DropDownItems.AddRange(new ToolStripItem[]
 			{
 				Item("&Measure", (s, e) => SelectTool(() => StartMeasuring(NewMeasureTool()))),
 				saveGroup,
 				groups,
-				Item("&Annotate", (s, e) => SelectTool(() => new AnnotateTool(control)))
+				Item("&Annotate", (s, e) => SelectTool(() => new AnnotateTool(control))),
+				markUps
 			});
 			tools.DropDownOpening += (s, e) =>
 			{
@@ -30,6 +33,13 @@ namespace TALLENEX.Applications.StruWalker
 					groups.DropDownItems.Add(Item(recalled.GroupName, (s2, e2) => RecallMeasurementGroup(recalled)));
 				}
 				groups.Enabled = groups.DropDownItems.Count > 0;
+				markUps.DropDownItems.Clear();
+				foreach (MarkUp markUp in control.StruWalkerDocument.MarkUps)
+				{
+					MarkUp recalled = markUp;
+					markUps.DropDownItems.Add(Item(string.Format("Markup {0:g}", recalled.MarkUpDateTime), (s2, e2) => RecallMarkUp(recalled)));
+				}
+				markUps.Enabled = markUps.DropDownItems.Count > 0;
 			};
 		}
 
@@ -87,6 +97,29 @@ namespace TALLENEX.Applications.StruWalker
 					view.SelectUserTool(tool);
 				}
 				tool.MeasureSelectRequest(group.IDAsString);
+			});
+		}
+
+		/// <summary>
+		/// Shows a saved markup through the markup tool, which is picked if it is not the tool: the
+		/// view goes to the markup's camera and the markup alone is shown, so its redlines can be
+		/// picked.
+		/// </summary>
+		private void RecallMarkUp(MarkUp markUp)
+		{
+			WithView(view =>
+			{
+				MarkUpTool tool = view.CurrentUserTool as MarkUpTool;
+				if (tool == null)
+				{
+					tool = new MarkUpTool(mStruWalkerControl);
+					view.SelectUserTool(tool);
+				}
+				mStruWalkerControl.StruWalkerDocument.MarkUps.ForEach(other => other.Visible = false);
+				view.Camera.CameraSetup = markUp.Viewpoint;
+				markUp.Visible = true;
+				tool.ActiveMarkUp = markUp;
+				view.Invalidate();
 			});
 		}
 	}

@@ -388,9 +388,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
             xmlWriter.WriteEndElement();
 
             xmlWriter.WriteStartElement("transparency");
-            // Opacity is 1 - Transparency/255. For example, 0 gives 1 (fully opaque), 128 gives
-            // about 0.498, and 255 gives 0.
-            xmlWriter.WriteElementString("float", (1 - entityEffect.Transparency / 255.0f).ToString());
+            // Opacity is Transparency/255, the entity's alpha. For example, 255 gives 1 (fully
+            // opaque), 128 gives about 0.502, and 0 gives 0.
+            xmlWriter.WriteElementString("float", (entityEffect.Transparency / 255.0f).ToString());
             xmlWriter.WriteEndElement();
 
             xmlWriter.WriteEndElement();

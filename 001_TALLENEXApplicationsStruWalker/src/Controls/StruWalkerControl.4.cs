@@ -875,7 +875,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 								{
 									holeTitle = StruCadSystemStrings.CountersunkHoleCaption;
 									holeInfo = string.Empty;
-									Length boreRadius = surface.Radius;
+									Length boreRadius = 2.0 * surface.Radius;
 									holeInfo += string.Format("<b>{0}</b>: {1}<br/>", StruCadSystemStrings.DiameterCaption, boreRadius.ToString(this));
 									return true;
 								}

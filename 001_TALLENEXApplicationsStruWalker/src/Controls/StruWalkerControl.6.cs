@@ -146,7 +146,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 				if (drawingType == DrawingType.Assembly)
 				{
-					foreach (Assembly assembly in GetSelectedAssemblies())
+					foreach (Assembly assembly in model.GetSelectedAssemblies())
 					{
 						string drawing;
 						if (assembly.GetAttribute(attribName, out drawing))

@@ -7,6 +7,7 @@ using System.Xml;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
+using Infragistics.Win.UltraWinToolTip;
 using Xunit;
 
 namespace TALLENEX.Tests.StruWalker
@@ -167,6 +168,66 @@ namespace TALLENEX.Tests.StruWalker
                 control.ExtractSelectedDrawings(model, output, new List<string> { "C1.pdf" });
 
                 Assert.Equal("%PDF-1.4 column", File.ReadAllText(Path.Combine(output, "C1.pdf")));
+            }
+        }
+
+        [Fact]
+        public void AssemblyDrawingsComeFromTheModelTheAssemblyIsSelectedIn()
+        {
+            string folder = NewFolder();
+            using (StruWalkerControl control = new StruWalkerControl())
+            {
+                List<string> shown = new List<string>();
+                control.ShowDrawingFile += (sender, e) => shown.Add(File.ReadAllText(e.FilePath));
+                List<Assembly> assemblies = new List<Assembly>();
+                // Two models of one project, each with its own drawing of its assembly A1.
+                foreach (string name in new[] { "North", "South" })
+                {
+                    StruWalkerModel model = new StruWalkerModel(StruWalkerModel.ModelSource.StruwalkerBswx) { Name = name };
+                    model.AddAttributeDefinition("Mark", typeof(string));
+                    model.AddAttributeDefinition("Drawing", typeof(string));
+                    control.StruWalkerDocument.AddModel(model);
+                    Assembly assembly = new Assembly(model);
+                    assembly.SetAttribute("Drawing", "A1.pdf");
+                    assembly.AddEntity(AddCuboid(model, Vector3.Zero, 300, "C1"));
+                    model.AddAssembly(assembly);
+                    assemblies.Add(assembly);
+                    File.WriteAllText(Path.Combine(folder, "A1.pdf"), name);
+                    model.DrawingsContainer.GetOrAddDrawingFile(Path.Combine(folder, "A1.pdf"), DrawingFile.DrawingType.Assembly);
+                }
+                assemblies[0].Selected = true;
+
+                control.ShowSelectedDrawings(StruWalkerControl.DrawingType.Assembly);
+
+                Assert.Equal(new[] { "North" }, shown);
+            }
+        }
+
+        [Fact]
+        public void TheToolTipOfACountersunkHoleShowsItsDiameter()
+        {
+            Face face;
+            Assert.True(Construct.MakeRectangleFace(100, 50, out face));
+            BrepSolid plate;
+            Assert.True(Sweep.SweepFace(face, new Vector3(0, 0, 20), out plate));
+            // A 45 degree countersink from diameter 20 at the top down to diameter 10.
+            Drill.Hole top = new Drill.Hole(Drill.Hole.HoleShape.Round, new Vector3(10, 0, 20), -Vector3.ZAxis, 10);
+            Drill.Hole bottom = new Drill.Hole(Drill.Hole.HoleShape.Round, new Vector3(10, 0, 0), -Vector3.ZAxis, 5);
+            Assert.True(Drill.DrillCountersunkHole(plate, top, bottom, 5, false));
+            StruWalkerModel model = new StruWalkerModel(StruWalkerModel.ModelSource.StruwalkerBswx) { Name = "Plate" };
+            Entity entity = new Entity(model, new Body(model, plate), Matrix4.Identity, Color.Cyan);
+            model.AddEntity(entity);
+            using (Form form = new Form())
+            {
+                StruWalkerControl control = new StruWalkerControl();
+                form.Controls.Add(control);
+                control.CreateView3DControl();
+                control.StruWalkerDocument.AddModel(model);
+
+                control.DisplayToolTip(new Vector3(17.5, 0, 17.5), entity);
+
+                UltraToolTipManager tips = (UltraToolTipManager)typeof(StruWalkerControl).GetField("mToolTipManager", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(control);
+                Assert.Contains(": 20", tips.GetUltraToolTip(control).ToolTipTextFormatted);
             }
         }
     }

@@ -45,6 +45,8 @@ namespace TALLENEX.Tests.Tools
 					XNamespace ns = "http://www.collada.org/2005/11/COLLADASchema";
 					Assert.Equal(2, collada.Descendants(ns + "geometry").Count());
 					Assert.Equal(2, collada.Descendants(ns + "instance_geometry").Count());
+					// The parts are opaque, so their material is too.
+					Assert.Equal("1", collada.Descendants(ns + "transparency").Single().Element(ns + "float").Value);
 				}
 				Assert.False(Directory.Exists(Path.Combine(folder, "Small Frame")));
 			}

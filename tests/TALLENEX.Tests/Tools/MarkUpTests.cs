@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using TALLENEX.Applications.StruWalker;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Applications.StruWalker.Controls.MarkUps;
 using TALLENEX.Shared.Geometry;
@@ -96,6 +97,46 @@ namespace TALLENEX.Tests.Tools
 			finally
 			{
 				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void AMarkupSavedWithTheModelIsShownAgainFromTheToolsMenu()
+		{
+			SmallModel small = new SmallModel();
+			small.AddBox("C1", Vector3.Zero, 200, 200, 3000);
+			Rectangle view = new Rectangle(0, 0, 800, 600);
+			MarkUp markUp = new MarkUp(new List<string> { small.Model.Identifier }, view);
+			markUp.Viewpoint = new CameraSetup { Target = new Vector3(5, 6, 7), Rotation = Quaternion.Identity, Scale = 1.5, Fov = 30 };
+			RedLine line = new RedLine(Shapes.LINE, view);
+			line.Shape.MousePoints.AddRange(new[] { new Point(40, 50), new Point(200, 130) });
+			markUp.RedLines.Add(line);
+			small.Document.MarkUps.Add(markUp);
+			string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".bswx");
+			small.Document.SerializeToFile(file, StruWalkerDocument.FileFormat.Default, new AdditionalSerialisedData());
+			try
+			{
+				using (StruWalkerForm form = new StruWalkerForm(new string[0]))
+				{
+					StruWalkerControl control = form.StruWalkerControl;
+					control.CreateView3DControl();
+					control.LoadDocumentFromFile(file, false, true, false);
+					ToolStripMenuItem tools = form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(item => item.Text == "&Tools");
+					tools.ShowDropDown();
+					ToolStripMenuItem markUps = tools.DropDownItems.OfType<ToolStripMenuItem>().Single(item => item.Text == "Markups");
+
+					Assert.Single(markUps.DropDownItems.OfType<ToolStripItem>()).PerformClick();
+					tools.HideDropDown();
+
+					MarkUpTool tool = Assert.IsType<MarkUpTool>(control.View3DControl.CurrentUserTool);
+					Assert.Equal(markUp.Identifier, tool.ActiveMarkUp.Identifier);
+					Assert.True(tool.ActiveMarkUp.Visible);
+					Assert.Equal(new Vector3(5, 6, 7), control.View3DControl.Camera.CameraSetup.Target);
+				}
+			}
+			finally
+			{
+				File.Delete(file);
 			}
 		}
 	}
