@@ -631,7 +631,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				if (ProductData.Initialised)
 					message = message.Replace("bim-review", ProductData.ProductName, StringComparison.InvariantCultureIgnoreCase);
 
-				DialogResult result = MessageBox.Show(message, StruCadSystemStrings.SaveCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Information);
+				DialogResult result = (DialogResult)Invoke(new Func<DialogResult>(() => MessageBox.Show(message, StruCadSystemStrings.SaveCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Information)));
 				if (result == DialogResult.No)
 					return;
 			}
@@ -727,16 +727,20 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				if (ProductData.Initialised)
 					message = message.Replace("bim-review", ProductData.ProductName, StringComparison.InvariantCultureIgnoreCase);
 				
-				DialogResult result = MessageBox.Show(message, StruCadSystemStrings.SaveDrawingsTitleCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Information);
+				DialogResult result = (DialogResult)Invoke(new Func<DialogResult>(() => MessageBox.Show(message, StruCadSystemStrings.SaveDrawingsTitleCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Information)));
 
 				// Yes lets the user choose in the selection form what to keep. No strips drawings
-				// and CAM files from every model before the file is written.
+				// and CAM files from every model before the file is written. The questions and the
+				// form are shown on the control's thread, as this runs on the save worker.
 				if (result == DialogResult.Yes)
 				{
-					using (var drawingSelectionForm = new DrawingSelectionForm(document))
+					Invoke(new Action(() =>
 					{
-						drawingSelectionForm.ShowDialog();
-					}
+						using (var drawingSelectionForm = new DrawingSelectionForm(document))
+						{
+							drawingSelectionForm.ShowDialog();
+						}
+					}));
 				}
 				else if (result == DialogResult.No)
 				{

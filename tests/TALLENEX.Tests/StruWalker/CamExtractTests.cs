@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -12,8 +13,8 @@ using Xunit;
 namespace TALLENEX.Tests.StruWalker
 {
     /// <summary>
-    /// The control's "extract all CAM files" command, with its save dialog and its question
-    /// answered as a user would.
+    /// The control's commands on a model's CAM files, "extract all CAM files" and File > Save,
+    /// with their dialogs and questions answered as a user would.
     /// </summary>
     public class CamExtractTests
     {
@@ -49,6 +50,36 @@ namespace TALLENEX.Tests.StruWalker
                 Assert.Equal("N10 G01 Y5", parts["/C_1.nc"]);
                 Assert.Equal(2, parts.Count);
             }
+        }
+
+        [Fact]
+        public void AModelWithCamFilesIsSavedWithThem()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, "saved.bswx");
+            using (Form form = new Form())
+            {
+                StruWalkerControl control = OpenBox(form, folder);
+                File.WriteAllText(Path.Combine(folder, "B1.nc"), "N10 G00 X0");
+                control.StruWalkerDocument.Models[0].CamFileContainer.AddCamFile(folder, "B1.nc");
+
+                // The save dialog; "Save the drawings and CAM files?": Yes; the drawing selection: OK. The last two
+                // must show on the program's own thread: on the save worker they never come up for a user.
+                List<bool> onWorker = new List<bool>();
+                Func<Form, bool> yes = DialogAnswers.Result(DialogResult.Yes);
+                using (DialogAnswers answers = new DialogAnswers(DialogAnswers.FileName(file),
+                    dialog => { onWorker.Add(dialog.InvokeRequired); return yes(dialog); },
+                    dialog => { onWorker.Add(dialog.InvokeRequired); dialog.AcceptButton.PerformClick(); return true; }))
+                {
+                    control.SaveModel(false);
+                    Assert.Equal(3, answers.Answered);
+                }
+                Assert.Equal(new[] { false, false }, onWorker);
+            }
+
+            StruWalkerModel saved = Assert.Single(StruWalkerDocument.DeserializeFromFile(file, null).Models);
+            Assert.Equal(new[] { "B1.nc" }, saved.CamFileContainer.CamFiles.Keys);
         }
 
         /// <summary>Opens a model of one box, saved as .bswx, in a control on a form.</summary>
