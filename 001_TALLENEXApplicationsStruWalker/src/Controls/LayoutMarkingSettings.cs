@@ -60,13 +60,15 @@ namespace TALLENEX.Applications.StruWalker.Controls
             // The options file sits in the all-users application data folder, so every Windows
             // account on the machine shares one set of layout options.
             var settingsfile = new SettingsFile(System.IO.Path.Combine(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "BrivoRix Ltd\\BIMReview\\"), "BIMReviewOptions.xml"));
+            // A key the file does not hold keeps the setting's default.
+            T Setting<T>(string key, T value) => settingsfile.HasKey(key) ? (T)settingsfile[key] : value;
             if (settingsfile.Read())
             {
                 // Entry format is "<shape>_flag1_..._flag8". The first token must be an exact
                 // Shape name or Enum.Parse throws. Each later position turns one face on only when
                 // it is exactly "True", and missing trailing flags count as off, so
                 // "<shape>_True_False_True" gives OnPlate and OnWebTop.
-                foreach (var item in (List<string>)settingsfile["ProfileAttachmentList"])
+                foreach (var item in Setting("ProfileAttachmentList", new List<string>()))
                 {
                     var values = new List<Shape>();
                     var splittedStrings = item.Split('_');
@@ -110,49 +112,55 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
                 // Entry format is "<shape>_<option>". An entry without an underscore has no second
                 // token and throws IndexOutOfRangeException.
-                foreach (var item in (List<string>)settingsfile["ProfileWithoutHolesList"])
+                foreach (var item in Setting("ProfileWithoutHolesList", new List<string>()))
                 {
                     var splittedStrings = item.Split('_');
                     var profile = (Shape)(Enum.Parse(typeof(Shape), splittedStrings[0]));
                     var markingoption = (PROFILEMARKINGWITHOUTHOLES)(Enum.Parse(typeof(PROFILEMARKINGWITHOUTHOLES), splittedStrings[1]));
                     ProfilesWithoutHoles.Add(profile, markingoption);
                 }
-            }
 
-            // Same "<shape>_<option>" format as above, parsed into the with-holes detail levels.
-            foreach (var item in (List<string>)settingsfile["ProfileWithHolesList"])
-            {
-                var splittedStrings = item.Split('_');
-                var profile = (Shape)(Enum.Parse(typeof(Shape), splittedStrings[0]));
-                var markingoption = (PROFILEMARKINGWITHHOLES)(Enum.Parse(typeof(PROFILEMARKINGWITHHOLES), splittedStrings[1]));
-                ProfilesWithHoles.Add(profile, markingoption);
-            }
+                // Same "<shape>_<option>" format as above, parsed into the with-holes detail levels.
+                foreach (var item in Setting("ProfileWithHolesList", new List<string>()))
+                {
+                    var splittedStrings = item.Split('_');
+                    var profile = (Shape)(Enum.Parse(typeof(Shape), splittedStrings[0]));
+                    var markingoption = (PROFILEMARKINGWITHHOLES)(Enum.Parse(typeof(PROFILEMARKINGWITHHOLES), splittedStrings[1]));
+                    ProfilesWithHoles.Add(profile, markingoption);
+                }
 
-            // These are unboxing casts, so each stored value must be boxed as exactly the target
-            // type. For example, an int stored under a double key throws InvalidCastException.
-            NumberingOnMainPart = (NumbersOnMainPart)settingsfile["NumbersOnMainPart"];
-            PlateCentreLineLength = (double)settingsfile["PlateCentrelineLength"];
-            OthersCentrelineLength = (double)settingsfile["OthersCentrelineLength"];
-            countermarkerLength = (double)settingsfile["CountermarkerLength"];
-            scribinglineMinLength = (double)settingsfile["ScribinglineMinLength"];
-            scribinglineLength = (double)settingsfile["ScribinglineLength"];
-            scribinglineSpacelength = (double)settingsfile["ScribinglineSpacelength"];
-            LayoutSIForTextChecked = (bool)settingsfile["LayoutSIForText"];
-            marksUBackside = (bool)settingsfile["MarksUBackside"];
-            marksBlindMiddle = (bool)settingsfile["MarksBlindMiddle"];
+                // These are unboxing casts, so each stored value must be boxed as exactly the target
+                // type. For example, an int stored under a double key throws InvalidCastException.
+                NumberingOnMainPart = Setting("NumbersOnMainPart", NumberingOnMainPart);
+                PlateCentreLineLength = Setting("PlateCentrelineLength", PlateCentreLineLength);
+                OthersCentrelineLength = Setting("OthersCentrelineLength", OthersCentrelineLength);
+                countermarkerLength = Setting("CountermarkerLength", countermarkerLength);
+                scribinglineMinLength = Setting("ScribinglineMinLength", scribinglineMinLength);
+                scribinglineLength = Setting("ScribinglineLength", scribinglineLength);
+                scribinglineSpacelength = Setting("ScribinglineSpacelength", scribinglineSpacelength);
+                LayoutSIForTextChecked = Setting("LayoutSIForText", LayoutSIForTextChecked);
+                marksUBackside = Setting("MarksUBackside", marksUBackside);
+                marksBlindMiddle = Setting("MarksBlindMiddle", marksBlindMiddle);
 
-            var scribemarkblock = (WeldMarking.DstvScribeBlockEnum)settingsfile["LayoutScribeMarkBlock"];
-            ExtendedMarksOption = (WeldMarking.ExtendedMarksOptionsEnum)settingsfile["ExtendedScribingOption"];
+                var scribemarkblock = Setting("LayoutScribeMarkBlock", WeldMarking.DstvScribeBlockEnum.KO);
+                ExtendedMarksOption = Setting("ExtendedScribingOption", ExtendedMarksOption);
 
-            // Only SI and PU are mapped. Any other block value leaves ScribingMarkType at whatever
-            // it held before, which on a fresh instance is the MarkType default.
-            if (scribemarkblock == WeldMarking.DstvScribeBlockEnum.SI)
-            {
-                ScribingMarkType = DstvScribeContour.MarkType.SI;
-            }
-            else if (scribemarkblock == WeldMarking.DstvScribeBlockEnum.PU)
-            {
-                ScribingMarkType = DstvScribeContour.MarkType.PU;
+                // Only SI and PU are mapped. Any other block value, KO when the file holds none,
+                // leaves ScribingMarkType at whatever it held before, which on a fresh instance is
+                // the MarkType default.
+                if (scribemarkblock == WeldMarking.DstvScribeBlockEnum.SI)
+                {
+                    ScribingMarkType = DstvScribeContour.MarkType.SI;
+                }
+                else if (scribemarkblock == WeldMarking.DstvScribeBlockEnum.PU)
+                {
+                    ScribingMarkType = DstvScribeContour.MarkType.PU;
+                }
+
+                MinDistanceToHole = Setting("MinimumHoleDistance", MinDistanceToHole);
+                MinDistanceToEdge = Setting("MinimumEdgeDistance", MinDistanceToEdge);
+                ToolDiameter = Setting("ToolDiameter", ToolDiameter);
+                ToolSafetyMargin = Setting("ToolSafetyMargin", ToolSafetyMargin);
             }
 
             // Text height and the stamp mark type come from the application settings, not from the
@@ -165,11 +173,6 @@ namespace TALLENEX.Applications.StruWalker.Controls
             ScribingStampMarkType = StruWalkerSettings.Default.WeldScribeMarkBlock == WeldMarking.DstvScribeBlockEnum.SI
                 ? DstvScribeContour.MarkType.SI
                 : DstvScribeContour.MarkType.PU;
-
-            MinDistanceToHole = (double)settingsfile["MinimumHoleDistance"];
-            MinDistanceToEdge = (double)settingsfile["MinimumEdgeDistance"];
-            ToolDiameter = (double)settingsfile["ToolDiameter"];
-            ToolSafetyMargin = (double)settingsfile["ToolSafetyMargin"];
         }
 
         /// <summary>

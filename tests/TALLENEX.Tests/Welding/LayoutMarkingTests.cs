@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Applications.StruWalker.Controls.LayoutMarking;
+using TALLENEX.Applications.StruWalker.Controls.WeldMarking;
+using TALLENEX.Applications.StruWalker.Controls.Welding;
 using TALLENEX.Applications.StruWalker.Core.LayoutMarking;
 using TALLENEX.DSTV;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
+using TALLENEX.Shared.Utility;
 using TALLENEX.StruCam;
 using Xunit;
 using Face = TALLENEX.StruCam.Face;
@@ -128,6 +132,47 @@ namespace TALLENEX.Tests.Welding
             new DstvTransformation(test.Plate).FilterOutSecondaryPartsWithUnSupportedDstv(new List<Entity> { test.Stiffener }, failures);
 
             Assert.Equal(WeldLayoutPlacementResult.FAIL_BendsInDSTV, failures[new Guid(test.Stiffener.InstanceID)]);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void LayoutMarksAreWrittenWithOrWithoutAnOptionsFile(bool withOptions)
+        {
+            var test = new WeldTestModel();
+            test.AttachNc(test.Plate, "p1.nc1", WeldTestModel.PlateNc("P1", 400, 200, 10));
+            test.AttachNc(test.Stiffener, "s1.nc1", WeldTestModel.PlateNc("S1", 300, 100, 10));
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            // The program's options file, where LayoutMarkingSettings reads it; what was there is put back.
+            string options = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "BrivoRix Ltd\\BIMReview\\"), "BIMReviewOptions.xml");
+            byte[] before = File.Exists(options) ? File.ReadAllBytes(options) : null;
+            try
+            {
+                File.Delete(options);
+                if (withOptions)
+                {
+                    // Some of what Tools > Options writes: it writes no profile lists.
+                    Directory.CreateDirectory(Path.GetDirectoryName(options));
+                    var settings = new SettingsFile(options);
+                    settings.AddOrUpdateSetting("Units", UnitsOfMeasurement.Metric);
+                    settings.AddOrUpdateSetting("PlateCentrelineLength", 100.0);
+                    settings.AddOrUpdateSetting("LayoutScribeMarkBlock", DstvScribeBlockEnum.PU);
+                    Assert.True(settings.Write());
+                }
+
+                string written = new WeldingEnvironment(test.Assembly).ExportLayoutMarks(folder);
+
+                // The stiffener's footprint, as a scribe outline on the main plate.
+                Assert.Equal(5, Assert.Single(DstvDataExtensions.GetDstvData(written).MarkContours).MarkPoint.Count);
+            }
+            finally
+            {
+                if (before == null)
+                    File.Delete(options);
+                else
+                    File.WriteAllBytes(options, before);
+            }
         }
     }
 }
