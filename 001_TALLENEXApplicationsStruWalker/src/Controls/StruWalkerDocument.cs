@@ -92,6 +92,10 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			EdgeColor = settings.EdgeColour;
 			GroundPlaneColor = settings.GroundPlaneColour;
 			HighlightColor = settings.HighlightColor;
+			BackgroundColor = settings.BackgroundColour;
+			BackgroundGradient = settings.BackgroundGradient;
+			BackgroundTopColor = settings.TopColour;
+			BackgroundBottomColor = settings.BottomColour;
 			DisplayAxes = settings.DisplayAxes;
 			DisplayGrid = settings.DisplayGrid;
 			DisplayClashes = settings.DisplayClashes;
@@ -266,6 +270,14 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 		public Background Background { get; set; }
 
+		public Color BackgroundColor { get; set; }
+
+		public bool BackgroundGradient { get; set; }
+
+		public Color BackgroundTopColor { get; set; }
+
+		public Color BackgroundBottomColor { get; set; }
+
 		public bool DisplayGrid { get; set; }
 
 		public Color GridColor { get; set; }
@@ -401,6 +413,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		/// </summary>
 		public View3DControl.DrawResult NewDraw(View3DControl view3DControl)
 		{
+			DrawBackground();
 			bool moreRequired = GenerateRenderSolids();
 
 			Render.Impl.ApplyLightingRig(mLights.Count > 0 ? mLights : Render.Impl.DefaultLightingRig, mAmbientColor);
@@ -430,6 +443,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		/// </summary>
 		public View3DControl.DrawResult LiteDraw(View3DControl view3DControl)
 		{
+			DrawBackground();
 			bool moreRequired = GenerateRenderSolids();
 			Render.Impl.ApplyDefaultLightingRig(mAmbientColor);
 			foreach (StruWalkerModel model in mModels)
@@ -538,6 +552,32 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			}
 
 			Render.Impl.SetLightingEnabled(true);
+		}
+
+		/// <summary>
+		/// Clears the view to the background colour or, with BackgroundGradient, fills it from the
+		/// top colour at the top to the bottom colour at the bottom.
+		/// </summary>
+		private void DrawBackground()
+		{
+			Render.Impl.SetClearColor(BackgroundColor);
+			Render.Impl.ClearBuffer(RenderConst.DrawBufferBit.Color);
+			if (BackgroundGradient)
+			{
+				Size size = Render.Impl.GetViewPortSize();
+				Render.Impl.PushScreenSpace(true);
+				Render.Impl.SetLightingEnabled(false);
+				Render.Impl.BeginPrimitive(RenderConst.PrimitiveType.TriangleStrip);
+				Render.Impl.SetColor(BackgroundBottomColor);
+				Render.Impl.Vertex2(0.0, 0.0);
+				Render.Impl.Vertex2(size.Width, 0.0);
+				Render.Impl.SetColor(BackgroundTopColor);
+				Render.Impl.Vertex2(0.0, size.Height);
+				Render.Impl.Vertex2(size.Width, size.Height);
+				Render.Impl.EndPrimitive();
+				Render.Impl.SetLightingEnabled(true);
+				Render.Impl.PopScreenSpace();
+			}
 		}
 
 		/// <summary>

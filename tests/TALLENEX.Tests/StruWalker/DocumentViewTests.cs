@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Applications.StruWalker.Core.Properties;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
 using TALLENEX.Shared.Graphics3D;
@@ -48,6 +49,8 @@ namespace TALLENEX.Tests.StruWalker
             document.DisplayAxes = false;
             document.DisplayGrid = false;
             document.GroundPlaneEnabled = false;
+            document.BackgroundGradient = false;
+            document.BackgroundColor = Color.Black;
             StruWalkerModel model = new StruWalkerModel();
             document.AddModel(model);
             Entity red = AddCuboid(model, new Vector3(-500, -500, -500), 1000, Color.Red);
@@ -57,7 +60,6 @@ namespace TALLENEX.Tests.StruWalker
                 form.ClientSize = new Size(320, 240);
                 View3DControl view = new View3DControl(RenderAPI.OpenGL, false);
                 view.Dock = DockStyle.Fill;
-                view.BackColor = Color.Black;
                 view.DrawEvent += document.NewDraw;
                 view.PickDrawEvent += document.PickDraw;
                 Entity picked = null;
@@ -83,6 +85,54 @@ namespace TALLENEX.Tests.StruWalker
                 red.ShowEdges = false;
                 red.ShowFaces = false;
                 Assert.Equal(Color.Black.ToArgb(), Centre(view).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void TheViewClearsToTheBackgroundOfTheSettingsSolidOrGraded()
+        {
+            StruWalkerSettings settings = StruWalkerSettings.Default;
+            Color colour = settings.BackgroundColour, top = settings.TopColour, bottom = settings.BottomColour;
+            bool gradient = settings.BackgroundGradient;
+            try
+            {
+                settings.BackgroundColour = Color.Teal;
+                settings.BackgroundGradient = false;
+                settings.TopColour = Color.Red;
+                settings.BottomColour = Color.Blue;
+                StruWalkerDocument document = new StruWalkerDocument();
+                document.DisplayAxes = false;
+                document.DisplayGrid = false;
+                document.GroundPlaneEnabled = false;
+
+                using (Form form = new Form())
+                {
+                    form.ClientSize = new Size(320, 240);
+                    View3DControl view = new View3DControl(RenderAPI.OpenGL, false);
+                    view.Dock = DockStyle.Fill;
+                    view.BackColor = Color.Black;
+                    view.DrawEvent += document.NewDraw;
+                    form.Controls.Add(view);
+                    form.Show();
+
+                    Assert.Equal(Color.Teal.ToArgb(), Centre(view).ToArgb());
+
+                    document.BackgroundGradient = true;
+                    using (Bitmap shot = (Bitmap)view.GetScreenshot())
+                    {
+                        // The shot is read back bottom row first.
+                        Color high = shot.GetPixel(160, shot.Height - 1), low = shot.GetPixel(160, 0);
+                        Assert.True(high.R > 240 && high.B < 15, high.ToString());
+                        Assert.True(low.B > 240 && low.R < 15, low.ToString());
+                    }
+                }
+            }
+            finally
+            {
+                settings.BackgroundColour = colour;
+                settings.BackgroundGradient = gradient;
+                settings.TopColour = top;
+                settings.BottomColour = bottom;
             }
         }
     }

@@ -72,7 +72,11 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
             mGridColourColorPicker.Color = (Color)mSettings["GridColour"];
             mAxesColourColorPicker.Color = (Color)mSettings["AxesColour"];
             mGroundPlaneColourColorPicker.Color = (Color)mSettings["GroundPlaneColour"];
-            mSolidBackgroundColorPicker.Color = (Color)mSettings["HighlightColor"];
+            object backgroundColour;
+            // A file saved before the background had its own entry has none; the picker then takes
+            // the default.
+            mSolidBackgroundColorPicker.Color = mSettings.TryGetSetting("BackgroundColour", out backgroundColour)
+                ? (Color)backgroundColour : StruWalkerSettings.Default.BackgroundColour;
             mBackgroundGradientCheckBox.Checked = (bool)mSettings["BackgroundGradient"];
             mTopColourColorPicker.Color = (Color)mSettings["TopColour"];
             mBottomColourColorPicker.Color = (Color)mSettings["BottomColour"];
@@ -243,7 +247,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
             mGridColourColorPicker.Color = StruWalkerSettings.Default.GridColour;
             mAxesColourColorPicker.Color = StruWalkerSettings.Default.AxesColour;
             mGroundPlaneColourColorPicker.Color = StruWalkerSettings.Default.GroundPlaneColour;
-            mSolidBackgroundColorPicker.Color = StruWalkerSettings.Default.HighlightColor;
+            mSolidBackgroundColorPicker.Color = StruWalkerSettings.Default.BackgroundColour;
             mBackgroundGradientCheckBox.Checked = StruWalkerSettings.Default.BackgroundGradient;
             mTopColourColorPicker.Color = StruWalkerSettings.Default.TopColour;
             mBottomColourColorPicker.Color = StruWalkerSettings.Default.BottomColour;

@@ -66,7 +66,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
             mSettings.AddOrUpdateSetting("GridColour", mGridColourColorPicker.Color);
             mSettings.AddOrUpdateSetting("AxesColour", mAxesColourColorPicker.Color);
             mSettings.AddOrUpdateSetting("GroundPlaneColour", mGroundPlaneColourColorPicker.Color);
-            mSettings.AddOrUpdateSetting("HighlightColor", mSolidBackgroundColorPicker.Color);
+            mSettings.AddOrUpdateSetting("BackgroundColour", mSolidBackgroundColorPicker.Color);
             mSettings.AddOrUpdateSetting("BackgroundGradient", mBackgroundGradientCheckBox.Checked);
             mSettings.AddOrUpdateSetting("TopColour", mTopColourColorPicker.Color);
             mSettings.AddOrUpdateSetting("BottomColour", mBottomColourColorPicker.Color);

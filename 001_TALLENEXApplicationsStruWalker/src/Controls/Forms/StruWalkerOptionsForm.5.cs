@@ -24,9 +24,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
 
       private void SaveOptionValuesToStruWalkerSettings()
       {
-         // Each enum is cast straight from the combo's SelectedIndex, so combo item order must
-         // match the enum's numeric values. A SelectedIndex of -1 would store a value outside the
-         // enum.
+         // Each enum but the imperial precision (the Nth value of its enum) is cast straight from
+         // the combo's SelectedIndex, so combo item order must match the enum's numeric values. A
+         // SelectedIndex of -1 would store a value outside the enum.
          StruWalkerSettings.Default.ColorScheme = (Office2007ColorScheme)mColourSchemeComboEditor.SelectedIndex;
 
          StruWalkerSettings.Default.Language = mLanguageComboEditor.SelectedIndex;
@@ -39,7 +39,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
 
          StruWalkerSettings.Default.Units = (UnitsOfMeasurement)mUnitsComboEditor.SelectedIndex;
          StruWalkerSettings.Default.UnitsOfMass = (UnitsOfMass)mUnitsOfMassComboEditor.SelectedIndex;
-         StruWalkerSettings.Default.ImperialPrecision = (ImperialDenominators)mImperialPrecisionComboEditor.SelectedIndex;
+         StruWalkerSettings.Default.ImperialPrecision = (ImperialDenominators)Enum.GetValues(typeof(ImperialDenominators)).GetValue(mImperialPrecisionComboEditor.SelectedIndex);
 
          StruWalkerSettings.Default.DisplayAxes = mDisplayAxesCheckBox.Checked;
          StruWalkerSettings.Default.DisplayGrid = mDisplayGridCheckBox.Checked;
@@ -55,7 +55,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
          StruWalkerSettings.Default.GridColour = mGridColourColorPicker.Color;
          StruWalkerSettings.Default.AxesColour = mAxesColourColorPicker.Color;
          StruWalkerSettings.Default.GroundPlaneColour = mGroundPlaneColourColorPicker.Color;
-         StruWalkerSettings.Default.HighlightColor = mSolidBackgroundColorPicker.Color;
+         StruWalkerSettings.Default.BackgroundColour = mSolidBackgroundColorPicker.Color;
          StruWalkerSettings.Default.BackgroundGradient = mBackgroundGradientCheckBox.Checked;
          StruWalkerSettings.Default.TopColour = mTopColourColorPicker.Color;
          StruWalkerSettings.Default.BottomColour = mBottomColourColorPicker.Color;

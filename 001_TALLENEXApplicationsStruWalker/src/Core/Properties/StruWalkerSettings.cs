@@ -413,6 +413,20 @@ namespace TALLENEX.Applications.StruWalker.Core.Properties
         }
 
         [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("DarkBlue")]
+        public global::System.Drawing.Color BackgroundColour
+        {
+            get
+            {
+                return ((global::System.Drawing.Color)(this["BackgroundColour"]));
+            }
+            set
+            {
+                this["BackgroundColour"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool BackgroundGradient
         {
