@@ -845,7 +845,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     }
                 }
             }
-            else if(pr.Children.TryGetValue(DrawModelPickID, out arroworverticepick) && arroworverticepick.Children.TryGetValue(DrawArrowsPickID, out modelpick))
+            else if(pr.Children.TryGetValue(DrawModelPickID, out modelpick))
             {
                 mStruWalkerControl.StruWalkerDocument.GetPickedEntity(modelpick, out pickPos, out entity);
                 if(entity != null)

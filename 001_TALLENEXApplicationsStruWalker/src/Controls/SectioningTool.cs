@@ -314,37 +314,33 @@ namespace TALLENEX.Applications.StruWalker.Controls
             // old size; RebuildBox only invalidates for a later one.
             mControl.Refresh();
 
-            // The box is rebuilt only when BoundingBoxResized has a subscriber. Without one,
-            // dragging changes nothing.
-            if (BoundingBoxResized != null)
+            // The axis is chosen by which offset components are zero. An all-zero offset takes
+            // the X branch and changes nothing. Growing by d while shifting the centre by d/2
+            // keeps the opposite face fixed. For example, a length of 2000 grown by 100 moves
+            // the centre by 50, toward +X for the positive arrow and toward -X for the
+            // negative one.
+            if(offset.Y == 0.0 && offset.Z == 0.0)
             {
-                // The axis is chosen by which offset components are zero. An all-zero offset takes
-                // the X branch and changes nothing. Growing by d while shifting the centre by d/2
-                // keeps the opposite face fixed. For example, a length of 2000 grown by 100 moves
-                // the centre by 50, toward +X for the positive arrow and toward -X for the
-                // negative one.
-                if(offset.Y == 0.0 && offset.Z == 0.0)
-                {
-                    RebuildBox(Length + offset.X, Width, Height,
-                        negative ? TranslateCentreX - offset.X / 2.0 : TranslateCentreX + offset.X / 2.0,
-                    TranslateCentreY, TranslateCentreZ);
-                }
-                else if (offset.X == 0.0 && offset.Z == 0.0)
-                {
-                    RebuildBox(Length, Width + offset.Y, Height,
-                        TranslateCentreX,
-                    negative ? TranslateCentreY - offset.Y / 2.0 : TranslateCentreY + offset.Y / 2.0, 
-                    TranslateCentreZ);
-                }
-                else
-                {
-                    RebuildBox(Length, Width, Height + offset.Z,
-                       TranslateCentreX, TranslateCentreY,
-                    negative ? TranslateCentreZ - offset.Z / 2.0 : TranslateCentreZ + offset.Z/ 2.0);
-                }
-
-                BoundingBoxResized(this, new EventArgs());
+                RebuildBox(Length + offset.X, Width, Height,
+                    negative ? TranslateCentreX - offset.X / 2.0 : TranslateCentreX + offset.X / 2.0,
+                TranslateCentreY, TranslateCentreZ);
             }
+            else if (offset.X == 0.0 && offset.Z == 0.0)
+            {
+                RebuildBox(Length, Width + offset.Y, Height,
+                    TranslateCentreX,
+                negative ? TranslateCentreY - offset.Y / 2.0 : TranslateCentreY + offset.Y / 2.0, 
+                TranslateCentreZ);
+            }
+            else
+            {
+                RebuildBox(Length, Width, Height + offset.Z,
+                   TranslateCentreX, TranslateCentreY,
+                negative ? TranslateCentreZ - offset.Z / 2.0 : TranslateCentreZ + offset.Z/ 2.0);
+            }
+
+            if (BoundingBoxResized != null)
+                BoundingBoxResized(this, new EventArgs());
         }
 
         public event EventHandler BoundingBoxResized;

@@ -1,0 +1,107 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Shared.Geometry;
+using Xunit;
+
+namespace TALLENEX.Tests.Tools
+{
+	/// <summary>
+	/// The section and move tools, whose arrows are dragged in a viewer control.
+	/// </summary>
+	public class ArrowToolTests
+	{
+		private static void Raise(Control control, string handler, EventArgs args)
+		{
+			typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { args });
+		}
+
+		/// <summary>
+		/// Presses the left button where the point shows, moves 20 pixels to the right and lets go.
+		/// </summary>
+		private static void Drag(StruWalkerControl control, Vector3 location)
+		{
+			control.View3DControl.Refresh();
+			Point point = control.View3DControl.GetClientPosition(location);
+			Raise(control.View3DControl, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
+			Raise(control.View3DControl, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, point.X + 20, point.Y, 0));
+			Raise(control.View3DControl, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, point.X + 20, point.Y, 0));
+		}
+
+		/// <summary>
+		/// The middle of the arrow that stands out of the box's +X face.
+		/// </summary>
+		private static Vector3 OnXArrow(Box box)
+		{
+			return box.Centre + Vector3.XAxis * (box.Size.X / 2 + box.Size.Length() / 20);
+		}
+
+		private static void InFolder(Action<string> test)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				test(folder);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void DraggingTheXArrowOfTheSectionBoxLengthensIt()
+		{
+			SmallModel small = new SmallModel();
+			small.AddBox("B1", new Vector3(0, 0, 0), 2000, 500, 200);
+			InFolder(folder =>
+			{
+				using (Form form = new Form())
+				{
+					StruWalkerControl control = small.Open(form, folder);
+					SectioningTool tool = new SectioningTool(control);
+					control.View3DControl.SelectUserTool(tool);
+
+					Drag(control, OnXArrow(control.StruWalkerDocument.BoundingBox));
+
+					Assert.True(control.StruWalkerDocument.SectioningBox.Size.X > 2000);
+					Assert.Equal(500, control.StruWalkerDocument.SectioningBox.Size.Y, 6);
+				}
+			});
+		}
+
+		[Fact]
+		public void DraggingTheXArrowOfTheMoveToolMovesTheModelAlongX()
+		{
+			SmallModel small = new SmallModel();
+			small.AddBox("B1", new Vector3(0, 0, 0), 2000, 500, 200);
+			InFolder(folder =>
+			{
+				using (Form form = new Form())
+				{
+					StruWalkerControl control = small.Open(form, folder);
+					MoveTool tool = new MoveTool(control);
+					control.View3DControl.SelectUserTool(tool);
+					Entity member = SmallModel.Find(control, "B1");
+
+					// Clicking the member picks its model and shows the arrows.
+					Point point = control.View3DControl.GetClientPosition(member.WorldBoundingBox.Centre);
+					Raise(control.View3DControl, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
+					Raise(control.View3DControl, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
+					Assert.Same(member.ParentModel, tool.SelectedModel);
+
+					Drag(control, OnXArrow(tool.SelectedModel.BoundingBox));
+
+					Vector3 translation = member.ParentModel.ModelTranslation;
+					Assert.True(translation.X > 0);
+					Assert.Equal(0, translation.Y, 6);
+					Assert.Equal(0, translation.Z, 6);
+				}
+			});
+		}
+	}
+}
