@@ -230,7 +230,7 @@ namespace TALLENEX.Shared.DatabaseAccess
                         int iSeperatorCount = strDataFilePath.LastIndexOf( System.IO.Path.DirectorySeparatorChar );
                         if ( iSeperatorCount <= 0 )
                         {
-                            strDataFilePath = DefaultDataPath;
+                            restoredirectory = DefaultDataPath;
                         }
                         else
                         {

@@ -788,9 +788,7 @@ namespace TALLENEX.Shared.StruCad
 				GetVectorFromBuffer(TextEndPos, text.TextEndPosition);
 				text.FontStyle = GetInt32FromBuffer(TextStylePos);
 				text.Alignment = GetInt32FromBuffer(TextAlignmentPos);
-				// The font size stored at slot 39 is not read. Text loaded from a file always has
-				// size 0.
-				text.FontSize = 0.00f;
+				text.FontSize = GetFloatFromBuffer(TextSizePos);
 				text.FontNumber = GetInt32FromBuffer(TextFontPos);
 				text.CodePage = GetInt32FromBuffer(TextCodePagePos);
 				text.FontFamily = GetInt32FromBuffer(TextFamilyPos);

@@ -544,22 +544,27 @@ namespace TALLENEX.Applications.StruWalker.Controls
             foreach (Entity entity in entities)
             {
                 ISolid lSolid = entity.Body.SourceSolid;
+                BrepSolid lBrepSolid = null;
 
                 if (lSolid is CompressedBrepSolid)
                 {
                     CompressedBrepSolid lCompressedSolid = lSolid as CompressedBrepSolid;
                     // Compressed solids are unpacked using the owning document's file version,
                     // because their packed layout depends on that version.
-                    BrepSolid lBrepSolid = lCompressedSolid.ExtractBrepSolid(entity.ParentModel.ParentDocument.DocumentFileVersion);
-                    mBrepSolid.Add(lBrepSolid);
+                    lBrepSolid = lCompressedSolid.ExtractBrepSolid(entity.ParentModel.ParentDocument.DocumentFileVersion);
                 }
+                else if (lSolid is BrepSolid)
+                    lBrepSolid = (lSolid as BrepSolid).Clone();     // the entity's own solid stays where it is
                 else if (lSolid is FacetedSolid)
                 {
                     FacetedSolid mFacetedSolid = lSolid as FacetedSolid;
                     // Faceted solids are turned into B-rep form without stitching, so faces are
                     // exported as they are.
-                    BrepSolid lBrepSolid = mFacetedSolid.ConvertToBrepSolid(FacetedSolid.StitchAction.NoStitch);
+                    lBrepSolid = mFacetedSolid.ConvertToBrepSolid(FacetedSolid.StitchAction.NoStitch);
+                }
 
+                if (lBrepSolid != null)
+                {
                     // The matrices multiply as model, then entity, then scale, which places each
                     // solid in world coordinates before export.
                     Matrix4 solidMatrix = entity.ParentModel.ModelTransform * entity.EntityTransform * Matrix4.ScaleMatrix(flipScale);

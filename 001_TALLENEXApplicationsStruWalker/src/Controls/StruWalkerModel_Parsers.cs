@@ -101,7 +101,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
             {
                 ParseHeader();
 
-                while ( !mStream.EndOfStream )
+                // The line already read may hold a statement even once the stream is at its end.
+                while ( mCurrentLine.Length != 0 && mCurrentLine[0] != '#' )
                 {
                     ParseStatement();
                 }
@@ -849,9 +850,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     mCurrentLine = mStream.ReadLine();
                     index = 0;
 
-                    // Checked after reading, so a string closed on the very last line of the file
-                    // is still rejected.
-                    if ( mStream.EndOfStream )
+                    // Past the last line ReadLine gives null: the string is never closed.
+                    if ( mCurrentLine == null )
                     {
                         throw new VrmlParseException( "Error parsing string" );
                     }

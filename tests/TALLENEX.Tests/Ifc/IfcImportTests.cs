@@ -88,6 +88,19 @@ namespace TALLENEX.Tests.Ifc
         }
 
         [Fact]
+        public void Ifc4SurfaceStyleHeldByTheStyledItemItselfGivesItsColour()
+        {
+            var fileName = TempFile("barestyle.ifc");
+            File.WriteAllText(fileName, IfcSamples.Frame4BareStyle);
+
+            var result = Import(fileName);
+
+            Assert.Null(result.ErrorMessage);
+            var beam = result.Document.Models.Single().Entities.Single(e => e.Name == "B1");
+            Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), beam.InitialColor.ToArgb());
+        }
+
+        [Fact]
         public void IfcZipOpensFromTheIfcFileItHolds()
         {
             var fileName = TempFile("frame.ifczip");

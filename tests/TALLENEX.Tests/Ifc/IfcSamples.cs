@@ -71,6 +71,12 @@ END-ISO-10303-21;
             .Replace(",#65,'B1');", ",#65,'B1',.BEAM.);")
             .Replace("6.5,10.,18.);", "6.5,10.,18.,$,$);");
 
+        /// <summary>
+        /// The IFC4 frame whose styled item holds the beam's surface style itself, as IFC4 allows,
+        /// with no presentation style assignment between them.
+        /// </summary>
+        public static readonly string Frame4BareStyle = Frame4.Replace("IFCSTYLEDITEM(#67,(#91),$)", "IFCSTYLEDITEM(#67,(#92),$)");
+
         public static readonly string UnknownSchema = Frame2X3.Replace("FILE_SCHEMA(('IFC2X3'))", "FILE_SCHEMA(('IFC4X3_ADD2'))");
     }
 }

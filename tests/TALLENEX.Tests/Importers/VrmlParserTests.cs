@@ -82,6 +82,19 @@ Transform {
             Assert.Single(((FacetedSolid)beam.Body.SourceSolid).Faces);
         }
 
+        [Fact]
+        public void ShapesOnTheLastLineAreRead()
+        {
+            // A third shape's string closes on the last line, where a fourth shape starts and ends.
+            string path = WriteFile(TwoSquares + "Anchor { description \"third\nshape\" children [ USE BeamShape ] } Transform { children [ USE BeamShape ] }\n", ".wrl");
+            VrmlImport importer = new VrmlImport(false);
+            ImportResult result = ImportRunner.Run(importer, () => importer.AsynchronousReadVrmlFile(path, null, 1.0));
+            File.Delete(path);
+
+            Assert.Null(result.ErrorMessage);
+            Assert.Equal(4, Assert.Single(result.Document.Models).Entities.Count);
+        }
+
         [Theory]
         [InlineData("#VRML V1.0 ascii\nGroup {\n}\n")]
         [InlineData("#VRML V2.0 utf8\nTransform {\n children [ USE Missing ]\n}\n")]

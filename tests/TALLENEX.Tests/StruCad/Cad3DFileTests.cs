@@ -44,7 +44,7 @@ namespace TALLENEX.Tests.StruCad
             Curve curve = new Curve { CurveType = 2 };
             curve.Points.Add(new CurvePoint(0, new double[] { 1, 2, 3 }));
             curve.Points.Add(new CurvePoint(1, new double[] { 4, 5, 6 }));
-            Text text = new Text { TextContent = "Grid A1", FontNumber = 2, Alignment = 1 };
+            Text text = new Text { TextContent = "Grid A1", FontNumber = 2, Alignment = 1, FontSize = 2.5f };
             Solid solid = new Solid { ParentMember = 7, UniqueRecordID = 99 };
             List<Entity> written = new List<Entity> { member, curve, text, new Grid { Name = "B" }, solid, new VData { Data = "abcdef", Length = 6 }, new Arc { Radius = 30 }, new Line() };
 
@@ -73,7 +73,7 @@ namespace TALLENEX.Tests.StruCad
                 Assert.Equal(2, c.CurveType);
                 Assert.Equal(new double[] { 4, 5, 6 }, c.Points[1].Coordinates);
                 Text t = Assert.IsType<Text>(read[2]);
-                Assert.Equal(new object[] { "Grid A1", 2, 1 }, new object[] { t.TextContent, t.FontNumber, t.Alignment });
+                Assert.Equal(new object[] { "Grid A1", 2, 1, 2.5f }, new object[] { t.TextContent, t.FontNumber, t.Alignment, t.FontSize });
                 Assert.Equal("B", Assert.IsType<Grid>(read[3]).Name);
                 Solid s = Assert.IsType<Solid>(read[4]);
                 Assert.Equal(new[] { 7, 0, 7 }, new[] { s.ParentMember, s.UniqueRecordID, s.RecordNumber });

@@ -140,10 +140,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     {
                         foreach (StruMIS.BIMReview.Interop.IFC.IFC2X4.IfcStyleAssignmentSelect styleAssignment in styleItem.Styles)
                         {
-                            // Every style assignment is cast to IfcPresentationStyleAssignment.
-                            // Any other kind throws out of the import.
-                            IfcPresentationStyleAssignment psa = (IfcPresentationStyleAssignment)styleAssignment;
-                            foreach (IfcPresentationStyleSelect presentationStyle in psa.Styles)
+                            // IFC4 lets the list hold a style itself as well as an assignment of styles.
+                            IfcPresentationStyleAssignment psa = styleAssignment as IfcPresentationStyleAssignment;
+                            foreach (IfcPresentationStyleSelect presentationStyle in psa != null ? psa.Styles : new[] { styleAssignment as IfcPresentationStyleSelect })
                             {
                                 if (presentationStyle is IfcSurfaceStyle)
                                 {

@@ -119,8 +119,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.Importers
             StreamReader sr = new StreamReader(fs);
             string line = string.Empty;
             int linenum = 0;
-            // Each line is one record. Lines whose type is not listed below are skipped without
-            // effect.
+            // Each line is one record. Records whose type is not listed below are skipped but
+            // still take their id.
             while (sr.EndOfStream == false)
             {
                 line = sr.ReadLine();
@@ -131,8 +131,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Importers
                 switch (words[0].StartsWith("-") ? words[1].ToLower().Trim() : words[0].ToLower().Trim())
                 {
                     case "body":
-                        // Records without an index token get a sequential id prepended. The
-                        // counter advances only for such records of a recognised type, so the
+                        // Records without an index token get a sequential id prepended, so the
                         // first untagged record gets "0", the next "1", and so on. Every case
                         // below follows the same pattern.
                         if (words[0].StartsWith("-") == false) { words = PrependLineNumber(words,linenum); linenum++; }
@@ -180,6 +179,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.Importers
                         if(words[0].StartsWith("-") == false) { words = PrependLineNumber(words, linenum); linenum++; }
                         if (words.Length > 6) colours.Add(words[0].Replace("-","").Trim(),new ACISColour(words)); break;
                     default:
+                        // Every record ends in "#"; the header lines and the end marker do not.
+                        if (words[0].StartsWith("-") == false && line.TrimEnd().EndsWith("#")) linenum++;
                         break;
                 }
             }
