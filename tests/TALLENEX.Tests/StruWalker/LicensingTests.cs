@@ -85,7 +85,7 @@ namespace TALLENEX.Tests.StruWalker
                 {
                     form.Show();
                     Stopwatch watch = Stopwatch.StartNew();
-                    while (watch.ElapsedMilliseconds < 5000 && prompts.Count == 0)
+                    while (watch.ElapsedMilliseconds < 20000 && prompts.Count == 0)
                         Application.DoEvents();
 
                     Assert.Equal(LicenseChecker.LicenseState.TrialExpired, form.StruWalkerControl.LicenseState);

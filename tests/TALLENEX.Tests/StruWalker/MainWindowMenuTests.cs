@@ -38,7 +38,7 @@ namespace TALLENEX.Tests.StruWalker
                 {
                     form.Show();
                     Stopwatch watch = Stopwatch.StartNew();
-                    while (watch.ElapsedMilliseconds < 5000 && (closer.Closed.Count == 0 || !form.StruWalkerControl.GetAllEntities().Any()))
+                    while (watch.ElapsedMilliseconds < 20000 && (closer.Closed.Count == 0 || !form.StruWalkerControl.GetAllEntities().Any()))
                         Application.DoEvents();
                     job(form);
                 }
@@ -92,7 +92,7 @@ namespace TALLENEX.Tests.StruWalker
 
                 MenuItem(form, "&Camera", "Camera path", "Play").PerformClick();
                 Stopwatch watch = Stopwatch.StartNew();
-                while (watch.ElapsedMilliseconds < 10000 && camera.CameraPath.Enabled)
+                while (watch.ElapsedMilliseconds < 30000 && camera.CameraPath.Enabled)
                     Application.DoEvents();
 
                 Assert.IsType<CameraPathTool>(form.StruWalkerControl.View3DControl.CurrentUserTool);

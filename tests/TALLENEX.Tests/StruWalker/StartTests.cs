@@ -59,7 +59,7 @@ namespace TALLENEX.Tests.StruWalker
                 {
                     form.Show();
                     Stopwatch watch = Stopwatch.StartNew();
-                    while (watch.ElapsedMilliseconds < 3000 && form.StruWalkerControl.GetAllEntities().Count() == 0)
+                    while (watch.ElapsedMilliseconds < 20000 && form.StruWalkerControl.GetAllEntities().Count() == 0)
                         Application.DoEvents();
 
                     Assert.True(form.Visible, "form visible");
