@@ -322,11 +322,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				return;
 			}
 			mLights.Clear();
-			DirectionalLight keyLight = Render.Factory.CreateDirectionalLight(new Vector3(-1.0, -1.0, -2.0));
+			DirectionalLight keyLight = Render.Factory.CreateDirectionalLight(new Vector3(1.0, 1.0, 2.0));
 			keyLight.DiffuseColor = Color.FromArgb(230, 230, 230);
 			keyLight.CastShadows = true;
 			mLights.Add(keyLight);
-			DirectionalLight fillLight = Render.Factory.CreateDirectionalLight(new Vector3(1.0, 1.0, -0.5));
+			DirectionalLight fillLight = Render.Factory.CreateDirectionalLight(new Vector3(-1.0, -1.0, 0.5));
 			fillLight.DiffuseColor = Color.FromArgb(110, 110, 110);
 			mLights.Add(fillLight);
 		}
@@ -476,7 +476,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		}
 
 		/// <summary>
-		/// Draws what is shown with the entities: ground plane, grid, axes, clip planes, clashes,
+		/// Draws what is shown with the entities: ground plane, shadows, grid, axes, clip planes, clashes,
 		/// centres of gravity and annotations, each as the display settings ask.
 		/// </summary>
 		private void DrawOverlays(View3DControl view3DControl)
@@ -489,8 +489,22 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				{
 					mGroundPlane = new GroundPlane();
 				}
+				if (mBoundingBox.IsDefined)
+				{
+					// The plane reaches past the models by their size on every side.
+					double margin = mBoundingBox.Size.Length();
+					mGroundPlane.BottomLeft = new Vector3(mBoundingBox.MinPoint.X - margin, mBoundingBox.MinPoint.Y - margin, 0.0);
+					mGroundPlane.TopLeft = new Vector3(mBoundingBox.MinPoint.X - margin, mBoundingBox.MaxPoint.Y + margin, 0.0);
+					mGroundPlane.TopRight = new Vector3(mBoundingBox.MaxPoint.X + margin, mBoundingBox.MaxPoint.Y + margin, 0.0);
+					mGroundPlane.BottomRight = new Vector3(mBoundingBox.MaxPoint.X + margin, mBoundingBox.MinPoint.Y - margin, 0.0);
+				}
 				mGroundPlane.Elevation = GroundPlaneElevation;
 				mGroundPlane.Draw(view3DControl, GroundPlaneColor);
+			}
+
+			if (DisplayShadows)
+			{
+				DrawShadows(view3DControl);
 			}
 
 			foreach (StruWalkerModel model in mModels)
@@ -538,6 +552,53 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			}
 
 			Render.Impl.SetLightingEnabled(true);
+		}
+
+		/// <summary>
+		/// Darkens what lies in the entities' shadow from each light that casts shadows: their
+		/// shadow volumes are counted in the stencil buffer by depth fail, and where the count is
+		/// not zero the view is darkened.
+		/// </summary>
+		private void DrawShadows(View3DControl view3DControl)
+		{
+			// Long enough to reach the ground, short of the far clip plane ten model sizes behind.
+			double length = mBoundingBox.Size.Length() * 5.0;
+			foreach (DirectionalLight light in (mLights.Count > 0 ? mLights : Render.Impl.DefaultLightingRig).OfType<DirectionalLight>().Where(light => light.Enabled && light.CastShadows))
+			{
+				// The light's direction points towards it, so its shadows fall the other way.
+				Vector3 extrusionVector = -light.Direction * length;
+				Render.Impl.ClearBuffer(RenderConst.DrawBufferBit.Stencil);
+				Render.Impl.SetColorWriteState(RenderConst.ColorWriteState.DisableAll);
+				Render.Impl.DisableDepthStencilState(RenderConst.DepthStencilState.DepthWriteMask);
+				Render.Impl.EnableDepthStencilState(RenderConst.DepthStencilState.StencilTest);
+				Render.Impl.SetStencilFunction(RenderConst.Function.Always, 0, ~0u);
+
+				// Back faces behind the scene count up first, then front faces behind it count down.
+				Render.Impl.SetCullFace(RenderConst.CullFace.Front);
+				Render.Impl.SetStencilOp(RenderConst.StencilOp.Keep, RenderConst.StencilOp.Increment, RenderConst.StencilOp.Keep);
+				foreach (Entity entity in mModels.SelectMany(model => model.VisibleEntities))
+				{
+					entity.DrawShadowVolumes(view3DControl, StencilShadowMethod.DepthFail, extrusionVector);
+				}
+				Render.Impl.SetCullFace(RenderConst.CullFace.Back);
+				Render.Impl.SetStencilOp(RenderConst.StencilOp.Keep, RenderConst.StencilOp.Decrement, RenderConst.StencilOp.Keep);
+				foreach (Entity entity in mModels.SelectMany(model => model.VisibleEntities))
+				{
+					entity.DrawShadowVolumes(view3DControl, StencilShadowMethod.DepthFail, extrusionVector);
+				}
+				Render.Impl.SetZOffset(RenderConst.ZOffset.None, Vector3.Zero);
+
+				Render.Impl.SetColorWriteState(RenderConst.ColorWriteState.EnableAll);
+				Render.Impl.SetStencilFunction(RenderConst.Function.NotEqual, 0, ~0u);
+				Render.Impl.SetStencilOp(RenderConst.StencilOp.Keep, RenderConst.StencilOp.Keep, RenderConst.StencilOp.Keep);
+				Render.Impl.SetBlendMode(RenderConst.BlendMode.Translucent);
+				Render.Impl.PushScreenSpace(true);
+				Size size = Render.Impl.GetViewPortSize();
+				Render.Impl.DrawShapeRectangle(Vector2.Zero, new Vector2(size.Width, size.Height), Color.FromArgb(128, Color.Black), 0.0);
+				Render.Impl.PopScreenSpace();
+				Render.Impl.SetBlendMode(RenderConst.BlendMode.None);
+				Render.Impl.DisableDepthStencilState(RenderConst.DepthStencilState.StencilTest);
+			}
 		}
 
 		/// <summary>

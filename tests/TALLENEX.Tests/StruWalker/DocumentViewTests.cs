@@ -41,6 +41,70 @@ namespace TALLENEX.Tests.StruWalker
             }
         }
 
+        private static Color At(View3DControl view, Vector3 location)
+        {
+            // The shot is stored bottom row first.
+            using (Bitmap shot = (Bitmap)view.GetScreenshot())
+            {
+                Point point = view.GetClientPosition(location);
+                return shot.GetPixel(point.X, shot.Height - point.Y);
+            }
+        }
+
+        /// <summary>
+        /// A cube raised above the ground, shown in a view with the program's default lights; the
+        /// check gets the view.
+        /// </summary>
+        private static void ShowRaisedCube(StruWalkerDocument document, System.Action<View3DControl> check)
+        {
+            document.DisplayAxes = false;
+            document.DisplayGrid = false;
+            StruWalkerModel model = new StruWalkerModel();
+            document.AddModel(model);
+            AddCuboid(model, new Vector3(-500, -500, 1000), 1000, Color.Red);
+
+            using (Form form = new Form())
+            {
+                form.ClientSize = new Size(320, 240);
+                View3DControl view = new View3DControl(RenderAPI.OpenGL, false);
+                view.Dock = DockStyle.Fill;
+                view.BackColor = Color.Black;
+                view.DrawEvent += document.NewDraw;
+                form.Controls.Add(view);
+                form.Show();
+                document.SetupDefaultLights();
+                Box box = document.BoundingBox;
+                view.InitializeCamera(new Box(new Vector3(box.MinPoint.X - 1500, box.MinPoint.Y - 1500, 0), box.MaxPoint));
+                check(view);
+            }
+        }
+
+        [Fact]
+        public void TheGroundPlaneIsDrawnUnderTheModel()
+        {
+            StruWalkerDocument document = new StruWalkerDocument();
+            document.GroundPlaneEnabled = true;
+            document.DisplayShadows = false;
+            ShowRaisedCube(document, view =>
+                Assert.Equal(document.GroundPlaneColor.ToArgb(), At(view, new Vector3(0, 0, 0)).ToArgb()));
+        }
+
+        [Fact]
+        public void TheModelCastsAShadowOnTheGroundPlane()
+        {
+            StruWalkerDocument document = new StruWalkerDocument();
+            document.GroundPlaneEnabled = true;
+            document.DisplayShadows = true;
+            ShowRaisedCube(document, view =>
+            {
+                // The key light shines down along (-1, -1, -2): the cube's shadow falls between
+                // half and all of its height towards -X and -Y.
+                Assert.Equal(document.GroundPlaneColor.ToArgb(), At(view, new Vector3(750, 750, 0)).ToArgb());
+                Color shadowed = At(view, new Vector3(-750, -750, 0));
+                Assert.True(shadowed.G > 0 && shadowed.G < document.GroundPlaneColor.G * 3 / 4, shadowed.ToString());
+            });
+        }
+
         [Fact]
         public void TheDocumentDrawsItsEntitiesAndTellsWhichOneIsPicked()
         {
