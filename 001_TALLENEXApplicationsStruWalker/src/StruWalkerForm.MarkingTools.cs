@@ -90,13 +90,7 @@ namespace TALLENEX.Applications.StruWalker
 		{
 			WithView(view =>
 			{
-				MeasureTool tool = view.CurrentUserTool as MeasureTool;
-				if (tool == null)
-				{
-					tool = NewMeasureTool();
-					view.SelectUserTool(tool);
-				}
-				tool.MeasureSelectRequest(group.IDAsString);
+				PickedTool(view, NewMeasureTool).MeasureSelectRequest(group.IDAsString);
 			});
 		}
 
@@ -109,12 +103,7 @@ namespace TALLENEX.Applications.StruWalker
 		{
 			WithView(view =>
 			{
-				MarkUpTool tool = view.CurrentUserTool as MarkUpTool;
-				if (tool == null)
-				{
-					tool = new MarkUpTool(mStruWalkerControl);
-					view.SelectUserTool(tool);
-				}
+				MarkUpTool tool = PickedTool(view, () => new MarkUpTool(mStruWalkerControl));
 				mStruWalkerControl.StruWalkerDocument.MarkUps.ForEach(other => other.Visible = false);
 				view.Camera.CameraSetup = markUp.Viewpoint;
 				markUp.Visible = true;

@@ -74,13 +74,7 @@ namespace TALLENEX.Applications.StruWalker
 		{
 			WithView(view =>
 			{
-				MarkUpTool tool = view.CurrentUserTool as MarkUpTool;
-				if (tool == null)
-				{
-					tool = new MarkUpTool(mStruWalkerControl);
-					view.SelectUserTool(tool);
-				}
-				tool.ChangeDrawShapeTool(shape);
+				PickedTool(view, () => new MarkUpTool(mStruWalkerControl)).ChangeDrawShapeTool(shape);
 			});
 		}
 

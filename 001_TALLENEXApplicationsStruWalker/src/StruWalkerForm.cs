@@ -387,16 +387,21 @@ namespace TALLENEX.Applications.StruWalker
 		/// </summary>
 		private void WithCameraPathTool(Action<CameraPathTool> action)
 		{
-			WithView(view =>
+			WithView(view => action(PickedTool(view, () => new CameraPathTool(view))));
+		}
+
+		/// <summary>
+		/// The view's tool when it is a T; else a new one, which is picked.
+		/// </summary>
+		private static T PickedTool<T>(View3DControl view, Func<T> create) where T : UserTool
+		{
+			T tool = view.CurrentUserTool as T;
+			if (tool == null)
 			{
-				CameraPathTool tool = view.CurrentUserTool as CameraPathTool;
-				if (tool == null)
-				{
-					tool = new CameraPathTool(view);
-					view.SelectUserTool(tool);
-				}
-				action(tool);
-			});
+				tool = create();
+				view.SelectUserTool(tool);
+			}
+			return tool;
 		}
 
 		/// <summary>

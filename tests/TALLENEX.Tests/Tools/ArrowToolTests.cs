@@ -1,7 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Shared.Geometry;
@@ -14,11 +12,6 @@ namespace TALLENEX.Tests.Tools
 	/// </summary>
 	public class ArrowToolTests
 	{
-		private static void Raise(Control control, string handler, EventArgs args)
-		{
-			typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { args });
-		}
-
 		/// <summary>
 		/// Presses the left button where the point shows, moves 20 pixels to the right and lets go.
 		/// </summary>
@@ -26,9 +19,9 @@ namespace TALLENEX.Tests.Tools
 		{
 			control.View3DControl.Refresh();
 			Point point = control.View3DControl.GetClientPosition(location);
-			Raise(control.View3DControl, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
-			Raise(control.View3DControl, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, point.X + 20, point.Y, 0));
-			Raise(control.View3DControl, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, point.X + 20, point.Y, 0));
+			MarkingToolTests.Raise(control.View3DControl, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
+			MarkingToolTests.Raise(control.View3DControl, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, point.X + 20, point.Y, 0));
+			MarkingToolTests.Raise(control.View3DControl, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, point.X + 20, point.Y, 0));
 		}
 
 		/// <summary>
@@ -39,26 +32,12 @@ namespace TALLENEX.Tests.Tools
 			return box.Centre + Vector3.XAxis * (box.Size.X / 2 + box.Size.Length() / 20);
 		}
 
-		private static void InFolder(Action<string> test)
-		{
-			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-			Directory.CreateDirectory(folder);
-			try
-			{
-				test(folder);
-			}
-			finally
-			{
-				Directory.Delete(folder, true);
-			}
-		}
-
 		[Fact]
 		public void DraggingTheXArrowOfTheSectionBoxLengthensIt()
 		{
 			SmallModel small = new SmallModel();
 			small.AddBox("B1", new Vector3(0, 0, 0), 2000, 500, 200);
-			InFolder(folder =>
+			MarkingToolTests.InFolder(folder =>
 			{
 				using (Form form = new Form())
 				{
@@ -79,7 +58,7 @@ namespace TALLENEX.Tests.Tools
 		{
 			SmallModel small = new SmallModel();
 			small.AddBox("B1", new Vector3(0, 0, 0), 2000, 500, 200);
-			InFolder(folder =>
+			MarkingToolTests.InFolder(folder =>
 			{
 				using (Form form = new Form())
 				{
@@ -90,8 +69,8 @@ namespace TALLENEX.Tests.Tools
 
 					// Clicking the member picks its model and shows the arrows.
 					Point point = control.View3DControl.GetClientPosition(member.WorldBoundingBox.Centre);
-					Raise(control.View3DControl, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
-					Raise(control.View3DControl, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
+					MarkingToolTests.Raise(control.View3DControl, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
+					MarkingToolTests.Raise(control.View3DControl, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
 					Assert.Same(member.ParentModel, tool.SelectedModel);
 
 					Drag(control, OnXArrow(tool.SelectedModel.BoundingBox));

@@ -19,7 +19,7 @@ namespace TALLENEX.Tests.Tools
 		/// <summary>
 		/// Raises a Windows Forms event handler of a control as its window would.
 		/// </summary>
-		private static void Raise(Control control, string handler, EventArgs args)
+		internal static void Raise(Control control, string handler, EventArgs args)
 		{
 			typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { args });
 		}
@@ -36,7 +36,7 @@ namespace TALLENEX.Tests.Tools
 			Raise(control.View3DControl, "OnMouseUp", args);
 		}
 
-		private static void InFolder(Action<string> test)
+		internal static void InFolder(Action<string> test)
 		{
 			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Directory.CreateDirectory(folder);
