@@ -477,12 +477,25 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			return false;
 		}
 
+		/// <summary>
+		/// Clips to the enabled clip planes and then, while it is defined, to the six faces of the
+		/// sectioning box; planes past those the renderer holds are left out.
+		/// </summary>
 		private void ApplyClipPlanes()
 		{
-			int index = 0;
-			foreach (ClipPlane clipPlane in mClipPlanes.Where(plane => plane.Enabled))
+			List<Plane> planes = mClipPlanes.Where(plane => plane.Enabled).Select(plane => plane.Plane).ToList();
+			if (mSectioningBox.IsDefined)
 			{
-				if (Render.Impl.SetClipPlane(index, clipPlane.Plane))
+				foreach (Vector3 axis in new[] { Vector3.XAxis, Vector3.YAxis, Vector3.ZAxis })
+				{
+					planes.Add(new Plane(axis, mSectioningBox.MinPoint));
+					planes.Add(new Plane(-axis, mSectioningBox.MaxPoint));
+				}
+			}
+			int index = 0;
+			foreach (Plane plane in planes)
+			{
+				if (Render.Impl.SetClipPlane(index, plane))
 				{
 					Render.Impl.EnableClipPlane(index);
 				}

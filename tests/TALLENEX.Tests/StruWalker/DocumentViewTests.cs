@@ -42,7 +42,7 @@ namespace TALLENEX.Tests.StruWalker
             }
         }
 
-        private static Color At(View3DControl view, Vector3 location)
+        internal static Color At(View3DControl view, Vector3 location)
         {
             // The shot is stored bottom row first.
             using (Bitmap shot = (Bitmap)view.GetScreenshot())

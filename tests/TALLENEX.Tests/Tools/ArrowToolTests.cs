@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Shared.Geometry;
+using TALLENEX.Tests.StruWalker;
 using Xunit;
 
 namespace TALLENEX.Tests.Tools
@@ -49,6 +50,36 @@ namespace TALLENEX.Tests.Tools
 
 					Assert.True(control.StruWalkerDocument.SectioningBox.Size.X > 2000);
 					Assert.Equal(500, control.StruWalkerDocument.SectioningBox.Size.Y, 6);
+				}
+			});
+		}
+
+		[Fact]
+		public void TheSectionBoxClipsAwayAMemberOutsideIt()
+		{
+			SmallModel small = new SmallModel();
+			small.AddBox("B1", new Vector3(0, 0, 0), 1000, 500, 200);
+			small.AddBox("B2", new Vector3(3000, 0, 0), 1000, 500, 200);
+			MarkingToolTests.InFolder(folder =>
+			{
+				using (Form form = new Form())
+				{
+					StruWalkerControl control = small.Open(form, folder);
+					StruWalkerDocument document = control.StruWalkerDocument;
+					document.BackgroundGradient = false;
+					document.DisplayAxes = false;
+
+					// The box reaches from X -500 to 1500, round B1 alone.
+					SectioningTool tool = new SectioningTool(control);
+					tool.Length = 2000;
+					tool.Width = 2000;
+					tool.Height = 2000;
+					tool.TranslateCentreX = -1500;
+
+					Color inside = DocumentViewTests.At(control.View3DControl, SmallModel.Find(control, "B1").WorldBoundingBox.Centre);
+					Color outside = DocumentViewTests.At(control.View3DControl, SmallModel.Find(control, "B2").WorldBoundingBox.Centre);
+					Assert.NotEqual(document.BackgroundColor.ToArgb(), inside.ToArgb());
+					Assert.Equal(document.BackgroundColor.ToArgb(), outside.ToArgb());
 				}
 			});
 		}
