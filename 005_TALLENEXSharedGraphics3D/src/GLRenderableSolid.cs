@@ -213,6 +213,16 @@ namespace TALLENEX.Shared.Graphics3D
 
                 OpenGLExtensions.VertexAttribPointerARB(locationPos, 3, OpenGL.GL_FLOAT, false, mSizeOfVertexType, (IntPtr)(mVertexFieldOffsetPosition));
                 OpenGLExtensions.VertexAttribPointerARB(locationNormal, 3, OpenGL.GL_FLOAT, false, mSizeOfVertexType, (IntPtr)(mVertexFieldOffsetNormal));
+
+                // Without a shader the fixed-function lighting takes its normals from the normal
+                // array; the generic attribute alone leaves it the current normal of whatever was
+                // drawn last.
+                if (activeProgram == null)
+                {
+                    OpenGL.glEnableClientState(OpenGL.GL_NORMAL_ARRAY);
+                    OpenGL.glNormalPointer(OpenGL.GL_FLOAT, mSizeOfVertexType, (IntPtr)(mVertexFieldOffsetNormal));
+                }
+
                 OpenGLExtensions.VertexAttribPointerARB(locationTex0, 2, OpenGL.GL_FLOAT, false, mSizeOfVertexType, (IntPtr)(mVertexFieldOffsetUV0));
 
                 if (hasUV1)
@@ -231,6 +241,7 @@ namespace TALLENEX.Shared.Graphics3D
                     OpenGLExtensions.DisableVertexAttribArrayARB(locationPos);
 
                 OpenGLExtensions.DisableVertexAttribArrayARB(locationNormal);
+                OpenGL.glDisableClientState(OpenGL.GL_NORMAL_ARRAY);
 
                 if (hasVertexColor)
                     OpenGLExtensions.DisableVertexAttribArrayARB(locationColor);

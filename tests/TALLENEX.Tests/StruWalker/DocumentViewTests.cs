@@ -107,6 +107,20 @@ namespace TALLENEX.Tests.StruWalker
         }
 
         [Fact]
+        public void TheMembersAreLitWithTheAxesOff()
+        {
+            StruWalkerDocument document = new StruWalkerDocument();
+            document.GroundPlaneEnabled = false;
+            document.DisplayShadows = false;
+            ShowRaisedCube(document, view =>
+            {
+                // The key light falls more steeply on the top than on the face towards +X.
+                Color top = At(view, new Vector3(0, 0, 2000)), side = At(view, new Vector3(500, 0, 1500));
+                Assert.True(top.R > side.R, top + " " + side);
+            });
+        }
+
+        [Fact]
         public void TheDocumentDrawsItsEntitiesAndTellsWhichOneIsPicked()
         {
             StruWalkerDocument document = new StruWalkerDocument();
