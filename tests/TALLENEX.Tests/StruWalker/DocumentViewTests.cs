@@ -42,7 +42,7 @@ namespace TALLENEX.Tests.StruWalker
             }
         }
 
-        private static Color At(View3DControl view, Vector3 location)
+        internal static Color At(View3DControl view, Vector3 location)
         {
             // The shot is stored bottom row first.
             using (Bitmap shot = (Bitmap)view.GetScreenshot())
@@ -103,6 +103,20 @@ namespace TALLENEX.Tests.StruWalker
                 Assert.Equal(document.GroundPlaneColor.ToArgb(), At(view, new Vector3(750, 750, 0)).ToArgb());
                 Color shadowed = At(view, new Vector3(-750, -750, 0));
                 Assert.True(shadowed.G > 0 && shadowed.G < document.GroundPlaneColor.G * 3 / 4, shadowed.ToString());
+            });
+        }
+
+        [Fact]
+        public void TheMembersAreLitWithTheAxesOff()
+        {
+            StruWalkerDocument document = new StruWalkerDocument();
+            document.GroundPlaneEnabled = false;
+            document.DisplayShadows = false;
+            ShowRaisedCube(document, view =>
+            {
+                // The key light falls more steeply on the top than on the face towards +X.
+                Color top = At(view, new Vector3(0, 0, 2000)), side = At(view, new Vector3(500, 0, 1500));
+                Assert.True(top.R > side.R, top + " " + side);
             });
         }
 
