@@ -1,6 +1,8 @@
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using Infragistics.Win.Misc;
+using Infragistics.Win.UltraWinEditors;
 using Xunit;
 
 namespace TALLENEX.Tests
@@ -10,6 +12,12 @@ namespace TALLENEX.Tests
 	/// </summary>
 	internal static class Layout
 	{
+		/// <summary>The same of every visible control of the container.</summary>
+		public static void AssertLaidOut(Control container)
+		{
+			AssertLaidOut(container, container.Controls.Cast<Control>().Where(control => control.Visible).ToArray());
+		}
+
 		/// <summary>
 		/// Each control lies inside the container's client area with a size of its own, no two of them overlap, and
 		/// each button, label and check box among them has a text.
@@ -22,7 +30,7 @@ namespace TALLENEX.Tests
 				string name = controls[i].Name;
 				Assert.False(bounds[i].Width <= 0 || bounds[i].Height <= 0, name + " has no size");
 				Assert.True(container.ClientRectangle.Contains(bounds[i]), name + " " + bounds[i] + " lies outside " + container.ClientRectangle);
-				if (controls[i] is ButtonBase || controls[i] is Label)
+				if (controls[i] is ButtonBase || controls[i] is Label || controls[i] is UltraLabel || controls[i] is UltraCheckEditor)
 					Assert.False(string.IsNullOrWhiteSpace(controls[i].Text), name + " has no text");
 				for (int j = 0; j < i; j++)
 					Assert.False(bounds[i].IntersectsWith(bounds[j]), name + " overlaps " + controls[j].Name);

@@ -36,6 +36,9 @@ namespace TALLENEX.Tests.Controls
                 Assert.Contains("hello", form.OutputText);
                 Assert.Contains("oops", form.OutputText);
                 Assert.True(form.CompletedSuccessfully);
+                Layout.AssertLaidOut(form);
+                form.ShowDetails = true;
+                Layout.AssertLaidOut(form);
                 form.Close();
             }
 

@@ -90,6 +90,7 @@ namespace TALLENEX.Tests.Controls
                 GridOptionsForm form = new GridOptionsForm(grid);
                 form.Show();
                 Application.DoEvents();
+                Layout.AssertLaidOut(form);
                 UltraTree tree = Find<UltraTree>(form);
                 UltraTreeNode node = tree.Nodes.First().Nodes.First(n => n.Key == grid.DisplayLayout.Bands[0].Key + "+Weight");
                 Assert.Equal(CheckState.Checked, node.CheckedState);
@@ -108,6 +109,7 @@ namespace TALLENEX.Tests.Controls
                 GridColumnsShowHide form = new GridColumnsShowHide(grid, false);
                 form.Show();
                 Application.DoEvents();
+                Layout.AssertLaidOut(form);
                 ACUltraGrid list = Find<ACUltraGrid>(form);
                 Assert.Equal(2, list.Rows.Count);
                 ACUltraButton hideAll = form.Controls.OfType<ACUltraButton>().First(b => b.Name == "mAllHideButton");
@@ -128,6 +130,7 @@ namespace TALLENEX.Tests.Controls
                 GridSummaryDialog form = new GridSummaryDialog(weight);
                 form.Show();
                 Application.DoEvents();
+                Layout.AssertLaidOut(form);
                 form.Controls.OfType<ACUltraCheckBox>().First(c => c.Name == "mSumCheckBox").Checked = true;
                 form.Controls.OfType<ACUltraButton>().First(b => b.Name == "mOKButton").PerformClick();
                 Assert.True(weight.Band.Summaries.Exists("WeightSum"));

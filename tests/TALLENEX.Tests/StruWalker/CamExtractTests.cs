@@ -64,13 +64,13 @@ namespace TALLENEX.Tests.StruWalker
                 File.WriteAllText(Path.Combine(folder, "B1.nc"), "N10 G00 X0");
                 control.StruWalkerDocument.Models[0].CamFileContainer.AddCamFile(folder, "B1.nc");
 
-                // The save dialog; "Save the drawings and CAM files?": Yes; the drawing selection: OK. The last two
+                // The save dialog; "Save the drawings and CAM files?": Yes; the drawing selection, laid out: OK. The last two
                 // must show on the program's own thread: on the save worker they never come up for a user.
                 List<bool> onWorker = new List<bool>();
                 Func<Form, bool> yes = DialogAnswers.Result(DialogResult.Yes);
                 using (DialogAnswers answers = new DialogAnswers(DialogAnswers.FileName(file),
                     dialog => { onWorker.Add(dialog.InvokeRequired); return yes(dialog); },
-                    dialog => { onWorker.Add(dialog.InvokeRequired); dialog.AcceptButton.PerformClick(); return true; }))
+                    dialog => { onWorker.Add(dialog.InvokeRequired); Layout.AssertLaidOut(dialog); dialog.AcceptButton.PerformClick(); return true; }))
                 {
                     control.SaveModel(false);
                     Assert.Equal(3, answers.Answered);
