@@ -6,9 +6,12 @@ using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.Printing;
 using Infragistics.Win.UltraWinGrid;
+using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinTree;
 using TALLENEX.Shared.Controls;
 using TALLENEX.Shared.Controls.Forms;
+using TALLENEX.Shared.DatabaseAccess;
+using TALLENEX.Shared.StruCad;
 using TALLENEX.Shared.StruCad.DataContainers;
 using TALLENEX.Shared.StruCad.Interfaces;
 using Xunit;
@@ -45,6 +48,11 @@ namespace TALLENEX.Tests.Controls
             return null;
         }
 
+        private static Control[] Named(Control parent, params string[] names)
+        {
+            return names.Select(name => parent.Controls[name]).ToArray();
+        }
+
         private static void ShowAndClose(Form form)
         {
             using (form)
@@ -78,7 +86,54 @@ namespace TALLENEX.Tests.Controls
             ACUltraGrid grid = Find<ACUltraGrid>(form);
             Assert.Equal(1, grid.Rows.Count);
             Assert.Equal("1.2.3", grid.Rows[0].Cells["Value"].Text);
+            Layout.AssertLaidOut(form, Named(form, "mGraphicBanner", "mSystemDetailsLabel", "mDetailsGrid", "mContactUsLabel",
+                "mContactInfoLabel", "mCopyrightLabel", "mLicenseButton", "mSystemInformationButton", "mOKButton"));
+            Assert.StartsWith("About", form.Text);
             ShowAndClose(form);
+        }
+
+        [Fact]
+        public void BackupRestoreLaysOutItsControls()
+        {
+            using (BackupRestore form = new BackupRestore(new ConnectionContext(), BackupRestore.Action.Backup))
+            {
+                form.Show();
+                Application.DoEvents();
+                Layout.AssertLaidOut(form, Named(form, "mDirectoryLabel", "mDirectory", "mExistingBackupsLabel", "mBackupsView",
+                    "mFilenameLabel", "mFileName", "mRefreshButton", "mOKButton", "mCancelButton"));
+                Assert.NotEmpty(form.Text);
+            }
+        }
+
+        [Fact]
+        public void WizardLaysOutItsTabsAndButtons()
+        {
+            using (BaseWizardForm form = new BaseWizardForm())
+            {
+                form.mTabControl.Tabs.AddRange(new[] { new UltraTab("First"), new UltraTab("Second") });
+                form.Show();
+                Application.DoEvents();
+                Layout.AssertLaidOut(form, form.mTabControl, form.mButtonHelp, form.mButtonPrevious, form.mButtonNext, form.mButtonFinish, form.mButtonCancel);
+                Assert.NotEmpty(form.Text);
+            }
+        }
+
+        [Fact]
+        public void ColumnMappingFormLaysOutTheColumnsAndButtons()
+        {
+            using (ACUltraGrid grid = new ACUltraGrid())
+            {
+                grid.DataSource = MakeTable();
+                ACUltraTextBox mapping = new ACUltraTextBox();
+                using (BaseColumnMappingForm form = new BaseColumnMappingForm(grid, ref mapping))
+                {
+                    form.Show();
+                    Application.DoEvents();
+                    Layout.AssertLaidOut(form, Named(form, "mGraphicBanner", "acUltraLabel1", "lstListBox", "btnAdd", "btnClear",
+                        "txtMapping", "btnOK", "btnCancel"));
+                    Assert.NotEmpty(form.Text);
+                }
+            }
         }
 
         [Fact]
@@ -153,6 +208,10 @@ namespace TALLENEX.Tests.Controls
             ACUltraGrid grid = Find<ACUltraGrid>(form);
             Assert.Equal(2, grid.Rows.Count);
             Assert.Equal("First", grid.Rows[0].Cells["Label"].Text);
+            Layout.AssertLaidOut(form, Named(form, "mGroupPicker", "mOptionsDisplayPanel", "mOKButton", "mCancelButton"));
+            Control panel = form.Controls["mOptionsDisplayPanel"];
+            Layout.AssertLaidOut(panel, Named(panel, "mOptionsBanner", "mOptionGrid"));
+            Assert.NotEmpty(form.Text);
             ShowAndClose(form);
         }
 
@@ -164,6 +223,10 @@ namespace TALLENEX.Tests.Controls
             {
                 PrintPreviewForm form = new PrintPreviewForm(document);
                 Assert.Same(document, form.PreviewControl.Document);
+                form.Show();
+                Application.DoEvents();
+                Layout.AssertLaidOut(form, Named(form, "_BaseForm_Toolbars_Dock_Area_Top", "mThumbnailViewerPanel", "mMainPrintPreviewControl", "mStatusBar"));
+                Assert.Equal("Print preview", form.Text);
                 ShowAndClose(form);
             }
             // Mono's print status dialog can outlive the preview; it must not stay open for later tests.
@@ -179,10 +242,27 @@ namespace TALLENEX.Tests.Controls
                 form.Show();
                 Application.DoEvents();
                 ACColorPicker picker = Find<ACColorPicker>(form);
+                Assert.Equal(picker.Size, form.ClientSize);
                 Panel red = picker.Controls.OfType<Panel>().First(p => p.BackColor == Color.Red);
                 red.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(red, new object[] { EventArgs.Empty });
                 Assert.Equal(Color.Red, form.SelectedColor);
                 Assert.Equal(DialogResult.OK, form.DialogResult);
+            }
+        }
+
+        [Fact]
+        public void ColourLegendShowsEachStateBesideItsSwatch()
+        {
+            using (Form host = new Form())
+            {
+                ColourLegend legend = new ColourLegend();
+                legend.Dock = DockStyle.Fill;
+                host.Controls.Add(legend);
+                legend.PopulateObjectColours(new List<DisplayState> { new DisplayState("Checked in", Color.Green, true) }, true, false);
+                host.Show();
+                Application.DoEvents();
+                LegendElement element = legend.Controls.OfType<LegendElement>().Single();
+                Layout.AssertLaidOut(element, Named(element, "mColourPanel", "mLegendLabel"));
             }
         }
     }

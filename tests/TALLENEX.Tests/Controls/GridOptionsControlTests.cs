@@ -42,6 +42,7 @@ namespace TALLENEX.Tests.Controls
                 host.Show();
                 Application.DoEvents();
                 UltraGridBand band = grid.DisplayLayout.Bands[0];
+                Assert.All(options.ToolbarsManager.Tools, tool => Assert.False(string.IsNullOrEmpty(tool.SharedProps.Caption), tool.Key + " has no caption"));
 
                 Click(options, "SelectAll");
                 Assert.Equal(2, grid.Selected.Rows.Count);
