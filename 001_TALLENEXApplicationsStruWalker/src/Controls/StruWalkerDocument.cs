@@ -170,7 +170,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			Box box = new Box();
 			foreach (StruWalkerModel model in mModels)
 			{
-				box.Expand(model.BoundingBox);
+				box.Expand(model.BoundingBox.GetTransformedBox(model.ModelTransform));
 			}
 			mBoundingBox = box;
 			if (BoundingBoxChanged != null)

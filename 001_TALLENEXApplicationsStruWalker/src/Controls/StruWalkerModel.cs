@@ -250,7 +250,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		}
 
 		/// <summary>
-		/// The box round the world boxes of the entities.
+		/// The box round the entities, in the model's own coordinates.
 		/// </summary>
 		public Box BoundingBox => mBoundingBox;
 
@@ -345,7 +345,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			{
 				entity.UpdateWorldBoundingBox();
 				Box box = mBoundingBox;
-				box.Expand(entity.WorldBoundingBox);
+				box.Expand(entity.BoundingBox);
 				mBoundingBox = box;
 				OnBoundingBoxChanged();
 			}
@@ -527,7 +527,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		}
 
 		/// <summary>
-		/// Recalculates every entity's world box and the model's box round them.
+		/// Recalculates every entity's world box and the model's box round the entities.
 		/// </summary>
 		internal void UpdateBoundingBox()
 		{
@@ -537,7 +537,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				if (entity.Body != null)
 				{
 					entity.UpdateWorldBoundingBox();
-					box.Expand(entity.WorldBoundingBox);
+					box.Expand(entity.BoundingBox);
 				}
 			}
 			mBoundingBox = box;
