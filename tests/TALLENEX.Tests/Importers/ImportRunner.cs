@@ -40,6 +40,7 @@ namespace TALLENEX.Tests.Importers
                     }
                     form.BeginInvoke((Action)(() => form.DialogResult = DialogResult.Cancel));
                 }
+                Application.DoEvents();
                 Thread.Sleep(10);
             }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading;
 using TALLENEX.Applications.StruWalker.Controls;
@@ -33,7 +34,7 @@ namespace TALLENEX.Tests.Tools
 			{
 				job.CompleteEvent += (sender, e) => done.Set();
 				Assert.True(job.Start(small.Document));
-				Assert.True(done.Wait(60000));
+				Assert.True(UIThreadTestFramework.PumpUntil(() => done.IsSet, TimeSpan.FromMinutes(1)));
 			}
 			Assert.Equal(ClashJob.ClashStatus.Completed, job.Status);
 			return job;
@@ -66,7 +67,7 @@ namespace TALLENEX.Tests.Tools
 			{
 				job.CompleteEvent += (sender, e) => done.Set();
 				Assert.True(job.Start(small.Document));
-				Assert.True(done.Wait(60000));
+				Assert.True(UIThreadTestFramework.PumpUntil(() => done.IsSet, TimeSpan.FromMinutes(1)));
 			}
 
 			ClashResult rerun = Assert.Single(job.Results);
