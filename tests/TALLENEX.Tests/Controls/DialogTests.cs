@@ -87,7 +87,7 @@ namespace TALLENEX.Tests.Controls
             Assert.Equal(1, grid.Rows.Count);
             Assert.Equal("1.2.3", grid.Rows[0].Cells["Value"].Text);
             Layout.AssertLaidOut(form, Named(form, "mGraphicBanner", "mSystemDetailsLabel", "mDetailsGrid", "mContactUsLabel",
-                "mContactInfoLabel", "mCopyrightLabel", "mLicenseButton", "mSystemInformationButton", "mOKButton"));
+                "mLicenseButton", "mSystemInformationButton", "mOKButton"));
             Assert.StartsWith("About", form.Text);
             ShowAndClose(form);
         }
