@@ -193,15 +193,17 @@ namespace TALLENEX.Applications.StruWalker.Controls
         private Dictionary<string, string> mNestedDrawingMap = new Dictionary<string, string>();
 		private Dictionary<string, Tuple<string, System.Type>> mUserProperties = new Dictionary<string,Tuple<string,System.Type>>();
 		private bool mLoadUserProperties = true;
+		private StruWalkerControl mStruWalkerControl;
         
         public SDS2Import(bool importToExistingDocument)
 			: base(importToExistingDocument)
         {
         }
 
-        public SDS2Import(bool importToExistingDocument, bool useAlternateImportHandling)
+        public SDS2Import(bool importToExistingDocument, bool useAlternateImportHandling, StruWalkerControl struWalkerControl)
                 : base(importToExistingDocument, useAlternateImportHandling)
         {
+            mStruWalkerControl = struWalkerControl;
         }
 
         protected override StruWalkerModel LoadModel()
@@ -397,79 +399,82 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 string camDirectory = Path.Combine(Path.GetDirectoryName(mXMLFilePath), cncDirectory);
                 
 
-					// User Properties Mapping Screen
-					using(SDS2UserPropertiesImportForm importForm = new SDS2UserPropertiesImportForm())
+					// User Properties Mapping Screen, shown on the control's thread, as this runs on the import's worker
+					mStruWalkerControl.Invoke(new Action(() =>
 					{
-							// Groups under MemberProperties with these names are read by dedicated
-							// methods; any other group is offered to the user as custom
-							// properties.
-							List<XName> standardGroups = new List<XName>()
-									{
-											XName.Get("Engineer"),
-											XName.Get("Detailer"),
-											XName.Get("Fabricator"),
-											XName.Get("Erector"),
-											XName.Get("Tasks")
-									};
+						using(SDS2UserPropertiesImportForm importForm = new SDS2UserPropertiesImportForm())
+						{
+								// Groups under MemberProperties with these names are read by dedicated
+								// methods; any other group is offered to the user as custom
+								// properties.
+								List<XName> standardGroups = new List<XName>()
+										{
+												XName.Get("Engineer"),
+												XName.Get("Detailer"),
+												XName.Get("Fabricator"),
+												XName.Get("Erector"),
+												XName.Get("Tasks")
+										};
 
-							HashSet<XName> usedGroups = new HashSet<XName>();
+								HashSet<XName> usedGroups = new HashSet<XName>();
 
-							foreach(XElement memberPropertiesElement in root.Descendants("MemberProperties"))
-							{
-									foreach(XElement userDefinedElement in memberPropertiesElement.Elements())
-									{
-											// Only the element names inside non-standard groups
-											// are collected, and the set removes duplicates, so a
-											// property appearing on many members is listed once.
-											if(!standardGroups.Contains(userDefinedElement.Name))
-											foreach(XElement descendant in userDefinedElement.Descendants())
-											{
-													usedGroups.Add(descendant.Name);
-											}
-									}
-							}
-
-							foreach(XName usedGroup in usedGroups)
-							{
-									// Each row starts with the XML name as both the source and the
-									// target name and with the string caption as the type; the
-									// user may rename and retype it.
-									importForm.UltraDataSource1.Rows.Add(new object[] { usedGroup.ToString(), usedGroup.ToString(), StruCadSystemStrings.StringCaption });
-							}
-							DialogResult diaResult = importForm.ShowDialog();
-
-							if (diaResult == DialogResult.OK)
-							{
-								// Column 0 is the XML element name, column 1 the attribute name to
-								// create and column 2 the caption used to look up the CLR type in
-								// mDataTypes.
-								foreach(Infragistics.Win.UltraWinDataSource.UltraDataRow row in importForm.UltraDataSource1.Rows)
+								foreach(XElement memberPropertiesElement in root.Descendants("MemberProperties"))
 								{
-									System.Type type = importForm.mDataTypes[row[2].ToString()];
-									
-									string newName = row[1].ToString();
-
-									string oldName = row[0].ToString();
-
-									Tuple<string, System.Type> tuple = Tuple.Create(newName,type);
-									// Dictionary.Add throws on a repeated source name; the rows
-									// come from a HashSet, so each name appears once unless the
-									// form adds rows.
-									mUserProperties.Add(oldName,tuple);
-
-									mIfcModel.AddAttributeDefinition(row[1].ToString(),importForm.mDataTypes[row[2].ToString()]);
+										foreach(XElement userDefinedElement in memberPropertiesElement.Elements())
+										{
+												// Only the element names inside non-standard groups
+												// are collected, and the set removes duplicates, so a
+												// property appearing on many members is listed once.
+												if(!standardGroups.Contains(userDefinedElement.Name))
+												foreach(XElement descendant in userDefinedElement.Descendants())
+												{
+														usedGroups.Add(descendant.Name);
+												}
+										}
 								}
-							}
-							else if(diaResult == DialogResult.Cancel)
-							{
-									// On Cancel no user properties are mapped and
-									// ProcessMemberProperties skips custom groups; any other
-									// dialog result leaves mLoadUserProperties true with an empty
-									// mapping.
-									mLoadUserProperties = false;
-							}
 
-					}
+								foreach(XName usedGroup in usedGroups)
+								{
+										// Each row starts with the XML name as both the source and the
+										// target name and with the string caption as the type; the
+										// user may rename and retype it.
+										importForm.UltraDataSource1.Rows.Add(new object[] { usedGroup.ToString(), usedGroup.ToString(), StruCadSystemStrings.StringCaption });
+								}
+								DialogResult diaResult = importForm.ShowDialog();
+
+								if (diaResult == DialogResult.OK)
+								{
+									// Column 0 is the XML element name, column 1 the attribute name to
+									// create and column 2 the caption used to look up the CLR type in
+									// mDataTypes.
+									foreach(Infragistics.Win.UltraWinDataSource.UltraDataRow row in importForm.UltraDataSource1.Rows)
+									{
+										System.Type type = importForm.mDataTypes[row[2].ToString()];
+									
+										string newName = row[1].ToString();
+
+										string oldName = row[0].ToString();
+
+										Tuple<string, System.Type> tuple = Tuple.Create(newName,type);
+										// Dictionary.Add throws on a repeated source name; the rows
+										// come from a HashSet, so each name appears once unless the
+										// form adds rows.
+										mUserProperties.Add(oldName,tuple);
+
+										mIfcModel.AddAttributeDefinition(row[1].ToString(),importForm.mDataTypes[row[2].ToString()]);
+									}
+								}
+								else if(diaResult == DialogResult.Cancel)
+								{
+										// On Cancel no user properties are mapped and
+										// ProcessMemberProperties skips custom groups; any other
+										// dialog result leaves mLoadUserProperties true with an empty
+										// mapping.
+										mLoadUserProperties = false;
+								}
+
+						}
+					}));
 
                     // Members run before group members and drawings because ProcessMembers creates
                     // assemblies, adds them to mPiecemarkAssemblyMap and sets the Manufacturing

@@ -200,7 +200,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         {
             if (CreateView3DControl())
             {
-                SDS2Import sds2Import = new SDS2Import(importToExistingDocument, useAlternateImportHandling);
+                SDS2Import sds2Import = new SDS2Import(importToExistingDocument, useAlternateImportHandling, this);
                 PrepareAsynchronousModelLoad(sds2Import);
                 sds2Import.AsynchronousReadFiles(fileName);
                 if (waitUntilFinished)

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Shared.Utility;
 using TALLENEX.Tests.Ifc;
@@ -51,21 +53,54 @@ namespace TALLENEX.Tests.Importers
         {
             string folder = Folder();
             string xml = Path.Combine(folder, "job.xml");
-            File.WriteAllText(xml, "<SDS2DataTransfer><MetaData><Job>Warehouse</Job><IFCFileName>frame.ifc</IFCFileName></MetaData>"
-                + "<Members><Member><IfcGUID>none</IfcGUID><Piecemark>B7</Piecemark><MemberNumber>7</MemberNumber><ActualLength>10</ActualLength></Member></Members></SDS2DataTransfer>");
-            List<string> dialogs = new List<string>();
-            SDS2Import importer = new SDS2Import(false);
-            ImportResult result = ImportRunner.Run(importer, () => importer.AsynchronousReadFiles(xml), dialogs);
+            File.WriteAllText(xml, "<SDS2_Data_Transfer><MetaData><Job>Warehouse</Job><IFCFileName>frame.ifc</IFCFileName></MetaData>"
+                + "<Members><Member><IfcGUID>none</IfcGUID><Piecemark>B7</Piecemark><MemberNumber>7</MemberNumber><ActualLength>10</ActualLength></Member></Members></SDS2_Data_Transfer>");
+            // The custom properties dialog is shown once, and closing it imports none.
+            StruWalkerModel model = Open(xml, DialogAnswers.Result(DialogResult.Cancel));
             Directory.Delete(folder, true);
 
-            // The custom properties dialog is shown once, and closing it imports none.
-            Assert.Single(dialogs);
-            StruWalkerModel model = Assert.Single(result.Document.Models);
             Assert.Equal(StruWalkerModel.ModelSource.SDSTwo, model.Source);
             Assert.Equal("Warehouse", model.Name);
             Assert.Equal(2, model.Entities.Count);
             Assembly member = model.Assemblies.Single(a => a.Attributes.GetAttributeValue<string>("Piecemark") == "B7");
             Assert.Equal(254.0, member.Attributes.GetAttributeValue<Length>("Length").Millimeters, 6);
+        }
+
+        [Fact]
+        public void Sds2UserPropertiesAreAnsweredOnTheControlsThread()
+        {
+            string folder = Folder();
+            string xml = Path.Combine(folder, "job.xml");
+            File.WriteAllText(xml, "<SDS2_Data_Transfer><MetaData><IFCFileName>frame.ifc</IFCFileName></MetaData><Members><Member><IfcGUID>none</IfcGUID>"
+                + "<Piecemark>B7</Piecemark><MemberProperties><Shop><ShopCoat>Galvanised</ShopCoat></Shop></MemberProperties></Member></Members></SDS2_Data_Transfer>");
+            // The user-defined properties form: OK, as it lists them. It must show on the control's thread: on the
+            // import's worker it hangs the program or ends it.
+            List<bool> onWorker = new List<bool>();
+            StruWalkerModel model = Open(xml, dialog => { onWorker.Add(dialog.InvokeRequired); dialog.AcceptButton.PerformClick(); return true; });
+            Directory.Delete(folder, true);
+
+            Assert.Equal(new[] { false }, onWorker);
+            Assembly member = model.Assemblies.Single(a => a.Attributes.GetAttributeValue<string>("Piecemark") == "B7");
+            Assert.Equal("Galvanised", member.Attributes.GetAttributeValue<string>("ShopCoat"));
+        }
+
+        /// <summary>Opens an SDS/2 transfer in the viewer control, as File Open does, answering its properties form.</summary>
+        static StruWalkerModel Open(string xml, Func<Form, bool> answer)
+        {
+            using (Form form = new Form())
+            {
+                StruWalkerControl control = new StruWalkerControl { Dock = DockStyle.Fill };
+                form.Controls.Add(control);
+                form.Show();
+                control.CreateView3DControl();
+                using (DialogAnswers answers = new DialogAnswers(answer))
+                {
+                    control.LoadDocument(xml, false, true, false);
+                    Application.DoEvents();
+                    Assert.Equal(1, answers.Answered);
+                }
+                return Assert.Single(control.StruWalkerDocument.Models);
+            }
         }
     }
 }
