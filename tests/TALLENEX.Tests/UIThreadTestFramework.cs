@@ -88,21 +88,33 @@ namespace TALLENEX.Tests
 			{
 				if (uiContext == null)
 				{
+					Exception error = null;
 					using (ManualResetEventSlim ready = new ManualResetEventSlim())
 					{
 						Thread thread = new Thread(() =>
 						{
-							new Control().CreateControl();
-							uiContext = new WindowsFormsSynchronizationContext();
-							SynchronizationContext.SetSynchronizationContext(uiContext);
+							try
+							{
+								new Control().CreateControl();
+								uiContext = new WindowsFormsSynchronizationContext();
+								SynchronizationContext.SetSynchronizationContext(uiContext);
+							}
+							catch (Exception exception)
+							{
+								// The test host swallows what a thread throws: the run would wait here for ever.
+								error = exception;
+							}
 							ready.Set();
-							Application.Run();
+							if (error == null)
+								Application.Run();
 						});
 						thread.IsBackground = true;
 						thread.SetApartmentState(ApartmentState.STA);
 						thread.Start();
 						ready.Wait();
 					}
+					if (error != null)
+						throw new InvalidOperationException("The tests' UI thread could not start.", error);
 				}
 				return uiContext;
 			}
