@@ -85,7 +85,7 @@ namespace TALLENEX.Tests.Tools
 		}
 
 		[Fact]
-		public void DraggingTheXArrowOfTheMoveToolMovesTheModelAlongX()
+		public void DraggingTheXArrowOfTheMoveToolMovesTheModelAndItsBoxAlongX()
 		{
 			SmallModel small = new SmallModel();
 			small.AddBox("B1", new Vector3(0, 0, 0), 2000, 500, 200);
@@ -110,32 +110,9 @@ namespace TALLENEX.Tests.Tools
 					Assert.True(translation.X > 0);
 					Assert.Equal(0, translation.Y, 6);
 					Assert.Equal(0, translation.Z, 6);
-				}
-			});
-		}
 
-		[Fact]
-		public void AfterAMoveTheMoveToolsBoxLiesRoundTheMovedModel()
-		{
-			SmallModel small = new SmallModel();
-			small.AddBox("B1", new Vector3(0, 0, 0), 2000, 500, 200);
-			MarkingToolTests.InFolder(folder =>
-			{
-				using (Form form = new Form())
-				{
-					StruWalkerControl control = small.Open(form, folder);
-					MoveTool tool = new MoveTool(control);
-					control.View3DControl.SelectUserTool(tool);
-					Entity member = SmallModel.Find(control, "B1");
-					Point point = control.View3DControl.GetClientPosition(member.WorldBoundingBox.Centre);
-					MarkingToolTests.Raise(control.View3DControl, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
-					MarkingToolTests.Raise(control.View3DControl, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
-
-					Drag(control, OnXArrow(tool.SelectedModel.BoundingBox));
-
-					// The tool draws the model's box under the model's transform.
+					// The tool draws the model's box under the model's transform: it lies round the moved member.
 					StruWalkerModel model = member.ParentModel;
-					Assert.True(model.ModelTranslation.X > 0);
 					Assert.True(model.BoundingBox.GetTransformedBox(model.ModelTransform).Contains(member.WorldBoundingBox));
 					Assert.True(control.StruWalkerDocument.BoundingBox.Contains(member.WorldBoundingBox));
 				}
