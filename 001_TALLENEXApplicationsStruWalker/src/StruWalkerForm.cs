@@ -313,12 +313,20 @@ namespace TALLENEX.Applications.StruWalker
 				fromAttribute.DropDownItems.Add(Item(attribute.Name, (s, e) => control.GenerateErectionSequenceFromAttribute(attribute)));
 			}
 			fromAttribute.Enabled = fromAttribute.DropDownItems.Count > 0;
+			ToolStripMenuItem speed = new ToolStripMenuItem("Speed");
+			foreach (double modifier in new[] { 0.5, 1, 2, 4 })
+			{
+				ToolStripMenuItem item = Item("x" + modifier, (s, e) => control.SetErectionSequenceSpeed(modifier));
+				item.Checked = control.SequenceAnimator.AnimationSpeedModifier == modifier;
+				speed.DropDownItems.Add(item);
+			}
 			sequence.DropDownItems.AddRange(new ToolStripItem[]
 			{
 				fromAttribute,
 				Item("Play", (s, e) => control.StartErectionSequenceAnimation()),
 				Item("Pause", (s, e) => control.PauseErectionSequenceAnimation()),
-				Item("Stop", (s, e) => control.StopErectionSequenceAnimation())
+				Item("Stop", (s, e) => control.StopErectionSequenceAnimation()),
+				speed
 			});
 		}
 

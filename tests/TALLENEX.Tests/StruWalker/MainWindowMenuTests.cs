@@ -104,6 +104,32 @@ namespace TALLENEX.Tests.StruWalker
         }
 
         [Fact]
+        public void AtSpeedX2TheSameTimeAdvancesTheErectionSequenceTwiceAsFar()
+        {
+            InMainWindow(form =>
+            {
+                MenuItem(form, "&Erection sequence").ShowDropDown();
+                MenuItem(form, "&Erection sequence", "Sequence by attribute", "Mark").PerformClick();
+                Func<string, TimeSpan> play = speed =>
+                {
+                    MenuItem(form, "&Erection sequence", "Speed", speed).PerformClick();
+                    MenuItem(form, "&Erection sequence", "Play").PerformClick();
+                    // One step of the animator, as the view's update timer makes it, of one second.
+                    form.StruWalkerControl.SequenceAnimator.Update(TimeSpan.FromSeconds(1));
+                    TimeSpan reached = form.StruWalkerControl.SequenceAnimator.AnimationTime;
+                    MenuItem(form, "&Erection sequence", "Stop").PerformClick();
+                    return reached;
+                };
+
+                Assert.Equal(TimeSpan.FromSeconds(2 * play("x1").TotalSeconds), play("x2"));
+                MenuItem(form, "&Erection sequence").ShowDropDown();
+                Assert.True(MenuItem(form, "&Erection sequence", "Speed", "x2").Checked);
+                Assert.False(MenuItem(form, "&Erection sequence", "Speed", "x1").Checked);
+                MenuItem(form, "&Erection sequence").HideDropDown();
+            });
+        }
+
+        [Fact]
         public void TheViewTogglesShowTheStateWhenTheViewMenuOpens()
         {
             InMainWindow(form =>
