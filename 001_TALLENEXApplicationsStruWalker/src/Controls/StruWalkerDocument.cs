@@ -67,6 +67,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		/// </summary>
 		private static readonly TimeSpan RenderSolidBudget = TimeSpan.FromMilliseconds(200);
 
+		/// <summary>
+		/// How far outside the sectioning box its clip planes lie (mm), so that faces lying on the
+		/// box's faces are not clipped away by rounding.
+		/// </summary>
+		private const double SectioningBoxTolerance = 0.2;
+
 		private List<StruWalkerModel> mModels = new List<StruWalkerModel>();
 		private List<ClipPlane> mClipPlanes = new List<ClipPlane>();
 		private List<Light> mLights = new List<Light>();
@@ -479,7 +485,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 		/// <summary>
 		/// Clips to the enabled clip planes and then, while it is defined, to the six faces of the
-		/// sectioning box; planes past those the renderer holds are left out.
+		/// sectioning box, a tolerance outside it; planes past those the renderer holds are left out.
 		/// </summary>
 		private void ApplyClipPlanes()
 		{
@@ -488,8 +494,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			{
 				foreach (Vector3 axis in new[] { Vector3.XAxis, Vector3.YAxis, Vector3.ZAxis })
 				{
-					planes.Add(new Plane(axis, mSectioningBox.MinPoint));
-					planes.Add(new Plane(-axis, mSectioningBox.MaxPoint));
+					planes.Add(new Plane(axis, mSectioningBox.MinPoint - axis * SectioningBoxTolerance));
+					planes.Add(new Plane(-axis, mSectioningBox.MaxPoint + axis * SectioningBoxTolerance));
 				}
 			}
 			int index = 0;

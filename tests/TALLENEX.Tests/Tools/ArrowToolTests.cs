@@ -55,7 +55,7 @@ namespace TALLENEX.Tests.Tools
 		}
 
 		[Fact]
-		public void TheSectionBoxClipsAwayAMemberOutsideIt()
+		public void TheSectionBoxClipsAwayAMemberOutsideItAndKeepsOneOnItsFaces()
 		{
 			SmallModel small = new SmallModel();
 			small.AddBox("B1", new Vector3(0, 0, 0), 1000, 500, 200);
@@ -69,12 +69,11 @@ namespace TALLENEX.Tests.Tools
 					document.BackgroundGradient = false;
 					document.DisplayAxes = false;
 
-					// The box reaches from X -500 to 1500, round B1 alone.
+					// A first cut: the box keeps the model's box but for X, 0 to 2000, round B1 alone,
+					// whose other faces lie on the box's faces and stay drawn.
 					SectioningTool tool = new SectioningTool(control);
 					tool.Length = 2000;
-					tool.Width = 2000;
-					tool.Height = 2000;
-					tool.TranslateCentreX = -1500;
+					tool.TranslateCentreX = -1000;
 
 					Color inside = DocumentViewTests.At(control.View3DControl, SmallModel.Find(control, "B1").WorldBoundingBox.Centre);
 					Color outside = DocumentViewTests.At(control.View3DControl, SmallModel.Find(control, "B2").WorldBoundingBox.Centre);
