@@ -205,6 +205,7 @@ namespace TALLENEX.Applications.StruWalker
 				Toggle(view, "Clip planes", () => control.DisplayPlanes, value => control.DisplayPlanes = value),
 				Toggle(view, "Shadows", () => control.DisplayShadows, value => control.DisplayShadows = value),
 				Toggle(view, "Centres of gravity", () => control.DisplayCentreOfGravity, value => control.DisplayCentreOfGravity = value),
+				Toggle(view, "Enquire", () => control.EnquireEnabled, value => control.EnquireEnabled = value),
 				new ToolStripSeparator(),
 				Item("&Fit view", (s, e) => control.FitViewToTransformedClippedBox(), Keys.Control | Keys.F),
 				Item("Full &screen", (s, e) => control.SetFullScreen(!control.FullScreen), Keys.F11)

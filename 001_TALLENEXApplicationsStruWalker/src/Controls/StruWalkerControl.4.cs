@@ -673,6 +673,15 @@ namespace TALLENEX.Applications.StruWalker.Controls
 							eventArgs.PickLocation = pickLocation;
 							break;
 						}
+					case View3DControl.PickType.RightClick:
+						{
+							// with enquire on, the entity's tooltip is shown at the picked point
+							if (this.EnquireEnabled && entityPickResult != null && mStruWalkerDocument.GetPickedEntity(entityPickResult, out Vector3 pickLocation, out Entity pickEntity))
+							{
+								this.DisplayToolTip(pickLocation, pickEntity);
+							}
+							break;
+						}
 				}
 			}
 			else

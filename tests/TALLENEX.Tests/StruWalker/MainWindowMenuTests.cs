@@ -2,7 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using Infragistics.Win.UltraWinToolTip;
 using TALLENEX.Applications.StruWalker;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Shared.Geometry;
@@ -118,6 +120,27 @@ namespace TALLENEX.Tests.StruWalker
                 Assert.True(MenuItem(form, "&View", "Ground plane").Checked);
                 Assert.False(MenuItem(form, "&View", "Shadows").Checked);
                 MenuItem(form, "&View").HideDropDown();
+            });
+        }
+
+        [Fact]
+        public void WithEnquireTickedARightClickOnAPartShowsItsToolTip()
+        {
+            InMainWindow(form =>
+            {
+                StruWalkerControl control = form.StruWalkerControl;
+                View3DControl view = control.View3DControl;
+                FieldInfo tips = typeof(StruWalkerControl).GetField("mToolTipManager", BindingFlags.Instance | BindingFlags.NonPublic);
+                MouseEventArgs right = new MouseEventArgs(MouseButtons.Right, 1, view.Width / 2, view.Height / 2, 0);
+                MarkingToolTests.Raise(view, "OnMouseDown", right);
+                Assert.Null(tips.GetValue(control));
+
+                MenuItem(form, "&View", "Enquire").PerformClick();
+                MarkingToolTests.Raise(view, "OnMouseDown", right);
+
+                UltraToolTipManager shown = (UltraToolTipManager)tips.GetValue(control);
+                Assert.True(shown.IsToolTipVisible(control));
+                Assert.Contains("P1", shown.GetUltraToolTip(control).ToolTipTextFormatted);
             });
         }
     }
