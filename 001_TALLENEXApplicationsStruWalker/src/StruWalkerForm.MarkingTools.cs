@@ -37,7 +37,7 @@ namespace TALLENEX.Applications.StruWalker
 				foreach (MarkUp markUp in control.StruWalkerDocument.MarkUps)
 				{
 					MarkUp recalled = markUp;
-					markUps.DropDownItems.Add(Item(string.Format("Markup {0:g}", recalled.MarkUpDateTime), (s2, e2) => RecallMarkUp(recalled)));
+					markUps.DropDownItems.Add(new ToolStripMenuItem(string.Format("Markup {0:g}", recalled.MarkUpDateTime), null, Item("Recall", (s2, e2) => RecallMarkUp(recalled)), Item("Delete", (s2, e2) => control.RemoveMarkUp(recalled))));
 				}
 				markUps.Enabled = markUps.DropDownItems.Count > 0;
 			};

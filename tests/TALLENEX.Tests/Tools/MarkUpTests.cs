@@ -101,7 +101,7 @@ namespace TALLENEX.Tests.Tools
 		}
 
 		[Fact]
-		public void AMarkupSavedWithTheModelIsShownAgainFromTheToolsMenu()
+		public void AMarkupSavedWithTheModelIsShownAgainAndDeletedFromTheToolsMenu()
 		{
 			SmallModel small = new SmallModel();
 			small.AddBox("C1", Vector3.Zero, 200, 200, 3000);
@@ -125,13 +125,21 @@ namespace TALLENEX.Tests.Tools
 					tools.ShowDropDown();
 					ToolStripMenuItem markUps = tools.DropDownItems.OfType<ToolStripMenuItem>().Single(item => item.Text == "Markups");
 
-					Assert.Single(markUps.DropDownItems.OfType<ToolStripItem>()).PerformClick();
+					ToolStripMenuItem saved = Assert.IsType<ToolStripMenuItem>(Assert.Single(markUps.DropDownItems.OfType<ToolStripItem>()));
+					saved.DropDownItems.OfType<ToolStripItem>().Single(item => item.Text == "Recall").PerformClick();
 					tools.HideDropDown();
 
 					MarkUpTool tool = Assert.IsType<MarkUpTool>(control.View3DControl.CurrentUserTool);
 					Assert.Equal(markUp.Identifier, tool.ActiveMarkUp.Identifier);
 					Assert.True(tool.ActiveMarkUp.Visible);
 					Assert.Equal(new Vector3(5, 6, 7), control.View3DControl.Camera.CameraSetup.Target);
+
+					saved.DropDownItems.OfType<ToolStripItem>().Single(item => item.Text == "Delete").PerformClick();
+					tools.ShowDropDown();
+					Assert.Empty(control.StruWalkerDocument.MarkUps);
+					Assert.Empty(markUps.DropDownItems);
+					Assert.False(markUps.Enabled);
+					tools.HideDropDown();
 				}
 			}
 			finally
