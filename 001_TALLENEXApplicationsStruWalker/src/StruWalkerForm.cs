@@ -529,30 +529,55 @@ namespace TALLENEX.Applications.StruWalker
 		}
 
 		/// <summary>
-		/// Shows the clash markers and lists the results of the clash jobs.
+		/// Shows the clash markers and lists the results of the clash jobs. Selecting a result
+		/// isolates its two parts; double-clicking it closes the list and opens its note.
 		/// </summary>
 		public void ShowClashes()
 		{
 			mStruWalkerControl.DisplayClashes = true;
+			ClashResult edited = null;
 			using (Form results = new Form())
 			{
 				results.Text = StruCadSystemStrings.ClashCaption;
 				results.Size = new Size(700, 400);
 				results.StartPosition = FormStartPosition.CenterParent;
-				ListView list = new ListView { Dock = DockStyle.Fill, View = System.Windows.Forms.View.Details, FullRowSelect = true };
+				ListView list = new ListView { Dock = DockStyle.Fill, View = System.Windows.Forms.View.Details, FullRowSelect = true, MultiSelect = false };
 				foreach (string column in new[] { "Job", "Reference", "Type", "A", "B", "Status" })
 				{
 					list.Columns.Add(column, 110);
 				}
 				foreach (ClashJob job in mStruWalkerControl.StruWalkerDocument.ClashJobs)
 				{
+					job.Active = true;
 					foreach (ClashResult result in job.Results)
 					{
-						list.Items.Add(new ListViewItem(new[] { job.Name, result.Reference.ToString(), result.TypeText, result.ObjectAText, result.ObjectBText, result.StatusText }));
+						list.Items.Add(new ListViewItem(new[] { job.Name, result.Reference.ToString(), result.TypeText, result.ObjectAText, result.ObjectBText, result.StatusText }) { Tag = result });
 					}
 				}
+				list.SelectedIndexChanged += (sender, e) =>
+				{
+					foreach (ListViewItem item in list.Items)
+					{
+						((ClashResult)item.Tag).Selected = item.Selected;
+					}
+					if (list.SelectedItems.Count > 0)
+					{
+						ClashResult result = (ClashResult)list.SelectedItems[0].Tag;
+						mStruWalkerControl.ResetIsolate(false);
+						mStruWalkerControl.IsolateEntities(new[] { result.ObjectA, result.ObjectB }, false);
+					}
+				};
+				list.DoubleClick += (sender, e) =>
+				{
+					edited = (ClashResult)list.SelectedItems[0].Tag;
+					results.Close();
+				};
 				results.Controls.Add(list);
 				results.ShowDialog(this);
+			}
+			if (edited != null)
+			{
+				mStruWalkerControl.EditClashResultText(edited);
 			}
 		}
 

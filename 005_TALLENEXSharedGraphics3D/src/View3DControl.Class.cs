@@ -785,8 +785,9 @@ namespace TALLENEX.Shared.Graphics3D
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            base.OnMouseDown(e);
+            // Focused first, as Windows does, so a handler of MouseDown can move the focus on.
             Focus();
+            base.OnMouseDown(e);
             mLastViewMouse = e.Location;
             if (mCurrentUserTool != null && mCurrentUserTool.OnMouseDown(e) && mCurrentUserTool.TemporaryTool)
             {

@@ -132,6 +132,21 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				{
 					return View3DControl.DrawResult.MoreRequired;
 				}
+
+				// The results of the active clash jobs, drawn unlit over the model.
+				if (DisplayClashes)
+				{
+					Render.Impl.SetLightingEnabled(false);
+					foreach (ClashJob job in mStruWalkerDocument.ClashJobs.Where(job => job.Active))
+					{
+						bool resultsSelected = job.Results.Any(result => result.Selected);
+						foreach (ClashResult result in job.Results.Where(result => result.Visible))
+						{
+							result.Draw(view3DControl, result.Selected ? mSelectedClashImage : mClashImage, (float)mStruWalkerDocument.BackgroundBrightness, DisplayClashResultLabels, !ClashResultsAlwaysOnTop, resultsSelected);
+						}
+					}
+					Render.Impl.SetLightingEnabled(true);
+				}
 			}
 
 			//Draw date display for gantt sequence operations

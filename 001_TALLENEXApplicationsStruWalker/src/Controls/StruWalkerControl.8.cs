@@ -328,6 +328,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			mView3DControl.VideoCaptureStarted += new EventHandler(View3DControl_VideoCaptureStarted);
 			mView3DControl.VideoCaptureFinished += new EventHandler<CompressVideoEventArgs>(View3DControl_VideoCaptureFinished);
 			mView3DControl.MouseMove += new MouseEventHandler(View3DControl_MouseMove);
+			mView3DControl.MouseDown += new MouseEventHandler(View3DControl_MouseDown);
 			mView3DControl.DrawEvent += new DrawEventHandler(DrawCallback);
 			mView3DControl.PickDrawEvent += new PickDrawEventHandler(PickDrawCallback);
 			mView3DControl.PickResultEvent += new PickResultEventHandler(PickResultCallback);

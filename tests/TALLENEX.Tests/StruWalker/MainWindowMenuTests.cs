@@ -21,10 +21,16 @@ namespace TALLENEX.Tests.StruWalker
     {
         private const string ServiceSetting = "AC_Applications_StruWalker_Controls_StruWalkerWeb_StruWalkerWebService";
 
-        private static void InMainWindow(Action<StruWalkerForm> job)
+        /// <summary>
+        /// Opens the window on the small model, by default a single box.
+        /// </summary>
+        internal static void InMainWindow(Action<StruWalkerForm> job, SmallModel small = null)
         {
-            SmallModel small = new SmallModel();
-            small.AddBox("P1", Vector3.Zero, 2000, 500, 500);
+            if (small == null)
+            {
+                small = new SmallModel();
+                small.AddBox("P1", Vector3.Zero, 2000, 500, 500);
+            }
             string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".bswx");
             small.Document.SerializeToFile(file, StruWalkerDocument.FileFormat.Default, new AdditionalSerialisedData());
             string original = Settings.Default.AC_Applications_StruWalker_Controls_StruWalkerWeb_StruWalkerWebService;
@@ -51,7 +57,7 @@ namespace TALLENEX.Tests.StruWalker
             }
         }
 
-        private static ToolStripMenuItem MenuItem(StruWalkerForm form, params string[] path)
+        internal static ToolStripMenuItem MenuItem(StruWalkerForm form, params string[] path)
         {
             ToolStripItemCollection items = form.MainMenuStrip.Items;
             ToolStripMenuItem item = null;
