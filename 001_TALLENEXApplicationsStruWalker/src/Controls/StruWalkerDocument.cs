@@ -700,12 +700,14 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 		/// <summary>
 		/// Draws every model under its index, each entity under its own index below, for picking.
-		/// Entities are drawn in full detail, so that what is picked is their true shape.
+		/// Entities are drawn in full detail, so that what is picked is their true shape, and clipped as
+		/// NewDraw clips them, so that what is cut away is not picked.
 		/// </summary>
 		public void PickDraw()
 		{
 			Render.DrawMode drawMode = Render.CurrentDrawMode;
 			Render.CurrentDrawMode = Render.DrawMode.FullDetail;
+			ApplyClipPlanes();
 			try
 			{
 				for (int i = 0; i < mModels.Count; i++)
@@ -717,6 +719,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			}
 			finally
 			{
+				Render.Impl.DisableAllClipPlanes();
 				Render.CurrentDrawMode = drawMode;
 			}
 		}

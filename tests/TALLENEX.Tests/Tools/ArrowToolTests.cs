@@ -84,6 +84,39 @@ namespace TALLENEX.Tests.Tools
 		}
 
 		[Fact]
+		public void APickFindsNoMemberThatTheSectionBoxCutsAway()
+		{
+			SmallModel small = new SmallModel();
+			small.AddBox("B1", new Vector3(0, 0, 0), 1000, 500, 200);
+			small.AddBox("B2", new Vector3(3000, 0, 0), 1000, 500, 200);
+			MarkingToolTests.InFolder(folder =>
+			{
+				using (Form form = new Form())
+				{
+					StruWalkerControl control = small.Open(form, folder);
+					StruWalkerDocument document = control.StruWalkerDocument;
+					SectioningTool tool = new SectioningTool(control);
+					tool.Length = 2000;
+					tool.TranslateCentreX = -1000;
+
+					Func<string, Entity> pickAt = name =>
+					{
+						Entity picked = null;
+						Vector2 point = control.View3DControl.Camera.MapPoint(SmallModel.Find(control, name).WorldBoundingBox.Centre);
+						control.View3DControl.CustomPick(point, new Vector2(3, 3), document.PickDraw, args =>
+						{
+							Vector3 position;
+							document.GetPickedEntity(args.PickResult, out position, out picked);
+						});
+						return picked;
+					};
+					Assert.Null(pickAt("B2"));
+					Assert.Same(SmallModel.Find(control, "B1"), pickAt("B1"));
+				}
+			});
+		}
+
+		[Fact]
 		public void DraggingTheXArrowOfTheMoveToolMovesTheModelAndItsBoxAlongX()
 		{
 			SmallModel small = new SmallModel();
