@@ -54,8 +54,12 @@ namespace TALLENEX.Tests.Tools
 			});
 		}
 
-		[Fact]
-		public void TheSectionBoxClipsAwayAMemberOutsideItAndKeepsOneOnItsFaces()
+		/// <summary>
+		/// Two members, B1 and B2, 2000 apart along X, and a first cut: the box keeps the model's box
+		/// but for X, 0 to 2000, round B1 alone, whose other faces lie on the box's faces; the check
+		/// gets the control.
+		/// </summary>
+		private static void WithB2CutAway(Action<StruWalkerControl> check)
 		{
 			SmallModel small = new SmallModel();
 			small.AddBox("B1", new Vector3(0, 0, 0), 1000, 500, 200);
@@ -65,54 +69,49 @@ namespace TALLENEX.Tests.Tools
 				using (Form form = new Form())
 				{
 					StruWalkerControl control = small.Open(form, folder);
-					StruWalkerDocument document = control.StruWalkerDocument;
-					document.BackgroundGradient = false;
-					document.DisplayAxes = false;
-
-					// A first cut: the box keeps the model's box but for X, 0 to 2000, round B1 alone,
-					// whose other faces lie on the box's faces and stay drawn.
 					SectioningTool tool = new SectioningTool(control);
 					tool.Length = 2000;
 					tool.TranslateCentreX = -1000;
-
-					Color inside = DocumentViewTests.At(control.View3DControl, SmallModel.Find(control, "B1").WorldBoundingBox.Centre);
-					Color outside = DocumentViewTests.At(control.View3DControl, SmallModel.Find(control, "B2").WorldBoundingBox.Centre);
-					Assert.NotEqual(document.BackgroundColor.ToArgb(), inside.ToArgb());
-					Assert.Equal(document.BackgroundColor.ToArgb(), outside.ToArgb());
+					check(control);
 				}
+			});
+		}
+
+		[Fact]
+		public void TheSectionBoxClipsAwayAMemberOutsideItAndKeepsOneOnItsFaces()
+		{
+			WithB2CutAway(control =>
+			{
+				StruWalkerDocument document = control.StruWalkerDocument;
+				document.BackgroundGradient = false;
+				document.DisplayAxes = false;
+
+				Color inside = DocumentViewTests.At(control.View3DControl, SmallModel.Find(control, "B1").WorldBoundingBox.Centre);
+				Color outside = DocumentViewTests.At(control.View3DControl, SmallModel.Find(control, "B2").WorldBoundingBox.Centre);
+				Assert.NotEqual(document.BackgroundColor.ToArgb(), inside.ToArgb());
+				Assert.Equal(document.BackgroundColor.ToArgb(), outside.ToArgb());
 			});
 		}
 
 		[Fact]
 		public void APickFindsNoMemberThatTheSectionBoxCutsAway()
 		{
-			SmallModel small = new SmallModel();
-			small.AddBox("B1", new Vector3(0, 0, 0), 1000, 500, 200);
-			small.AddBox("B2", new Vector3(3000, 0, 0), 1000, 500, 200);
-			MarkingToolTests.InFolder(folder =>
+			WithB2CutAway(control =>
 			{
-				using (Form form = new Form())
+				StruWalkerDocument document = control.StruWalkerDocument;
+				Func<string, Entity> pickAt = name =>
 				{
-					StruWalkerControl control = small.Open(form, folder);
-					StruWalkerDocument document = control.StruWalkerDocument;
-					SectioningTool tool = new SectioningTool(control);
-					tool.Length = 2000;
-					tool.TranslateCentreX = -1000;
-
-					Func<string, Entity> pickAt = name =>
+					Entity picked = null;
+					Vector2 point = control.View3DControl.Camera.MapPoint(SmallModel.Find(control, name).WorldBoundingBox.Centre);
+					control.View3DControl.CustomPick(point, new Vector2(3, 3), document.PickDraw, args =>
 					{
-						Entity picked = null;
-						Vector2 point = control.View3DControl.Camera.MapPoint(SmallModel.Find(control, name).WorldBoundingBox.Centre);
-						control.View3DControl.CustomPick(point, new Vector2(3, 3), document.PickDraw, args =>
-						{
-							Vector3 position;
-							document.GetPickedEntity(args.PickResult, out position, out picked);
-						});
-						return picked;
-					};
-					Assert.Null(pickAt("B2"));
-					Assert.Same(SmallModel.Find(control, "B1"), pickAt("B1"));
-				}
+						Vector3 position;
+						document.GetPickedEntity(args.PickResult, out position, out picked);
+					});
+					return picked;
+				};
+				Assert.Null(pickAt("B2"));
+				Assert.Same(SmallModel.Find(control, "B1"), pickAt("B1"));
 			});
 		}
 
