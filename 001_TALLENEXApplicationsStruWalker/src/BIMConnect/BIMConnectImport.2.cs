@@ -103,6 +103,7 @@ namespace BIMConnect
                     HeightBeam = mBIMConnectFile.BeamRight.Beam.Section.Profile.Height / Math.Cos(Angle * deg2rad);
                     FlangeThicknessBeam = mBIMConnectFile.BeamRight.Beam.Section.Profile.FlangeThickness;
                     WebThicknessBeam = mBIMConnectFile.BeamRight.Beam.Section.Profile.WebThickness;
+                    CutHeadBeam = 0;
                     if (mBIMConnectFile.CutBeamRight != null)
                     {
                         MEMBER_END_CUT_TYPES typeCutBeam = (MEMBER_END_CUT_TYPES)mBIMConnectFile.CutBeamRight.TypeCutEnd;
@@ -284,7 +285,7 @@ namespace BIMConnect
 
                 if (mBIMConnectFile.BeamLeft == null)
                 {
-                    OffsetZPlate = 0.5 * HeightBeam;
+                    OffsetZPlate = 0.5 * HeightBeam + 0.5 * HeightColumn * Math.Tan(Angle * deg2rad);
                     matColumn2Beam = Matrix4.TranslationMatrix(new Vector3(0, 0, OffsetZPlate));
                 }
             }
