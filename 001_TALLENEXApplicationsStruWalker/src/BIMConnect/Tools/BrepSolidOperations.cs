@@ -25,7 +25,8 @@ namespace BIMConnect.Tools
                 TALLENEX.Shared.Geometry.Vector3 dir = cs.AxisZ;
                 TALLENEX.Shared.Geometry.Vector3 normalLength = length * dir;
                 TALLENEX.Shared.Geometry.SolidModel.Sweep.SweepFace(face, normalLength, out brep);
-                brep.TransformLocalToGlobal(cs);
+                if (brep != null)
+                    brep.TransformLocalToGlobal(cs);
             }
             return brep;
         }
