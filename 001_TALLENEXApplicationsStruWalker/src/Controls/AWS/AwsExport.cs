@@ -140,6 +140,10 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
 
       Exception saveException;
       awsXml.SaveToFile(fileName, out saveException);
+      if (saveException != null)
+      {
+        mTextFileLogger.LogMessage($"Could not save file {fileName}: {saveException.Message}", LogMessageType.Error);
+      }
     }
 
     private static string GetProjectNameFromMainPartOrderField(XmlNode nodes)
@@ -677,7 +681,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
         var arcLeg = leg as ArcWeldLeg;
         if (arcLeg != null)
         {
-          AddWeldPointToWeldLine(weldLine, leg.LineSegment.MidPoint, leg);
+          AddWeldPointToWeldLine(weldLine, arcLeg.MidPoint, leg);
         }
       }
       AddWeldPointToWeldLine(weldLine, leg.LineSegment.EndPoint, leg);
@@ -908,15 +912,15 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
       foreach (Vertex vertex in vertices)
       {
         int index = vertices.IndexOf(vertex);
-        // Three slots per vertex, with -1 where a vertex has fewer edges.
-        int[] edgeIndices = new int[] { -1, -1, -1 };
+        // At least three slots per vertex, with -1 where a vertex has fewer edges.
+        int[] edgeIndices = Enumerable.Repeat(-1, Math.Max(3, vertex.EdgeList.Count)).ToArray();
         for (int i = 0; i < vertex.EdgeList.Count; i++)
         {
           edgeIndices[i] = edges.IndexOf(vertex.EdgeList[i]);
         }
         Vector3 position = vertex.Position;
 
-        writer.WriteLine("Vertex = {0} Position = {1} {2} {3} Edges = {4} {5} {6}", index, position[0], position[1], position[2], edgeIndices[0], edgeIndices[1], edgeIndices[2]);
+        writer.WriteLine("Vertex = {0} Position = {1} {2} {3} Edges = {4}", index, position[0], position[1], position[2], string.Join(" ", edgeIndices));
       }
       writer.WriteLine();
 
