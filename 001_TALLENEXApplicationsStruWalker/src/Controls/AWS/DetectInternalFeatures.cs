@@ -49,6 +49,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
 
 
             var frictionFrontCoedges = new List<Loop>();
+            var countersunkFaces = new HashSet<Face>();
 
             foreach (var loop in face.LoopList)
             {
@@ -80,10 +81,10 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
                         if (frictionFrontCoedges.Count > 0)
                         {
                             // A countersink is a cone face whose Angle is within 1 of -90 and
-                            // which has exactly two loops. Each coedge bordering such a cone adds
-                            // a hole, so one cone met by several coedges adds several entries.
+                            // which has exactly two loops. Each such cone adds one hole, however
+                            // many coedges border it.
                             if (partnerFace.Surface is Cone cone && MathHelper.ToleranceEqual(cone.Angle, -90.0, 1.0) &&
-                                partnerFace.LoopList.Count == 2)
+                                partnerFace.LoopList.Count == 2 && countersunkFaces.Add(partnerFace))
                             {
                                 if (frictionFrontCoedges.Count == 1) // hole one side - with one face / one hole punch in AWP
                                 {
@@ -223,18 +224,17 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
                 slotLength = length1;
                 slotHeight = length2;
 
-                // start and end are half-edge vectors, not positions. Example: an edge of (40,0,0)
-                // gives start (20,0,0).
-                start = 0.5 * line1;
-                end = 0.5 * line3;
+                // start and end are the midpoints of the two short sides, the slot's ends.
+                start = lines[1].Edge.StartVertex.Position + 0.5 * line2;
+                end = lines[3].Edge.StartVertex.Position + 0.5 * line4;
             }
             else
             {
                 slotLength = length2;
                 slotHeight = length1;
 
-                start = 0.5 * line2;
-                end = 0.5 * line4;
+                start = lines[0].Edge.StartVertex.Position + 0.5 * line1;
+                end = lines[2].Edge.StartVertex.Position + 0.5 * line3;
             }
 
             return true;
@@ -291,16 +291,16 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
                 slotLength = l1;
                 slotHeight = l2;
 
-                start = 0.5 * length1;
-                end = 0.5 * length3;
+                start = line[1].Edge.StartVertex.Position + 0.5 * length2;
+                end = line[3].Edge.StartVertex.Position + 0.5 * length4;
             }
             else
             {
                 slotLength = l2;
                 slotHeight = l1;
 
-                start = 0.5 * length2;
-                end = 0.5 * length4;
+                start = line[0].Edge.StartVertex.Position + 0.5 * length1;
+                end = line[2].Edge.StartVertex.Position + 0.5 * length3;
             }
 
             return true;
