@@ -163,6 +163,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
                             IsASlot = true,
                             TypeOfHole = DstvHole.HoleType.CircularHole,
                             SlotWidth = slotLength,
+                            Diameter = 2 * Math.Abs(radius),
+                            Angle = Math.Atan2(-v.Y, -v.X) * 180 / Math.PI,
                             X = mid1.X,
                             Y = mid1.Y
 
