@@ -309,6 +309,10 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
                 List<Hole> bimReviewHoles = dif.FaceFeatures(face);
 
                 var bimReviewFacePoints = GetBimReviewKeyPoints(face).Select(x => x.Item1).ToList();
+                if (bimReviewFacePoints.Count == 0)
+                {
+                    continue;
+                }
                 double bimReviewZShift = bimReviewFacePoints[0].Z;
                 PlateHasConstantZ(bimReviewFacePoints, bimReviewZShift);
 
@@ -338,6 +342,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
                     // The loop must be rebuilt because CreateBimReviewLoop copied the coordinates
                     // before they were mirrored.
                     bimReviewLoop = CreateBimReviewLoop(bimReviewFacePoints);
+                    RemoveRedundantEdges(bimReviewLoop);
                 }
 
                 Matrix3 rotationDstvFaceToBimReviewFace;
