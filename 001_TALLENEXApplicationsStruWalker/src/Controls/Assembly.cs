@@ -216,13 +216,16 @@ namespace TALLENEX.Applications.StruWalker.Controls
                         {
                             yield return childEntity;
                         }
-                        foreach (Assembly assembly in GetChildAssemblies(true))
-                        {
-                            foreach (Entity childEntity in assembly.GetChildEntities(true))
-                            {
-                                yield return childEntity;
-                            }
-                        }
+                    }
+                }
+            }
+            if (recursive)
+            {
+                foreach (Assembly assembly in GetChildAssemblies(false))
+                {
+                    foreach (Entity childEntity in assembly.GetChildEntities(true))
+                    {
+                        yield return childEntity;
                     }
                 }
             }
