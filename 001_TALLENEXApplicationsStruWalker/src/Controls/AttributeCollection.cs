@@ -185,6 +185,45 @@ namespace TALLENEX.Applications.StruWalker.Controls
             return false;
         }
 
+        private sealed class ExpectedTypeBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            private readonly HashSet<Type> mAllowed = new HashSet<Type>();
+
+            public ExpectedTypeBinder(Type expected)
+            {
+                AddType(expected);
+            }
+
+            private void AddType(Type type)
+            {
+                while (type != null && type.HasElementType)
+                    type = type.GetElementType();
+                if (type == null || !mAllowed.Add(type))
+                    return;
+                if (type.IsGenericType)
+                    foreach (Type arg in type.GetGenericArguments())
+                        AddType(arg);
+                for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                    foreach (System.Reflection.FieldInfo field in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                        if (!field.IsNotSerialized)
+                            AddType(field.FieldType);
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                Type element = type;
+                while (element != null && element.HasElementType)
+                    element = element.GetElementType();
+                // The file also names the expected type, so classes that rebuild themselves from
+                // serialization info, which the field walk cannot see into, are refused too.
+                if (element == null || !(element.IsPrimitive || element == typeof(string) || element.IsEnum || mAllowed.Contains(element)) ||
+                    (!element.IsValueType && typeof(System.Runtime.Serialization.ISerializable).IsAssignableFrom(element)))
+                    throw new System.Runtime.Serialization.SerializationException("Unexpected type in attribute data: " + typeName);
+                return type;
+            }
+        }
+
         internal void Deserialize(BinaryReader reader, StruWalkerModel model)
         {
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
@@ -220,6 +259,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 }
                 else
                 {
+                    formatter.Binder = new ExpectedTypeBinder(definition.DataType);
                     value = formatter.Deserialize(reader.BaseStream);
                 }
                 if (definition.DataType.IsEnum)
