@@ -15,10 +15,10 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
         public BIMShare_Clash(String folder, StruWalkerDocument document)
             : base(folder, document, BIMShareFileHeaders.Clash)
         {
-            InitialiseClash(folder + @"\clash.asf", document);
             // Tracked by this exact path string; watcher events carry the full path, which must
             // equal it to match.
             AddFileToSharedList(folder + @"\clash.asf");
+            InitialiseClash(folder + @"\clash.asf", document);
         }
 
         /// <summary>
@@ -206,22 +206,28 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
             catch { return null; }
             BinaryReader breader = new BinaryReader(file);
             List<ClashJob> clashjobs = new List<ClashJob>();
-            // Only the job list is read; the selection sets that Save writes after it are left
-            // unread.
-            int version = breader.ReadInt32();
-
-            if (version == 3)
+            try
             {
-                int noOfClashes = breader.ReadInt32();
-                for (int i = 0; i < noOfClashes; i++)
+                // Only the job list is read; the selection sets that Save writes after it are left
+                // unread.
+                int version = breader.ReadInt32();
+
+                if (version == 3)
                 {
-                    ClashJob job = new ClashJob(UnitsOfMeasurement.Metric);
-                    job.Deserialize(breader, document.Models, document.DocumentFileVersion);
-                    clashjobs.Add(job);
+                    int noOfClashes = breader.ReadInt32();
+                    for (int i = 0; i < noOfClashes; i++)
+                    {
+                        ClashJob job = new ClashJob(UnitsOfMeasurement.Metric);
+                        job.Deserialize(breader, document.Models, document.DocumentFileVersion);
+                        clashjobs.Add(job);
+                    }
                 }
             }
-            breader.Dispose();
-            file.Dispose();
+            finally
+            {
+                breader.Dispose();
+                file.Dispose();
+            }
             file.Close();
             breader = null;
             file = null;
