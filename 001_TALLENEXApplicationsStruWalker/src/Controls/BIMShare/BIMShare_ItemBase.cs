@@ -33,13 +33,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
 
         public BIMShare_ItemBase(String folder, StruWalkerDocument document, BIMShareFileHeaders headertype)
         {
-            foldermonitor = new BIMShare_FolderMonitor(folder, "base");
-            filetype      = headertype;
-            foldermonitor.FileChanged += new BIMShare_FolderMonitor.FileChangeDelegate(FileChanged);
             sharefiles = new List<BIMShare_File>();
             this.folder = folder;
             this.document = document;
-            InitialiseFolder();
             // Has no interval until SetupUpdateTimer is called, and acts as one-shot because
             // WaitTimerTick disables it.
             waittimer = new Timer();
@@ -49,6 +45,10 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
             changetimer = new Timer(10000);
             changetimer.Stop();
             changetimer.Elapsed += new ElapsedEventHandler(changetimer_Elapsed);
+            foldermonitor = new BIMShare_FolderMonitor(folder, "base");
+            filetype      = headertype;
+            foldermonitor.FileChanged += new BIMShare_FolderMonitor.FileChangeDelegate(FileChanged);
+            InitialiseFolder();
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
                 BinaryReader br = new BinaryReader(fs);
                 // Named as the item sets name their files (folder + "\\" + name), so lookups by
                 // name match on any platform.
-                if (((BIMShareFileHeaders)br.ReadInt32()) == filetype)
+                if (fs.Length >= 4 && ((BIMShareFileHeaders)br.ReadInt32()) == filetype)
                     sharefiles.Add(new BIMShare_File(folder + "\\" + Path.GetFileName(files[i])));
                 br.Dispose();
                 fs.Dispose();
