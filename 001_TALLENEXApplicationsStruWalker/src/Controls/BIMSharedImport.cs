@@ -229,7 +229,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         {
             // The Import flags mean "keep", so the result is inverted: a type is removed when its
             // flag is false.
-            bool removeEntity = false;
+            bool removeEntity = true;
             switch (bodyType)
             {
                 case Body.BodyType.Bolt:
