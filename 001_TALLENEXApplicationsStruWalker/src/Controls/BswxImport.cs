@@ -219,7 +219,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         /// </summary>
         private bool RemoveEntity(Body.BodyType bodyType)
         {
-            bool displayEntity = false;
+            bool displayEntity = true;
 
             switch (bodyType)
             {
