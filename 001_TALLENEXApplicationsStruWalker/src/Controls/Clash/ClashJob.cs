@@ -1117,7 +1117,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Clash
                             // empty catch. Partial results are taken only when there are no
                             // earlier results. Otherwise the earlier ones are kept as they are and
                             // the partial ones are dropped.
-                            mResults = e.Result as List<ClashResult>;
+                            mResults = (e.Result as List<ClashResult>) ?? new List<ClashResult>();
                         }
                         catch { }
                         mCompletedDataTime = DateTime.Now;
