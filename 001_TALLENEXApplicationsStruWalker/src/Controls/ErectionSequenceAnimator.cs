@@ -102,6 +102,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
 					values.Add(value);
 				}
 
+				if (values.Contains(string.Empty))
+					values.Remove(null);
+
 				TimeSpan timeFadeIn = TimeSpan.FromSeconds(SequenceTime);
 				TimeSpan newEntityFadeInTime = TimeSpan.FromSeconds(SequenceTime);
 				// One window per distinct value plus one more: 4 values give 4 × 3 + 3 = 15 s.
