@@ -103,7 +103,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			FileListAttribute fla1 = (FileListAttribute)x;
 			FileListAttribute fla2 = (FileListAttribute)y;
 
-			return fla1.Files.Equals (fla2.Files);
+			return fla1.Files.Cast<FileAttribute> ().SequenceEqual (fla2.Files.Cast<FileAttribute> ());
 		}
 
 		/// <summary>
