@@ -499,8 +499,10 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
                 IEnumerable<Entity> allEntities = GetAllEntities();
                 IEnumerable<Assembly> allAssemblies = GetAllAssemblies();
 
+                HashSet<Entity> entitiesPartOfAssemblies = new HashSet<Entity>(assemblies.SelectMany(x => x.Entities));
+
                 PopulateColumns(attributeDefinitions, dataSource.Band);
-                PopulateGridRows(dataSource.Rows, attributeDefinitions, entities, assemblies);
+                PopulateGridRows(dataSource.Rows, attributeDefinitions, entities.Where(x => x.ParentEntity == null && !entitiesPartOfAssemblies.Contains(x)), assemblies);
             }
 
             mFilterGrid.BeginUpdate();
@@ -750,7 +752,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Forms
                 {
                     PopulateGridRows(assemblyChildRows, attributes, childAssemblies);
                 }
-                PopulateGridRows(assemblyChildRows, attributes, assembly.Entities, null);
+                PopulateGridRows(assemblyChildRows, attributes, assembly.Entities.Where(entity => entity.ParentEntity == null), null);
             }
         }
 
