@@ -403,7 +403,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				// Keys are stored as strings. On reading, any that parse as a Guid become that
 				// Guid again, Guid.Empty included.
 				writer.Write (kvp.Key.ToString ());
-				writer.Write (kvp.Value.Count);
+				writer.Write (kvp.Value.Count (e => mAssociatedModel.Entities.IndexOf (e) > -1 && mAssociatedModel.Entities.IndexOf (e) < mAssociatedModel.Entities.Count));
 				foreach (Entity ent in kvp.Value)
 				{
 					// Entities are stored as their position in the model's entity list. The model
