@@ -257,6 +257,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
             {
                 task.TimelineSettings.BarSettings.BarAppearance.ResetBackColor();
                 task.TimelineSettings.BarSettings.BarAppearance.ResetBackColor2();
+                task.TimelineSettings.BarSettingsSummary.BarAppearance.ResetBackColor();
+                task.TimelineSettings.BarSettingsSummary.BarAppearance.ResetBackColor2();
                 task.GridSettings.RowAppearance.ResetBackColor();
                 task.GridSettings.RowAppearance.ResetBackColor2();
                 ResetGanttAppearance(task.Tasks);
