@@ -102,7 +102,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
             newStart.Z = level;
             newEnd.Z = level;
 
-            DrawRadialLine3d(newStart, newEnd, Radius, Origin);
+            var newOrigin = mOrigin;
+            newOrigin.Z = level;
+            DrawRadialLine3d(newStart, newEnd, Radius, newOrigin);
 
             if (drawText)
             {
