@@ -37,8 +37,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     {
                         // A string-typed target receives the other value as text, or an empty
                         // string when that value is null.
-                        entity.SetAttribute(attributeOne.Key, attributeOne.DataType == typeof(string) ? (valueTwo == null ? string.Empty : valueTwo.ToString()) : (valueTwoIsInt ? (object)valueTwoInt : valueOne));
-                        entity.SetAttribute(attributeTwo.Key, attributeTwo.DataType == typeof(string) ? (valueOne == null ? string.Empty : valueOne.ToString()) : (valueOneIsInt ? (object)valueOneInt : valueTwo));
+                        entity.SetAttribute(attributeOne.Key, attributeOne.DataType == typeof(string) ? (valueTwo == null ? string.Empty : valueTwo.ToString()) : (valueTwoIsInt ? (object)valueTwoInt : valueTwo));
+                        entity.SetAttribute(attributeTwo.Key, attributeTwo.DataType == typeof(string) ? (valueOne == null ? string.Empty : valueOne.ToString()) : (valueOneIsInt ? (object)valueOneInt : valueOne));
                     }
                 }
 
@@ -58,8 +58,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
                     if (containsAttributeOne || containsAttributeTwo)
                     {
-                        assembly.SetAttribute(attributeOne.Key, attributeOne.DataType == typeof(string) ? (valueTwo == null ? string.Empty : valueTwo.ToString()) : (valueTwoIsInt ? (object)valueTwoInt : valueOne));
-                        assembly.SetAttribute(attributeTwo.Key, attributeTwo.DataType == typeof(string) ? (valueOne == null ? string.Empty : valueOne.ToString()) : (valueOneIsInt ? (object)valueOneInt : valueTwo));
+                        assembly.SetAttribute(attributeOne.Key, attributeOne.DataType == typeof(string) ? (valueTwo == null ? string.Empty : valueTwo.ToString()) : (valueTwoIsInt ? (object)valueTwoInt : valueTwo));
+                        assembly.SetAttribute(attributeTwo.Key, attributeTwo.DataType == typeof(string) ? (valueOne == null ? string.Empty : valueOne.ToString()) : (valueOneIsInt ? (object)valueOneInt : valueOne));
                     }
                 }
             }
