@@ -187,7 +187,11 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     {
                         mModel.AddEntity(converted);
                         var atts = ConvertElementProperties(e);
-                        AssignAttributeCollection(atts, e);
+                        foreach (var att in atts)
+                        {
+                            if (!converted.Attributes.ContainsKey(att.Key))
+                                converted.Attributes.Add(att.Key, att.Value);
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -1951,10 +1955,12 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             {
                 // A parameter trim on an arc is in file angle units. Multiplying by
                 // mPlaneAngleFactor gives degrees and π/180 gives radians. For example, 90 in a
-                // degree file gives 1.5708. Trims on lines are used unscaled.
+                // degree file gives 1.5708. Trims on lines are scaled by mLengthFactor.
                 var angle = ((IFC2X3.IfcParameterValue)trv).Value;
                 if (c is TALLENEX.Shared.Geometry.SolidModel.Arc)
                     angle *= ((Math.PI / 180.0) * mPlaneAngleFactor);
+                else
+                    angle *= mLengthFactor;
                 v1 = new Vertex(c.EvaluatePosition(angle));
             }
             Vertex v2 = null;
@@ -1966,6 +1972,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 var angle = ((IFC2X3.IfcParameterValue)tv2).Value;
                 if (c is TALLENEX.Shared.Geometry.SolidModel.Arc)
                     angle *= ((Math.PI / 180.0) * mPlaneAngleFactor);
+                else
+                    angle *= mLengthFactor;
                 v2 = new Vertex(c.EvaluatePosition(angle));
             }
             var e = new Edge(v1, v2, c);
@@ -2426,6 +2434,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 var paraCs = ConvertAxis2Placement(ifcCircle.Position);
                 Face f = null;
                 TALLENEX.Shared.Geometry.SolidModel.Construct.MakeCircleFace(ConvertLengthMeasure(ifcCircle.Radius.Value), out f);
+                TALLENEX.Shared.Geometry.SolidModel.Transform.LocalToGlobal(f, paraCs);
                 l = f.LoopList.First();
             }
             return l;
