@@ -681,7 +681,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                         throw new NotImplementedException();
                     }
                 }
-                else if (siUnit.UnitType == IfcUnitEnum.LUMINOUSINTENSITYUNIT && siUnit.Name == IfcSIUnitName.LUMEN)
+                else if (siUnit.UnitType == IfcUnitEnum.LUMINOUSINTENSITYUNIT && siUnit.Name == IfcSIUnitName.CANDELA)
                 {
                     factor = 1.0;
                     if (siUnit.Prefix.HasValue)
