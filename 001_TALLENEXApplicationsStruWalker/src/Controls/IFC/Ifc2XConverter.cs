@@ -578,7 +578,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                         throw new NotImplementedException();
                 }
                 // Unit type = LUMINOUSINTENSITYUNIT
-                else if (ifcSIUnit.UnitType == IfcUnitEnum.LUMINOUSINTENSITYUNIT && ifcSIUnit.Name == IfcSIUnitName.LUMEN)
+                else if (ifcSIUnit.UnitType == IfcUnitEnum.LUMINOUSINTENSITYUNIT && ifcSIUnit.Name == IfcSIUnitName.CANDELA)
                 {
                     factor = 1.0;
 
@@ -1732,7 +1732,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     for (int i = 0; i < points.Length; i++)
                     {
                         int edgeNumber0 = points[i].Number;
-                        int edgeNumber1 = polyLoop.Polygon[(i + 1) % points.Length].Number;
+                        int edgeNumber1 = points[(i + 1) % points.Length].Number;
                         coedgeList.Add(new Tuple<int, int>(edgeNumber0, edgeNumber1));
                     }
                 }
