@@ -71,16 +71,16 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 var i1 = i == contour.MarkPoint.Count - 1 ? 0 : i + 1;
 
                 var vec1 = new Vector2(contour.MarkPoint[i1].X - contour.MarkPoint[i].X, contour.MarkPoint[i1].Y - contour.MarkPoint[i].Y);
-                // Every edge within TOLD3 of the longest gets two 30-long marks, centred at a
+                // Every edge within TOLD3 of the longest gets two linelength-long marks, centred at a
                 // quarter and at three quarters of its length. On a 200 × 100 rectangle, both 200
                 // edges get marks centred 50 and 150 from their start points.
                 double d = 0.25;
                 if (Math.Abs(vec1.Length() - maxLength) < TOLD3)
                 {
                     vec1 = new Vector2(contour.MarkPoint[i1].X - contour.MarkPoint[i].X, contour.MarkPoint[i1].Y - contour.MarkPoint[i].Y);
-                    AddSideScribeOnALine(contour, i,d,vec1, 30, modifieDstvContours);
+                    AddSideScribeOnALine(contour, i,d,vec1, linelength, modifieDstvContours);
                     d = 0.75;
-                    AddSideScribeOnALine(contour, i, d, vec1, 30, modifieDstvContours);
+                    AddSideScribeOnALine(contour, i, d, vec1, linelength, modifieDstvContours);
                 }
             }
 
