@@ -382,12 +382,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 }
                 // This descends one level, past the markup index pushed in Custom_PickDrawEvent,
                 // down to the redline index pushed under it.
-                pickResult = pickResult.Children[pickResult.GetFirstChild()];
+                int markUpIndex = pickResult.GetFirstChild();
+                pickResult = pickResult.Children[markUpIndex];
                 index2 = pickResult.GetFirstChild();
-                // The redline index is looked up in ActiveMarkUp only, while the markup level of
-                // the pick tree is skipped. The index pushed came from the document's markup list
-                // at position i.
-                mHighlightedRedLine = ActiveMarkUp.RedLines[index2];
+                // The redline index is looked up in the markup picked at the markup level of the
+                // pick tree. The index pushed came from the document's markup list at position i.
+                mHighlightedRedLine = mStruWalkerControl.StruWalkerDocument.MarkUps.ElementAt(markUpIndex).RedLines[index2];
             }
         }
 
