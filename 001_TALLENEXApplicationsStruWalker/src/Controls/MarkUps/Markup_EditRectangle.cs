@@ -105,7 +105,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.MarkUps
                     Markup_RectangleShape shape = (Markup_RectangleShape)this.item;
                     // This is the delta since the previous move event, not since the press.
                     // lastpos advances every time, so the shape follows the mouse step by step.
-                    Vector2 vector = new Vector2(lastpos.X - position.X, lastpos.Y - position.Y);
+                    Point movevector = ModifyPoint(new Point(lastpos.X - position.X, lastpos.Y - position.Y), 1 / windowmod.Z, 0, 0);
+                    Vector2 vector = new Vector2(movevector.X, movevector.Y);
                     for (int i = 0; i < 4; i++)
                     {
                         Point p = new Point((int)(shape.MousePoints[i].X - vector.X), (int)(shape.MousePoints[i].Y - vector.Y));
