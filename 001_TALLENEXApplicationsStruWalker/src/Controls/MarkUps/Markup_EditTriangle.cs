@@ -96,7 +96,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.MarkUps
                     break;
                 case Action.Moving:
                     Markup_TriangleShape shape = (Markup_TriangleShape)this.item;
-                    Vector2 vector = new Vector2(lastpos.X - position.X, lastpos.Y - position.Y);
+                    Point delta = ModifyPoint(new Point(lastpos.X - position.X, lastpos.Y - position.Y), 1 / windowmod.Z, 0, 0);
+                    Vector2 vector = new Vector2(delta.X, delta.Y);
                     for (int i = 0; i < 3; i++)
                     {
                         Point p = new Point((int)(shape.MousePoints[i].X - vector.X), (int)(shape.MousePoints[i].Y - vector.Y));
