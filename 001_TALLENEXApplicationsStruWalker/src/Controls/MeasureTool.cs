@@ -338,8 +338,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
                                     currentmeasurement.AddEntityIDToList(mEntityID);
                                     currentmeasurement.CameraSettings = Render.Impl.Camera.CameraSetup;
 
-                                    // mStartPosition and mEndPosition cycle through start, end and
-                                    // a fresh start on successive first clicks.
+                                    // Each first click becomes a fresh mStartPosition, with
+                                    // mEndPosition cleared.
                                     // PickingSecondPoint, and with it the perpendicular and
                                     // tangent snaps, reads these two fields.
                                     if (!mStartPosition.HasValue)
@@ -349,7 +349,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
                                     }
                                     else if (!mEndPosition.HasValue)
                                     {
-                                        mEndPosition = nullablePos;
+                                        mStartPosition = nullablePos;
+                                        mMousePosition = nullablePos.Value;
                                     }
                                     else
                                     {
@@ -461,11 +462,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
                                             this.measurementstate = 2;
                                         }
                                         break;
-                                    // While dragging, a right click removes the second point. The
-                                    // state stays at 2.
+                                    // While dragging, a right click removes the second point and
+                                    // goes back to state 1 to pick it again.
                                     case 2:
                                         if (currentmeasurement.Points.Count > 1)
                                             currentmeasurement.Points.RemoveAt(1);
+                                        this.measurementstate = 1;
                                         break;
                                 }
                                 break;
@@ -1413,14 +1415,15 @@ namespace TALLENEX.Applications.StruWalker.Controls
             if (intersections.Count == 0)
                 return false;
             double fraction;
+            Vector3 gridTranslation = Vector3.ZAxis * grid.CurrentLevel;
             // The pick ray is treated as a line through its origin. The intersection whose
             // fraction along the grid line is nearest the cursor's fraction wins.
             if (TALLENEX.Shared.Geometry.Functions.LineLineIntersectionFractions(
-                gl.Start, gl.End, pickRay.Position, pickRay.Position + pickRay.Direction, out la, out lb, Tolerance))
+                gl.Start + gridTranslation, gl.End + gridTranslation, pickRay.Position, pickRay.Position + pickRay.Direction, out la, out lb, Tolerance))
             {
                 double closestFraction = la;
                 fraction = intersections.OrderBy(x => Math.Abs(closestFraction - x)).First();
-                mPickPosition = gl.Start + (gl.End - gl.Start) * fraction;
+                mPickPosition = gl.Start + gridTranslation + (gl.End - gl.Start) * fraction;
                 return true;
             }
             return false;
@@ -1457,12 +1460,13 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 return false;
             }
             double fraction;
+            Vector3 gridTranslation = Vector3.ZAxis * grid.CurrentLevel;
             if (TALLENEX.Shared.Geometry.Functions.LineLineIntersectionFractions(
-                gl.Start, gl.End, pickRay.Position, pickRay.Position + pickRay.Direction, out la, out lb, Tolerance))
+                gl.Start + gridTranslation, gl.End + gridTranslation, pickRay.Position, pickRay.Position + pickRay.Direction, out la, out lb, Tolerance))
             {
                 double closestFraction = la;
                 fraction = intersections.OrderBy(x => Math.Abs(closestFraction - x)).First();
-                rtnpos = gl.Start + (gl.End - gl.Start) * fraction;
+                rtnpos = gl.Start + gridTranslation + (gl.End - gl.Start) * fraction;
                 return true;
             }
             rtnpos = Vector3.Zero;
