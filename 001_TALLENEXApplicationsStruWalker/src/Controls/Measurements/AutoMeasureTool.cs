@@ -166,10 +166,10 @@ namespace TALLENEX.Applications.StruWalker.Controls.Measurements
 
                 int loopcount = 0;
 
-                // Built from the two vertex positions, not from the edge vector, so this direction
-                // depends on where the edge lies relative to the model origin. CrossProduct(a, b)
+                // Built from the face normal and the edge vector, so this direction lies in the
+                // face, perpendicular to the first edge. CrossProduct(a, b)
                 // is a × b.
-                var direction1 = CrossProduct(pair.First.LoopList[0].CoedgeList[0].Edge.EndVertex.Position, pair.First.LoopList[0].CoedgeList[0].Edge.StartVertex.Position);
+                var direction1 = CrossProduct(pair.First.CalculateNormal(), pair.First.LoopList[0].CoedgeList[0].Edge.EndVertex.Position - pair.First.LoopList[0].CoedgeList[0].Edge.StartVertex.Position);
 
                 Vector3 direction2 = pair.First.LoopList[0].CoedgeList[0].Edge.EndVertex.Position - pair.First.LoopList[0].CoedgeList[0].Edge.StartVertex.Position;
 
