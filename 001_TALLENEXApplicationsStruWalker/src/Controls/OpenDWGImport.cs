@@ -95,6 +95,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
             // stopped before the outer one, in reverse order of starting.
             MemoryTransaction mt1 = memoryManager.StartTransaction();
 
+            try
+            {
             OdDbDatabase db = hostApp.readFile(mFilePath, true, false, FileShareMode.kShareDenyNo, "");
 
             if (db != null)
@@ -118,7 +120,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     ProcessBlockTableRecord(space1, Matrix4.Identity, true);
                 }
             }
-
+            }
+            finally
+            {
             memoryManager.StopTransaction(mt1);
 
             memoryManager.StopTransaction(mt);
@@ -127,6 +131,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
             TD_Db.odUninitialize();
             Helpers.odUninit();
+            }
 
             // All merged wire geometry becomes a single root entity with identity transform,
             // because its vertices already carry their full transforms.
@@ -421,9 +426,10 @@ namespace TALLENEX.Applications.StruWalker.Controls
                             // The step 25/600 equals 1/24, so this loop runs 24 times.
                             for (Double stepStart = 0.0; stepStart < (Double)1; stepStart += (Double)25 / 600)
                             {
-                                if (vertexIndex > start && vertexIndex < end)
+                                Double param = start + stepStart * (end - start);
+                                if (param > start && param < end)
                                 {
-                                    x = curve.evalPoint(vertexIndex);
+                                    x = curve.evalPoint(param);
                                     vertices.Add(new Vector3(x.x, x.y, 0.0));
                                     loopIndices.Add(vertexIndex++);
                                 }
@@ -514,7 +520,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         {
             // Keeps the text after the first ';', which drops a leading formatting group. For
             // example, "\fArial;Hello" gives "Hello". Without a ';' the full contents are used.
-            String[] textSplit = text.contents().ToString().Split(';');
+            String[] textSplit = text.contents().ToString().Split(new Char[] { ';' }, 2);
 
             String ownText = textSplit.Length > 1 ? textSplit[1] : text.contents().ToString();
 
