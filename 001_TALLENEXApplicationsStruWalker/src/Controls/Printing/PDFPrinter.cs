@@ -99,6 +99,10 @@ namespace TALLENEX.Applications.StruWalker.Controls.Printing
 
                         // Runs the registered reader hidden, passing the file, printer name,
                         // driver and port on its command line.
+                        if (!adobeavailable)
+                        {
+                            return;
+                        }
                         Process p = new Process();
                         p.StartInfo.CreateNoWindow = true;
                         p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
