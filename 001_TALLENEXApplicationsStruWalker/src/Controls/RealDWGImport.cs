@@ -14,12 +14,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
         }
 
         /// <summary>
-        /// Any extension other than exactly ".dwg" is treated as DXF, so an upper-case ".DWG" path
-        /// takes the DXF branch.
+        /// Any extension other than ".dwg", compared without regard to case, is treated as DXF.
         /// </summary>
         protected override StruWalkerModel LoadModel()
         {
-            if (Path.GetExtension(mFilePath) == ".dwg")
+            if (string.Equals(Path.GetExtension(mFilePath), ".dwg", System.StringComparison.OrdinalIgnoreCase))
                 mModel = new StruWalkerModel(StruWalkerModel.ModelSource.DWG);
             else
             {
