@@ -321,6 +321,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     ReadIFCFile(ifcFileName);
                 }
 
+                if (mIfcModel == null)
+                {
+                    throw new InvalidDataException(string.Format("The IFC model of {0} could not be read.", Path.GetFileName(mXMLFilePath)));
+                }
+
                 mIfcModel.Source = StruWalkerModel.ModelSource.SDSTwo;
                 mIfcModel.Name = projectName;
 
@@ -479,7 +484,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     // Members run before group members and drawings because ProcessMembers creates
                     // assemblies, adds them to mPiecemarkAssemblyMap and sets the Manufacturing
                     // GUID that group matching relies on.
-                    ProcessMembers(root.Descendants("Member"));
+                    ProcessMembers(root.Descendants("Member").Where(member => !member.Ancestors("GroupMember").Any()));
                     ProcessGroupMembers(root.Descendants("GroupMember"));
 
                     if (Directory.Exists(drawingDirectory))
@@ -960,7 +965,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     // Actual length is stored under the Length key, not the Actual Length key, in
                     // millimetres: 120 inches becomes 3048 mm. An empty value gives zero;
                     // non-numeric text throws.
-                    Length actualLength = (Length)(string.IsNullOrEmpty(actualLengthString) ? 0d : Convert.ToDouble(actualLengthString) * 25.4);
+                    Length actualLength = (Length)(string.IsNullOrEmpty(actualLengthString) ? 0d : Convert.ToDouble(actualLengthString, CultureInfo.InvariantCulture) * 25.4);
                     memberAssembly.SetAttribute(LengthAttributeKey, actualLength);
 
                 XElement detailLengthElement = member.Element("DetailLength");
