@@ -288,6 +288,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     if (mSelectedArrow != ArrowSelection.None)
                     {
                         distanceMoved = GetDistanceMoved(point, offset, mPickPosition);
+                        // The drag origin follows the movement, so it stays valid if the re-pick
+                        // below misses the arrow.
+                        mPickPosition = mPickPosition + distanceMoved;
                         // For a negative-direction arrow, the movement along the axis is negated,
                         // so dragging outward away from the box grows it, just as with the
                         // positive arrows.
@@ -455,12 +458,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
             PickResult result = eventArgs.PickResult;
 
             // A hover or a fresh press drops the previous selection. During a drag it is kept.
+            // Outside a drag, with no arrow hit, the pick position falls back to depth 0.
             if (!mMouseDown)
             {
                 mSelectedArrow = ArrowSelection.None;
+                mPickPosition = Impl.Camera.GetWorldPickPosition(0.0);
             }
-            // With no arrow hit, the pick position falls back to depth 0.
-            mPickPosition = Impl.Camera.GetWorldPickPosition(0.0);
 
             PickResult arrowsResult;
             if (mToolMode == SectioningToolMode.Default && result.Children.TryGetValue(DrawArrowsPickID, out arrowsResult))
