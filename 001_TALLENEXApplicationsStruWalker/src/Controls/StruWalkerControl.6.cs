@@ -495,6 +495,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 		#region Saving
 
+		private bool mBackgroundSaveSucceeded;
+
 		public void SaveModel(bool bPerformClashJobRunningCheck)
 		{
 			// With the check on, Yes stops the running jobs and No cancels the save. A None
@@ -563,6 +565,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 					BackgroundWorker saveWorker = new BackgroundWorker();
 					saveWorker.DoWork += new DoWorkEventHandler(SaveWorker_DoWork);
+					saveWorker.RunWorkerCompleted += (s, e) =>
+					{
+						if (e.Error != null)
+							MessageBox.Show(this, e.Error.Message, StruCadSystemStrings.SaveCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					};
 
 					List<object> saveParameters = new List<object>();
 					saveParameters.Add(mStruWalkerDocument);
@@ -570,6 +577,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 					saveParameters.Add(dlgSaveFile.FileName);
 					saveParameters.Add(mView3DControl.Camera);
 
+					mBackgroundSaveSucceeded = false;
 					saveWorker.RunWorkerAsync(saveParameters);
 
 					// wait until done
@@ -586,7 +594,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				// chosen save version.
 				mStruWalkerDocument.DocumentFileVersion = serialisedFileVersion;
 
-				ChangesMade = false;
+				if (mBackgroundSaveSucceeded)
+					ChangesMade = false;
 			}
 		}
 
@@ -753,9 +762,15 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			}
 
 			// Save BSWX
-			document.SerializeToFile(fileName, StruWalkerDocument.FileFormat.GZipBinary,
-			                         new AdditionalSerialisedData() {Camera = camera});
-			AddToMostRecent(fileName);
+			try
+			{
+				document.SerializeToFile(fileName, StruWalkerDocument.FileFormat.GZipBinary,
+				                         new AdditionalSerialisedData() {Camera = camera});
+				AddToMostRecent(fileName);
+				mBackgroundSaveSucceeded = true;
+			}
+			finally
+			{
 
 			// Get Drawings and CAM files back from the StruWalker document
 			for (int i = 0; i < mStruWalkerDocument.Models.Count; i++)
@@ -806,6 +821,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 						}
 					}
 				}
+			}
 			}
 		}
 		#endregion
