@@ -362,44 +362,44 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				case ".stp":
 				case ".step":
 					if ( this.CheckCIS2File( filename ) )
-						this.LoadDocumentFromCis2( filename, importToExistingDocument, false, waitUntilFinished );
+						this.LoadDocumentFromCis2( filename, importToExistingDocument, waitUntilFinished, false );
 					else
-						this.LoadDocumentFromSTEP( filename, importToExistingDocument, false, waitUntilFinished );
+						this.LoadDocumentFromSTEP( filename, importToExistingDocument, waitUntilFinished, false );
 					break;
 
 				case ".ifc":
-					this.LoadDocumentFromIFC( filename, importToExistingDocument, false, waitUntilFinished );
+					this.LoadDocumentFromIFC( filename, importToExistingDocument, waitUntilFinished, false );
 					break;
 
 				case ".xml":
 					if ( CheckSD2File( filename ) )
-						LoadDocumentFromSdsXml( filename, importToExistingDocument, false, waitUntilFinished );
+						LoadDocumentFromSdsXml( filename, importToExistingDocument, waitUntilFinished, false );
 					else if ( CheckBocadFile( filename ) )
-						LoadDocumentFromBocadXml( filename, importToExistingDocument, false, waitUntilFinished );
+						LoadDocumentFromBocadXml( filename, importToExistingDocument, waitUntilFinished, false );
 					else
-						LoadDocumentFromMbsXml( filename, importToExistingDocument, false, waitUntilFinished );
+						LoadDocumentFromMbsXml( filename, importToExistingDocument, waitUntilFinished, false );
 					break;
 
 				case ".igs":
 				case ".iges":
-					this.LoadDocumentFromIGES( filename, importToExistingDocument, false, waitUntilFinished );
+					this.LoadDocumentFromIGES( filename, importToExistingDocument, waitUntilFinished, false );
 					break;
 
 				case ".dgn":
 					if ( filename.EndsWith( ".i.dgn" ) ) {
-						this.LoadDocumentFromIModel( filename, importToExistingDocument, false, waitUntilFinished );
+						this.LoadDocumentFromIModel( filename, importToExistingDocument, waitUntilFinished, false );
 					} else if ( filename.EndsWith( ".ism.dgn" ) ) {
-						this.LoadDocumentFromISM( filename, importToExistingDocument, false, waitUntilFinished );
+						this.LoadDocumentFromISM( filename, importToExistingDocument, waitUntilFinished, false );
 					}
 					break;
 				case ".dxf":
 				case ".dwg":
-					this.LoadDocumentFromOpenDWG( filename, importToExistingDocument, false, waitUntilFinished );
+					this.LoadDocumentFromOpenDWG( filename, importToExistingDocument, waitUntilFinished, false );
 					break;
 
 				case ".gtcx":
 				case ".smlx":
-					this.LoadDocumentFromGtc( filename, importToExistingDocument, false, waitUntilFinished );
+					this.LoadDocumentFromGtc( filename, importToExistingDocument, waitUntilFinished, false );
 					break;
 
 				default:
