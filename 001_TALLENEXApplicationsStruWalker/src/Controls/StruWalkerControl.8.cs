@@ -95,19 +95,18 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			Dictionary<string, object> entityMarkWeldData = new Dictionary<string, object>();
 			object mainPartMark = null;
 			// The return value of GetAttribute is ignored and each value is then converted with
-			// ToString, so a part that lacks the attribute leaves the out value null and the call
-			// throws.
+			// Convert.ToString, so a part that lacks the attribute gives an empty string.
 			weldEntity.MainPart.GetAttribute(markAttribute, out mainPartMark);
-			entityMarkWeldData.Add("MainPartMark", mainPartMark.ToString());
+			entityMarkWeldData.Add("MainPartMark", Convert.ToString(mainPartMark));
 			object mainPartGUID = null;
 			weldEntity.MainPart.GetAttribute(guidAttribute, out mainPartGUID);
-			entityMarkWeldData.Add("MainPartGUID", mainPartGUID.ToString());
+			entityMarkWeldData.Add("MainPartGUID", Convert.ToString(mainPartGUID));
 			object secondaryPartMark = null;
 			weldEntity.SecondaryPart.GetAttribute(markAttribute, out secondaryPartMark);
-			entityMarkWeldData.Add("SecondaryPartMark", secondaryPartMark.ToString());
+			entityMarkWeldData.Add("SecondaryPartMark", Convert.ToString(secondaryPartMark));
 			object secondaryPartGUID = null;
 			weldEntity.SecondaryPart.GetAttribute(guidAttribute, out secondaryPartGUID);
-			entityMarkWeldData.Add("SecondaryPartGUID", secondaryPartGUID.ToString());
+			entityMarkWeldData.Add("SecondaryPartGUID", Convert.ToString(secondaryPartGUID));
 			// The Above* keys below exist only when HasAbovePath is true, so readers must check
 			// that flag before looking them up. The Below* keys follow the same rule with
 			// HasBelowPath.
@@ -230,11 +229,14 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			zeroPosition = zeroPosition + ((clashCircleOffset.Y / 2) * scalePerPixel * mView3DControl.Camera.Up);
 
 			var point = mView3DControl.GetClientPosition(zeroPosition);
-			// When a result has no notes, the text left over from the previous edit stays in the
-			// reused editor.
+			// When a result has no notes, the reused editor is cleared.
 			if (result.Notes != string.Empty)
 			{
 				mClashEditControl.ClashResultNotesText = mActiveClashResult.Notes;
+			}
+			else
+			{
+				mClashEditControl.ClashResultNotesText = string.Empty;
 			}
 
 			// The editor is centred vertically on the projected point.
