@@ -3,6 +3,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
     using System;
     using System.Collections.Generic;
     using System.Drawing;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
     using System.Windows.Forms;
@@ -153,9 +154,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
         private void ReadVert(string currentLine)
         {
             string[] currentVert = currentLine.Split(new char[] { ','}, StringSplitOptions.RemoveEmptyEntries);
-            var x = Convert.ToDouble(currentVert[0]);
-            var y = Convert.ToDouble(currentVert[1]);
-            var z = Convert.ToDouble(currentVert[2]);
+            var x = Convert.ToDouble(currentVert[0], CultureInfo.InvariantCulture);
+            var y = Convert.ToDouble(currentVert[1], CultureInfo.InvariantCulture);
+            var z = Convert.ToDouble(currentVert[2], CultureInfo.InvariantCulture);
             Vector3 v = new Vector3(x, y, z);
             mVerts.Add(v);
         }
