@@ -69,7 +69,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.WeldMarking
 
         /// <summary>
         /// Above: the mark's lowest point lands TEXTFROMBASELINEOFFSET above the position. Below:
-        /// the mark moves down by the offset plus its own height.
+        /// the mark's highest point lands TEXTFROMBASELINEOFFSET below the position.
         /// </summary>
         private static double YPostion(PathSide pathSide, PointF weldSizePosition, Mark mark, double TEXTFROMBASELINEOFFSET)
         {
@@ -82,7 +82,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.WeldMarking
             }
             else
             {
-                y = weldSizePosition.Y - (TEXTFROMBASELINEOFFSET) - height;
+                y = weldSizePosition.Y - (TEXTFROMBASELINEOFFSET) - height - minMax[2];
             }
             return y;
         }
