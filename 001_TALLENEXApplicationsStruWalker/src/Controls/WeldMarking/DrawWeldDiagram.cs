@@ -1227,7 +1227,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.WeldMarking
 
                             else
                             {
-                                y = y +(-pixelOffset);
+                                var minMaxOfFinishStroke = WeldDiagramUtilities.MaxMinPointsOfStrokes(strokes);
+                                y = (minMachStroke[2] - minMaxOfFinishStroke[3]) - pixelOffset;
                             }
                             Translate(strokes, 0.0, y);
                             weldStrokes.AddRange(strokes);
@@ -1250,7 +1251,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.WeldMarking
 
                     else
                     {
-                        y = y + (-pixelOffset);
+                        var minMaxOfFinishStroke = WeldDiagramUtilities.MaxMinPointsOfStrokes(strokes);
+                        y = (minMachStroke[2] - minMaxOfFinishStroke[3]) - pixelOffset;
                     }
                     Translate(strokes, 0.0, y);
                     weldStrokes.AddRange(strokes);
