@@ -371,6 +371,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding
                 foreach (Assembly assembly in sameInstanceList)
                 {
                     List<Weld> weldList = mAssemblyWeldMap[assembly];
+                    assemblyWeldMapList.Add(new KeyValuePair<Assembly, List<Weld>>(assembly, weldList));
                     mAssemblyWeldMap.Remove(assembly);
                     foreach (Weld weld in weldList)
                     {
@@ -393,9 +394,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding
                         changeCommandList.Add(changeCommand);
                     }
                 }
-                // Only the group's first entry is saved for restoring, so afterwards the map and
-                // ModifiedAssemblies hold one assembly per instance group.
-                assemblyWeldMapList.Add(kvp);
+                // Every entry of the group was saved above for restoring, so afterwards the map
+                // and ModifiedAssemblies hold every assembly again.
             }
             foreach (KeyValuePair<Assembly, List<Weld>> kvp in assemblyWeldMapList)
             {
@@ -511,6 +511,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding
                     }
                     // The map can change here because the loop walks sameInstanceList, not the
                     // map.
+                    assemblyWeldMapList.Add(new KeyValuePair<Assembly, List<Weld>>(assembly, weldList));
                     mAssemblyWeldMap.Remove(assembly);  // Remove the assembly from the batch list.
                 }
                 foreach (ModifyWeldCommand changeCommand in assemblyWelding.CommandManager.UndoCommandList)
@@ -520,9 +521,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding
                         changeCommandList.Add(changeCommand);
                     }
                 }
-                // As in ModifyWeldSizes, only the group's first entry is restored once the loop
+                // As in ModifyWeldSizes, every entry of the group is restored once the loop
                 // ends.
-                assemblyWeldMapList.Add(kvp);
             }
 
             foreach (StruWalkerModel walkerModel in models)
