@@ -623,14 +623,16 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding {
             // loop.
             foreach (var leg in weldPath.WeldLegs.ToArray()) {
                 var intersections = SolidHelper.IntersectSolid(leg, weldTransform, partSolid, offset);
+                var legRemoved = false;
                 foreach (var intersection in intersections) {
                     // Only intersections longer than threshold remove the leg.
                     if (intersection.Length <= threshold) { continue; }
 
                     weldPath.WeldLegs.Remove(leg);
+                    legRemoved = true;
                 }
 
-                if (intersections.Count <= 0) { continue; }
+                if (intersections.Count <= 0 || !legRemoved) { continue; }
 
                 //Get intersections in weldline space
                 var legCurve = leg.TrimmedCurve;
@@ -935,6 +937,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding {
                     this.PreModifyWeld(weld);
                     weld.ClearError(Weld.WeldStatusEnum.IncompleteWeld);
                 }
+
+                return true;
             }
 
             return false;
@@ -1136,6 +1140,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding {
             var fixed_ = false;
 
             if (weld.HasError(Weld.WeldStatusEnum.MalformedWeldParameters)) {
+                this.PreModifyWeld(weld);
+
                 // The effective throat of both sides is recalculated from the weld's root opening.
                 FixWeldPathMalformedParameters(weld, Weld.WeldPositionEnum.ArrowSideLine);
                 FixWeldPathMalformedParameters(weld, Weld.WeldPositionEnum.OtherSideLine);
