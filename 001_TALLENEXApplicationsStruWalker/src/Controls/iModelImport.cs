@@ -838,10 +838,10 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			double bLen = asideHigh.Y - asideLow.Y;
 			double hLen = asideHigh.Z - asideLow.Z;
 			Face face;
-			// The rectangle is centred at half the XY diagonal between the corners, with Z
-			// flattened to 0. The height comes from the sweep.
-			Vector3 rectLoc = (iModelPointToVector(asideHigh) - iModelPointToVector(asideLow)) * 0.5;
-			rectLoc.Z = 0;
+			// The rectangle is centred at the XY midpoint between the corners, at the low
+			// corner's Z. The height comes from the sweep.
+			Vector3 rectLoc = (iModelPointToVector(asideHigh) + iModelPointToVector(asideLow)) * 0.5;
+			rectLoc.Z = asideLow.Z;
 			if(capped) {
 				Construct.MakeRectangleFace(rectLoc, aLen, bLen, out face);
 			}
@@ -1142,7 +1142,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			// the translation.
 			Vector3 rotationAximuth = railPositionTransform * Vector3.ZAxis - railPositionTransform.Translation;
 
-			// Profile vertices are rotated about the first vertex, which is kept fixed.
+			// Profile vertices are rotated about the first vertex, which then follows the rail.
 			Vector3 myVertexOrigin = vertices[0];
 			List<Vector3> verticesCurveSpace = new List<Vector3>();
 			for(int i = 0; i < vertices.Count; ++i) {
@@ -1153,6 +1153,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			double step = 1.0 / (mNumSubDivisionsInApproximatedShapes - 1);
 			int numSubdivisions = mNumSubDivisionsInApproximatedShapes;
 			double myRot = 0.0;
+			Vector3 railStart = iModelCurveEvaluatePosition(railCurve, 0.0);
 			// About 24 profile copies are made, one for each rail sample. Because the step is
 			// added as floating point, the final sample at 1 may or may not be reached.
 			while(myRot <= 1.0) {
@@ -1173,8 +1174,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				Matrix4 mat4RailRotation = Matrix4.ComposeMatrix(mat3RailRotation, Vector3.One, Vector3.Zero);
 				
 				Matrix4 railXform = mat4RailRotation;
+				Vector3 railOffset = iModelCurveEvaluatePosition(railCurve, myRot) - railStart;
 				for(int i = 0; i < vertices.Count; ++i) {
-					Vector3 pos = railXform * verticesCurveSpace[i] + myVertexOrigin;
+					Vector3 pos = railXform * verticesCurveSpace[i] + myVertexOrigin + railOffset;
 					offsetVertices.Add(pos);
 				}
 				myRot += step;
@@ -1271,12 +1273,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				double numCurves = iModelCurveChain.Curves().Count();
 				// The chain parameter is split evenly by curve count, not by length. For example,
 				// with 3 curves and t = 0.5 the result is curve 1 at local t 0.5. At t = 1 the
-				// index is clamped to the last curve, and the remainder is 0.
+				// index is clamped to the last curve, and the remainder is 1.
 				int curveIndex = (int)(numCurves * t);
 				if(curveIndex == numCurves) {
 					curveIndex = (int)(numCurves - 1);
 				}
-				double remainder = (numCurves * t) % 1;
+				double remainder = (numCurves * t) - curveIndex;
 				ICurve curve = iModelCurveChain.Curves().ElementAt(curveIndex);
 				return iModelCurveEvaluatePosition(curve, remainder);
 			}
@@ -1411,18 +1413,20 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				for(int i = 1; i < iModelLineString.GetPointCount(); ++i) {
 					curPoint = iModelPointToVector(iModelLineString.Points().ElementAt(i));
 					curDistance = curPoint.DistanceToPoint(prevPoint);
-					meberLineLengths.Add(curDistance);
 					totalLineLength += curDistance;
+					meberLineLengths.Add(totalLineLength);
+					prevPoint = curPoint;
 				}
 				double curLen = totalLineLength * t;
 				for(int i = 0; i < meberLineLengths.Count - 1; ++i) {
-					if(t <= meberLineLengths[i + 1]) {
+					if(curLen <= meberLineLengths[i + 1]) {
 						Vector3 pos0 = iModelPointToVector(iModelLineString.Points().ElementAt(i));
 						Vector3 pos1 = iModelPointToVector(iModelLineString.Points().ElementAt(i + 1));
 						Vector3 dir = (pos1 - pos0).GetNormalizedCopy();
 						double len = meberLineLengths[i + 1] - meberLineLengths[i];
 						double ratio = (curLen - meberLineLengths[i]) / len;
-						position = pos0 + dir * ratio;
+						position = pos0 + dir * (ratio * len);
+						break;
 					}
 				}
 			}
@@ -1683,7 +1687,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				outPoint = outPoint + (controlPoints[rowOffset + i] * uwm);
 				sum += uwm;
 			}
-			outPoint = outPoint / (sum * sum);
+			outPoint = outPoint / sum;
 			return true;
 		}
 
