@@ -65,7 +65,9 @@ namespace TALLENEX.Applications.StruWalker
 			List<Vector3> legPoints = new  List<Vector3>(){mStart, mEnd};
 			mMidPoint = mWeldToDstv.TransformPos(mSourceLeg.MidPoint);
 			double rootOpening = mWeldComposite.Weld.RootOpening;
-			double size = isAbovePath ? mWeldComposite.Weld.AbovePath.Size : mWeldComposite.Weld.BelowPath.Size;
+			double size = isAbovePath
+				? (mWeldComposite.Weld.AbovePath != null ? mWeldComposite.Weld.AbovePath.Size : 0)
+				: (mWeldComposite.Weld.BelowPath != null ? mWeldComposite.Weld.BelowPath.Size : 0);
 			
 			mDstvFaceMap.DstvFaceForWeld(
 				legPoints, mSourceLeg.IsArc, rootOpening, size,
