@@ -672,7 +672,8 @@ namespace TALLENEX.Shared.Controls
             base.OnMouseLeave(e);
             // The cursor set by OnMouseMove is reset when the pointer leaves the control.
             this.Cursor = Cursors.Default;
-            this.Capture = false;
+            if (mSplitterMoving == Splitter.None)
+                this.Capture = false;
         }
 
         /// <summary>
