@@ -320,6 +320,11 @@ namespace TALLENEX.Shared.Controls
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                Office2007ColorTable.ColorSchemeChanged -=
+                    new EventHandler(Office2007ColorTable_ColorSchemeChanged);
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
