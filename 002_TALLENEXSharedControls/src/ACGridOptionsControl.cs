@@ -471,9 +471,9 @@ namespace TALLENEX.Shared.Controls
                     Directory.CreateDirectory(layoutPath);
                 }
                 layoutPath = Path.Combine(layoutPath, gridLayoutFileName);
-                // OpenOrCreate does not truncate. A shorter layout written over a longer file
-                // leaves the old tail bytes after it.
-                using (FileStream fs = new FileStream(layoutPath, FileMode.OpenOrCreate))
+                // Create truncates an existing file, so no old tail bytes remain after a shorter
+                // layout.
+                using (FileStream fs = new FileStream(layoutPath, FileMode.Create))
                 {
                     fs.Seek(0, SeekOrigin.Begin);
                     try
@@ -684,15 +684,17 @@ namespace TALLENEX.Shared.Controls
                     
                     // Rows are expanded before the export so child rows are included in the
                     // workbook. The rows are collapsed afterwards whatever their state was before.
-                    // If Export throws, the collapse is skipped and the rows stay expanded.
+                    // If Export throws, the rows are collapsed in the catch and the error is passed
+                    // on to be shown to the user.
                     mBoundGrid.Rows.ExpandAll(true);
                     mGridExcelExporter.Export(mBoundGrid, chosenFilePath);
                     mBoundGrid.Rows.CollapseAll(true);
                 }
                 catch (Exception x)
                 {
+                    mBoundGrid.Rows.CollapseAll(true);
                     TALLENEX.Shared.Utility.EventLog.LogError(this, "Unknown excel export error with " + x.Message);
-                    return;
+                    throw;
                 }
                 // The finished file is opened with the shell, which runs whatever program is
                 // registered for .xls. This is reached only when the export did not throw.
