@@ -47,8 +47,8 @@ namespace TALLENEX.Shared.Controls
                 return -1;
             }
 
-            // Buttons are walked in display order. Those before the match are made inactive, and
-            // the walk stops at the match, so later buttons are left as they are. A key matching
+            // Buttons are walked in display order. The match is made active and every other
+            // button is made inactive. A key matching
             // no button leaves every button unhighlighted.
             set
             {
@@ -65,7 +65,6 @@ namespace TALLENEX.Shared.Controls
                         if((int)button.Tag == value)
                         {
                             MakeActive(button);
-                            break;
                         }
                         else
                         {
@@ -248,7 +247,9 @@ namespace TALLENEX.Shared.Controls
         {
             mActiveGroup = null;          
             
-            foreach (Control child in mFlowLayoutManager.ContainerControl.Controls)
+            Control[] children = new Control[mFlowLayoutManager.ContainerControl.Controls.Count];
+            mFlowLayoutManager.ContainerControl.Controls.CopyTo(children, 0);
+            foreach (Control child in children)
             {                  
                 // Remove event listener
                 ACUltraButton button = child as ACUltraButton;
