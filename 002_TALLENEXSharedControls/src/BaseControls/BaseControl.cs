@@ -256,6 +256,11 @@ namespace TALLENEX.Shared.Controls.BaseControls
         /// </summary>
         protected override void Dispose( bool disposing )
         {
+            if( disposing )
+            {
+                Office2007ColorTable.ColorSchemeChanged -=
+                    new EventHandler(Office2007ColorTable_ColorSchemeChanged);
+            }
             if( disposing && components != null )
             {
                 components.Dispose();
