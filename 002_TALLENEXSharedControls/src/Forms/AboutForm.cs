@@ -279,8 +279,9 @@ namespace TALLENEX.Shared.Controls.Forms
                 if (!string.IsNullOrEmpty(infoPath))
                 {
                     Process process = Process.Start(infoPath);
-                    // This handler does not return until System Information is closed.
-                    process.WaitForExit();
+                    // System Information runs on its own; this handler returns at once.
+                    if (process != null)
+                        process.Dispose();
                 }
             }
             catch (Exception ex)
