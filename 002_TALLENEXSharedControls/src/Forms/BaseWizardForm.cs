@@ -86,11 +86,12 @@ namespace TALLENEX.Shared.Controls.Forms
 		public void SetWizardButtons()
 		{	
 			int LastTab = this.mTabControl.Tabs.Count-1;		
-			// On the first tab Next is left as it is; only Previous and Finish are switched off.
+			// On the first tab Previous is switched off; Next and Finish depend on whether it is also the last tab.
 			if (this.mTabControl.SelectedTab.Index== 0)
 			{
+				this.mButtonNext.Enabled = LastTab > 0;
 				this.mButtonPrevious.Enabled = false;
-				this.mButtonFinish.Enabled = false;				
+				this.mButtonFinish.Enabled = LastTab == 0;				
 			}
 			else if (this.mTabControl.SelectedTab.Index == this.mTabControl.Tabs.Count - 1)
 			{				
