@@ -168,6 +168,7 @@ namespace TALLENEX.Shared.Controls.Forms
 
 			mCommandLineProcess.StartInfo.FileName = mExecutable;
 			mCommandLineProcess.StartInfo.Arguments = mArguments;
+			mCommandLineProcess.StartInfo.WorkingDirectory = mWorkingDir;
 
 			// Redirecting standard output and error requires UseShellExecute to be false.
 			mCommandLineProcess.StartInfo.UseShellExecute = false;
@@ -262,6 +263,8 @@ namespace TALLENEX.Shared.Controls.Forms
 			// Exit is detected by polling here rather than through the Exited event.
 			if (mCommandLineProcess != null && mCommandLineProcess.HasExited)
 			{
+				// Waits until the redirected output has been fully delivered to the queue.
+				mCommandLineProcess.WaitForExit();
 				mOkButton.Enabled = true;
 				mEndProcessButton.Enabled = false;
 				mProgress.Enabled = false;
