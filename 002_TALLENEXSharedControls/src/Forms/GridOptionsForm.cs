@@ -54,7 +54,7 @@ namespace TALLENEX.Shared.Controls.Forms
 
                 foreach (UltraGridGroup group in band.Groups)
                 {
-                    UltraTreeNode groupNode = new UltraTreeNode(group.Key, group.Header.Caption);
+                    UltraTreeNode groupNode = new UltraTreeNode(band.Key + "/" + group.Key, group.Header.Caption);
                     groupNode.Override.NodeStyle = NodeStyle.Standard;
                     groupNode.Override.NodeAppearance.FontData.Bold = DefaultableBoolean.True;
                     groupNodesByGroup.Add(group, groupNode);
