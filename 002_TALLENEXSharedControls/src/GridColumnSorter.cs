@@ -180,12 +180,12 @@ namespace TALLENEX.Shared.Controls
                     return 1;
 
                 //These are Length values
-                if ((double)cellX.Value > (double)cellY.Value)
-                    return 0;
-                else if ((double)cellX.Value < (double)cellY.Value)
+                if (((Utility.Length)cellX.Value).Millimeters > ((Utility.Length)cellY.Value).Millimeters)
                     return 1;
-                else
+                else if (((Utility.Length)cellX.Value).Millimeters < ((Utility.Length)cellY.Value).Millimeters)
                     return -1;
+                else
+                    return 0;
             }
             else //Do a string comparison
             {
