@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using Infragistics.Win;
 
@@ -121,7 +122,7 @@ namespace TALLENEX.Shared.Controls
                         double val;
                         // When parsing fails, val is 0, so a zero length is still returned, marked
                         // invalid.
-                        conversionArgs.IsValid = double.TryParse((string)conversionArgs.Value, out val);
+                        conversionArgs.IsValid = double.TryParse((string)conversionArgs.Value, NumberStyles.Float | NumberStyles.AllowThousands, mFloatingPointFormat == null ? null : mFormatProvider, out val);
 
                         //Return a length in default units i.e. millimeters
                         return (Length)val;
