@@ -320,7 +320,7 @@ namespace TALLENEX.Shared.Controls
 
 			// Update the trackbar without callback returning it back
 			zoomTrackbar.ValueChanged -= new System.EventHandler(this.ZoomTrackbar_ValueChanged);
-			// The clamp keeps this within 50..600, inside the trackbar's 0..600 range; a zoom of
+			// The clamp keeps this within 50..600, inside the trackbar's 50..600 range; a zoom of
 			// 0.75 gives 75.
 			zoomTrackbar.Value = (int)(mZoom * 100);
 			zoomTrackbar.ValueChanged += new System.EventHandler(this.ZoomTrackbar_ValueChanged);
@@ -340,7 +340,7 @@ namespace TALLENEX.Shared.Controls
 			trackbar.Name = "ZoomTrackbar";
 			// The range is in percent. 600 matches MaxZoom * 100, 100 matches the starting zoom of
 			// 1.0, and SmallChange 5 moves the zoom by 0.05.
-			trackbar.MinValue = 0;
+			trackbar.MinValue = (int)(MinZoom * 100);
 			trackbar.MaxValue = 600;
 			trackbar.SmallChange = 5;
 			trackbar.Value = 100;
@@ -519,8 +519,8 @@ namespace TALLENEX.Shared.Controls
 			// Retrieve the trackbar
 			UltraStatusPanel zoomPanel = mStatusBar.Panels[Constants.StatusBar.SharedTrackbarPanel];
 			UltraTrackBar zoomTrackbar = zoomPanel.Control as UltraTrackBar;
-			// Slider units are percent, so 125 gives a zoom of 1.25. The value goes to the preview
-			// as is, without the MinZoom and MaxZoom checks of ZoomValueChanged.
+			// Slider units are percent, so 125 gives a zoom of 1.25. The trackbar's range keeps the
+			// value within MinZoom and MaxZoom.
 			double zoomValue = (double)zoomTrackbar.Value / 100;
 
 			// Set value
@@ -578,10 +578,9 @@ namespace TALLENEX.Shared.Controls
 				mCurrentDocument = printDocument;
 				mMainPrintPreviewControl.Document = printDocument;
 				
-				// Reset to landscape
+				// Reset to landscape, the document as well as the button, as the constructor does
+				printDocument.DefaultPageSettings.Landscape = true;
 				tool = mToolbarsManager.Tools["OrientationLandscape"] as StateButtonTool;
-				// Whatever was checked above, the landscape button ends up checked. The document's
-				// own Landscape setting is not touched here.
 				tool.Checked = true;
 			}
 		}
