@@ -145,12 +145,15 @@ namespace TALLENEX.Shared.DatabaseAccess
                 Process proc = new Process();
                 proc.StartInfo = new ProcessStartInfo(sExePath, arguments);
                 proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                // The exit code and bcp's output are never read. A true result therefore means
-                // only that arguments were assembled and the process ended, not that any rows were
-                // loaded.
+                // bcp's output is never read. A non-zero exit code from bcp clears the success
+                // flag.
                 proc.Start();
                 //Wait for job to Finish!
                 proc.WaitForExit();
+                if (proc.ExitCode != 0)
+                {
+                    bSuccess = false;
+                }
             }
             catch (Exception ex)
             {
