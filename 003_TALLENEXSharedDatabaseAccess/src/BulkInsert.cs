@@ -90,7 +90,7 @@ namespace TALLENEX.Shared.DatabaseAccess
             string tempTableName = "#" + tableName;
 
             // populate an empty temp table with the same structure as we want to insert into
-            string sql = "select * into " + tempTableName + " from " + tableName;
+            string sql = "select * into " + tempTableName + " from " + tableName + " where 1 = 2";
             mSqlCommand.CommandType = CommandType.Text;
             mSqlCommand.CommandText = sql;
             mSqlCommand.ExecuteNonQuery();
@@ -112,7 +112,7 @@ namespace TALLENEX.Shared.DatabaseAccess
             string tempTableName = "#" + tableName;
 
             // populate an empty temp table with the same structure as we want to insert into
-            string sql = "select * into " + tempTableName + " from " + tableName;
+            string sql = "select * into " + tempTableName + " from " + tableName + " where 1 = 2";
             mSqlCommand.CommandType = CommandType.Text;
             mSqlCommand.CommandText = sql;
             mSqlCommand.ExecuteNonQuery();
