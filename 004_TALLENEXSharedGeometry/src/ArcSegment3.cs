@@ -100,9 +100,11 @@ namespace TALLENEX.Shared.Geometry
 		{
 			Vector3	d = position - mCentre;
 			Vector3	c = mNormal * mStartDirection;
-			// The result lies in [-π, π]. Points behind the start give negative angles, so
-			// Contains rejects them and DistanceFromStart goes negative for them.
-			return Math.Atan2( d % c, d % mStartDirection);
+			// The result lies in [0, 2π), measured from the start in the direction of the sweep.
+			double	angle = Math.Atan2( d % c, d % mStartDirection);
+			if (angle < 0.0)
+				angle += 2.0 * Math.PI;
+			return angle;
 		}
 
 		public Vector3 GetDirection( Vector3 position)
