@@ -94,7 +94,10 @@ namespace TALLENEX.Shared.Geometry.Boolean2D
 
                             // Clears the back link so that a loop whose chain did not close
                             // reports IsClosed as false.
-                            loop.FirstEdge.SetPrevNull();
+                            if (!loop.IsClosed)
+                            {
+                                loop.FirstEdge.SetPrevNull();
+                            }
 
                             loopList.Add(loop);
                         }
@@ -145,7 +148,10 @@ namespace TALLENEX.Shared.Geometry.Boolean2D
                         {
                             loop.Clean();
 
-                            loop.FirstEdge.SetPrevNull();
+                            if (!loop.IsClosed)
+                            {
+                                loop.FirstEdge.SetPrevNull();
+                            }
 
                             loopList.Add(loop);
                         }
