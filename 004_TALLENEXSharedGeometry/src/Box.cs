@@ -237,10 +237,11 @@ namespace TALLENEX.Shared.Geometry
 
 		public bool Contains(Vector3 point, bool checkEquality)
 		{
-			return point.X >= mMinPoint.X && point.Y > mMinPoint.Y &&
-				point.Z > mMinPoint.Z &&
-				point.X <= mMaxPoint.X && point.Y < mMaxPoint.Y &&
-				point.Z < mMaxPoint.Z;
+			if (!checkEquality) return Contains(point);
+			return point.X >= mMinPoint.X && point.Y >= mMinPoint.Y &&
+				point.Z >= mMinPoint.Z &&
+				point.X <= mMaxPoint.X && point.Y <= mMaxPoint.Y &&
+				point.Z <= mMaxPoint.Z;
 		}
 
         public bool Contains(Box that)
