@@ -156,6 +156,8 @@ namespace TALLENEX.Shared.Geometry
 					//from position through tangential position
 					var vfInt = CurveFunctions.IntSt2(pos1.ToArray(), pos2.ToArray(), p1, p2, ref iError);
 					//Get back into old ucs system from the new ucs system
+					if (iError == 1) //No solution
+						return polyPoints;
 					var1 = ucs1.UCSToWorld(new Vector3(vfInt[0], vfInt[1], 0));
 					//Store last position for next iteration
 					pos1.X = p1[0];
