@@ -91,7 +91,7 @@ namespace TALLENEX.Shared.Geometry
 			double sw = Math.Sin(w);
 			double c2w = cw * cw;
 			double s2w = sw * sw;
-			// The tangent is built in the ellipse's own plane with Z left at 0. X is a·sin w and Y
+			// The tangent is built in the ellipse's own plane with Z left at 0. X is -a·sin w and Y
 			// is b·cos w, each divided by sqrt(b²cos²w + a²sin²w), and the result is then rotated
 			// from the Z axis onto the ellipse normal.
 			double numS = mEllipse.MajorAxisRadius * sw;
@@ -99,7 +99,7 @@ namespace TALLENEX.Shared.Geometry
 			double den = mEllipse.MajorAxisRadius * mEllipse.MajorAxisRadius * s2w;
 			double denS = Math.Sqrt(mEllipse.MinorAxisRadius * mEllipse.MinorAxisRadius * c2w + den);
 			Vector3 t = new Vector3();
-			t.X = numS / denS;
+			t.X = -numS / denS;
 			t.Y = numC / denS;
 			Vector3 tangent = Vector3.ZAxis.GetRotationTo(mEllipse.Normal) * t;
 			return tangent.GetNormalizedCopy();
