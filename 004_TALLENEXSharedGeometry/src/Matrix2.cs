@@ -32,8 +32,8 @@ namespace TALLENEX.Shared.Geometry
         {
             M11 = values[ 0 ];
             M21 = values[ 1 ];
-            M12 = values[ 3 ];
-            M22 = values[ 4 ];
+            M12 = values[ 2 ];
+            M22 = values[ 3 ];
         }
 
         /// <summary>
@@ -223,8 +223,8 @@ namespace TALLENEX.Shared.Geometry
             }
             double scale = 1.0 / determinant;
             inverse.M11 = this.M22 * scale;
-            inverse.M12 = -this.M21 * scale;
-            inverse.M21 = -this.M12 * scale;
+            inverse.M12 = -this.M12 * scale;
+            inverse.M21 = -this.M21 * scale;
             inverse.M22 = this.M11 * scale;
             return true;
         }
