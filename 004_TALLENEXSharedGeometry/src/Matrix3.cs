@@ -467,7 +467,7 @@ namespace TALLENEX.Shared.Geometry
                 else
                 {
                     // not a unique solution
-                    angleX = Math.Atan2(-M12, M13);
+                    angleX = Math.Atan2(M12, -M13);
                     angleZ = 0;
                     angleX = angleZ - angleX;
                     return false;
@@ -476,7 +476,7 @@ namespace TALLENEX.Shared.Geometry
             else
             {
                 // not a unique solution
-                angleX = Math.Atan2(-M12, M13);
+                angleX = Math.Atan2(M12, M13);
                 angleZ = 0;
                 angleX = angleX - angleZ;
                 return false;
