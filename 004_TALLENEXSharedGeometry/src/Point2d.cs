@@ -263,7 +263,8 @@ namespace TALLENEX.Shared.Geometry
 
 		public override int GetHashCode()
 		{
-			return X.GetHashCode() ^ Y.GetHashCode();
+			// Equality uses a tolerance and is not transitive, so every point shares one hash code.
+			return 0;
 		}
 	}
 }
