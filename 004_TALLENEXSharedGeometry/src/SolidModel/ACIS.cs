@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using TALLENEX.Shared.Utility;
 
 namespace TALLENEX.Shared.Geometry.SolidModel
@@ -168,7 +169,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel
             // entities left over from a previous call.
             mIndexer.Clear();
             mSolidDefIndexer.Clear();
-            StreamWriter writer = new StreamWriter(fileName);
+            StreamWriter writer = new InvariantStreamWriter(fileName);
 
             int nSolids = solidList.Count;
             int k = 0;
@@ -405,11 +406,12 @@ namespace TALLENEX.Shared.Geometry.SolidModel
                     // ACIS stores an ellipse by its major axis vector and the minor-to-major
                     // radius ratio. Example: radii 2 and 4 give 0.5.
                     double ratio = ellipse.MinorAxisRadius / ellipse.MajorAxisRadius;
+                    var majorAxis = ellipse.MajorAxisRadius * ellipse.MajorAxisDirection;
 
                     writer.WriteLine("ellipse-curve $-1 {0} {1} {2} {3} {4} {5} {6} {7} {8} {9} I I #",
                                     ellipse.Centre[0], ellipse.Centre[1], ellipse.Centre[2],
                                     ellipse.Normal[0], ellipse.Normal[1], ellipse.Normal[2],
-                                    ellipse.MajorAxisDirection[0], ellipse.MajorAxisDirection[1], ellipse.MajorAxisDirection[2], ratio);
+                                    majorAxis[0], majorAxis[1], majorAxis[2], ratio);
                 }
                 else if (x is Vertex)
                 {
@@ -540,6 +542,16 @@ namespace TALLENEX.Shared.Geometry.SolidModel
 
             writer.Close();
 
+        }
+
+        private class InvariantStreamWriter : StreamWriter
+        {
+            public InvariantStreamWriter(string path) : base(path) { }
+
+            public override IFormatProvider FormatProvider
+            {
+                get { return CultureInfo.InvariantCulture; }
+            }
         }
 
     }
