@@ -113,6 +113,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel
                                     for (int iii=1; iii<remove.LoopList.Count; iii++)
                                     {
                                         face.LoopList.Add(remove.LoopList[iii]);
+                                        remove.LoopList[iii].ParentFace = face;
                                     }
                                 }
 
