@@ -288,8 +288,8 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
                             break;
                         case Hole.HoleShape.Square:
                             // A square hole's frame is picked from the sign of the hole
-                            // direction's Y, then X. A direction with zero X and Y matches no case
-                            // and leaves both axes zero.
+                            // direction's Y, then X, then Z. A direction with zero X and Y uses
+                            // the X and Y axes.
                             Vector3 vecY = Vector3.Zero, vecZLocal = Vector3.Zero;
                             if (vecHole.Y<0)
                             {
@@ -311,6 +311,16 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
                                 vecY = Vector3.ZAxis;
                                 vecZLocal = Vector3.YAxis;
                             }
+                            else if(vecHole.Z<0)
+                            {
+                                vecY = Vector3.XAxis;
+                                vecZLocal = Vector3.YAxis;
+                            }
+                            else if(vecHole.Z>0)
+                            {
+                                vecY = Vector3.XAxis;
+                                vecZLocal = -Vector3.YAxis;
+                            }
                             // The side length 2*radius is passed as the slot vector. In
                             // CreateRectangularHoleLoopsAndInnerFace this gives half-lengths of
                             // radius on each side. Example: radius 5 gives a 10 by 10 square.
@@ -326,7 +336,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
                     // first axis (slotVecNorm here). Example: slot vector (0,12,0) becomes
                     // (12,0,0).
                     Vector3 slotVecFull = hasDirection ? startHole.SlotVector.Value.Length()*Vector3.XAxis : Vector3.Zero;
-                    Vector3 slotVecNorm = startHole.SlotVector.Value.GetNormalizedCopy();
+                    Vector3 slotVecNorm = hasDirection ? startHole.SlotVector.Value.GetNormalizedCopy() : startHole.SlotDirectionVector.GetValueOrDefault(Vector3.XAxis).GetNormalizedCopy();
                     // This gives us the principal direction for slot depth or slot length
                     Vector3 slotVec = (slotVecNorm * vecHole).GetNormalizedCopy();
                     // The slot's end radius, half its width.
