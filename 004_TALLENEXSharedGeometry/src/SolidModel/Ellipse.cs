@@ -178,13 +178,12 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
     /// </summary>
     public double GetLength(double startParameter, double endParameter) {
       double totalAngleDifference = Math.Abs(startParameter - endParameter);
-      double remainder = totalAngleDifference % LENGTH_FACET_ANGLE_RADIAN;
 
       double calculatedLength = 0.0;
       double processedAngle = 0.0;
 
-      // The last chord in the loop may step past the span by up to one facet angle.
-      while (processedAngle < totalAngleDifference) {
+      // The chords in the loop stay within the span.
+      while (processedAngle + LENGTH_FACET_ANGLE_RADIAN <= totalAngleDifference) {
         Vector3 start = EvaluatePosition(startParameter + processedAngle);
         Vector3 end = EvaluatePosition(startParameter + processedAngle + LENGTH_FACET_ANGLE_RADIAN);
         calculatedLength += (end - start).Length();
@@ -192,7 +191,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
       }
 
       // When the span is an exact multiple of the step, no closing chord is added.
-      if (remainder > 0) {
+      if (processedAngle < totalAngleDifference) {
         Vector3 start = EvaluatePosition(startParameter + processedAngle);
         Vector3 end = EvaluatePosition(endParameter);
         calculatedLength += (end - start).Length();
