@@ -220,7 +220,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
       }
 
       // clone the edges locally
-      foreach (Edge e in EdgeList) {
+      foreach (Edge e in EdgeList.Distinct()) {
         // Every edge must have a curve, because the curve is cloned; an edge whose curve is null
         // throws here.
         Edge newE = new Edge(vertexMap[e.StartVertex], vertexMap[e.EndVertex], e.Curve.Clone());
@@ -332,7 +332,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
                             select vertex).Distinct()) {
         v.TransformLocalToGlobal(local);
       }
-      foreach (Edge e in EdgeList) {
+      foreach (Edge e in EdgeList.Distinct()) {
         e.Curve.TransformLocalToGlobal(local);
       }
       this.Surface.TransformLocalToGlobal(local);
@@ -354,7 +354,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
                               select vertex).Distinct()) {
           v.Transform(transform);
         }
-        foreach (Edge e in EdgeList) {
+        foreach (Edge e in EdgeList.Distinct()) {
           e.Curve.Transform(transform);
         }
         this.Surface.Transform(transform);
