@@ -440,7 +440,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel
                 int newCount = facetsDone.Count(x => x);
 
                 if (valid)
-                    CheckFacetOrientation(facetsDone, edgeList, originalCount == newCount);
+                    valid = CheckFacetOrientation(facetsDone, edgeList, originalCount == newCount);
             }
 
             return valid;
@@ -1231,16 +1231,15 @@ namespace TALLENEX.Shared.Geometry.SolidModel
                                     Coedge newCoedge = new Coedge(coedge.ParentLoop, secondEdge, coedge.Orientation);
 
                                     // The new coedge goes after the existing one for a forward
-                                    // coedge and before it for a reversed one, so the loop order
-                                    // follows the traversal direction. Index 0 is clamped from
-                                    // below.
+                                    // coedge and directly before it for a reversed one, so the
+                                    // loop order follows the traversal direction.
                                     if (coedge.Orientation == Coedge.Direction.Forward)
                                     {
                                         coedge.ParentLoop.CoedgeList.Insert(coedgeIndex + 1, newCoedge);
                                     }
                                     else
                                     {
-                                        coedge.ParentLoop.CoedgeList.Insert(coedgeIndex - 1 < 0 ? 0 : coedgeIndex - 1, newCoedge);
+                                        coedge.ParentLoop.CoedgeList.Insert(coedgeIndex, newCoedge);
                                     }
 
                                     unstitchedEdges.Add(secondEdge);
@@ -1597,10 +1596,12 @@ namespace TALLENEX.Shared.Geometry.SolidModel
             // Transform points.
             for (int n = 0; n < mVertices.Count; n++)
             {
-                // Only the vertices move. Stored facet normals are not transformed, so they go
-                // stale under rotation.
+                // Only the vertices move here. Facet normals are recalculated afterwards.
                 mVertices[n] = transform * mVertices[n];
             }
+
+            if (mFaces != null)
+                CalculateFaceNormals();
         }
 
         /// <summary>
