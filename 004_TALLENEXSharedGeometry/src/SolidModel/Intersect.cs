@@ -402,10 +402,12 @@ namespace TALLENEX.Shared.Geometry.SolidModel
         Vector3 dif = arc.Centre - cone.Centre;
         double pdif = dif % cone.Axis;
         double tst = dif.LengthSquared() - pdif * pdif;
+        Vector3 arcNormal = ((arc.EvaluatePosition(0) - arc.Centre) * (arc.EvaluatePosition(Math.PI / 2) - arc.Centre)).GetNormalizedCopy();
+        bool arcSquareToAxis = Math.Abs(arcNormal % cone.Axis) > 1.0 - AngularTolerance;
         // circle too far from the cylinder
         if (tst > Math.Pow(cone.Radius + arc.Radius, 2)) return null;
         // circle too big and encompasses cone, or cone too big
-        else if (cone.Radius > arc.Radius + System.Math.Sqrt(tst) || arc.Radius > cone.Radius + System.Math.Sqrt(tst)) return null;
+        else if (cone.Radius > arc.Radius + System.Math.Sqrt(tst) || (arcSquareToAxis && arc.Radius > cone.Radius + System.Math.Sqrt(tst))) return null;
       }
       List<double> angles = new List<double>();
       List<double> distances = new List<double>();
@@ -427,7 +429,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel
         return null;
       }
       List<Vector3> points = new List<Vector3>();
-      for (int i = 0; i <= nSegments; i++)
+      for (int i = 0; i < nSegments; i++)
       {
         if (Math.Abs(distances[i]) < DistanceTolerance)
         {
@@ -435,7 +437,6 @@ namespace TALLENEX.Shared.Geometry.SolidModel
           points.Add(pnt);
           continue;
         }
-        // For i equal to nSegments, j wraps to 0, which is the same point as i.
         int j = (i + 1) % (nSegments + 1);
         if (Math.Abs(distances[j]) > DistanceTolerance && distances[i] * distances[j] < 0)
         {
