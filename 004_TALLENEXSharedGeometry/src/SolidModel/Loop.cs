@@ -121,14 +121,20 @@ namespace TALLENEX.Shared.Geometry.SolidModel
           ce.Orientation = Coedge.Direction.Reversed;
           // The edge's forward and reversed coedge slots are swapped so they stay in step with the
           // new orientation.
-          ce.Edge.ForwardCoedge = ce.Edge.ReversedCoedge;
-          ce.Edge.ReversedCoedge = ce;
+          if (ce.Edge.ForwardCoedge == ce)
+          {
+            ce.Edge.ForwardCoedge = ce.Edge.ReversedCoedge;
+            ce.Edge.ReversedCoedge = ce;
+          }
         }
         else
         {
           ce.Orientation = Coedge.Direction.Forward;
-          ce.Edge.ReversedCoedge = ce.Edge.ForwardCoedge;
-          ce.Edge.ForwardCoedge = ce;
+          if (ce.Edge.ReversedCoedge == ce)
+          {
+            ce.Edge.ReversedCoedge = ce.Edge.ForwardCoedge;
+            ce.Edge.ForwardCoedge = ce;
+          }
         }
       }
     }
