@@ -199,9 +199,9 @@ namespace TALLENEX.Shared.Geometry.SolidModel
               else if (surface is Cone)
               {
                 Cone cone = surface as Cone;
-                // On a cone face, the arc centre shifts by offset * cos(angle) and the radius by
-                // offset * sin(angle).
-                Vector3 centre = arc.Centre + offset * cone.CosAngle;
+                // On a cone face, the arc centre shifts by offset * cos(angle) against the axis and
+                // the radius by offset * sin(angle), following the cone normal.
+                Vector3 centre = arc.Centre - offset * cone.CosAngle * cone.Axis;
                 double radius = arc.Radius + offset * cone.SinAngle;
                 edge.Curve = new Arc(centre, arc.Normal, radius);
               }
@@ -393,13 +393,19 @@ namespace TALLENEX.Shared.Geometry.SolidModel
           {
             // Exactly four edges are resolved by splitting into two vertices. Any other count is
             // cut off with a fan of triangles.
+            bool resolved;
             if (vertex.EdgeList.Count == 4)
             {
-              FourFaceAtVertex(vertex);
+              resolved = FourFaceAtVertex(vertex);
             }
             else
             {
-              MultiFaceAtVertex(vertex, offset);
+              resolved = MultiFaceAtVertex(vertex, offset);
+            }
+            if (!resolved)
+            {
+              Trace.WriteLine("Offset.Expand failed with: Cannot fix a multi-face vertex");
+              return false;
             }
           }
           else
@@ -497,6 +503,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel
               currEdge.EndVertex = newV;
             }
             newV.EdgeList.Add(currEdge);
+            vertex.EdgeList.Remove(currEdge);
 
             var nextCoedge = currCoedge.NextCoedge;
             var indexOfNextCoedge = nextCoedge.ParentLoop.CoedgeList.IndexOf(nextCoedge);
