@@ -318,7 +318,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel
                             angle = (System.Math.Atan2(sweepVectorLength, toFromDiffVectorLength) * (180.0 / System.Math.PI));
 
                             sweepSurface = Sweep.SweepCurve(startLoopCoedge.Edge.Curve, 
-                                sweepVectorTo,   
+                                sweepVectorTo - sweepVectorFrom,   
                                 angle); 
                         }
                         else
@@ -645,8 +645,9 @@ namespace TALLENEX.Shared.Geometry.SolidModel
             }
 
             TALLENEX.Shared.Geometry.SolidModel.Surface newSurface = face.Surface.Clone();
-            // The end surface is only translated, not scaled. That is sufficient for a plane,
-            // since scaling about the origin leaves its orientation unchanged.
+            // The end surface is scaled like the end loops, then translated, so it still
+            // contains the scaled end vertices and curves.
+            newSurface.Transform(resizeAtEnd);
             newSurface.Transform(transform);
             Face endFace = new Face(newSurface, loopList.ToArray());
 
@@ -689,8 +690,9 @@ namespace TALLENEX.Shared.Geometry.SolidModel
                 Loop loopSweepFace = new Loop( sweepFaceCoedges );
 
                 // Create surface using sweep vector vector and source curve.
-                // Assume directrix curve used for surface is a linear translation of the source curve.
-                TALLENEX.Shared.Geometry.SolidModel.Surface sweepSurface = Sweep.SweepCurve(startLoopCoedge.Edge.Curve, vector);
+                // For lines the direction follows the actual offset to the scaled far vertex; other curves use the sweep vector.
+                Vector3 sideVector = (startLoopCoedge.Edge.Curve is Line) ? (endLoopCoedge.StartVertex.Position - startLoopCoedge.StartVertex.Position) : vector;
+                TALLENEX.Shared.Geometry.SolidModel.Surface sweepSurface = Sweep.SweepCurve(startLoopCoedge.Edge.Curve, sideVector);
 
                 // The sweep surface that is created re sweeping the source coedge's edge should contain a normal 
                 // oriented in the same direction as the source edge's coedge.
