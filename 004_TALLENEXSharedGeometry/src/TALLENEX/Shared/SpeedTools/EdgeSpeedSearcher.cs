@@ -83,9 +83,9 @@ namespace TALLENEX.Shared.SpeedTools
             {
             }
 
-            // A missing bucket or no identical edge gives 0, which is the same as the index of the
-            // first edge.
-            return 0;
+            // A missing bucket or no identical edge gives -1, which is not the index of any
+            // stored edge.
+            return -1;
         }
     }
 
