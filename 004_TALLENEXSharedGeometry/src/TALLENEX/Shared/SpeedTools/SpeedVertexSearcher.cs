@@ -65,7 +65,7 @@ namespace TALLENEX.Shared.SpeedTools
             try
             {
                 // A bucket that was never filled throws here. The exception is swallowed and the
-                // method returns 0, which is also the index of the first vertex.
+                // method returns -1, which is never a valid index.
                 List<VertexInfo> ba = this.list[(int)(find.Position.X / 10)];
                 int count = ba.Count();
                 for (int i = 0; i < count; i++)
@@ -80,7 +80,7 @@ namespace TALLENEX.Shared.SpeedTools
             {
             }
 
-            return 0;
+            return -1;
         }
     }
 }
