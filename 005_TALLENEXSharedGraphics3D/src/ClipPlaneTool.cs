@@ -178,8 +178,11 @@ namespace TALLENEX.Shared.Graphics3D
             // The rotation, origin and mouse-down point are stored so every drag step is measured
             // from the state at mouse down, not added up step by step, and rounding errors do not
             // build up.
-            mOriginalPlaneRotation = mClipPlane.Rotation;
-            mOriginalPlaneOrigin = mClipPlane.Origin;
+            if (mClipPlane != null)
+            {
+                mOriginalPlaneRotation = mClipPlane.Rotation;
+                mOriginalPlaneOrigin = mClipPlane.Origin;
+            }
             mMouseDownPoint = point;
 
             return false;
