@@ -15,8 +15,8 @@ namespace TALLENEX.Shared.Graphics3D
     {
         private const int NoOfDividerAngles = 24;
         /// <summary>
-        /// 360 / 24 gives 15 degrees between dividers. This value is in degrees, yet it is also
-        /// compared with and divided into radian values below.
+        /// 360 / 24 gives 15 degrees between dividers. This value is in degrees and is converted
+        /// to radians before being compared with or divided into radian values below.
         /// </summary>
         private const double DividerInterval = 360.0 / NoOfDividerAngles;
         private const double VertexCloseToDividerTolerence = 0.15;
@@ -56,7 +56,7 @@ namespace TALLENEX.Shared.Graphics3D
             // The rotation takes the cone axis onto +Z, so local Z is height along the axis and
             // local X/Y give the angle around it.
             coneFaceGlobalToLocalPointTransform.Matrix3 = coneFaceGlobalToLocalVectorTransform;
-            coneFaceGlobalToLocalPointTransform.Translation = coneBaseCentre;
+            coneFaceGlobalToLocalPointTransform.Translation = -(coneFaceGlobalToLocalVectorTransform * coneBaseCentre);
 
             if (curvedFace.LoopList.Count > 2)
             {
@@ -290,11 +290,10 @@ namespace TALLENEX.Shared.Graphics3D
                 Vector3 localCentre = coneFaceGlobalToLocalPointTransform * v.Position;
 
                 double radians = Math.Atan2(localCentre.Y, localCentre.X);
-                // DividerInterval is in degrees while radians is not, so this rounding mixes
-                // units.
-                int dividerIndex = (int)Math.Round(radians / DividerInterval);
+                // DividerInterval is in degrees, so it is converted to radians for this rounding.
+                int dividerIndex = (int)Math.Round(radians / (DividerInterval * Math.PI / 180.0));
 
-                if (Math.Abs(radians - dividerIndex * DividerInterval) < VertexCloseToDividerTolerence)
+                if (Math.Abs(radians - dividerIndex * (DividerInterval * Math.PI / 180.0)) < VertexCloseToDividerTolerence)
                 {
                     // This shifts a signed divider index (−12..12) into a 0-based array index.
                     int indexAsArrayIndex = NoOfDividerAngles / 2 + dividerIndex;
@@ -330,7 +329,7 @@ namespace TALLENEX.Shared.Graphics3D
                 }
             }
 
-            for (int i = 1; i < NoOfDividerAngles; ++i)
+            for (int i = 0; i < NoOfDividerAngles; ++i)
             {
                 if (stripDividerAngleInitialised[i])
                 {
@@ -340,7 +339,7 @@ namespace TALLENEX.Shared.Graphics3D
                 }
                 else
                 {
-                    stripDividerAngles[i] = (i - NoOfDividerAngles / 2) * DividerInterval;
+                    stripDividerAngles[i] = (i - NoOfDividerAngles / 2) * DividerInterval * Math.PI / 180.0;
                 }
             }
         }
