@@ -37,7 +37,7 @@ namespace TALLENEX.Shared.Graphics3D
         /// <param name="direction">Direction vector</param>
         protected DirectionalLight(Vector3 direction)
         {
-            // Normalized here, but the Direction setter stores its value as given.
+            // Normalized here, as the Direction setter also does.
             this.mDirection = direction;
             this.mDirection.Normalize();
             this.mType = LightType.Directional;
@@ -47,7 +47,11 @@ namespace TALLENEX.Shared.Graphics3D
         public Vector3 Direction
         {
             get { return mDirection; }
-            set { mDirection = value; }
+            set
+            {
+                mDirection = value;
+                mDirection.Normalize();
+            }
         }
 
         [LocalizedDisplayNameAttribute("CastShadowsCaption"),
