@@ -275,9 +275,9 @@ namespace TALLENEX.Shared.Graphics3D
 				OpenGLExtensions.BindFramebuffer(OpenGL.GL_FRAMEBUFFER_EXT, mFramebuffer[0]);
 				mIsActive = result = true;
 
-				// Only the first entry of the draw-buffer list is passed, so the normal attachment
-				// is never enabled here.
-				OpenGLExtensions.DrawBuffersARB(1, mDrawBufferAttachments);
+				// Every entry of the draw-buffer list is passed, so the normal attachment is
+				// enabled when present.
+				OpenGLExtensions.DrawBuffersARB(mDrawBufferAttachments.Length, mDrawBufferAttachments);
 			}
 
 			return result;
