@@ -151,6 +151,7 @@ namespace TALLENEX.Shared.Graphics3D
 				{
 					OpenGL.wglDeleteContext(mPBufferRenderContext);
                     wglReleasePbufferDCARB(mPBuffer, mPBufferDeviceContext);
+                    mPBufferDeviceContext = System.IntPtr.Zero;
 					wglDestroyPbufferARB(mPBuffer);
 
                     mPBufferRenderContext = System.IntPtr.Zero;
