@@ -610,6 +610,10 @@ namespace TALLENEX.Shared.Graphics3D
             Gdi32_DLL.SwapBuffers(mCurrentContext.mDeviceContext);
             // Dropping the saved scene makes the next overlay pass capture the newly presented
             // frame.
+            if (mSceneBufferForOverlayRendering != null)
+            {
+                mSceneBufferForOverlayRendering.Dispose();
+            }
             mSceneBufferForOverlayRendering = null;
             
         }
