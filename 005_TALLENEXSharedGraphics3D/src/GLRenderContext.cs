@@ -206,7 +206,7 @@ namespace TALLENEX.Shared.Graphics3D
 			}
 
             // Once SetPixelFormat has run, DescribePixelFormat overwrites pixFmt with the real
-            // format, but the stored description keeps the requested flags.
+            // format, and the stored description is then replaced with it.
             if (logicalPixelID != 0)
 			{
 				// successfully chose a pixel format
@@ -219,6 +219,7 @@ namespace TALLENEX.Shared.Graphics3D
 					// get the pixel format
 					if (Gdi32_DLL.DescribePixelFormat(deviceContext, logicalPixelID, pixFmt.nSize, ref pixFmt) > 0)
 					{
+						_selectedPixelFormatDescription = pixFmt;
 						// create an OpenGL rendering context
 						return OpenGL.wglCreateContext(deviceContext);
 					}
