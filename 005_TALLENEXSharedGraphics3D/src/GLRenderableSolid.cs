@@ -297,6 +297,9 @@ namespace TALLENEX.Shared.Graphics3D
 
                 OpenGLExtensions.DisableVertexAttribArrayARB(locationPos);
 
+                if (locationPos != 0)
+                    OpenGLExtensions.DisableVertexAttribArrayARB(0);
+
                 Render.Impl.SetDepthFunction(RenderConst.Function.Less);
 
                 if (edgeColor.A != 255)
