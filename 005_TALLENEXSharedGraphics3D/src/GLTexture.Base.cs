@@ -77,12 +77,17 @@ namespace TALLENEX.Shared.Graphics3D
 
 			if(OpenGLExtensions.IsInitalised && OpenGLExtensions.MultiTexturingSupported)
 			{
+				OpenGLExtensions.ActiveTexture((uint)(OpenGL.GL_TEXTURE0 + mTextureStage));
+			}
+			
+			OpenGL.glDisable((uint)type);
+
+			if(OpenGLExtensions.IsInitalised && OpenGLExtensions.MultiTexturingSupported)
+			{
 				// Unit 0 is made active again so later texture calls do not affect the stage just
 				// unbound.
 				OpenGLExtensions.ActiveTexture((uint)(OpenGL.GL_TEXTURE0));
 			}
-			
-			OpenGL.glDisable((uint)type);
 		}
 
 		protected override bool IsUploadedToVram()
