@@ -201,7 +201,7 @@ namespace TALLENEX.Shared.Graphics3D
 
     public delegate void PFNGLGETRENDERBUFFERPARAMETERIVPROC(uint target, uint pname, int[] params_);
 
-    public delegate void PFNGLGETSHADERINFOLOGPROC(uint target, int bufferSize, int[] length, char[] infoLog);
+    public delegate void PFNGLGETSHADERINFOLOGPROC(uint target, int bufferSize, int[] length, [Out] char[] infoLog);
 
     public delegate void PFNGLGETSHADERIVPROC(uint target, uint pname, int[] params_);
 
