@@ -264,7 +264,7 @@ namespace TALLENEX.Shared.Graphics3D
             // if using a light mode version of the renderer - i.e. with no effects - then 
             // make sure lens flare and tesselator aren't initialised at all (won't attemt to do this until Factory.CreateLensFlareEffect or Factory.CreateTesselator is called)
             if (GetType() != typeof(GLRender))
-                _liteMode = false;
+                _liteMode = true;
 
             // The matrix stacks must exist before any Push/Pop/Load call; each starts holding one
             // identity matrix, which CheckMatrixStackEmpty relies on.
@@ -387,7 +387,7 @@ namespace TALLENEX.Shared.Graphics3D
         protected static Pick _pick = null;
         protected static EffectsManager _effectsManager = null;
 
-        // to disable lens flare effect and tesselator creation, we set this to false in the render constructor
+        // to disable lens flare effect and tesselator creation, we set this to true in the render constructor
         protected static bool _liteMode = false;
 
         #region Render Text Parameters
