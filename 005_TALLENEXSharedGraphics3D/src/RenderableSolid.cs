@@ -1042,15 +1042,15 @@ namespace TALLENEX.Shared.Graphics3D
 
         /// <summary>
         /// Stored floats are scaled by 255 and truncated, so 0.5 comes back as 127. FromArgb takes
-        /// alpha first, so the first stored float is read as alpha.
+        /// alpha first, so the fourth stored float is passed as alpha.
         /// </summary>
         public System.Drawing.Color GetVertexColor( uint index ) {
             Marshal.Copy( GetVertexColorPtr( index ), mReadFloatBuffer, 0, 4 );
             return System.Drawing.Color.FromArgb(
+                (int)( mReadFloatBuffer[3] * 255 ),
                 (int)( mReadFloatBuffer[0] * 255 ),
                 (int)( mReadFloatBuffer[1] * 255 ),
-                (int)( mReadFloatBuffer[2] * 255 ),
-                (int)( mReadFloatBuffer[3] * 255 )
+                (int)( mReadFloatBuffer[2] * 255 )
                 );
         }
 
