@@ -69,8 +69,8 @@ namespace TALLENEX.Shared.Graphics3D
         /// <summary>
         /// Reads the file and replaces each #include "name" directive with the named file's
         /// contents, resolved against path and expanded recursively. Returns an empty string when
-        /// the file is missing. The counter is per Shader and is never reset, so more than 5
-        /// directives in total across all calls on this instance throws, not just deep nesting.
+        /// the file is missing. The counter tracks the current nesting depth, so includes nested
+        /// more than 5 deep throw.
         /// </summary>
         protected string LoadFileWithIncludeDirective(string path, string filename)
         {
@@ -114,7 +114,15 @@ namespace TALLENEX.Shared.Graphics3D
                         {
                             throw new Exception("Shader include file not found: " + includePath);
                         }
-                        string includeSource = LoadFileWithIncludeDirective(path, includePath);
+                        string includeSource;
+                        try
+                        {
+                            includeSource = LoadFileWithIncludeDirective(path, includeName);
+                        }
+                        finally
+                        {
+                            mIncludeRecursionCount--;
+                        }
                         source = source.Insert(position, includeSource);
                         // Resumes scanning after the inserted text so it is not expanded twice.
                         // For example, a directive at 10 that expands to 200 characters sets the
