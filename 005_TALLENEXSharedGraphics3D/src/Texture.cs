@@ -177,7 +177,10 @@ namespace TALLENEX.Shared.Graphics3D
 			mImage.RotateFlip(RotateFlipType.Rotate180FlipX); // rotate the image 
 
 			// Now rescale the image to be a power of 2, as under OpenGL, textures almost always have to be rescaled to the power of 2 anyway.
+			Bitmap loadedImage = mImage;
 			ScaleImageToPowerOfTwo(mImage);
+			if (!ReferenceEquals(loadedImage, mImage))
+				loadedImage.Dispose();
 
 			// Store dimentions
 			width = mImage.Width;
@@ -312,7 +315,10 @@ namespace TALLENEX.Shared.Graphics3D
 			g.InterpolationMode = InterpolationMode.HighQualityBicubic;
 			g.DrawImage(image, new Rectangle(0, 0, newWidth, newHeight), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
 			g.Dispose();
-			image = newImage;
+			if (ReferenceEquals(image, mImage))
+				mImage = newImage;
+			else
+				newImage.Dispose();
 		}
 		#endregion
 
