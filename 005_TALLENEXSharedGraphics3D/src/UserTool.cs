@@ -120,7 +120,7 @@ namespace TALLENEX.Shared.Graphics3D
 
             // % is the dot product, so Acos gives 0 to pi; the cross-product test at 203 supplies
             // the sign.
-            double angle = Math.Acos(direction1 % direction2);
+            double angle = Math.Acos(Math.Max(-1.0, Math.Min(1.0, direction1 % direction2)));
             if ((direction1 * direction2) % rotationPlane.Normal < 0)
                 angle = -angle;
 
