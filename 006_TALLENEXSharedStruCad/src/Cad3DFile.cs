@@ -472,8 +472,8 @@ namespace TALLENEX.Shared.StruCad
 
 		/// <summary>
 		/// Writes the headers and then the non-null entities in list order. Entity order in the
-		/// file is the list order. Returns a status string. The message stays Success when
-		/// CreateFile fails, because only exceptions change it.
+		/// file is the list order. Returns a status string. The message is a write error when
+		/// CreateFile fails or an exception is thrown.
 		/// </summary>
 		public string WriteFile(string fileName, List<Entity> entityList)
 		{
@@ -504,6 +504,10 @@ namespace TALLENEX.Shared.StruCad
 					// the start, so anything written after it would overwrite the headers.
 					ZeroPadding();
 					WriteFileSize();
+				}
+				else
+				{
+					message = StruCadErrorStrings.CadFileWriteError;
 				}
 			}
 			catch(Exception ex)
