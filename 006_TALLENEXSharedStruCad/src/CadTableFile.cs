@@ -77,7 +77,7 @@ namespace TALLENEX.Shared.StruCad
             catch (Exception e)
             {
                 EventLog.LogError(this, "Failed reading cad table file. " + e.Message);
-                // The error is logged and rethrown, unlike WriteTableFile, which only logs it.
+                // The error is logged and rethrown, as in WriteTableFile.
                 throw;
             }
             finally
@@ -142,9 +142,10 @@ namespace TALLENEX.Shared.StruCad
             }
             catch (Exception e)
             {
-                // Write failures are logged but not rethrown, so callers are not told the file may
+                // Write failures are logged and rethrown, so callers are told the file may
                 // be incomplete.
                 EventLog.LogError(this, "Failed writing cad table file." + e.Message);
+                throw;
             }
             finally
             {
