@@ -10,9 +10,11 @@ namespace TALLENEX.Shared.StruCad
             try
             {
                 // Creates or opens the file to prove it can be written, then deletes it. Any file
-                // already at that path is deleted too.
+                // already at that path is kept.
+                bool existed = File.Exists(path);
                 File.OpenWrite(path).Close();
-                File.Delete(path);
+                if (!existed)
+                    File.Delete(path);
             }
             catch (Exception ex)
             {
