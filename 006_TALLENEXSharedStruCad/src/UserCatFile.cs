@@ -194,6 +194,8 @@ namespace TALLENEX.Shared.StruCad
 				mServerChanges = true;
 			}
 
+			maxPPlateNumber = Math.Max(maxPPlateNumber, GetMaxPPlateNumber(mServerStocksizeList));
+
 			foreach (Stocksize add in addToServerUserCat)
 			{
 				string origName = add.Name;
@@ -244,7 +246,8 @@ namespace TALLENEX.Shared.StruCad
 				mLocalChanges = true;
 			}
 
-			int maxPPlateNumber = GetMaxPPlateNumber(mServerStocksizeList);
+			int maxPPlateNumber = Math.Max(GetMaxPPlateNumber(mServerStocksizeList),
+				GetMaxPPlateNumber(mLocalStocksizeList));
 
 			List<Stocksize> addToLocalUserCat = new List<Stocksize>();
 			List<Stocksize> rejectLocalUserCat = new List<Stocksize>();
