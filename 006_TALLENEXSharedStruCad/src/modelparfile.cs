@@ -42,7 +42,7 @@ namespace TALLENEX.Shared.StruCad
             // Instantiate new file and read all text into byte array
             byte[] data = null;
             FileStream fs = null;
-            // Any failure to open or read is swallowed, so a missing or locked file leaves the
+            // Any failure to open or read is logged, and a missing or locked file leaves the
             // line list empty and mFilename empty.
             try
             {
@@ -57,8 +57,10 @@ namespace TALLENEX.Shared.StruCad
                     fs.Read(data, 0, (int)fs.Length);
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                EventLog.LogError(this, "Unable to read par file " + filename + " with " + ex.Message);
+            }
             finally
             {
                 if (fs != null)
@@ -128,9 +130,9 @@ namespace TALLENEX.Shared.StruCad
                         {
                             string parameter = equalTokens[0].Trim();
                             // The visibility flag is taken from the first three characters after
-                            // the first '*'. For example, " 1 " -> "1". This throws when that
-                            // field is shorter than three characters.
-                            string visible = starTokens[1].Substring(0, 3).Trim();
+                            // the first '*'. For example, " 1 " -> "1". A field shorter than
+                            // three characters is used whole.
+                            string visible = (starTokens[1].Length >= 3 ? starTokens[1].Substring(0, 3) : starTokens[1]).Trim();
                             string value = starTokens[0].Trim();
                             if (visible == "1")
                             {
