@@ -6,10 +6,10 @@ namespace TALLENEX.Shared.Utility
     {
         string lstrSecretKey = string.Empty;
         /// <summary>
-        /// This is static, so one cipher object is shared by every instance. Setting Password on
-        /// any instance changes the key used by all of them.
+        /// Each instance holds its own cipher object. Setting Password on one instance does not
+        /// change the key used by the others.
         /// </summary>
-        static object chillkatobject;
+        object chillkatobject;
     
         public string Password
         {
@@ -104,7 +104,7 @@ namespace TALLENEX.Shared.Utility
             args[0] = password;
             byte[] key = newObject.GetType().InvokeMember("GenerateSecretKey", System.Reflection.BindingFlags.InvokeMethod, null, newObject, args) as byte[];
             SecretKey.SetValue(newObject, key, null);
-            CryptAlgorithm.SetValue(newObject, "base64", null);
+            EncodingMode.SetValue(newObject, "base64", null);
            
             return newObject;
 
