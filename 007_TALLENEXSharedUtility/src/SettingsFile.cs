@@ -74,6 +74,11 @@ namespace TALLENEX.Shared.Utility
                                 var conv = System.ComponentModel.TypeDescriptor.GetConverter(valueType);
                                 value = conv.ConvertFromString(item.Value);
                             }
+                            // Handle strings
+                            else if (valueType == typeof(string))
+                            {
+                                value = item.Value;
+                            }
                             // Handle arrays/collections
                             else if (valueType.GetInterface("ICollection") != null && valueType != typeof(string))
                             {
@@ -109,7 +114,7 @@ namespace TALLENEX.Shared.Utility
                             }
 
                             // A reference type that is neither a generic collection nor handled
-                            // above leaves value null and is skipped, strings included.
+                            // above leaves value null and is skipped.
                             if (value != null)
                             {
                                 mSettings.Add(item.Attribute("SettingName").Value, value);
