@@ -507,8 +507,12 @@ namespace LorviVia.BIMReview.Inventor2014Addin
                 double[] tolerances = new double[0];
 
                 inventorBody.GetExistingFacetTolerances(out numCoord, out tolerances);
+                if (tolerances == null || tolerances.Length == 0)
+                {
+                    return null;
+                }
                 // Only the first existing tolerance is used. If the body has no cached facets, the
-                // tolerance array is empty and First throws.
+                // tolerance array is empty and no solid is returned.
                 inventorBody.GetExistingFacets(tolerances.First(), out tessPointCount, out tessCount, out tessPointCoordinates, out tessNormals, out tessIndices);
 
                 List<Vector3> vertices = new List<Vector3>();
