@@ -14,7 +14,9 @@ namespace LorviVia.BIMProject.RevitAddin
 
         public int GetHashCode(XYZ obj)
         {
-            return $"({obj.X},{obj.Y},{obj.Z})".GetHashCode();
+            // Points equal within the tolerance must share a hash code, so all points hash alike
+            // and matching is left to Equals.
+            return 0;
         }
     }
 }
