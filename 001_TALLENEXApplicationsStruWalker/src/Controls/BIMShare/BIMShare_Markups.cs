@@ -16,8 +16,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
 	{
 		public BIMShare_Markups(string folder, StruWalkerDocument document) : base(folder, document, BIMShareFileHeaders.Markups)
 		{
-			InitialiseMarkups(folder + "\\markups.asf", document.DocumentFileVersion);
 			AddFileToSharedList(folder + "\\markups.asf");
+			InitialiseMarkups(folder + "\\markups.asf", document.DocumentFileVersion);
 		}
 
 		/// <summary>
@@ -227,20 +227,26 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
 			}
 			BinaryReader reader = new BinaryReader(filestream);
 			List<MarkUp> markups = new List<MarkUp>();
-			// 2 is the format tag that Save writes. A record count follows, then each markup
-			// serialized with the document version.
-			if (reader.ReadInt32() == 2)
+			try
 			{
-				int recordcount = reader.ReadInt32();
-				for (int counter = 0; counter < recordcount; counter++)
+				// 2 is the format tag that Save writes. A record count follows, then each markup
+				// serialized with the document version.
+				if (reader.ReadInt32() == 2)
 				{
-					MarkUp markup = new MarkUp();
-					markup.Deserialize(reader, documentversion);
-					markups.Add(markup);
+					int recordcount = reader.ReadInt32();
+					for (int counter = 0; counter < recordcount; counter++)
+					{
+						MarkUp markup = new MarkUp();
+						markup.Deserialize(reader, documentversion);
+						markups.Add(markup);
+					}
 				}
 			}
-			reader.Dispose();
-			filestream.Dispose();
+			finally
+			{
+				reader.Dispose();
+				filestream.Dispose();
+			}
 			filestream.Close();
 			reader = null;
 			filestream = null;
