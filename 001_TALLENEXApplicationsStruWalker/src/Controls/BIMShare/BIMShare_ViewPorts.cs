@@ -15,8 +15,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
 	{
 		public BIMShare_ViewPorts(string folder, StruWalkerDocument document) : base(folder, document, BIMShareFileHeaders.ViewPorts)
 		{
-			InitialiseViewports(folder + "\\viewports.asf", document);
 			AddFileToSharedList(folder + "\\viewports.asf");
+			InitialiseViewports(folder + "\\viewports.asf", document);
 		}
 
 		/// <summary>
@@ -171,19 +171,25 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
 			}
 			BinaryReader reader = new BinaryReader(filestream);
 			List<ViewPoint> viewpoints = new List<ViewPoint>();
-			// 1 is the tag that Save writes before the record count.
-			if (reader.ReadInt32() == 1)
+			try
 			{
-				int recordcount = reader.ReadInt32();
-				for (int counter = 0; counter < recordcount; counter++)
+				// 1 is the tag that Save writes before the record count.
+				if (reader.ReadInt32() == 1)
 				{
-					ViewPoint viewpoint = new ViewPoint();
-					viewpoint.Deserialize(reader, document);
-					viewpoints.Add(viewpoint);
+					int recordcount = reader.ReadInt32();
+					for (int counter = 0; counter < recordcount; counter++)
+					{
+						ViewPoint viewpoint = new ViewPoint();
+						viewpoint.Deserialize(reader, document);
+						viewpoints.Add(viewpoint);
+					}
 				}
 			}
-			reader.Dispose();
-			filestream.Dispose();
+			finally
+			{
+				reader.Dispose();
+				filestream.Dispose();
+			}
 			filestream.Close();
 			reader = null;
 			filestream = null;
