@@ -45,5 +45,37 @@ namespace TALLENEX.Tests.Tools
 				Directory.Delete(folder, true);
 			}
 		}
+
+		[Fact]
+		public void PartsWithAnEmptyOrNoValueShareTheFirstStepOfTheSequence()
+		{
+			SmallModel small = new SmallModel();
+			small.Model.AddAttributeDefinition("Phase", typeof(string));
+			small.AddBox("C1", Vector3.Zero, 200, 200, 3000).SetAttribute("Phase", "");
+			small.AddBox("C2", new Vector3(2000, 0, 0), 200, 200, 3000);
+			small.AddBox("B1", new Vector3(0, 0, 3000), 2200, 200, 400).SetAttribute("Phase", "1");
+
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				using (Form form = new Form())
+				{
+					StruWalkerControl control = small.Open(form, folder);
+					ErectionSequenceAnimator animator = new ErectionSequenceAnimator(control);
+					Assert.True(animator.GenerateErectionSequenceFromAttribute(control.StruWalkerDocument.Models[0].GetAttributeDefinitionByName("Phase")));
+					animator.Enabled = true;
+					animator.Update(TimeSpan.FromSeconds(3));
+
+					Assert.Equal(255, SmallModel.Find(control, "C1").Transparency);
+					Assert.Equal(255, SmallModel.Find(control, "C2").Transparency);
+					Assert.Equal(0, SmallModel.Find(control, "B1").Transparency);
+				}
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
 	}
 }
