@@ -63,5 +63,27 @@ namespace TALLENEX.Tests.Tools
 				Directory.Delete(folder, true);
 			}
 		}
+
+		[Fact]
+		public void ASharedProjectOpensWithAnEmptyFileInItsClashFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			try
+			{
+				SmallModel small = new SmallModel();
+				small.AddBox("C1", Vector3.Zero, 200, 200, 3000);
+				Assert.True(new BIMShareProject().NewBimShareProject(small.Document, folder));
+				File.WriteAllBytes(Path.Combine(folder, "Clash", "notes.txt"), new byte[0]);
+
+				StruWalkerDocument copy = StruWalkerDocument.DeserializeFromFolder(Path.Combine(folder, "master.asproj"), null);
+				BIMShareProject opened = new BIMShareProject(Path.Combine(folder, "master.asproj"), false, false, false, copy);
+
+				Assert.False(opened.Clashes.Changed);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
 	}
 }
