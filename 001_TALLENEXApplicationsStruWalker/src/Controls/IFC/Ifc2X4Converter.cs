@@ -2175,14 +2175,18 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             }
             else
             {
-                // A parameter on a line is used as a distance along it. On an arc it is an angle
-                // in the file's plane angle unit. Multiplying by mPlaneAngleFactor gives degrees,
+                // A parameter on a line is a distance along it in the file's length unit, scaled
+                // by mLengthFactor. On an arc it is an angle in the file's plane angle unit. Multiplying by mPlaneAngleFactor gives degrees,
                 // and π/180 then gives radians. A file in radians thus gets 57.2958 × 0.0174533 ≈
                 // 1.
                 double startParameter = ((IfcParameterValue)start).Value;
                 if (curve is TALLENEX.Shared.Geometry.SolidModel.Arc)
                 {
                     startParameter *= (Math.PI / 180.0) * mPlaneAngleFactor;
+                }
+                else
+                {
+                    startParameter *= mLengthFactor;
                 }
                 startVertex = new Vertex(curve.EvaluatePosition(startParameter));
             }
@@ -2199,6 +2203,10 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 if (curve is TALLENEX.Shared.Geometry.SolidModel.Arc)
                 {
                     endParameter *= (Math.PI / 180.0) * mPlaneAngleFactor;
+                }
+                else
+                {
+                    endParameter *= mLengthFactor;
                 }
                 endVertex = new Vertex(curve.EvaluatePosition(endParameter));
             }
