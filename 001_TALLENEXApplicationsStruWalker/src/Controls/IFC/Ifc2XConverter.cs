@@ -1940,13 +1940,16 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             }
             else
             {
-                // Parameters for circles are stored in the file's plane angle unit.
+                // Parameters for lines are stored in the file's length unit and scaled by
+                // mLengthFactor. Parameters for circles are stored in the file's plane angle unit.
                 // mPlaneAngleFactor turns them into degrees and the constant turns degrees into
                 // radians. Example: with radian units the factor is RADIANS_TO_DEGREES, so the
                 // product returns the original value.
                 double parameter = ((IfcParameterValue)trim0).Value;
                 if (curve is Arc)
                     parameter *= MathExtensions.DEGREES_TO_RADIANS * mPlaneAngleFactor;
+                else
+                    parameter *= mLengthFactor;
                 v0 = new Vertex(curve.EvaluatePosition(parameter));
             }
 
@@ -1961,6 +1964,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 double parameter = ((IfcParameterValue)trim1).Value;
                 if (curve is Arc)
                     parameter *= MathExtensions.DEGREES_TO_RADIANS * mPlaneAngleFactor;
+                else
+                    parameter *= mLengthFactor;
                 v1 = new Vertex(curve.EvaluatePosition(parameter));
             }
 
