@@ -835,7 +835,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     }
                 }
                 else if (ifcSIUnit.UnitType == IfcUnitEnum.LUMINOUSINTENSITYUNIT &&
-                    ifcSIUnit.Name == IfcSIUnitName.LUMEN)
+                    ifcSIUnit.Name == IfcSIUnitName.CANDELA)
                 {
                     factor = 1;
 
@@ -2870,8 +2870,13 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 {
                     // Arc parameters are in file angle units. Multiplying by π/180 × factor gives
                     // radians. For example, 90 in degrees (factor 1) gives π/2, and 1.5708 in
-                    // radians (factor 57.2958) also gives π/2. Line parameters are used unscaled.
+                    // radians (factor 57.2958) also gives π/2. Line parameters are scaled by
+                    // mLengthFactor.
                     temp = temp * (Math.PI / 180) * mPlaneAngleFactor; // to radians
+                }
+                else
+                {
+                    temp *= mLengthFactor;
                 }
 
                 start = new Vertex(curve.EvaluatePosition(temp));
@@ -2892,6 +2897,10 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 if (curve is TALLENEX.Shared.Geometry.SolidModel.Arc)
                 {
                     temp = temp * (Math.PI / 180) * mPlaneAngleFactor; // to radians
+                }
+                else
+                {
+                    temp *= mLengthFactor;
                 }
 
                 end = new Vertex(curve.EvaluatePosition(temp));
