@@ -179,7 +179,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.MarkUps
                     break;
                 case Action.Moving:
                     Markup_TextShape shape = (Markup_TextShape)this.item;
-                    Vector2 vector = new Vector2(lastpos.X - position.X, lastpos.Y - position.Y);
+                    Point delta = ModifyPoint(new Point(lastpos.X - position.X, lastpos.Y - position.Y), 1 / windowmod.Z, 0, 0);
+                    Vector2 vector = new Vector2(delta.X, delta.Y);
                     Vector2 p = new Vector2((int)(shape.TextPoints.X - vector.X), (int)(shape.TextPoints.Y - vector.Y));
                     shape.TextPoints = p;
                     lastpos = position;
