@@ -101,6 +101,19 @@ namespace TALLENEX.Tests.Ifc
         }
 
         [Fact]
+        public void Ifc4WithALuminousIntensityUnitInCandelaOpens()
+        {
+            var fileName = TempFile("candela.ifc");
+            File.WriteAllText(fileName, IfcSamples.Frame4.Replace("((#11,#12))", "((#11,#12,#13))")
+                .Replace("#20=", "#13=IFCSIUNIT(*,.LUMINOUSINTENSITYUNIT.,$,.CANDELA.);\n#20="));
+
+            var result = Import(fileName);
+
+            Assert.Null(result.ErrorMessage);
+            Assert.Equal(2, result.Document.Models.Single().Entities.Count);
+        }
+
+        [Fact]
         public void IfcZipOpensFromTheIfcFileItHolds()
         {
             var fileName = TempFile("frame.ifczip");
