@@ -13,12 +13,12 @@ namespace TALLENEX.Tests.Tools
 {
 	public class MeasurementGroupTests
 	{
-		private static void Click(StruWalkerControl control, Vector3 location)
+		private static void Click(StruWalkerControl control, Vector3 location, MouseButtons button = MouseButtons.Left)
 		{
 			Point point = control.View3DControl.GetClientPosition(location);
 			foreach (string handler in new[] { "OnMouseMove", "OnMouseDown", "OnMouseUp" })
 			{
-				MouseEventArgs args = handler == "OnMouseMove" ? new MouseEventArgs(MouseButtons.None, 0, point.X, point.Y, 0) : new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0);
+				MouseEventArgs args = handler == "OnMouseMove" ? new MouseEventArgs(MouseButtons.None, 0, point.X, point.Y, 0) : new MouseEventArgs(button, 1, point.X, point.Y, 0);
 				typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control.View3DControl, new object[] { args });
 			}
 		}
@@ -69,6 +69,39 @@ namespace TALLENEX.Tests.Tools
 					// The plate measured on stays opaque; the other part fades.
 					Assert.Equal(255, SmallModel.Find(control, "P1").Transparency);
 					Assert.Equal(40, SmallModel.Find(control, "P2").Transparency);
+				}
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void ARightClickWhileDraggingALineLetsItsSecondPointBePickedAgain()
+		{
+			SmallModel small = new SmallModel();
+			small.AddBox("P1", Vector3.Zero, 2000, 500, 200);
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				using (Form form = new Form())
+				{
+					StruWalkerControl control = small.Open(form, folder);
+					MeasureTool tool = new MeasureTool(control) { Snaps = MeasureTool.SnapsFlag.Vertex };
+					tool.CreateNew();
+					control.View3DControl.SelectUserTool(tool);
+					Click(control, new Vector3(0, 0, 200));
+					Click(control, new Vector3(2000, 0, 200));
+					Click(control, new Vector3(2000, 0, 200), MouseButtons.Right);
+					Click(control, new Vector3(2000, 500, 200));
+					Click(control, new Vector3(1000, 0, 400));
+					tool.SaveGroup("Plate");
+
+					Measurement_Group group = Assert.Single(control.StruWalkerDocument.Models[0].MeasurementGroups);
+					Measurement_Base measurement = Assert.Single(group.Measurements);
+					Assert.Equal(Math.Sqrt(2000 * 2000 + 500 * 500), measurement.Length, 6);
 				}
 			}
 			finally
