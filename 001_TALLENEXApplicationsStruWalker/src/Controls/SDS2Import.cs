@@ -871,7 +871,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                                         // Bill lengths are in inches and are converted to
                                         // millimetres, so 12 becomes 304.8. A missing length gives
                                         // zero, which then keeps the body's length.
-                                        Length length = (Length)(string.IsNullOrEmpty(lengthString) ? 0d : Convert.ToDouble(lengthString) * 25.4);
+                                        Length length = (Length)(string.IsNullOrEmpty(lengthString) ? 0d : Convert.ToDouble(lengthString, CultureInfo.InvariantCulture) * 25.4);
 
                                         if (body.GetAttribute(LengthAttributeKey, out Length bodyLength) && (double)bodyLength != (double)length)
                                         {
@@ -970,7 +970,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
                 XElement detailLengthElement = member.Element("DetailLength");
                 string detailLengthString = detailLengthElement != null ? detailLengthElement.Value : string.Empty;
-                Length detailLength = (Length)(string.IsNullOrEmpty(detailLengthString) ? 0d : Convert.ToDouble(detailLengthString) * 25.4);
+                Length detailLength = (Length)(string.IsNullOrEmpty(detailLengthString) ? 0d : Convert.ToDouble(detailLengthString, CultureInfo.InvariantCulture) * 25.4);
                 // Detail length is kept separately because ProcessSubMaterials falls back to it
                 // for a main part that has no usable length.
                 memberAssembly.SetAttribute(DetailLengthAttributeKey, detailLength);
@@ -1472,9 +1472,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     memberAssembly.SetAttribute<string>(CostCodeDescriptionAttributeKey, costCodeDescription);
 
                     XElement costCodePriceElement = fabricatorElement.Element("CostCodePrice");
-                    // double.Parse uses the current culture, so a decimal separator that differs
-                    // from it changes or rejects the value.
-                    double costCodePrice = costCodePriceElement != null ? double.Parse(costCodePriceElement.Value) : 0.0;
+                    double costCodePrice = costCodePriceElement != null ? double.Parse(costCodePriceElement.Value, CultureInfo.InvariantCulture) : 0.0;
                     memberAssembly.SetAttribute<double>(CostCodePriceAttributeKey, costCodePrice);
 
                     XElement stationCodeElement = fabricatorElement.Element("StationCode");
@@ -1730,17 +1728,17 @@ namespace TALLENEX.Applications.StruWalker.Controls
 									else if(stringType.Item2 == typeof(int))
 									value = Convert.ToInt32(element.Value);
 									else if(stringType.Item2 == typeof(Length))
-									value = (Length)(Convert.ToDouble(element.Value) * 25.4);
+									value = (Length)(Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) * 25.4);
 									else if(stringType.Item2 == typeof(Area))
-									value = (Area)(Convert.ToDouble(element.Value) * 645.16);
+									value = (Area)(Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) * 645.16);
 									else if(stringType.Item2 == typeof(Volume))
-									value = (Volume)(Convert.ToDouble(element.Value) * 16387.064);
+									value = (Volume)(Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) * 16387.064);
 									else if(stringType.Item2 == typeof(Mass))
-									value = (Mass)(Convert.ToDouble(element.Value) * 0.45359237);
+									value = (Mass)(Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) * 0.45359237);
 									else if(stringType.Item2 == typeof(DateTime))
 									value = Convert.ToDateTime(element.Value);
 									else if(stringType.Item2 == typeof(float))
-									value = Convert.ToSingle(element.Value);
+									value = Convert.ToSingle(element.Value, CultureInfo.InvariantCulture);
 							}
 
 							// Stops the Add if value is null
@@ -1993,7 +1991,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                         string lengthString = lengthElement != null ? lengthElement.Value : string.Empty;
                         // A length of "inf" or empty is treated as zero. For a main part with zero
                         // length, the member's Detail Length is used instead.
-                        Length length = (Length)(string.IsNullOrEmpty(lengthString) || lengthString == "inf" ? 0d : Convert.ToDouble(lengthString) * 25.4);
+                        Length length = (Length)(string.IsNullOrEmpty(lengthString) || lengthString == "inf" ? 0d : Convert.ToDouble(lengthString, CultureInfo.InvariantCulture) * 25.4);
                         if(length.Millimeters==0 && memberAssembly !=null)
                         {
                            
@@ -2006,24 +2004,24 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
                         XElement widthElement = subMaterial.Element(WidthAttributeKey);
                         string widthString = widthElement != null ? widthElement.Value : string.Empty;
-                        Length width = (Length)(string.IsNullOrEmpty(widthString) ? 0d : Convert.ToDouble(widthString) * 25.4);
+                        Length width = (Length)(string.IsNullOrEmpty(widthString) ? 0d : Convert.ToDouble(widthString, CultureInfo.InvariantCulture) * 25.4);
                         bodyEntity.SetAttribute(WidthAttributeKey, width);
 
                         XElement thicknessElement = subMaterial.Element(ThicknessAttributeKey);
                         string thicknessString = thicknessElement != null ? thicknessElement.Value : string.Empty;
-                        Length thickness = (Length)(string.IsNullOrEmpty(thicknessString) ? 0d : Convert.ToDouble(thicknessString) * 25.4);
+                        Length thickness = (Length)(string.IsNullOrEmpty(thicknessString) ? 0d : Convert.ToDouble(thicknessString, CultureInfo.InvariantCulture) * 25.4);
                         bodyEntity.SetAttribute(ThicknessAttributeKey, thickness);
 
                         XElement surfaceAreaElement = subMaterial.Element("SurfaceArea");
                         string surfaceAreaString = surfaceAreaElement != null ? surfaceAreaElement.Value : string.Empty;
                         // Surface area is converted from square inches to mm², so 10 becomes
                         // 6451.6; weight from pounds to kg, so 100 becomes 45.359237.
-                        Area surfaceArea = (Area)(string.IsNullOrEmpty(surfaceAreaString) ? 0d : Convert.ToDouble(surfaceAreaString) * 645.16);
+                        Area surfaceArea = (Area)(string.IsNullOrEmpty(surfaceAreaString) ? 0d : Convert.ToDouble(surfaceAreaString, CultureInfo.InvariantCulture) * 645.16);
                         bodyEntity.SetAttribute(SurfaceAreaAttributeKey, surfaceArea);
 
                         XElement weightElement = subMaterial.Element(WeightAttributeKey);
                         string weightString = weightElement != null ? weightElement.Value : string.Empty;
-                        Mass weight = (Mass)(string.IsNullOrEmpty(weightString) ? 0d : Convert.ToDouble(weightString) * 0.45359237);
+                        Mass weight = (Mass)(string.IsNullOrEmpty(weightString) ? 0d : Convert.ToDouble(weightString, CultureInfo.InvariantCulture) * 0.45359237);
                         bodyEntity.SetAttribute(WeightAttributeKey, weight);
 
                         XElement finishElement = subMaterial.Element(FinishAttributeKey);
@@ -2113,17 +2111,17 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
                         XElement lengthElement = bolt.Element(LengthAttributeKey);
                         string lengthString = lengthElement != null ? lengthElement.Value : string.Empty;
-                        Length length = (Length)(string.IsNullOrEmpty(lengthString) ? 0d : Convert.ToDouble(lengthString) * 25.4);
+                        Length length = (Length)(string.IsNullOrEmpty(lengthString) ? 0d : Convert.ToDouble(lengthString, CultureInfo.InvariantCulture) * 25.4);
                         boltEntity.SetAttribute(LengthAttributeKey, length);
 
                         XElement diameterElement = bolt.Element(DiameterAttributeKey);
                         string diameterString = diameterElement != null ? diameterElement.Value : string.Empty;
-                        Length diameter = (Length)(string.IsNullOrEmpty(diameterString) ? 0d : Convert.ToDouble(diameterString) * 25.4);
+                        Length diameter = (Length)(string.IsNullOrEmpty(diameterString) ? 0d : Convert.ToDouble(diameterString, CultureInfo.InvariantCulture) * 25.4);
                         boltEntity.SetAttribute(DiameterAttributeKey, diameter);
 
                         XElement gripLengthElement = bolt.Element(GripLengthAttributeKey);
                         string gripLengthString = gripLengthElement != null ? gripLengthElement.Value : string.Empty;
-                        Length gripLength = (Length)(string.IsNullOrEmpty(gripLengthString) ? 0d : Convert.ToDouble(gripLengthString) * 25.4);
+                        Length gripLength = (Length)(string.IsNullOrEmpty(gripLengthString) ? 0d : Convert.ToDouble(gripLengthString, CultureInfo.InvariantCulture) * 25.4);
                         boltEntity.SetAttribute(GripLengthAttributeKey, gripLength);
 
                         XElement fieldElement = bolt.Element("FieldBolt");
@@ -2164,12 +2162,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
                         XElement sizeElement = weld.Element(SizeAttributeKey);
                         string sizeString = sizeElement != null ? sizeElement.Value : string.Empty;
-                        Length size = (Length)(string.IsNullOrEmpty(sizeString) ? 0d : Convert.ToDouble(sizeString) * 25.4);
+                        Length size = (Length)(string.IsNullOrEmpty(sizeString) ? 0d : Convert.ToDouble(sizeString, CultureInfo.InvariantCulture) * 25.4);
                         weldEntity.SetAttribute(SizeAttributeKey, size);
 
                         XElement lengthElement = weld.Element(LengthAttributeKey);
                         string lengthString = lengthElement != null ? lengthElement.Value : string.Empty;
-                        Length length = (Length)(string.IsNullOrEmpty(lengthString) ? 0d : Convert.ToDouble(lengthString) * 25.4);
+                        Length length = (Length)(string.IsNullOrEmpty(lengthString) ? 0d : Convert.ToDouble(lengthString, CultureInfo.InvariantCulture) * 25.4);
                         weldEntity.SetAttribute(LengthAttributeKey, length);
 
                         XElement allAroundElement = weld.Element("WeldAllAround");
@@ -2183,7 +2181,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                         XElement grooveElement = weld.Element("GrooveAngle");
                         string grooveString = grooveElement != null ? grooveElement.Value : string.Empty;
                         // Groove angle is stored as read, with no unit conversion.
-                        float groove = string.IsNullOrEmpty(grooveString) ? 0.0f : Convert.ToSingle(grooveString);
+                        float groove = string.IsNullOrEmpty(grooveString) ? 0.0f : Convert.ToSingle(grooveString, CultureInfo.InvariantCulture);
                         weldEntity.SetAttribute(GrooveAttributeKey, groove);
                     }
                 }
