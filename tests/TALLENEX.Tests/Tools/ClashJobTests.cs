@@ -192,6 +192,19 @@ namespace TALLENEX.Tests.Tools
 		}
 
 		[Fact]
+		public void TheNoteEditorOpensEmptyOnAResultWithoutANote()
+		{
+			InClashedFrame((form, job) =>
+			{
+				StruWalkerControl control = form.StruWalkerControl;
+				job.Results[1].Notes = "B1 to stop short";
+				control.EditClashResultText(job.Results[1]);
+				control.EditClashResultText(job.Results[0]);
+				Assert.Equal(string.Empty, control.Controls.OfType<ClashNotesEditControl>().Single().ClashResultNotesText);
+			});
+		}
+
+		[Fact]
 		public void ASelectedResultShowsOnlyItsTwoPartsUntilTheIsolatedResultIsReset()
 		{
 			InClashedFrame((form, job) =>
