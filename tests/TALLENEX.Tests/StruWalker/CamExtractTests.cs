@@ -82,6 +82,29 @@ namespace TALLENEX.Tests.StruWalker
             Assert.Equal(new[] { "B1.nc" }, saved.CamFileContainer.CamFiles.Keys);
         }
 
+        [Fact]
+        public void AnOlderVersionSaveAnsweredNoLeavesTheChangesUnsaved()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, "old.bswx");
+            using (Form form = new Form())
+            {
+                StruWalkerControl control = OpenBox(form, folder);
+                control.StruWalkerDocument.OriginalFileVersion = 1;
+                control.ChangesMade = true;
+
+                // The save dialog, at V4; "Save in this older version?": No.
+                using (DialogAnswers answers = new DialogAnswers(DialogAnswers.FileName(file), DialogAnswers.Result(DialogResult.No)))
+                {
+                    control.SaveModel(false);
+                    Assert.Equal(2, answers.Answered);
+                }
+                Assert.False(File.Exists(file));
+                Assert.True(control.ChangesMade);
+            }
+        }
+
         /// <summary>Opens a model of one box, saved as .bswx, in a control on a form.</summary>
         private static StruWalkerControl OpenBox(Form form, string folder)
         {
