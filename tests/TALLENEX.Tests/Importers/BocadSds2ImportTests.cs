@@ -67,6 +67,22 @@ namespace TALLENEX.Tests.Importers
         }
 
         [Fact]
+        public void Sds2GroupMembersReferToTheirMembersWithoutMakingAssemblies()
+        {
+            string folder = Folder();
+            string xml = Path.Combine(folder, "job.xml");
+            File.WriteAllText(xml, "<SDS2_Data_Transfer><MetaData><IFCFileName>frame.ifc</IFCFileName></MetaData>"
+                + "<Members><Member><IfcGUID>none</IfcGUID><Piecemark>B7</Piecemark><ManufacturingGUID>m-7</ManufacturingGUID></Member></Members>"
+                + "<GroupMembers><GroupMember><Piecemark>G1</Piecemark><Member>m-7</Member></GroupMember></GroupMembers></SDS2_Data_Transfer>");
+            StruWalkerModel model = Open(xml, DialogAnswers.Result(DialogResult.Cancel));
+            Directory.Delete(folder, true);
+
+            Assembly member = model.Assemblies.Single(a => a.Attributes.GetAttributeValue<string>("Piecemark") == "B7");
+            Assert.Equal("G1", member.ParentAssembly.Attributes.GetAttributeValue<string>("Piecemark"));
+            Assert.DoesNotContain(model.Assemblies, a => a.Attributes.GetAttributeValue<string>("Piecemark") == string.Empty);
+        }
+
+        [Fact]
         public void Sds2UserPropertiesAreAnsweredOnTheControlsThread()
         {
             string folder = Folder();
