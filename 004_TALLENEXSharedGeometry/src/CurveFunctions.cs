@@ -105,6 +105,8 @@ namespace TALLENEX.Shared.Geometry
 				pos2 = new Vector3(-vc[1] + vm[1] + vm[0], vc[0] - vm[0] + vm[1], 0);
 
 				var vfInt = CurveFunctions.IntSt2(pos1.ToArray(), pos2.ToArray(), p1, p2, ref iError);
+				if (iError == 1) //No solution
+					return polyPoints;
 
 				var1 = ucs1.UCSToWorld(new Vector3(vfInt[0], vfInt[1], 0));
 				useTan = true;
