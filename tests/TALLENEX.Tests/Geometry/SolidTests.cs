@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
 using Xunit;
@@ -49,6 +51,17 @@ namespace TALLENEX.Tests.Geometry
         }
 
         [Fact]
+        public void SquareHoleDrilledDownThroughThePlateHasItsSize()
+        {
+            BrepSolid solid = Plate();
+            var start = new Drill.Hole(Drill.Hole.HoleShape.Square, new Vector3(10, 0, 20), -Vector3.ZAxis, 5);
+            var end = new Drill.Hole(Drill.Hole.HoleShape.Square, new Vector3(10, 0, 0), -Vector3.ZAxis, 5);
+            Assert.True(Drill.DrillHole(solid, start, end));
+            Assert.Contains(solid.VertexList, v => (v.Position - new Vector3(15, 5, 20)).Length() < 1e-6);
+            Assert.Contains(solid.VertexList, v => (v.Position - new Vector3(5, -5, 0)).Length() < 1e-6);
+        }
+
+        [Fact]
         public void OffsetGrowsThePlateOnEverySide()
         {
             BrepSolid solid = Plate();
@@ -82,6 +95,28 @@ namespace TALLENEX.Tests.Geometry
             Assert.Equal(6, copy.FaceList.Count());
             Assert.Equal(8, copy.VertexList.Distinct().Count());
             Extent(copy, new Vector3(-50, -25, 0), new Vector3(50, 25, 20));
+        }
+
+        [Fact]
+        public void SatExportWritesPointsInvariantUnderACommaCulture()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sat");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                Face face;
+                Assert.True(Construct.MakeRectangleFace(101, 50, out face));
+                BrepSolid solid;
+                Assert.True(Sweep.SweepFace(face, new Vector3(0, 0, 20), out solid));
+                new AcisExport().Export(solid, file);
+                Assert.Contains("point $-1 50.5 25 20 #", File.ReadAllLines(file));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                File.Delete(file);
+            }
         }
 
         [Fact]
