@@ -1614,6 +1614,9 @@ namespace TALLENEX.Shared.Geometry.SolidModel
             {
                 mVertices[n] = local.PositionGlobalToLocal(mVertices[n]);
             }
+
+            if (mFaces != null)
+                CalculateFaceNormals();
         }
 
         /// <summary>
@@ -1626,6 +1629,9 @@ namespace TALLENEX.Shared.Geometry.SolidModel
             {
                 mVertices[n] = local.PositionLocalToGlobal(mVertices[n]);
             }
+
+            if (mFaces != null)
+                CalculateFaceNormals();
         }
 
         /// <summary>
