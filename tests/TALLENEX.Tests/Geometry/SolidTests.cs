@@ -135,6 +135,28 @@ namespace TALLENEX.Tests.Geometry
         }
 
         [Fact]
+        public void RotatedFacetedSolidTurnsItsFacetNormals()
+        {
+            var faceted = new FacetedSolid(new[] { Vector3.Zero, Vector3.XAxis, Vector3.YAxis }.ToList(), new[] { new[] { 0, 1, 2 }.ToList() }.ToList());
+            faceted.Transform(Matrix4.RotationMatrix(Matrix3.XRotation(Math.PI / 2)));
+            Assert.True((faceted.Faces[0].Normal + Vector3.YAxis).Length() < 1e-9, faceted.Faces[0].Normal.ToString());
+        }
+
+        [Fact]
+        public void ScaledEndSweepKeepsFacesOnTheirSurfaces()
+        {
+            Face face;
+            Assert.True(Construct.MakeRectangleFace(100, 50, out face));
+            face.Transform(Matrix4.TranslationMatrix(new Vector3(0, 0, 10)));
+            BrepSolid solid;
+            Assert.True(Sweep.SweepFaceScaledEnd(face, new Vector3(0, 0, 10), 0.5, out solid));
+
+            foreach (Face f in solid.FaceList)
+                foreach (Vertex v in f.VertexList)
+                    Assert.Equal(0, Distance.PointToSurface(v.Position, f.Surface), 6);
+        }
+
+        [Fact]
         public void SatExportListsBodiesFacesAndVertices()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sat");
