@@ -66,8 +66,8 @@ namespace TALLENEX.Shared.Graphics3D
 			{
 				// successfully chose a pixel format
 				_selectedPixelFormat = pixelFormat;
-				// The stored descriptor is the requested one, not the described one, because
-				// DescribePixelFormat only fills pixFmt after SetPixelFormat has run.
+				// The requested descriptor is stored until SetPixelFormat has run; it is then
+				// replaced with the one DescribePixelFormat gives for the chosen format.
 				_selectedPixelFormatDescription = pixFmt;
 
 				// apply choice of pixel format
@@ -76,6 +76,7 @@ namespace TALLENEX.Shared.Graphics3D
 					// get the pixel format
 					if (Gdi32_DLL.DescribePixelFormat(deviceContext, pixelFormat, pixFmt.nSize, ref pixFmt) > 0)
 					{
+						_selectedPixelFormatDescription = pixFmt;
 						// create an OpenGL rendering context
 						return OpenGL.wglCreateContext(deviceContext);
 					}
