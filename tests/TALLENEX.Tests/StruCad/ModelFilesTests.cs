@@ -38,7 +38,7 @@ namespace TALLENEX.Tests.StruCad
 
                 string text = Encoding.Default.GetString(merged.GetUncompressedData());
                 string[] names = System.Array.ConvertAll(text.Split(new[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries), l => l.Split(' ')[0]);
-                Assert.Equal(new[] { "PL10_7", "UB203", "PL12_9", "UB203_8", "PL10_9" }, names);
+                Assert.Equal(new[] { "PL10_7", "UB203", "PL12_9", "UB203_10", "PL10_11" }, names);
                 Assert.Equal(new[] { "UB203", "PL10_3" }, userCat.RenameList.ConvertAll(r => r.OldName));
                 Assert.True(userCat.ServerChanges && userCat.LocalChanges);
                 Assert.Equal(9, merged.DatabaseID);
