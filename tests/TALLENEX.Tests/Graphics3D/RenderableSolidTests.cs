@@ -39,5 +39,27 @@ namespace TALLENEX.Tests.Graphics3D
             // Each of the four sides is one edge segment, two edge vertices apiece.
             Assert.Equal(8, solid.NumEdgeVertices);
         }
+
+        [Fact]
+        public void CylinderSideTextureRunsUpFromItsBase()
+        {
+            if (!Render.HasImpl())
+                new GLRender();
+
+            BrepSolid brep;
+            Assert.True(Construct.MakeConeSolid(new Vector3(0, 0, 1000), Vector3.XAxis, Vector3.YAxis, 50, 50, 200, out brep));
+            RenderableSolid solid = RenderableSolid.FromBrepSolid(brep, false);
+
+            int side = 0;
+            for (uint i = 0; i < solid.NumVertices; i++)
+            {
+                if (System.Math.Abs(solid.GetVertexNormal(i).Z) > 1e-6)
+                    continue;
+                // On a cylinder V is the height above the base circle.
+                Assert.Equal(solid.GetVertexPos(i).Z - 1000, solid.GetVertexUV0(i).Y, 3);
+                side++;
+            }
+            Assert.True(side > 0);
+        }
     }
 }
