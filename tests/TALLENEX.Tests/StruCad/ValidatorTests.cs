@@ -45,5 +45,22 @@ namespace TALLENEX.Tests.StruCad
             Assert.False(RunClosingDialogs(() => PathValidator.ValidateSavePath(missingFolder), out dialogs));
             Assert.Equal(1, dialogs);
         }
+
+        [Fact]
+        public void CheckingASavePathKeepsTheFileAlreadyThere()
+        {
+            int dialogs;
+            string path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(path, "model");
+                Assert.True(RunClosingDialogs(() => PathValidator.ValidateSavePath(path), out dialogs));
+                Assert.Equal("model", File.ReadAllText(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
