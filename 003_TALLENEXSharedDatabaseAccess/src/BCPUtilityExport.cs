@@ -133,6 +133,7 @@ namespace TALLENEX.Shared.DatabaseAccess
                 proc.Start();
                 //Wait for job to Finish!
                 proc.WaitForExit();
+                if (proc.ExitCode != 0) { return false; }
 
                 // need to double check that the file actually exists even though the process did not fail
                 if (File.Exists(FileName) != true) { return false; }
