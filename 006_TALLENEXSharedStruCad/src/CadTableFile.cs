@@ -100,9 +100,8 @@ namespace TALLENEX.Shared.StruCad
             FileStream fileStream = null;
             try
             {
-                // OpenOrCreate does not truncate, so bytes beyond the new end of a longer existing
-                // file remain.
-                fileStream = new FileStream(path, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write, FileShare.Write);
+                // Create truncates an existing file, so no bytes of a longer old table remain.
+                fileStream = new FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, FileShare.Write);
                 if (fileStream.CanWrite)
                 {
                     var bytes = new byte[sizeRecord];
