@@ -36,6 +36,26 @@ namespace TALLENEX.Tests.Utility
         }
 
         [Fact]
+        public void AStringSettingIsReadBack()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml");
+            try
+            {
+                SettingsFile written = new SettingsFile(path);
+                written.AddOrUpdateSetting("WeldTailInformationTemplate", "{Size} {Length}");
+                Assert.True(written.Write());
+
+                SettingsFile read = new SettingsFile(path);
+                Assert.True(read.Read());
+                Assert.Equal("{Size} {Length}", read["WeldTailInformationTemplate"]);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void AMissingFileReadsAsFalse()
         {
             SettingsFile settings = new SettingsFile(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
