@@ -119,6 +119,23 @@ namespace TALLENEX.Tests.Controls
         }
 
         [Fact]
+        public void WizardNextIsEnabledAgainBackOnTheFirstTab()
+        {
+            using (BaseWizardForm form = new BaseWizardForm())
+            {
+                form.mTabControl.Tabs.AddRange(new[] { new UltraTab("First"), new UltraTab("Second") });
+                form.Show();
+                Application.DoEvents();
+                form.SetWizardButtons();
+                form.mButtonNext.PerformClick();
+                Assert.False(form.mButtonNext.Enabled);
+                form.mButtonPrevious.PerformClick();
+                Assert.True(form.mButtonNext.Enabled);
+                Assert.False(form.mButtonFinish.Enabled);
+            }
+        }
+
+        [Fact]
         public void ColumnMappingFormLaysOutTheColumnsAndButtons()
         {
             using (ACUltraGrid grid = new ACUltraGrid())
