@@ -3,9 +3,9 @@ using Infragistics.Shared;
 
 internal class AssemblyRef {
 	public const string BaseResourceName = "Infragistics.Documents.Core.strings";
-	internal const string AssemblyPrefix = "Fensarix"; 
+	internal const string AssemblyPrefix = "Infragistics"; 
 	/// <summary>
-	/// Built from prefix and MajorMinor, giving "Fensarix.Documents.Core.v13.1"; the version changes
+	/// Built from prefix and MajorMinor, giving "Infragistics.Documents.Core.v13.1"; the version changes
 	/// with AssemblyVersion.
 	/// </summary>
 	internal const string AssemblyName = AssemblyPrefix + ".Documents.Core.v" + AssemblyVersion.MajorMinor;
