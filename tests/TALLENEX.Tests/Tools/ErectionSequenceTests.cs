@@ -21,29 +21,13 @@ namespace TALLENEX.Tests.Tools
 			column.SetAttribute("Phase", 1);
 			beam.SetAttribute("Phase", 2);
 
-			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-			Directory.CreateDirectory(folder);
-			try
+			// Each value gets three seconds, in ascending order of the values.
+			AfterTheSequenceRuns(small, 4.5, control =>
 			{
-				using (Form form = new Form())
-				{
-					StruWalkerControl control = small.Open(form, folder);
-					ErectionSequenceAnimator animator = new ErectionSequenceAnimator(control);
-					Assert.True(animator.GenerateErectionSequenceFromAttribute(control.StruWalkerDocument.Models[0].GetAttributeDefinitionByName("Phase")));
-					animator.Enabled = true;
-
-					// Each value gets three seconds, in ascending order of the values.
-					animator.Update(TimeSpan.FromSeconds(4.5));
-
-					Assert.Equal(255, SmallModel.Find(control, "C1").Transparency);
-					Assert.Equal(127, SmallModel.Find(control, "B1").Transparency);
-					Assert.Equal(0, SmallModel.Find(control, "R1").Transparency);
-				}
-			}
-			finally
-			{
-				Directory.Delete(folder, true);
-			}
+				Assert.Equal(255, SmallModel.Find(control, "C1").Transparency);
+				Assert.Equal(127, SmallModel.Find(control, "B1").Transparency);
+				Assert.Equal(0, SmallModel.Find(control, "R1").Transparency);
+			});
 		}
 
 		[Fact]
@@ -55,6 +39,17 @@ namespace TALLENEX.Tests.Tools
 			small.AddBox("C2", new Vector3(2000, 0, 0), 200, 200, 3000);
 			small.AddBox("B1", new Vector3(0, 0, 3000), 2200, 200, 400).SetAttribute("Phase", "1");
 
+			AfterTheSequenceRuns(small, 3, control =>
+			{
+				Assert.Equal(255, SmallModel.Find(control, "C1").Transparency);
+				Assert.Equal(255, SmallModel.Find(control, "C2").Transparency);
+				Assert.Equal(0, SmallModel.Find(control, "B1").Transparency);
+			});
+		}
+
+		/// <summary>Opens the model, runs its erection sequence over Phase for the given time and hands on the view.</summary>
+		private static void AfterTheSequenceRuns(SmallModel small, double seconds, Action<StruWalkerControl> check)
+		{
 			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Directory.CreateDirectory(folder);
 			try
@@ -65,11 +60,8 @@ namespace TALLENEX.Tests.Tools
 					ErectionSequenceAnimator animator = new ErectionSequenceAnimator(control);
 					Assert.True(animator.GenerateErectionSequenceFromAttribute(control.StruWalkerDocument.Models[0].GetAttributeDefinitionByName("Phase")));
 					animator.Enabled = true;
-					animator.Update(TimeSpan.FromSeconds(3));
-
-					Assert.Equal(255, SmallModel.Find(control, "C1").Transparency);
-					Assert.Equal(255, SmallModel.Find(control, "C2").Transparency);
-					Assert.Equal(0, SmallModel.Find(control, "B1").Transparency);
+					animator.Update(TimeSpan.FromSeconds(seconds));
+					check(control);
 				}
 			}
 			finally
