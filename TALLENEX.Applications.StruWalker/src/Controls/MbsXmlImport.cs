@@ -457,27 +457,27 @@ namespace TALLENEX.Applications.StruWalker.Controls
       if (xelement != null)
       {
         string name;
-        short num;
+        short redValue;
         XElement element;
         byte red;
-        short num2;
+        short greenValue;
         byte green;
-        short num3;
+        short blueValue;
         foreach (XElement color in xelement.Descendants("Color"))
         {
           element = color.Element("Name");
           name = element != null ? element.Value : string.Empty;
           element = color.Element("Red");
-          num = element != null ? Convert.ToInt16(element.Value) : (short)0;
+          redValue = element != null ? Convert.ToInt16(element.Value) : (short)0;
           // Only the upper end is clamped, so 300 becomes 255. A negative value is cast straight
           // to byte and wraps, so -1 becomes 255.
-          red = (byte)((num <= 255) ? num : 255);
+          red = (byte)((redValue <= 255) ? redValue : 255);
           element = color.Element("Green");
-          num2 = element != null ? Convert.ToInt16(element.Value) : (short)0;
-          green = (byte)((num2 <= 255) ? num2 : 255);
+          greenValue = element != null ? Convert.ToInt16(element.Value) : (short)0;
+          green = (byte)((greenValue <= 255) ? greenValue : 255);
           element = color.Element("Blue");
-          num3 = element != null ? Convert.ToInt16(element.Value) : (short)0;
-          byte blue = (byte)((num3 <= 255) ? num3 : 255);
+          blueValue = element != null ? Convert.ToInt16(element.Value) : (short)0;
+          byte blue = (byte)((blueValue <= 255) ? blueValue : 255);
           // When a name repeats, the first colour read for it is kept and later entries are
           // ignored.
           if (!this.mColours.ContainsKey(name))
@@ -496,10 +496,10 @@ namespace TALLENEX.Applications.StruWalker.Controls
       MBS.Profile profile;
       XElement element;
       XElement element2;
-      short num;
+      short pointId;
       MBS.Point point;
       XElement element3;
-      short num2;
+      short insertionPointId;
       MBS.Point point2;
       foreach (XElement profiles in mbsProject.Element("Profiles").Descendants("Profile"))
       {
@@ -514,7 +514,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         foreach (XElement point3 in profiles.Element("Points").Descendants("Point"))
         {
           element2 = point3.Element("Id");
-          num = element2 != null ? Convert.ToInt16(element2.Value) : (short)0;
+          pointId = element2 != null ? Convert.ToInt16(element2.Value) : (short)0;
           point = default(MBS.Point);
           element2 = point3.Element("X");
           point.X = element2 != null ? Convert.ToDouble(element2.Value) : 0.0;
@@ -524,7 +524,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point.Z = element2 != null ? Convert.ToDouble(element2.Value) : 0.0;
           // Dictionary.Add throws on a repeated point Id within a profile. Several points without
           // an Id would all map to 0 and collide the same way.
-          profile.Points.Add(num, point);
+          profile.Points.Add(pointId, point);
         }
         profile.InsertionPoints = new Dictionary<short, MBS.Point>();
         // Descendants also finds InsertionPoint elements nested anywhere inside the profile. Solid
@@ -532,7 +532,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         foreach (XElement insertionPoint in profiles.Descendants("InsertionPoint"))
         {
           element = insertionPoint.Element("Id");
-          num2 = element != null ? Convert.ToInt16(element.Value) : (short)0;
+          insertionPointId = element != null ? Convert.ToInt16(element.Value) : (short)0;
           point2 = default(MBS.Point);
           element = insertionPoint.Element("X");
           point2.X = element != null ? Convert.ToDouble(element.Value) : 0.0;
@@ -540,7 +540,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point2.Y = element != null ? Convert.ToDouble(element.Value) : 0.0;
           element = insertionPoint.Element("Z");
           point2.Z = element != null ? Convert.ToDouble(element.Value) : 0.0;
-          profile.InsertionPoints.Add(num2, point2);
+          profile.InsertionPoints.Add(insertionPointId, point2);
         }
         // A repeated profile name throws here and fails the whole read.
         this.mProfiles.Add(profile.Name, profile);
@@ -656,11 +656,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
     private void ReadPlate(XElement piece, MBS.Piece entity)
     {
       MBS.Plate plate;
-      short num;
+      short platePointId;
       MBS.Point point;
       XElement element11;
       XElement element12;
-      short num2;
+      short fieldPointId;
       MBS.Point point2;
       XElement element13;
       XElement element14;
@@ -669,7 +669,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
       XElement element16;
       XElement element17;
       XElement xelement;
-      short num3;
+      short segmentPointId;
       MBS.Point point3;
       foreach (XElement plates in piece.Element("Plates").Descendants("Plate"))
       {
@@ -724,7 +724,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         foreach (XElement points in plates.Element("Points").Descendants("Point"))
         {
           element13 = points.Element("Id");
-          num = element13 != null ? Convert.ToInt16(element13.Value) : (short)0;
+          platePointId = element13 != null ? Convert.ToInt16(element13.Value) : (short)0;
           point2 = default(MBS.Point);
           element13 = points.Element("X");
           point2.X = element13 != null ? Convert.ToDouble(element13.Value) : 0.0;
@@ -732,7 +732,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point2.Y = element13 != null ? Convert.ToDouble(element13.Value) : 0.0;
           element13 = points.Element("Z");
           point2.Z = element13 != null ? Convert.ToDouble(element13.Value) : 0.0;
-          plate.Points.Add(num, point2);
+          plate.Points.Add(platePointId, point2);
         }
 
         element11 = plates.Element("FieldGeometry");
@@ -755,7 +755,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
             foreach (XElement points2 in xelements.Descendants("Point"))
             {
               element16 = points2.Element("Id");
-              num2 = element16 != null ? Convert.ToInt16(element16.Value) : (short)0;
+              fieldPointId = element16 != null ? Convert.ToInt16(element16.Value) : (short)0;
               point = default(MBS.Point);
               element16 = points2.Element("X");
               point.X = element16 != null ? Convert.ToDouble(element16.Value) : 0.0;
@@ -763,7 +763,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
               point.Y = element16 != null ? Convert.ToDouble(element16.Value) : 0.0;
               element16 = points2.Element("Z");
               point.Z = element16 != null ? Convert.ToDouble(element16.Value) : 0.0;
-              fieldLocation.Points.Add(num2, point);
+              fieldLocation.Points.Add(fieldPointId, point);
             }
             plate.FieldGeometry.FieldLocations.Add(fieldLocation.FieldLocationID, fieldLocation);
           }
@@ -812,7 +812,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
             foreach (XElement points3 in xelements.Descendants("Point"))
             {
               xelement = points3.Element("Id");
-              num3 = (xelement != null) ? Convert.ToInt16(xelement.Value) : (short)0;
+              segmentPointId = (xelement != null) ? Convert.ToInt16(xelement.Value) : (short)0;
               point3 = default(MBS.Point);
               xelement = points3.Element("X");
               point3.X = xelement != null ? Convert.ToDouble(xelement.Value) : 0.0;
@@ -820,7 +820,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
               point3.Y = xelement != null ? Convert.ToDouble(xelement.Value) : 0.0;
               xelement = points3.Element("Z");
               point3.Z = xelement != null ? Convert.ToDouble(xelement.Value) : 0.0;
-              segment.Points.Add(num3, point3);
+              segment.Points.Add(segmentPointId, point3);
             }
             plate.Segments.Add(segment);
           }
@@ -869,11 +869,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
       MBS.Hole hole;
       XElement element;
       XElement element3;
-      short num;
+      short point1Id;
       MBS.Point point;
       XElement element5;
       XElement element9;
-      short num2;
+      short point2Id;
       MBS.Point point2;
 
       // Only direct Hole children are read, unlike the other readers. This keeps the Hole elements
@@ -894,7 +894,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         foreach (XElement point1 in holes.Descendants("Point1"))
         {
           element3 = point1.Element("Id");
-          num = element3 != null ? Convert.ToInt16(element3.Value) : (short)0;
+          point1Id = element3 != null ? Convert.ToInt16(element3.Value) : (short)0;
           point = default(MBS.Point);
           element3 = point1.Element("X");
           point.X = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
@@ -902,12 +902,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point.Y = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
           element3 = point1.Element("Z");
           point.Z = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
-          hole.Point1 = new KeyValuePair<short, MBS.Point>(num, point);
+          hole.Point1 = new KeyValuePair<short, MBS.Point>(point1Id, point);
         }
         foreach (XElement point2Element in holes.Descendants("Point2"))
         {
           element5 = point2Element.Element("Id");
-          num2 = element5 != null ? Convert.ToInt16(element5.Value) : (short)0;
+          point2Id = element5 != null ? Convert.ToInt16(element5.Value) : (short)0;
           point2 = default(MBS.Point);
           element5 = point2Element.Element("X");
           point2.X = element5 != null ? Convert.ToDouble(element5.Value) : 0.0;
@@ -915,7 +915,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point2.Y = element5 != null ? Convert.ToDouble(element5.Value) : 0.0;
           element5 = point2Element.Element("Z");
           point2.Z = element5 != null ? Convert.ToDouble(element5.Value) : 0.0;
-          hole.Point2 = new KeyValuePair<short, MBS.Point>(num2, point2);
+          hole.Point2 = new KeyValuePair<short, MBS.Point>(point2Id, point2);
         }
         element = holes.Element("Diameter");
         hole.Diameter = element != null ? Convert.ToDouble(element.Value) : 0.0;
@@ -979,11 +979,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
       XElement element;
       XElement element2;
       XElement element3;
-      short num;
+      short point1Id;
       MBS.Point point;
       XElement element4;
       XElement element6;
-      short num2;
+      short point2Id;
       MBS.Point point2;
       foreach (XElement welds in plate.Element("Welds").Descendants("Weld"))
       {
@@ -998,7 +998,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         if (element != null)
         {
           element3 = element.Element("Id");
-          num = element3 != null ? Convert.ToInt16(element3.Value) : (short)0;
+          point1Id = element3 != null ? Convert.ToInt16(element3.Value) : (short)0;
           point = default(MBS.Point);
           element3 = element.Element("X");
           point.X = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
@@ -1006,13 +1006,13 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point.Y = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
           element3 = element.Element("Z");
           point.Z = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
-          weld.Point1 = new KeyValuePair<short, MBS.Point>(num, point);
+          weld.Point1 = new KeyValuePair<short, MBS.Point>(point1Id, point);
         }
         element4 = welds.Element("Point2");
         if (element4 != null)
         {
           element6 = element4.Element("Id");
-          num2 = element6 != null ? Convert.ToInt16(element6.Value) : (short)0;
+          point2Id = element6 != null ? Convert.ToInt16(element6.Value) : (short)0;
           point2 = default(MBS.Point);
           element6 = element4.Element("X");
           point2.X = element6 != null ? Convert.ToDouble(element6.Value) : 0.0;
@@ -1020,7 +1020,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point2.Y = element6 != null ? Convert.ToDouble(element6.Value) : 0.0;
           element6 = element4.Element("Z");
           point2.Z = element6 != null ? Convert.ToDouble(element6.Value) : 0.0;
-          weld.Point2 = new KeyValuePair<short, MBS.Point>(num2, point2);
+          weld.Point2 = new KeyValuePair<short, MBS.Point>(point2Id, point2);
         }
         element2 = welds.Element("Plate1");
         weld.Plate1 = element2 != null ? Convert.ToInt16(element2.Value) : (short)0;
@@ -1034,7 +1034,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
       MBS.Cut cut;
       XElement xelement;
       XElement element;
-      short num;
+      short pointId;
       MBS.Point point;
       foreach (XElement cuts in plate.Element("Cuts").Descendants("Cut"))
       {
@@ -1051,7 +1051,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         foreach (XElement points in cuts.Element("Points").Descendants("Point"))
         {
           element = points.Element("Id");
-          num = element != null ? Convert.ToInt16(element.Value) : (short)0;
+          pointId = element != null ? Convert.ToInt16(element.Value) : (short)0;
           point = default(MBS.Point);
           element = points.Element("X");
           point.X = element != null ? Convert.ToDouble(element.Value) : 0.0;
@@ -1059,7 +1059,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point.Y = element != null ? Convert.ToDouble(element.Value) : 0.0;
           element = points.Element("Z");
           point.Z = element != null ? Convert.ToDouble(element.Value) : 0.0;
-          cut.Points.Add(num, point);
+          cut.Points.Add(pointId, point);
         }
         plateEntity.Cuts.Add(cut);
       }
