@@ -98,11 +98,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		public void RecursivelyDeserializeDrawingFiles(BinaryReader reader)
 		{
 			// With a count of zero the existing Dependencies list is kept.
-			int num = reader.ReadInt32();
-			if (num > 0)
+			int dependencyCount = reader.ReadInt32();
+			if (dependencyCount > 0)
 			{
 				Dependencies = new List<DrawingFile>();
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < dependencyCount; i++)
 				{
 					DrawingFile drawingFile = new DrawingFile();
 					drawingFile.Deserialize(reader);

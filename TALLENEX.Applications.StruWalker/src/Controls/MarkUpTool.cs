@@ -374,9 +374,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 pickResult = pickResult.Children[firstChild];
                 // The index of the first picked child is read as the snap group. It matches
                 // because Custom_PickDrawEvent pushes MarkUp (0x64) as the outermost name.
-                SnapGroupType num = (SnapGroupType)firstChild;
-                int index2;
-                if (num != SnapGroupType.MarkUp)
+                SnapGroupType snapGroup = (SnapGroupType)firstChild;
+                int redLineIndex;
+                if (snapGroup != SnapGroupType.MarkUp)
                 {
                     return;
                 }
@@ -384,10 +384,10 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 // down to the redline index pushed under it.
                 int markUpIndex = pickResult.GetFirstChild();
                 pickResult = pickResult.Children[markUpIndex];
-                index2 = pickResult.GetFirstChild();
+                redLineIndex = pickResult.GetFirstChild();
                 // The redline index is looked up in the markup picked at the markup level of the
                 // pick tree. The index pushed came from the document's markup list at position i.
-                mHighlightedRedLine = mStruWalkerControl.StruWalkerDocument.MarkUps.ElementAt(markUpIndex).RedLines[index2];
+                mHighlightedRedLine = mStruWalkerControl.StruWalkerDocument.MarkUps.ElementAt(markUpIndex).RedLines[redLineIndex];
             }
         }
 

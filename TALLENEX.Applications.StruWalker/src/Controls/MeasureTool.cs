@@ -2202,14 +2202,14 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 Ray pickRay = Render.Impl.Camera.GetWorldPickRay();
                 if (this.tooltype == MeasureToolSelectionType.CentreOfGravity)
                 {
-                    int num3 = result.GetMinDepthChild();
-                    if (num3 != -1)
+                    int childIndex = result.GetMinDepthChild();
+                    if (childIndex != -1)
                     {
-                        result = result.Children[num3];
+                        result = result.Children[childIndex];
                         // Under COG mode the level below the section is the entity index. The
                         // triangle level is not needed.
-                        num3 = result.GetMinDepthChild();
-                        Entity entity = m.Entities[num3];
+                        childIndex = result.GetMinDepthChild();
+                        Entity entity = m.Entities[childIndex];
                         if (this.SetStartToCOG(entity, out overpoint))
                         {
                             this.onmouseoverimage = "cog";
@@ -2219,11 +2219,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 }
                 else
                 {
-                    int num = result.GetMinDepthChild();
-                    if (num != -1)
+                    int groupIndex = result.GetMinDepthChild();
+                    if (groupIndex != -1)
                     {
-                        result = result.Children[num];
-                        MeasureTool.SnapGroupType sgt = (SnapGroupType)num;
+                        result = result.Children[groupIndex];
+                        MeasureTool.SnapGroupType sgt = (SnapGroupType)groupIndex;
                         if (sgt == SnapGroupType.Model)
                         {
                             switch (this.ProcessEntityPickResult(m, result, pickRay, out overpoint))
@@ -2359,11 +2359,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
                         break;
                     case MeasureToolSelectionType.PointToPoint:
                         {
-                            int num = result.GetMinDepthChild();
-                            if (num != -1)
+                            int groupIndex = result.GetMinDepthChild();
+                            if (groupIndex != -1)
                             {
-                                result = result.Children[num];
-                                MeasureTool.SnapGroupType sgt = (SnapGroupType)num; 
+                                result = result.Children[groupIndex];
+                                MeasureTool.SnapGroupType sgt = (SnapGroupType)groupIndex; 
                                 if (sgt == SnapGroupType.Model)
                                     this.ProcessEntityPickResult(m, result, pickRay);
                                 else if (sgt == SnapGroupType.Grid)
@@ -2377,11 +2377,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
                         }
                     case MeasureToolSelectionType.AutoMeasure_Object:
                         {
-                            int num = result.GetMinDepthChild();
-                            if (num != -1)
+                            int groupIndex = result.GetMinDepthChild();
+                            if (groupIndex != -1)
                             {
-                                result = result.Children[num];
-                                MeasureTool.SnapGroupType sgt = (SnapGroupType)num;
+                                result = result.Children[groupIndex];
+                                MeasureTool.SnapGroupType sgt = (SnapGroupType)groupIndex;
                                 if (sgt == SnapGroupType.Model)
                                     this.ProcessEntityPickResult(m, result, pickRay);
                                 else if (sgt == SnapGroupType.Grid)
@@ -2393,11 +2393,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
                         }
                     case MeasureToolSelectionType.AutoMeasure_Face:
                         {
-                            int num = result.GetMinDepthChild();
-                            if (num != -1)
+                            int groupIndex = result.GetMinDepthChild();
+                            if (groupIndex != -1)
                             {
-                                result = result.Children[num];
-                                MeasureTool.SnapGroupType sgt = (SnapGroupType)num;
+                                result = result.Children[groupIndex];
+                                MeasureTool.SnapGroupType sgt = (SnapGroupType)groupIndex;
                                 if (sgt == SnapGroupType.Model)
                                     this.ProcessEntityPickResult(m, result, pickRay);
                                 else if (sgt == SnapGroupType.Grid)
@@ -2410,11 +2410,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
                             
                     default:
                         {
-                            int num = result.GetMinDepthChild();
-                            if (num != -1)
+                            int groupIndex = result.GetMinDepthChild();
+                            if (groupIndex != -1)
                             {
-                                result = result.Children[num];
-                                MeasureTool.SnapGroupType sgt = (SnapGroupType)num;
+                                result = result.Children[groupIndex];
+                                MeasureTool.SnapGroupType sgt = (SnapGroupType)groupIndex;
                                 if (sgt == SnapGroupType.Model)
                                     this.ProcessEntityPickResult(m, result, pickRay);
                                 else if (sgt == SnapGroupType.Grid)

@@ -571,9 +571,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.AWS
         private int GetRotationDirection(List<Vector3> facePoints)
         {
             double area = 0;
-            int num = facePoints.Count;
-            double prevX = facePoints[num - 1].X;
-            double yPrevious = facePoints[num - 1].Y;
+            int pointCount = facePoints.Count;
+            double prevX = facePoints[pointCount - 1].X;
+            double yPrevious = facePoints[pointCount - 1].Y;
             foreach (Vector3 p in facePoints)
             {
                 double yCurrent;
