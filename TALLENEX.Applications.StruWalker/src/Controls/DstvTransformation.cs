@@ -38,7 +38,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				}
 
 				DstvData dstvData = DstvDataExtensions.GetDstvData(camFileName);
-				if ((object)dstvData == null)
+				if (dstvData == null)
 				{
 					continue;
 				}
@@ -97,7 +97,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				}
 
 				DstvData dstvData = DstvDataExtensions.GetDstvData(camFileName);
-				if ((object)dstvData == null)
+				if (dstvData == null)
 				{
 					continue;
 				}

@@ -351,7 +351,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				}
 				else
 				{
-					mEntityIDMap.Add (Guid.Empty, keyValues[(object)"Unassigned"]);
+					mEntityIDMap.Add (Guid.Empty, keyValues["Unassigned"]);
 				}
 			}
 

@@ -391,7 +391,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
         private void ReportProgress(int progressValue)
         {
             if (mProgressChanged != null)
-                mProgressChanged((object)this, new ProgressChangedEventArgs(progressValue, (object)null));
+                mProgressChanged(this, new ProgressChangedEventArgs(progressValue, null));
         }
 
         /// <summary>

@@ -297,7 +297,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare.Models
                     return;
                 }
                 BinaryWriter ostr = new BinaryWriter(fs);
-                ostr.Write((int)4);
+                ostr.Write(4);
 
                 ostr.Write(this.model.Annotations.Count);
                 // Dictionary.Add throws ArgumentException if the same entity appears twice in

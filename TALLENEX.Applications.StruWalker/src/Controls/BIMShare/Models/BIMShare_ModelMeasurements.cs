@@ -243,7 +243,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare.Models
             {
 
                 BinaryWriter ostr = new BinaryWriter(new FileStream(bf.Filename, System.IO.FileMode.Create));
-                ostr.Write((int)5);
+                ostr.Write(5);
 
                 ostr.Write(this.model.MeasurementGroups.Count);
                 foreach (TALLENEX.Applications.StruWalker.Controls.Measurements.Measurement_Group mg in this.model.MeasurementGroups)
