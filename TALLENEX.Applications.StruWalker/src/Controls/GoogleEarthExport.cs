@@ -655,11 +655,10 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 string transformString = String.Empty;
                 foreach (var val in values)
                 {
-                    double dVal = (double)val;
                     if (transformString == String.Empty)
-                        transformString = Math.Round(dVal, ColladaDigits).ToString();
+                        transformString = Math.Round(val, ColladaDigits).ToString();
                     else
-                        transformString += ' ' + Math.Round(dVal, ColladaDigits).ToString();
+                        transformString += ' ' + Math.Round(val, ColladaDigits).ToString();
                 }
                 xmlWriter.WriteElementString("matrix", transformString);
 
@@ -689,11 +688,10 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 string transformString = String.Empty;
                 foreach (var val in values)
                 {
-                    double dVal = (double)val;
                     if (transformString == String.Empty)
-                        transformString = Math.Round(dVal, ColladaDigits).ToString();
+                        transformString = Math.Round(val, ColladaDigits).ToString();
                     else
-                        transformString += ' ' + Math.Round(dVal, ColladaDigits).ToString();
+                        transformString += ' ' + Math.Round(val, ColladaDigits).ToString();
                 }
                 xmlWriter.WriteElementString("matrix", transformString);
 
@@ -1302,11 +1300,10 @@ namespace TALLENEX.Applications.StruWalker.Controls
             double[] loTransformValues = loTransform.ToArray();
             foreach (var val in loTransformValues)
             {
-                double dVal = (double)val;
                 if (String.IsNullOrEmpty(loModelTransformMatrix.ValueString))
-                    loModelTransformMatrix.ValueString = Math.Round(dVal, 6).ToString();
+                    loModelTransformMatrix.ValueString = Math.Round(val, 6).ToString();
                 else
-                    loModelTransformMatrix.ValueString += " " + Math.Round(dVal, 6).ToString();
+                    loModelTransformMatrix.ValueString += " " + Math.Round(val, 6).ToString();
             }
 
             entityNode.Matrix = new Matrix[1] { loModelTransformMatrix };

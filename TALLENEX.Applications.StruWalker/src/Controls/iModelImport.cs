@@ -960,8 +960,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				IEnumerable<double> iModelWeights = iModelGeometry.Weights();
 				weights = new List<double>();
 				foreach(double w in iModelWeights) {
-					double myW = (double)w;
-					weights.Add(myW);
+					weights.Add(w);
 				}
 			}
 			
@@ -972,8 +971,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			int orderU = iModelGeometry.GetOrderU();
 			IEnumerable<double> iModelKnotsU = iModelGeometry.KnotUs();
 			foreach(double k in iModelKnotsU) {
-				double val = (double)k;
-				knotsU.Add(val);
+				knotsU.Add(k);
 			}
 			
 			int ctrlPointCountV = iModelGeometry.GetNumVControlPoint();
@@ -983,8 +981,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			int orderV = iModelGeometry.GetOrderV();
 			IEnumerable<double> iModelKnotsV = iModelGeometry.KnotVs();
 			foreach(double val in iModelKnotsV) {
-				double myVal = (double)val;
-				knotsV.Add(myVal);
+				knotsV.Add(val);
 			}
 			
 			Vector3 corner;
@@ -1545,14 +1542,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			
 			IEnumerable<double> iModelKnots = iModelBSplineCurve.Knots();
 			foreach(double k in iModelKnots) {
-				double knot = (double)k;
-				knots.Add(knot);
+				knots.Add(k);
 			}
 
 			IEnumerable<double> iModelWeights = iModelBSplineCurve.Weights();
 			foreach(double w in iModelWeights) {
-				double weight = (double)w;
-				weights.Add(weight);
+				weights.Add(w);
 			}
 			
 			Vector3 retPos;
