@@ -374,7 +374,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
             floatColors[0] = entityEffect.Color.R / 255.0f;
             floatColors[1] = entityEffect.Color.G / 255.0f;
             floatColors[2] = entityEffect.Color.B / 255.0f;
-            xmlWriter.WriteElementString("color", String.Format("{0} {1} {2} 1", Math.Round(floatColors[0], 6), Math.Round(floatColors[1], 6), Math.Round(floatColors[2], 6)));
+            xmlWriter.WriteElementString("color", String.Format("{0} {1} {2} 1", Math.Round(floatColors[0], ColladaDigits), Math.Round(floatColors[1], ColladaDigits), Math.Round(floatColors[2], ColladaDigits)));
             xmlWriter.WriteEndElement();
 
             xmlWriter.WriteStartElement("specular");
@@ -1227,7 +1227,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
             floatColors[0] = displayColor.R / 255.0f;
             floatColors[1] = displayColor.G / 255.0f;
             floatColors[2] = displayColor.B / 255.0f;
-            loDiffuseColor.ValueString = String.Format("{0} {1} {2} 1", Math.Round(floatColors[0],6), Math.Round(floatColors[1],6), Math.Round(floatColors[2],6));
+            loDiffuseColor.ValueString = String.Format("{0} {1} {2} 1", Math.Round(floatColors[0],ColladaDigits), Math.Round(floatColors[1],ColladaDigits), Math.Round(floatColors[2],ColladaDigits));
             loDiffuse.Color = loDiffuseColor;
             loPhong.Diffuse = loDiffuse;
             
@@ -1301,9 +1301,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
             foreach (var val in loTransformValues)
             {
                 if (String.IsNullOrEmpty(loModelTransformMatrix.ValueString))
-                    loModelTransformMatrix.ValueString = Math.Round(val, 6).ToString();
+                    loModelTransformMatrix.ValueString = Math.Round(val, ColladaDigits).ToString();
                 else
-                    loModelTransformMatrix.ValueString += " " + Math.Round(val, 6).ToString();
+                    loModelTransformMatrix.ValueString += " " + Math.Round(val, ColladaDigits).ToString();
             }
 
             entityNode.Matrix = new Matrix[1] { loModelTransformMatrix };
