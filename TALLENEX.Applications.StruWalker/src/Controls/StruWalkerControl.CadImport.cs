@@ -31,41 +31,41 @@ namespace TALLENEX.Applications.StruWalker.Controls
     {
         #region "Public Events"
 
-        public event EventHandler SelectionChangedEvent { add { ur += value; } remove { ur -= value; } }
+        public event EventHandler SelectionChangedEvent { add { mSelectionChangedHandlers += value; } remove { mSelectionChangedHandlers -= value; } }
 
-        public event EventHandler ModelChanged { add { us += value; } remove { us -= value; } }
+        public event EventHandler ModelChanged { add { mModelChangedHandlers += value; } remove { mModelChangedHandlers -= value; } }
 
-        public event EventHandler ModelLoadFailed { add { ut += value; } remove { ut -= value; } }
+        public event EventHandler ModelLoadFailed { add { mModelLoadFailedHandlers += value; } remove { mModelLoadFailedHandlers -= value; } }
 
-        public event EventHandler<AnnotationEventArgs> AnnotationAdded { add { uu += value; } remove { uu -= value; } }
-        public event EventHandler<AnnotationEventArgs> AnnotationRemoved { add { uv += value; } remove { uv -= value; } }
-        public event EventHandler<AnnotationEventArgs> AnnotationChanged { add { uw += value; } remove { uw -= value; } }
+        public event EventHandler<AnnotationEventArgs> AnnotationAdded { add { mAnnotationAddedHandlers += value; } remove { mAnnotationAddedHandlers -= value; } }
+        public event EventHandler<AnnotationEventArgs> AnnotationRemoved { add { mAnnotationRemovedHandlers += value; } remove { mAnnotationRemovedHandlers -= value; } }
+        public event EventHandler<AnnotationEventArgs> AnnotationChanged { add { mAnnotationChangedHandlers += value; } remove { mAnnotationChangedHandlers -= value; } }
 
-        public event EventHandler AnnotationTranslationsChanged { add { ux += value; } remove { ux -= value; } }
+        public event EventHandler AnnotationTranslationsChanged { add { mAnnotationTranslationsChangedHandlers += value; } remove { mAnnotationTranslationsChangedHandlers -= value; } }
 
-        public event EventHandler<MarkUpEventArgs> MarkUpAdded { add { uy += value; } remove { uy -= value; } }
-        public event EventHandler<MarkUpEventArgs> MarkUpRemoved { add { uz += value; } remove { uz -= value; } }
-        public event EventHandler<MarkUpEventArgs> MarkUpChanged { add { va += value; } remove { va -= value; } }
-        public event EventHandler<MarkUpEventArgs> OnMarkUpCompleted { add { vb += value; } remove { vb -= value; } }
-        public event EventHandler<MarkUpEventArgs> OnRedLineDeleted { add { vc += value; } remove { vc -= value; } }
+        public event EventHandler<MarkUpEventArgs> MarkUpAdded { add { mMarkUpAddedHandlers += value; } remove { mMarkUpAddedHandlers -= value; } }
+        public event EventHandler<MarkUpEventArgs> MarkUpRemoved { add { mMarkUpRemovedHandlers += value; } remove { mMarkUpRemovedHandlers -= value; } }
+        public event EventHandler<MarkUpEventArgs> MarkUpChanged { add { mMarkUpChangedHandlers += value; } remove { mMarkUpChangedHandlers -= value; } }
+        public event EventHandler<MarkUpEventArgs> OnMarkUpCompleted { add { mMarkUpCompletedHandlers += value; } remove { mMarkUpCompletedHandlers -= value; } }
+        public event EventHandler<MarkUpEventArgs> OnRedLineDeleted { add { mRedLineDeletedHandlers += value; } remove { mRedLineDeletedHandlers -= value; } }
 
-        public event EventHandler<MarkUpEventArgs> MarkUpTextChanged { add { vd += value; } remove { vd -= value; } }
+        public event EventHandler<MarkUpEventArgs> MarkUpTextChanged { add { mMarkUpTextChangedHandlers += value; } remove { mMarkUpTextChangedHandlers -= value; } }
 
-        public event EventHandler UnitsChanged { add { ve += value; } remove { ve -= value; } }
+        public event EventHandler UnitsChanged { add { mUnitsChangedHandlers += value; } remove { mUnitsChangedHandlers -= value; } }
 
-        public event EventHandler DocumentImported { add { vf += value; } remove { vf -= value; } }
+        public event EventHandler DocumentImported { add { mDocumentImportedHandlers += value; } remove { mDocumentImportedHandlers -= value; } }
 
-        public event EventHandler<TaskEventArgs> TaskUpdated { add { vg += value; } remove { vg -= value; } }
+        public event EventHandler<TaskEventArgs> TaskUpdated { add { mTaskUpdatedHandlers += value; } remove { mTaskUpdatedHandlers -= value; } }
 
-        public event EventHandler<LoadFileEventArgs> ShowDrawingFile { add { vh += value; } remove { vh -= value; } }
+        public event EventHandler<LoadFileEventArgs> ShowDrawingFile { add { mShowDrawingFileHandlers += value; } remove { mShowDrawingFileHandlers -= value; } }
 
-        public event EventHandler<LoadFileEventArgs> ShowCamFile { add { vi += value; } remove { vi -= value; } }
+        public event EventHandler<LoadFileEventArgs> ShowCamFile { add { mShowCamFileHandlers += value; } remove { mShowCamFileHandlers -= value; } }
 
-        public event EventHandler<ClashResultEventArgs> ClashResultEdited { add { vj += value; } remove { vj -= value; } }
+        public event EventHandler<ClashResultEventArgs> ClashResultEdited { add { mClashResultEditedHandlers += value; } remove { mClashResultEditedHandlers -= value; } }
 
-        public event EventHandler DrawComplete { add { vk += value; } remove { vk -= value; } }
+        public event EventHandler DrawComplete { add { mDrawCompleteHandlers += value; } remove { mDrawCompleteHandlers -= value; } }
 
-        public event EventHandler<ModelImportCompleteEventArgs> AlternateModelImportCompleted { add { vl += value; } remove { vl -= value; } }
+        public event EventHandler<ModelImportCompleteEventArgs> AlternateModelImportCompleted { add { mAlternateModelImportCompletedHandlers += value; } remove { mAlternateModelImportCompletedHandlers -= value; } }
 
         #endregion
 

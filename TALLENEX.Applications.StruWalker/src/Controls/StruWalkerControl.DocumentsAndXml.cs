@@ -467,8 +467,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			if ( form != null ) {
 				form.ShowCamFile( path );
 			} else {
-				if ( vi != null )
-					vi( this, new LoadFileEventArgs( path ) );
+				if ( mShowCamFileHandlers != null )
+					mShowCamFileHandlers( this, new LoadFileEventArgs( path ) );
 			}
 		}
 
@@ -519,8 +519,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		/// <param name="task"></param>
 		public void BringTaskIntoView( Task task )
 		{
-			if ( vg != null )
-				vg( this, new TaskEventArgs( task ) );
+			if ( mTaskUpdatedHandlers != null )
+				mTaskUpdatedHandlers( this, new TaskEventArgs( task ) );
 		}
 
 		#region Fit view to clipped

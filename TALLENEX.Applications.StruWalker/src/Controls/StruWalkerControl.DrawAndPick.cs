@@ -46,7 +46,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			mStruWalkerDocument.BoundingBoxChanged -= new EventHandler(StruWalkerDocument_BoundingBoxChanged);
 			mStruWalkerDocument.BoundingBoxChanged += new EventHandler(StruWalkerDocument_BoundingBoxChanged);
 
-			if (this.us != null)
+			if (this.mModelChangedHandlers != null)
 			{
 				if (IsHandleCreated)
 				{
@@ -55,29 +55,29 @@ namespace TALLENEX.Applications.StruWalker.Controls
 					// handle.
 					if (InvokeRequired)
 					{
-						CrossThreadEventCallback Callback = new CrossThreadEventCallback(us);
+						CrossThreadEventCallback Callback = new CrossThreadEventCallback(mModelChangedHandlers);
 						this.Invoke(Callback, new Object[]{this, new EventArgs()});
 					}
 					else
 					{
-						us(this, new EventArgs());
+						mModelChangedHandlers(this, new EventArgs());
 					}
 				}
 			}
 			
 			// Let clash control know that the model has been changed (so we can remain consistent)
-			if (this.ve != null)
+			if (this.mUnitsChangedHandlers != null)
 			{
 				if (this.IsHandleCreated)
 				{
 					if (this.InvokeRequired)
 					{
-						CrossThreadEventCallback Callback = new CrossThreadEventCallback(this.ve);
+						CrossThreadEventCallback Callback = new CrossThreadEventCallback(this.mUnitsChangedHandlers);
 						this.Invoke(Callback, new Object[]{this, new EventArgs()});
 					}
 					else
 					{
-						this.ve(this, new EventArgs());
+						this.mUnitsChangedHandlers(this, new EventArgs());
 					}
 				}
 			}
@@ -103,9 +103,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
             }
             ErrorHandler.Instance.ReportErrorMessageBoxNoLog(failMsg, null, ErrorHandler.ErrorLevel.Information);
 
-            if (ut != null)
+            if (mModelLoadFailedHandlers != null)
 			{
-				ut(this, new EventArgs());
+				mModelLoadFailedHandlers(this, new EventArgs());
 			}
 		}
 		#endregion
@@ -122,7 +122,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				if (mLiteMode && Render.HasImpl() && Render.LiteMode)
 				{
 					// MoreRequired is passed on at once, so the view calls back to finish the draw
-					// before the overlay and the vk event run.
+					// before the overlay and the mDrawCompleteHandlers event run.
 					if (mStruWalkerDocument.LiteDraw(view3DControl) == View3DControl.DrawResult.MoreRequired)
 					{
 						return View3DControl.DrawResult.MoreRequired;
@@ -165,10 +165,10 @@ namespace TALLENEX.Applications.StruWalker.Controls
 					Render.Impl.DrawImage(DispalyTexture, new Vector3(0.05 * view3DControl.Camera.ViewportSize.X, 0.9 * view3DControl.Camera.ViewportSize.Y, 0.0));
 				}
 			}
-            // vk is raised only once a finished draw has at least one model.
-            if (this.vk != null && mStruWalkerDocument.Models.Count > 0)
+            // mDrawCompleteHandlers is raised only once a finished draw has at least one model.
+            if (this.mDrawCompleteHandlers != null && mStruWalkerDocument.Models.Count > 0)
             {
-                this.vk(this, System.EventArgs.Empty);
+                this.mDrawCompleteHandlers(this, System.EventArgs.Empty);
             }
             return View3DControl.DrawResult.Finished;
 		}
@@ -792,9 +792,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
 		{
 			// The view is repainted so the new highlight shows even when no handler is attached.
 			mView3DControl.Invalidate();
-			if (this.ur != null)
+			if (this.mSelectionChangedHandlers != null)
 			{
-				this.ur(this, new EventArgs());
+				this.mSelectionChangedHandlers(this, new EventArgs());
 			}
 		}
 		#endregion

@@ -269,8 +269,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			{
 				// Without a host form, the request is raised as an event carrying the path
 				// instead.
-				if (vh != null)
-					vh(this, new LoadFileEventArgs(path));
+				if (mShowDrawingFileHandlers != null)
+					mShowDrawingFileHandlers(this, new LoadFileEventArgs(path));
 			}
 		}
 
@@ -380,36 +380,36 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 		public void OnMarkUpAdded(MarkUp markup)
 		{
-			if (uy != null)
-				uy(this, new MarkUpEventArgs(markup));
+			if (mMarkUpAddedHandlers != null)
+				mMarkUpAddedHandlers(this, new MarkUpEventArgs(markup));
 
 			ChangesMade = true;
 		}
 
 		public void OnMarkUpRemoved(MarkUp markup)
 		{
-			if (uz != null)
-				uz(this, new MarkUpEventArgs(markup));
+			if (mMarkUpRemovedHandlers != null)
+				mMarkUpRemovedHandlers(this, new MarkUpEventArgs(markup));
 
 			ChangesMade = true;
 		}
 
 		public void OnMarkUpChanged(MarkUp markup)
 		{
-			if (va != null)
-				va(this, new MarkUpEventArgs(markup));
+			if (mMarkUpChangedHandlers != null)
+				mMarkUpChangedHandlers(this, new MarkUpEventArgs(markup));
 
 			ChangesMade = true;
 		}
 
 		public void OnMarkUpTextChanged(MarkUp markup, string markUpText, System.Drawing.Font font)
 		{
-			if (vd != null)
+			if (mMarkUpTextChangedHandlers != null)
 			{
 				MarkUpEventArgs eventArgs = new MarkUpEventArgs(markup);
 				eventArgs.MarkUpText = markUpText;
 				eventArgs.MarkUpFont = font;
-				vd(this, eventArgs);
+				mMarkUpTextChangedHandlers(this, eventArgs);
 			}
 
 			ChangesMade = true;
@@ -417,16 +417,16 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
 		public void OnAnnotationAdded(Annotation annotation)
 		{
-			if (uu != null)
-				uu(this, new AnnotationEventArgs(annotation));
+			if (mAnnotationAddedHandlers != null)
+				mAnnotationAddedHandlers(this, new AnnotationEventArgs(annotation));
 
 			ChangesMade = true;
 		}
 
 		public void OnAnnotationRemoved(Annotation annotation)
 		{
-			if (uv != null)
-				uv(this, new AnnotationEventArgs(annotation));
+			if (mAnnotationRemovedHandlers != null)
+				mAnnotationRemovedHandlers(this, new AnnotationEventArgs(annotation));
 
 			ChangesMade = true;
 		}
@@ -437,16 +437,16 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			// category colours.
 			AssignAnnotationColorsByCategory();
 
-			if (uw != null)
-				uw(this, new AnnotationEventArgs(annotation));
+			if (mAnnotationChangedHandlers != null)
+				mAnnotationChangedHandlers(this, new AnnotationEventArgs(annotation));
 
 			ChangesMade = true;
 		}
 
 		public void OnAnnotationTranslationsChanged()
 		{
-			if (ux != null)
-				ux(this, new EventArgs());
+			if (mAnnotationTranslationsChangedHandlers != null)
+				mAnnotationTranslationsChangedHandlers(this, new EventArgs());
 		}
 
 		#endregion

@@ -7,13 +7,13 @@ namespace TALLENEX.Applications.StruWalker.Controls
     public partial class StruWalkerControl : BaseControl, IUnitsProvider
     {
         // The handlers of the control's events; each event adds to and removes from its field.
-        private EventHandler ur, us, ut, ux, ve, vf, vk, vm;
-        private EventHandler<AnnotationEventArgs> uu, uv, uw;
-        private EventHandler<MarkUpEventArgs> uy, uz, va, vb, vc, vd;
-        private EventHandler<TaskEventArgs> vg;
-        private EventHandler<LoadFileEventArgs> vh, vi;
-        private EventHandler<ClashResultEventArgs> vj;
-        private EventHandler<ModelImportCompleteEventArgs> vl;
+        private EventHandler mSelectionChangedHandlers, mModelChangedHandlers, mModelLoadFailedHandlers, mAnnotationTranslationsChangedHandlers, mUnitsChangedHandlers, mDocumentImportedHandlers, mDrawCompleteHandlers, mCurrentModelChangedHandlers;
+        private EventHandler<AnnotationEventArgs> mAnnotationAddedHandlers, mAnnotationRemovedHandlers, mAnnotationChangedHandlers;
+        private EventHandler<MarkUpEventArgs> mMarkUpAddedHandlers, mMarkUpRemovedHandlers, mMarkUpChangedHandlers, mMarkUpCompletedHandlers, mRedLineDeletedHandlers, mMarkUpTextChangedHandlers;
+        private EventHandler<TaskEventArgs> mTaskUpdatedHandlers;
+        private EventHandler<LoadFileEventArgs> mShowDrawingFileHandlers, mShowCamFileHandlers;
+        private EventHandler<ClashResultEventArgs> mClashResultEditedHandlers;
+        private EventHandler<ModelImportCompleteEventArgs> mAlternateModelImportCompletedHandlers;
 
         /// <summary>
         /// Raised when the units, or the precision lengths are shown in, change.

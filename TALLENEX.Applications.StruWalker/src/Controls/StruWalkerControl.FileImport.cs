@@ -651,8 +651,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     // document is left untouched.
                     if (result.UseAlternateImportHandling)
                     {
-                        if (vl != null)
-                            vl(this, new ModelImportCompleteEventArgs(result.Document));
+                        if (mAlternateModelImportCompletedHandlers != null)
+                            mAlternateModelImportCompletedHandlers(this, new ModelImportCompleteEventArgs(result.Document));
                         return;
                     }
 
@@ -729,8 +729,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
                         if (!mLoadingBswx)
                         {
                             // Raise the event now that loading has finished
-                            if (vf != null)
-                                vf(this, new EventArgs());
+                            if (mDocumentImportedHandlers != null)
+                                mDocumentImportedHandlers(this, new EventArgs());
 
                             // These flags are reset only on the non-.bswx path. For .bswx files
                             // they stay set until the database processing has completed.
@@ -916,18 +916,18 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
         public void InvokeModelChanged()
         {
-            if (us != null)
+            if (mModelChangedHandlers != null)
             {
                 // Subscribers are always raised on the UI thread. A call from another thread
                 // blocks until they have run.
                 if (base.InvokeRequired)
                 {
-                    CrossThreadEventCallback cb = new CrossThreadEventCallback(us.Invoke);
+                    CrossThreadEventCallback cb = new CrossThreadEventCallback(mModelChangedHandlers.Invoke);
                     Invoke(cb, this, new EventArgs());
                 }
                 else
                 {
-                    us(this, new EventArgs());
+                    mModelChangedHandlers(this, new EventArgs());
                 }
             }
         }

@@ -40,10 +40,10 @@ namespace TALLENEX.Applications.StruWalker.Controls
         /// </summary>
         public event EventHandler CurrentModelChanged
         {
-            // CurrentModelChanged has no backing event of its own; handlers are stored in vm,
+            // CurrentModelChanged has no backing event of its own; handlers are stored in mCurrentModelChangedHandlers,
             // which UpdateModel raises.
-            add { vm += value; }
-            remove { vm -= value; }
+            add { mCurrentModelChangedHandlers += value; }
+            remove { mCurrentModelChangedHandlers -= value; }
         }
         #endregion
 
@@ -300,9 +300,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 mView3DControl.Invalidate();
             }
 
-            // vm is null when no handler is subscribed.
-            if (vm != null)
-                vm(this, new EventArgs());
+            // mCurrentModelChangedHandlers is null when no handler is subscribed.
+            if (mCurrentModelChangedHandlers != null)
+                mCurrentModelChangedHandlers(this, new EventArgs());
 
             // Set even when there is no view to redraw.
             ChangesMade = true;

@@ -649,7 +649,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                       + MarkUps.ImageFileFormat.png.ToString());
                     #endregion
                 }
-                vb(this, new MarkUpEventArgs(mActiveMarkUp));
+                mMarkUpCompletedHandlers(this, new MarkUpEventArgs(mActiveMarkUp));
                 // Active state is cleared after the event is raised, so handlers can still see the
                 // markup in the event arguments.
                 mActiveMarkUp = null;
@@ -669,7 +669,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 // not be the same object as mActiveMarkUp.
                 mStruWalkerDocument.MarkUps.Find(e => e.Identifier == mActiveMarkUp.Identifier).RedLines.Remove(mActiveRedLine);
 
-                vc(this, new MarkUpEventArgs(mActiveMarkUp));
+                mRedLineDeletedHandlers(this, new MarkUpEventArgs(mActiveMarkUp));
                 mMarkUpEditControl.Visible = false;
                 mView3DControl.Invalidate();
             }

@@ -255,9 +255,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				if (saveChanges)
 				{
 					mActiveClashResult.Notes = mClashEditControl.ClashResultNotesText;
-					if (vj != null)
+					if (mClashResultEditedHandlers != null)
 					{
-						vj(this, new ClashResultEventArgs(mActiveClashResult));
+						mClashResultEditedHandlers(this, new ClashResultEventArgs(mActiveClashResult));
 					}
 				}
 				// The active result is cleared on both save and cancel, and focus is returned so
