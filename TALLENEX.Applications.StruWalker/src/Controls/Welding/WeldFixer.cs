@@ -1053,19 +1053,19 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding {
                         // the largest web weld size.
                         double min = 0;
                         if (flangeWelds.Count == 1) {
-                            var webweldSizeBelow = flangeWelds.First().BelowPath == null ? 0 : flangeWelds.First().BelowPath.Size.Millimeters;
-                            var webweldSizeAbove = flangeWelds.First().AbovePath == null ? 0 : flangeWelds.First().AbovePath.Size.Millimeters;
-                            min = Math.Max(webweldSizeBelow, webweldSizeAbove);
+                            var flangeWeldSizeBelow = flangeWelds.First().BelowPath == null ? 0 : flangeWelds.First().BelowPath.Size.Millimeters;
+                            var flangeWeldSizeAbove = flangeWelds.First().AbovePath == null ? 0 : flangeWelds.First().AbovePath.Size.Millimeters;
+                            min = Math.Max(flangeWeldSizeBelow, flangeWeldSizeAbove);
                         } else {
                             double belowSize = 0, aboveSize = 0;
-                            var belowWeldLengthsList = flangeWelds.Where(webWeld => webWeld.AbovePath != null);
-                            if (belowWeldLengthsList.Count() > 0) {
-                                belowSize = (double)belowWeldLengthsList.Where(webWeld => webWeld.AbovePath != null).Select(webWeld => webWeld.AbovePath.Size).Max();
+                            var aboveWeldLengthsList = flangeWelds.Where(flangeWeld => flangeWeld.AbovePath != null);
+                            if (aboveWeldLengthsList.Count() > 0) {
+                                aboveSize = (double)aboveWeldLengthsList.Where(flangeWeld => flangeWeld.AbovePath != null).Select(flangeWeld => flangeWeld.AbovePath.Size).Max();
                             }
 
-                            var aboweWeldLengthsList = flangeWelds.Where(webWeld => webWeld.BelowPath != null);
-                            if (aboweWeldLengthsList.Count() > 0) {
-                                aboveSize = (double)aboweWeldLengthsList.Where(webWeld => webWeld.BelowPath != null).Select(webWeld => webWeld.BelowPath.Size).Max();
+                            var belowWeldLengthsList = flangeWelds.Where(flangeWeld => flangeWeld.BelowPath != null);
+                            if (belowWeldLengthsList.Count() > 0) {
+                                belowSize = (double)belowWeldLengthsList.Where(flangeWeld => flangeWeld.BelowPath != null).Select(flangeWeld => flangeWeld.BelowPath.Size).Max();
                             }
 
                             min = Math.Max(belowSize, aboveSize);
@@ -1073,19 +1073,19 @@ namespace TALLENEX.Applications.StruWalker.Controls.Welding {
 
                         double max = 0;
                         if (webWelds.Count == 1) {
-                            var flangeWeldSizeBelow = webWelds.First().BelowPath == null ? 0 : webWelds.First().BelowPath.Size.Millimeters;
-                            var flangeWeldSizeAbove = webWelds.First().AbovePath == null ? 0 : webWelds.First().AbovePath.Size.Millimeters;
-                            max = Math.Max(flangeWeldSizeBelow, flangeWeldSizeAbove);
+                            var webWeldSizeBelow = webWelds.First().BelowPath == null ? 0 : webWelds.First().BelowPath.Size.Millimeters;
+                            var webWeldSizeAbove = webWelds.First().AbovePath == null ? 0 : webWelds.First().AbovePath.Size.Millimeters;
+                            max = Math.Max(webWeldSizeBelow, webWeldSizeAbove);
                         } else {
                             double belowSize = 0, aboveSize = 0;
-                            var belowWeldLengthsList = webWelds.Where(flangeWeld => flangeWeld.AbovePath != null);
-                            if (belowWeldLengthsList.Count() > 0) {
-                                belowSize = (double)belowWeldLengthsList.Where(flangeWeld => flangeWeld.AbovePath != null).Select(flangeWeld => flangeWeld.AbovePath.Size).Max();
+                            var aboveWeldLengthsList = webWelds.Where(webWeld => webWeld.AbovePath != null);
+                            if (aboveWeldLengthsList.Count() > 0) {
+                                aboveSize = (double)aboveWeldLengthsList.Where(webWeld => webWeld.AbovePath != null).Select(webWeld => webWeld.AbovePath.Size).Max();
                             }
 
-                            var aboweWeldLengthsList = webWelds.Where(flangeWeld => flangeWeld.BelowPath != null);
-                            if (aboweWeldLengthsList.Count() > 0) {
-                                aboveSize = (double)aboweWeldLengthsList.Where(flangeWeld => flangeWeld.BelowPath != null).Select(flangeWeld => flangeWeld.BelowPath.Size).Max();
+                            var belowWeldLengthsList = webWelds.Where(webWeld => webWeld.BelowPath != null);
+                            if (belowWeldLengthsList.Count() > 0) {
+                                belowSize = (double)belowWeldLengthsList.Where(webWeld => webWeld.BelowPath != null).Select(webWeld => webWeld.BelowPath.Size).Max();
                             }
 
                             max = Math.Max(belowSize, aboveSize);
