@@ -43,7 +43,7 @@ namespace TALLENEX.Shared.Graphics3D
             int[] numChars = new int[1];
             StringBuilder sb = new StringBuilder();            
 
-            OpenGLExtensions.GetProgramiv(mProgramHandle, (uint)OpenGL.GL_INFO_LOG_LENGTH, length);
+            OpenGLExtensions.GetProgramiv(mProgramHandle, OpenGL.GL_INFO_LOG_LENGTH, length);
 
             // length may be 0 if there is no info log
 
@@ -135,7 +135,7 @@ namespace TALLENEX.Shared.Graphics3D
 			OpenGLExtensions.LinkProgramARB(mProgramHandle);
 
 			int[] online = new int[1];
-			OpenGLExtensions.GetProgramiv(mProgramHandle, (uint)OpenGL.GL_LINK_STATUS, online);
+			OpenGLExtensions.GetProgramiv(mProgramHandle, OpenGL.GL_LINK_STATUS, online);
 			// A link status of 1 means GL_TRUE.
 			mLinked = online[0] == 1;
 
@@ -192,7 +192,7 @@ namespace TALLENEX.Shared.Graphics3D
 			OpenGL.glGetIntegerv(GL_MAX_FRAGMENT_UNIFORM_COMPONENTS, maxLength);
 
 			int[] uniformCount = new int[1];
-			OpenGLExtensions.GetProgramiv(mProgramHandle, (uint)OpenGL.GL_ACTIVE_UNIFORMS, uniformCount);
+			OpenGLExtensions.GetProgramiv(mProgramHandle, OpenGL.GL_ACTIVE_UNIFORMS, uniformCount);
 			
 			for (uint i = 0; i < uniformCount[0]; ++i)
 			{

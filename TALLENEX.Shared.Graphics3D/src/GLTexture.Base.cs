@@ -59,11 +59,11 @@ namespace TALLENEX.Shared.Graphics3D
 			{
 				// The stage is selected before binding so the texture lands on that unit; without
 				// multitexturing everything uses the single unit.
-				OpenGLExtensions.ActiveTexture((uint)(OpenGL.GL_TEXTURE0 + mTextureStage));
+				OpenGLExtensions.ActiveTexture(OpenGL.GL_TEXTURE0 + mTextureStage);
 			}
 			
-			OpenGL.glEnable((uint)type);
-			OpenGL.glBindTexture((uint)type, mTextureId);
+			OpenGL.glEnable(type);
+			OpenGL.glBindTexture(type, mTextureId);
 		}
 		
 		protected override void DoUnBind()
@@ -77,16 +77,16 @@ namespace TALLENEX.Shared.Graphics3D
 
 			if(OpenGLExtensions.IsInitalised && OpenGLExtensions.MultiTexturingSupported)
 			{
-				OpenGLExtensions.ActiveTexture((uint)(OpenGL.GL_TEXTURE0 + mTextureStage));
+				OpenGLExtensions.ActiveTexture(OpenGL.GL_TEXTURE0 + mTextureStage);
 			}
 			
-			OpenGL.glDisable((uint)type);
+			OpenGL.glDisable(type);
 
 			if(OpenGLExtensions.IsInitalised && OpenGLExtensions.MultiTexturingSupported)
 			{
 				// Unit 0 is made active again so later texture calls do not affect the stage just
 				// unbound.
-				OpenGLExtensions.ActiveTexture((uint)(OpenGL.GL_TEXTURE0));
+				OpenGLExtensions.ActiveTexture(OpenGL.GL_TEXTURE0);
 			}
 		}
 

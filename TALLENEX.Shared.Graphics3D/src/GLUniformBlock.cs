@@ -40,7 +40,7 @@ namespace TALLENEX.Shared.Graphics3D
 					int[] ret = new int[1];
 					// The GPU buffer is sized by the driver's block size, while the staging memory
 					// uses the caller's sizeInBytes, so the two can differ.
-					OpenGLExtensions.GetActiveUniformBlockiv(glProgram.ProgramHandle, mIndex, (uint)OpenGL.GL_UNIFORM_BLOCK_DATA_SIZE, ret);
+					OpenGLExtensions.GetActiveUniformBlockiv(glProgram.ProgramHandle, mIndex, OpenGL.GL_UNIFORM_BLOCK_DATA_SIZE, ret);
 					int dataSize = ret[0];
 					mSize = sizeInBytes;
 					OpenGLExtensions.UniformBlockBinding(glProgram.ProgramHandle, mIndex, mBindingPoint);		
@@ -53,11 +53,11 @@ namespace TALLENEX.Shared.Graphics3D
 					Bind();
 					unsafe
 					{
-						OpenGLExtensions.BufferDataARB((uint)OpenGL.GL_UNIFORM_BUFFER, (uint)dataSize, IntPtr.Zero, (uint)OpenGL.GL_DYNAMIC_DRAW);
+						OpenGLExtensions.BufferDataARB(OpenGL.GL_UNIFORM_BUFFER, (uint)dataSize, IntPtr.Zero, OpenGL.GL_DYNAMIC_DRAW);
 					}
 					// Connects the buffer to the same binding point the block index was tied to,
 					// so the shader reads this buffer.
-					OpenGLExtensions.BindBufferBase((uint)OpenGL.GL_UNIFORM_BUFFER, mBindingPoint, mUBO[0]);
+					OpenGLExtensions.BindBufferBase(OpenGL.GL_UNIFORM_BUFFER, mBindingPoint, mUBO[0]);
 					UnBind();
 	
 					mInited = true;
@@ -81,7 +81,7 @@ namespace TALLENEX.Shared.Graphics3D
 			unsafe
 			{
 				System.Runtime.InteropServices.Marshal.StructureToPtr(obj, this.mPtr, true);
-				OpenGLExtensions.BufferSubDataARB((uint)OpenGL.GL_UNIFORM_BUFFER, IntPtr.Zero, (uint)this.mSize, this.mPtr);
+				OpenGLExtensions.BufferSubDataARB(OpenGL.GL_UNIFORM_BUFFER, IntPtr.Zero, (uint)this.mSize, this.mPtr);
 			}
 			
 			UnBind();
@@ -90,13 +90,13 @@ namespace TALLENEX.Shared.Graphics3D
 
 		private void Bind()
 		{
-			OpenGLExtensions.BindBufferARB((uint)OpenGL.GL_UNIFORM_BUFFER, mUBO[0]);
+			OpenGLExtensions.BindBufferARB(OpenGL.GL_UNIFORM_BUFFER, mUBO[0]);
 		}
 
 
 		private void UnBind()
 		{
-			OpenGLExtensions.BindBufferARB((uint)OpenGL.GL_UNIFORM_BUFFER, 0);
+			OpenGLExtensions.BindBufferARB(OpenGL.GL_UNIFORM_BUFFER, 0);
 		}
 
 		public override int GetSize()

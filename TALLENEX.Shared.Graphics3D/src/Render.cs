@@ -1129,7 +1129,7 @@ namespace TALLENEX.Shared.Graphics3D
 
             // The factory may return null, so each light is optional and the rig can hold fewer
             // than four lights.
-            DirectionalLight light1 = (DirectionalLight)Render.Factory.CreateDirectionalLight();
+            DirectionalLight light1 = Render.Factory.CreateDirectionalLight();
             if (light1 != null)
             {
                 light1.Pitch = 25.0;
@@ -1143,7 +1143,7 @@ namespace TALLENEX.Shared.Graphics3D
                 this.mDefaultLightingRig.Add(light1);
             }
 
-            DirectionalLight light2 = (DirectionalLight)Render.Factory.CreateDirectionalLight();
+            DirectionalLight light2 = Render.Factory.CreateDirectionalLight();
             if (light2 != null)
             {
                 light2.Pitch = 0.0;
@@ -1153,7 +1153,7 @@ namespace TALLENEX.Shared.Graphics3D
                 this.mDefaultLightingRig.Add(light2);
             }
 
-            DirectionalLight light3 = (DirectionalLight)Render.Factory.CreateDirectionalLight();
+            DirectionalLight light3 = Render.Factory.CreateDirectionalLight();
             if (light3 != null)
             {
                 light3.Pitch = -25.0;
@@ -1163,7 +1163,7 @@ namespace TALLENEX.Shared.Graphics3D
                 this.mDefaultLightingRig.Add(light3);
             }
 
-            DirectionalLight light4 = (DirectionalLight)Render.Factory.CreateDirectionalLight();
+            DirectionalLight light4 = Render.Factory.CreateDirectionalLight();
             if (light4 != null)
             {
                 light4.Pitch = -25.0;
@@ -1181,7 +1181,7 @@ namespace TALLENEX.Shared.Graphics3D
         {
             this.mWidgetLightingRig.Clear();
 
-            DirectionalLight light1 = (DirectionalLight)Render.Factory.CreateDirectionalLight();
+            DirectionalLight light1 = Render.Factory.CreateDirectionalLight();
             if (light1 != null)
             {
                 light1.Pitch = 25.0;
@@ -1195,7 +1195,7 @@ namespace TALLENEX.Shared.Graphics3D
                 this.mWidgetLightingRig.Add(light1);
             }
 
-            DirectionalLight light2 = (DirectionalLight)Render.Factory.CreateDirectionalLight();
+            DirectionalLight light2 = Render.Factory.CreateDirectionalLight();
             if (light2 != null)
             {
                 light2.Pitch = 0.0;
@@ -1205,7 +1205,7 @@ namespace TALLENEX.Shared.Graphics3D
                 this.mWidgetLightingRig.Add(light2);
             }
 
-            DirectionalLight light3 = (DirectionalLight)Render.Factory.CreateDirectionalLight();
+            DirectionalLight light3 = Render.Factory.CreateDirectionalLight();
             if (light3 != null)
             {
                 light3.Pitch = -25.0;
@@ -1215,7 +1215,7 @@ namespace TALLENEX.Shared.Graphics3D
                 this.mWidgetLightingRig.Add(light3);
             }
 
-            DirectionalLight light4 = (DirectionalLight)Render.Factory.CreateDirectionalLight();
+            DirectionalLight light4 = Render.Factory.CreateDirectionalLight();
             if (light4 != null)
             {
                 light4.Pitch = -25.0;
@@ -1236,7 +1236,7 @@ namespace TALLENEX.Shared.Graphics3D
         {
             this.mPivotLightingRig.Clear();
 
-            DirectionalLight light1 = (DirectionalLight)Render.Factory.CreateDirectionalLight();
+            DirectionalLight light1 = Render.Factory.CreateDirectionalLight();
             if (light1 != null)
             {
                 // A single light along Z, with no shadows or flare, used only while a pivot or

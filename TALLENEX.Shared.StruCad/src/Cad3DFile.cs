@@ -1149,7 +1149,7 @@ namespace TALLENEX.Shared.StruCad
 				PutVectorToBuffer(TextEndPos, text.TextEndPosition);
 				PutInt32ToBuffer(TextStylePos, text.FontStyle);
 
-				PutInt32ToBuffer(TextAlignmentPos, (int)text.Alignment);
+				PutInt32ToBuffer(TextAlignmentPos, text.Alignment);
 				PutFloatToBuffer(TextSizePos, text.FontSize);
 				PutInt32ToBuffer(TextFontPos, text.FontNumber);
 				PutInt32ToBuffer(TextCodePagePos, text.CodePage);

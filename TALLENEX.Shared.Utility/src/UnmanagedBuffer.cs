@@ -25,7 +25,7 @@ namespace TALLENEX.Shared.Utility
             this.mElementSize = Marshal.SizeOf(typeof(T));
             // The size in bytes is count × marshalled element size. For example, 100 elements of
             // an 8-byte struct take 800 bytes.
-            this.mBuffer = Marshal.AllocHGlobal((int)(numElements * mElementSize));
+            this.mBuffer = Marshal.AllocHGlobal(numElements * mElementSize);
         }
         /// <summary>
         /// Elements are copied in enumeration order. A null collection throws before any
