@@ -342,8 +342,8 @@ namespace TALLENEX.Shared.DatabaseAccess
                 try
                 {
                     backupfile = backupfile.Replace(@"'", @"''");
-                    String COmmandString = @"RESTORE FILELISTONLY FROM DISK = '" + backupfile + "'";
-                    SQL getDBFiles = new SQL( mContext, CommandType.Text, COmmandString );
+                    String commandString = @"RESTORE FILELISTONLY FROM DISK = '" + backupfile + "'";
+                    SQL getDBFiles = new SQL( mContext, CommandType.Text, commandString );
                     DataSet resultTable = getDBFiles.Execute( SQL.ResultType.DataSet ) as DataSet;
                     if ( resultTable != null )
                     {

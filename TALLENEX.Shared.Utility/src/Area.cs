@@ -145,7 +145,7 @@ namespace TALLENEX.Shared.Utility
         /// </summary>
         public string ToString(string format, IFormatProvider formatProvider)
         {
-            char unitIndefier = '\0';
+            char unitIdentifier = '\0';
 
             if (format == null || format == string.Empty)
             {
@@ -154,14 +154,14 @@ namespace TALLENEX.Shared.Utility
 
             if (format.Length == 2)
             {
-                unitIndefier = format.ToUpper()[1];
+                unitIdentifier = format.ToUpper()[1];
             }
 
             string fpFormat = "#.000";
             switch (format.ToUpper()[0])
             {
                 case 'M':
-                    if (unitIndefier == 'M')
+                    if (unitIdentifier == 'M')
                     {
                         return this.MillimetersSquared.ToString(fpFormat, formatProvider);
                     }
@@ -169,7 +169,7 @@ namespace TALLENEX.Shared.Utility
                     return this.MetersSquared.ToString(fpFormat, formatProvider);
 
                 case 'I':
-                    if (unitIndefier == 'I')
+                    if (unitIdentifier == 'I')
                     {
                         return this.TotalInchesSquared.ToString(fpFormat, formatProvider);
                     }

@@ -523,10 +523,10 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
             // (odd index), going round the outline.
             int numVertices = 8; // in upper bound for <for> loops
             Vertex[] sfhVertices = new Vertex[numVertices];
-            Vector3[] startPoseu = new [] {startPos+eH+eLr, startPos+wH+eLr, startPos+wHr+eL, startPos+wHr+wL,
+            Vector3[] startPositions = new [] {startPos+eH+eLr, startPos+wH+eLr, startPos+wHr+eL, startPos+wHr+wL,
                 startPos+wH+wLr, startPos+eH+wLr, startPos+eHr+wL, startPos+eHr+eL};
             for (int i=0; i<sfhVertices.Length; i++)
-                sfhVertices[i] = new Vertex(startPoseu[i], Tolerance.ModelPositionCoarse);
+                sfhVertices[i] = new Vertex(startPositions[i], Tolerance.ModelPositionCoarse);
             Vertex[] efhVertices = new Vertex[numVertices];
             Vector3[] endPoseu = new [] {endPos+eH+eLr, endPos+wH+eLr, endPos+wHr+eL, endPos+wHr+wL,
                 endPos+wH+wLr, endPos+eH+wLr, endPos+eHr+wL, endPos+eHr+eL};
@@ -559,13 +559,13 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
             // Face i matches outline edge i: planes for straight edges and cylinders for arcs.
             // Each plane's normal points into the hole.
             innerFaces = new [] {
-                    new Face(new Plane(startPoseu[0], -holeHeightDir)),
+                    new Face(new Plane(startPositions[0], -holeHeightDir)),
                     new Face(new Cone(startPos+wH+eL, holeDepthDir, radius, -90)),
-                    new Face(new Plane(startPoseu[2], holeLengthDir)),
+                    new Face(new Plane(startPositions[2], holeLengthDir)),
                     new Face(new Cone(startPos+wH+wL, holeDepthDir, radius, -90)),
-                    new Face(new Plane(startPoseu[4], holeHeightDir)),
+                    new Face(new Plane(startPositions[4], holeHeightDir)),
                     new Face(new Cone(startPos+eH+wL, holeDepthDir, radius, -90)),
-                    new Face(new Plane(startPoseu[6], -holeLengthDir)),
+                    new Face(new Plane(startPositions[6], -holeLengthDir)),
                     new Face(new Cone(startPos+eH+eL, holeDepthDir, radius, -90))
                     };
             loopS = new Loop();
@@ -659,9 +659,9 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
             // Example: radius 3 gives a slot 6 wide between the two straight sides.
             Vector3 slotRad = radius*holeHeightDir;
             Vertex[] sfhVertices = new Vertex[4];
-            Vector3[] startPoseu = new [] {startPos+slotFullHead+slotRad, startPos+slotFullTip+slotRad, startPos+slotFullTip-slotRad, startPos+slotFullHead-slotRad};
+            Vector3[] startPositions = new [] {startPos+slotFullHead+slotRad, startPos+slotFullTip+slotRad, startPos+slotFullTip-slotRad, startPos+slotFullHead-slotRad};
             for (int i=0; i<4; i++)
-                sfhVertices[i] = new Vertex(startPoseu[i], Tolerance.ModelPositionCoarse);
+                sfhVertices[i] = new Vertex(startPositions[i], Tolerance.ModelPositionCoarse);
             Vertex[] efhVertices = new Vertex[4];
             Vector3[] endPoseu = new [] {endPos+slotFullHead+slotRad, endPos+slotFullTip+slotRad, endPos+slotFullTip-slotRad, endPos+slotFullHead-slotRad};
             for (int i=0; i<4; i++)
@@ -682,9 +682,9 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
             efhEdges[2] = new Edge(efhVertices[2], efhVertices[3], null);
             efhEdges[3] = new Edge(efhVertices[3], efhVertices[0], new Arc(endPos+slotFullHead, -holeDepthDir, radius));
             // Face i matches outline edge i: the two flat sides and the two half-cylinder ends.
-            innerFaces = new []{new Face(new Plane(startPoseu[0], -holeHeightDir)),
+            innerFaces = new []{new Face(new Plane(startPositions[0], -holeHeightDir)),
                                 new Face(new Cone(startPos+slotFullTip, holeDepthDir, radius, -90)), 
-                                new Face(new Plane(startPoseu[2], holeHeightDir)), 
+                                new Face(new Plane(startPositions[2], holeHeightDir)), 
                                 new Face(new Cone(startPos+slotFullHead, holeDepthDir, radius, -90))};
             loopS = new Loop();
             loopE = new Loop();
@@ -771,14 +771,14 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
                 holeTipRad = 0.5*slotLength - slotOffset;
             }
             Vertex[] sfhVertices = new Vertex[4];
-            Vector3[] startPoseu = new [] {
+            Vector3[] startPositions = new [] {
                 startPos+holeBodyRad*holeLengthDir+radius*holeHeightDir,
                 startPos-holeTipRad*holeLengthDir+radius*holeHeightDir,
                 startPos-holeTipRad*holeLengthDir-radius*holeHeightDir,
                 startPos+holeBodyRad*holeLengthDir-radius*holeHeightDir
             };
             for (int i=0; i<4; i++)
-                sfhVertices[i] = new Vertex(startPoseu[i], Tolerance.ModelPositionCoarse);
+                sfhVertices[i] = new Vertex(startPositions[i], Tolerance.ModelPositionCoarse);
             Vertex[] efhVertices = new Vertex[4];
             Vector3[] endPoseu = new [] {
                 endPos+holeBodyRad*holeLengthDir+radius*holeHeightDir,
@@ -807,7 +807,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
             // side from vertex i to vertex i+1.
             Vector3[] innerFaceNormals = new [] {-holeHeightDir, holeLengthDir, holeHeightDir, -holeLengthDir };
             for (int i=0; i<4; i++) 
-                innerFaces[i] = new Face(new Plane(startPoseu[i], innerFaceNormals[i]));
+                innerFaces[i] = new Face(new Plane(startPositions[i], innerFaceNormals[i]));
             loopS = new Loop();
             loopE = new Loop();
             for (int i = 0; i<4; i++) {

@@ -46,15 +46,15 @@ namespace TALLENEX.Shared.SpeedTools
             int c = fromlist.Count();
             for (int i = 0; i < c; i++)
             {
-                int fUnitedx = (int)fromlist[i].StartVertex.Position.X / 10;
-                if (this.list.ContainsKey(fUnitedx))
+                int xBucket = (int)fromlist[i].StartVertex.Position.X / 10;
+                if (this.list.ContainsKey(xBucket))
                 {
-                    this.list[fUnitedx].Add(new EdgeSpeedStore(fromlist[i], i));
+                    this.list[xBucket].Add(new EdgeSpeedStore(fromlist[i], i));
                 }
                 else
                 {
-                    this.list.Add(fUnitedx, new List<EdgeSpeedStore>());
-                    this.list[fUnitedx].Add(new EdgeSpeedStore(fromlist[i], i));
+                    this.list.Add(xBucket, new List<EdgeSpeedStore>());
+                    this.list[xBucket].Add(new EdgeSpeedStore(fromlist[i], i));
                 }
             }
         }
@@ -68,8 +68,8 @@ namespace TALLENEX.Shared.SpeedTools
         {
             try
             {
-                int fUnitedx = (int)edge.StartVertex.Position.X / 10;
-                List<EdgeSpeedStore> ba = this.list[fUnitedx];
+                int xBucket = (int)edge.StartVertex.Position.X / 10;
+                List<EdgeSpeedStore> ba = this.list[xBucket];
                 int count = ba.Count();
                 for (int i = 0; i < count; i++)
                 {

@@ -47,15 +47,15 @@ namespace TALLENEX.Shared.SpeedTools
             {
                 // This key must be computed exactly as in FindIndex, or lookups search the wrong
                 // bucket.
-                int fUnitedx = (int)(fromlist[i].Position.X / 10);
-                if (this.list.ContainsKey(fUnitedx))
+                int xBucket = (int)(fromlist[i].Position.X / 10);
+                if (this.list.ContainsKey(xBucket))
                 {
-                    this.list[fUnitedx].Add(new VertexInfo(i, fromlist[i]));
+                    this.list[xBucket].Add(new VertexInfo(i, fromlist[i]));
                 }
                 else
                 {
-                    this.list.Add(fUnitedx, new List<VertexInfo>());
-                    this.list[fUnitedx].Add(new VertexInfo(i,fromlist[i]));
+                    this.list.Add(xBucket, new List<VertexInfo>());
+                    this.list[xBucket].Add(new VertexInfo(i,fromlist[i]));
                 }
             }
         }
