@@ -1373,12 +1373,12 @@ namespace TALLENEX.Shared.Graphics3D
             uint clearBits = 0;
             if ((bufferBits & RenderConst.DrawBufferBit.Color) != 0)
             {
-				clearBits |= 0x00004000;
+				clearBits |= OpenGL.GL_COLOR_BUFFER_BIT;
             }
 
             if ((bufferBits & RenderConst.DrawBufferBit.Depth) != 0)
             {
-				clearBits |= 0x00000100;
+				clearBits |= OpenGL.GL_DEPTH_BUFFER_BIT;
             }
 
             if ((bufferBits & RenderConst.DrawBufferBit.Stencil) != 0)
