@@ -1574,8 +1574,7 @@ namespace TALLENEX.Shared.Graphics3D
         {
             Matrix4 mat4 = new Matrix4();
 
-            const double Pi = 3.14159265358979323846;
-            const double Deg2Rads = Pi * 5.0 / 180.0;
+            const double Deg2Rads = Math.PI * 5.0 / 180.0;
 
             double f = 1.0 / Math.Tan(fov * Deg2Rads);
 

@@ -3651,7 +3651,7 @@ namespace TALLENEX.Shared.Graphics3D
         public void DrawShapeCircle(Point centre, double radius)
         {
             Size sizeTemp = GetViewPortSize();
-            const double twoPi = 6.283185307179586;
+            const double twoPi = 2 * Math.PI;
             // Roughly one vertex per π pixels of radius, with at least 24; for example, radius 150
             // gives 47 vertices.
             int numVerts = (int)(radius / Math.PI);
