@@ -113,6 +113,21 @@ namespace TALLENEX.Tests.Ifc
             Assert.Equal(2, result.Document.Models.Single().Entities.Count);
         }
 
+        [Theory]
+        [InlineData("IFC2X")]
+        [InlineData("IFC2X2")]
+        public void FileWithAMonetaryUnitOpens(string schema)
+        {
+            var fileName = TempFile("monetary" + schema + ".ifc");
+            File.WriteAllText(fileName, IfcSamples.Frame2X3.Replace("'IFC2X3'", "'" + schema + "'").Replace("((#11,#12))", "((#11,#12,#13))")
+                .Replace("#20=", "#13=IFCMONETARYUNIT(.EUR.);\n#20="));
+
+            var result = Import(fileName);
+
+            Assert.Null(result.ErrorMessage);
+            Assert.NotEmpty(result.Document.Models.Single().Entities);
+        }
+
         [Fact]
         public void IfcZipOpensFromTheIfcFileItHolds()
         {

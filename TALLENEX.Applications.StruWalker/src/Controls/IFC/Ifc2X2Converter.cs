@@ -598,7 +598,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                             throw new NotImplementedException();
                     }
                 }
-                else if (!(unit is IfcDerivedUnit))
+                else if (!(unit is IfcDerivedUnit || unit is IfcMonetaryUnit))
                 {
                     throw new NotImplementedException();
                 }

@@ -339,9 +339,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                             throw new NotImplementedException();
                     }
                 }
-                else if (unit is IfcDerivedUnit)
+                else if (unit is IfcDerivedUnit || unit is IfcMonetaryUnit)
                 {
-                    // Derived units are ignored
+                    // Derived and monetary units are ignored
                 }
                 else
                 {

@@ -318,6 +318,11 @@ namespace StruMIS.BIMReview.Interop.IFC.IFC2X
     public class IfcDerivedUnit : StepEntity, IfcUnit { }
 
     /// <summary>
+    /// The IfcMonetaryUnit entity.
+    /// </summary>
+    public class IfcMonetaryUnit : StepEntity, IfcUnit { }
+
+    /// <summary>
     /// The IfcMeasureWithUnit entity.
     /// </summary>
     public class IfcMeasureWithUnit : StepEntity

@@ -323,6 +323,11 @@ namespace StruMIS.BIMReview.Interop.IFC.IFC2X2
     public class IfcDerivedUnit : StepEntity, IfcUnit { }
 
     /// <summary>
+    /// The IfcMonetaryUnit entity.
+    /// </summary>
+    public class IfcMonetaryUnit : StepEntity, IfcUnit { }
+
+    /// <summary>
     /// The IfcMeasureWithUnit entity.
     /// </summary>
     public class IfcMeasureWithUnit : StepEntity
