@@ -360,17 +360,16 @@ namespace TALLENEX.Applications.StruWalker.Controls
                             // becomes 6096.
                             scale = 304.8;
                             break;
-                        case "Millimeter":
                         case "Meter":
-                        case "Millimetre":
                         case "Metre":
-                            // Millimetre and metre spellings, in both US and UK forms, all map to
-                            // the same factor of 1000.
+                            // Metre spellings, in both US and UK forms, map to a factor of 1000.
                             scale = 1000;
                             break;
+                        case "Millimeter":
+                        case "Millimetre":
                         default:
-                            // Any unrecognised or missing unit leaves the geometry unscaled, with
-                            // a factor of 1.
+                            // Millimetres, and any unrecognised or missing unit, leave the
+                            // geometry unscaled, with a factor of 1.
                             scale = 1;
                             break;
                     }
