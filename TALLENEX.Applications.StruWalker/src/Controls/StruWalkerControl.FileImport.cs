@@ -429,12 +429,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
                         case "Feet":
                             scale = 304.8;
                             break;
-                        case "Millimeter":
                         case "Meter":
-                        case "Millimetre":
                         case "Metre":
                             scale = 1000;
                             break;
+                        case "Millimeter":
+                        case "Millimetre":
                         default:
                             scale = 1;
                             break;
