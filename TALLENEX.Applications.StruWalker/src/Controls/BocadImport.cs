@@ -213,8 +213,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
                 // Relies on mIfcModel having been set by IFCBackgroundWorker_RunWorkerCompleted
                 // during ReadIFCFile. If there is no Config element, or the IFC import reports an
-                // error, returns no document or has no models, the field keeps whatever value it
-                // had before.
+                // error, returns no document or has no models, the import stops here.
+                if (mIfcModel == null)
+                {
+                    throw new InvalidDataException(string.Format("The IFC model of {0} could not be read.", Path.GetFileName(mXMLFilePath)));
+                }
+
                 mIfcModel.Source = StruWalkerModel.ModelSource.Bocad;
                 mIfcModel.Name = fileName;
 

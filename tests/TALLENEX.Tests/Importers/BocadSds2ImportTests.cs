@@ -49,6 +49,20 @@ namespace TALLENEX.Tests.Importers
         }
 
         [Fact]
+        public void BocadWithoutConfigSaysItsIfcModelCouldNotBeRead()
+        {
+            string folder = Folder();
+            string xml = Path.Combine(folder, "job.xml");
+            File.WriteAllText(xml, "<bocad><Part><ID>10</ID><Mark>c1</Mark></Part></bocad>");
+            BocadImport importer = new BocadImport(false);
+            ImportResult result = ImportRunner.Run(importer, () => importer.AsynchronousReadFiles(xml));
+            Directory.Delete(folder, true);
+
+            Assert.Null(result.Document);
+            Assert.Equal("The IFC model of job.xml could not be read.", result.ErrorMessage);
+        }
+
+        [Fact]
         public void Sds2MembersBecomeAssembliesOverTheIfcModel()
         {
             string folder = Folder();
