@@ -1715,6 +1715,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 cutPlanes.Add(cutBrep);
               }
             }
+
+            myBestBrep = TALLENEX.Applications.Cam._3DTools.BREP_Boolean_Subtract.PerformBREPSubtraction(myBestBrep, cutPlanes);
           }
           catch (Exception)
           {
