@@ -224,7 +224,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
           try
           {
             // Check file version
-            fileVersion = Convert.ToSingle(xelem.Element("Version").Value);
+            fileVersion = Convert.ToSingle(xelem.Element("Version").Value, CultureInfo.InvariantCulture);
             if (fileVersion > MaxSupportedFileVersion)
             {
               throw new VersionNotSupportedException(fileVersion);
@@ -290,7 +290,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
       try
       {
         // Check file version
-        float fileVersion = Convert.ToSingle(xelem.Element("Version").Value);
+        float fileVersion = Convert.ToSingle(xelem.Element("Version").Value, CultureInfo.InvariantCulture);
         if (fileVersion > MaxSupportedFileVersion)
         {
           throw new VersionNotSupportedException(fileVersion);
@@ -427,7 +427,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         element = xgrid.Element("Name");
         xGrid.Name = element != null ? element.Value : string.Empty;
         element = xgrid.Element("Locate");
-        xGrid.Locate = element != null ? Convert.ToDouble(element.Value) : 0.0;
+        xGrid.Locate = element != null ? Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) : 0.0;
 
         this.mXGrids.Add(xGrid);
       }
@@ -442,7 +442,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
         element2 = ygrid.Element("Name");
         yGrid.Name = element2 != null ? element2.Value : string.Empty;
         element2 = ygrid.Element("Locate");
-        yGrid.Locate = element2 != null ? Convert.ToDouble(element2.Value) : 0.0;
+        yGrid.Locate = element2 != null ? Convert.ToDouble(element2.Value, CultureInfo.InvariantCulture) : 0.0;
 
         this.mYGrids.Add(yGrid);
       }
@@ -517,11 +517,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
           pointId = element2 != null ? Convert.ToInt16(element2.Value) : (short)0;
           point = default(MBS.Point);
           element2 = point3.Element("X");
-          point.X = element2 != null ? Convert.ToDouble(element2.Value) : 0.0;
+          point.X = element2 != null ? Convert.ToDouble(element2.Value, CultureInfo.InvariantCulture) : 0.0;
           element2 = point3.Element("Y");
-          point.Y = element2 != null ? Convert.ToDouble(element2.Value) : 0.0;
+          point.Y = element2 != null ? Convert.ToDouble(element2.Value, CultureInfo.InvariantCulture) : 0.0;
           element2 = point3.Element("Z");
-          point.Z = element2 != null ? Convert.ToDouble(element2.Value) : 0.0;
+          point.Z = element2 != null ? Convert.ToDouble(element2.Value, CultureInfo.InvariantCulture) : 0.0;
           // Dictionary.Add throws on a repeated point Id within a profile. Several points without
           // an Id would all map to 0 and collide the same way.
           profile.Points.Add(pointId, point);
@@ -535,11 +535,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
           insertionPointId = element != null ? Convert.ToInt16(element.Value) : (short)0;
           point2 = default(MBS.Point);
           element = insertionPoint.Element("X");
-          point2.X = element != null ? Convert.ToDouble(element.Value) : 0.0;
+          point2.X = element != null ? Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) : 0.0;
           element = insertionPoint.Element("Y");
-          point2.Y = element != null ? Convert.ToDouble(element.Value) : 0.0;
+          point2.Y = element != null ? Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) : 0.0;
           element = insertionPoint.Element("Z");
-          point2.Z = element != null ? Convert.ToDouble(element.Value) : 0.0;
+          point2.Z = element != null ? Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) : 0.0;
           profile.InsertionPoints.Add(insertionPointId, point2);
         }
         // A repeated profile name throws here and fails the whole read.
@@ -562,7 +562,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
           element = weld.Element("Id");
           weldTableEntry.WeldTableEntryID = element != null ? Convert.ToInt16(element.Value) : (short)0;
           element = weld.Element("Size");
-          weldTableEntry.Size = element != null ? Convert.ToSingle(element.Value) : 0f;
+          weldTableEntry.Size = element != null ? Convert.ToSingle(element.Value, CultureInfo.InvariantCulture) : 0f;
           element = weld.Element("Type");
           weldTableEntry.Type = element != null ? element.Value : string.Empty;
           // A repeated weld Id, including several welds that have no Id and so default to 0,
@@ -685,17 +685,17 @@ namespace TALLENEX.Applications.StruWalker.Controls
         element11 = plates.Element("Profile");
         plate.Profile = element11 != null ? element11.Value : string.Empty;
         element11 = plates.Element("SteelYield");
-        plate.SteelYield = element11 != null ? Convert.ToDouble(element11.Value) : 0.0;
+        plate.SteelYield = element11 != null ? Convert.ToDouble(element11.Value, CultureInfo.InvariantCulture) : 0.0;
         element11 = plates.Element("Width");
-        plate.Width = element11 != null ? Convert.ToDouble(element11.Value) : 0.0;
+        plate.Width = element11 != null ? Convert.ToDouble(element11.Value, CultureInfo.InvariantCulture) : 0.0;
         element11 = plates.Element("Length");
         // Length alone also accepts an empty element and maps it to 0. An empty value in any other
         // numeric element throws.
-        plate.Length = (element11 != null && element11.Value != string.Empty) ? Convert.ToDouble(element11.Value) : 0.0;
+        plate.Length = (element11 != null && element11.Value != string.Empty) ? Convert.ToDouble(element11.Value, CultureInfo.InvariantCulture) : 0.0;
         element11 = plates.Element("Length2");
-        plate.Length2 = element11 != null ? Convert.ToDouble(element11.Value) : 0.0;
+        plate.Length2 = element11 != null ? Convert.ToDouble(element11.Value, CultureInfo.InvariantCulture) : 0.0;
         element11 = plates.Element("Thickness");
-        plate.Thickness = element11 != null ? Convert.ToDouble(element11.Value) : 0.0;
+        plate.Thickness = element11 != null ? Convert.ToDouble(element11.Value, CultureInfo.InvariantCulture) : 0.0;
         element11 = plates.Element("StockClass");
         plate.StockClass = element11 != null ? element11.Value : string.Empty;
         element11 = plates.Element("StartSlotID");
@@ -709,11 +709,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
         {
           point = default(MBS.Point);
           element12 = thicknessVector.Element("X");
-          point.X = element12 != null ? Convert.ToDouble(element12.Value) : 0.0;
+          point.X = element12 != null ? Convert.ToDouble(element12.Value, CultureInfo.InvariantCulture) : 0.0;
           element12 = thicknessVector.Element("Y");
-          point.Y = element12 != null ? Convert.ToDouble(element12.Value) : 0.0;
+          point.Y = element12 != null ? Convert.ToDouble(element12.Value, CultureInfo.InvariantCulture) : 0.0;
           element12 = thicknessVector.Element("Z");
-          point.Z = element12 != null ? Convert.ToDouble(element12.Value) : 0.0;
+          point.Z = element12 != null ? Convert.ToDouble(element12.Value, CultureInfo.InvariantCulture) : 0.0;
           plate.ThicknessVector = point;
         }
         element11 = plates.Element("NumberOfPoints");
@@ -727,11 +727,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
           platePointId = element13 != null ? Convert.ToInt16(element13.Value) : (short)0;
           point2 = default(MBS.Point);
           element13 = points.Element("X");
-          point2.X = element13 != null ? Convert.ToDouble(element13.Value) : 0.0;
+          point2.X = element13 != null ? Convert.ToDouble(element13.Value, CultureInfo.InvariantCulture) : 0.0;
           element13 = points.Element("Y");
-          point2.Y = element13 != null ? Convert.ToDouble(element13.Value) : 0.0;
+          point2.Y = element13 != null ? Convert.ToDouble(element13.Value, CultureInfo.InvariantCulture) : 0.0;
           element13 = points.Element("Z");
-          point2.Z = element13 != null ? Convert.ToDouble(element13.Value) : 0.0;
+          point2.Z = element13 != null ? Convert.ToDouble(element13.Value, CultureInfo.InvariantCulture) : 0.0;
           plate.Points.Add(platePointId, point2);
         }
 
@@ -758,11 +758,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
               fieldPointId = element16 != null ? Convert.ToInt16(element16.Value) : (short)0;
               point = default(MBS.Point);
               element16 = points2.Element("X");
-              point.X = element16 != null ? Convert.ToDouble(element16.Value) : 0.0;
+              point.X = element16 != null ? Convert.ToDouble(element16.Value, CultureInfo.InvariantCulture) : 0.0;
               element16 = points2.Element("Y");
-              point.Y = element16 != null ? Convert.ToDouble(element16.Value) : 0.0;
+              point.Y = element16 != null ? Convert.ToDouble(element16.Value, CultureInfo.InvariantCulture) : 0.0;
               element16 = points2.Element("Z");
-              point.Z = element16 != null ? Convert.ToDouble(element16.Value) : 0.0;
+              point.Z = element16 != null ? Convert.ToDouble(element16.Value, CultureInfo.InvariantCulture) : 0.0;
               fieldLocation.Points.Add(fieldPointId, point);
             }
             plate.FieldGeometry.FieldLocations.Add(fieldLocation.FieldLocationID, fieldLocation);
@@ -805,9 +805,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
             xelement = xelements.Element("ProfileStart");
             // A blank ProfileStart or ProfileEnd is read as 0. When both are 0, the segment is
             // extruded without clipping.
-            segment.ProfileStart = xelement != null && !string.IsNullOrWhiteSpace(xelement.Value) ? Convert.ToDouble(xelement.Value) : 0.0;
+            segment.ProfileStart = xelement != null && !string.IsNullOrWhiteSpace(xelement.Value) ? Convert.ToDouble(xelement.Value, CultureInfo.InvariantCulture) : 0.0;
             xelement = xelements.Element("ProfileEnd");
-            segment.ProfileEnd = xelement != null && !string.IsNullOrWhiteSpace(xelement.Value) ? Convert.ToDouble(xelement.Value) : 0.0;
+            segment.ProfileEnd = xelement != null && !string.IsNullOrWhiteSpace(xelement.Value) ? Convert.ToDouble(xelement.Value, CultureInfo.InvariantCulture) : 0.0;
             segment.Points = new Dictionary<short, MBS.Point>();
             foreach (XElement points3 in xelements.Descendants("Point"))
             {
@@ -815,11 +815,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
               segmentPointId = (xelement != null) ? Convert.ToInt16(xelement.Value) : (short)0;
               point3 = default(MBS.Point);
               xelement = points3.Element("X");
-              point3.X = xelement != null ? Convert.ToDouble(xelement.Value) : 0.0;
+              point3.X = xelement != null ? Convert.ToDouble(xelement.Value, CultureInfo.InvariantCulture) : 0.0;
               xelement = points3.Element("Y");
-              point3.Y = xelement != null ? Convert.ToDouble(xelement.Value) : 0.0;
+              point3.Y = xelement != null ? Convert.ToDouble(xelement.Value, CultureInfo.InvariantCulture) : 0.0;
               xelement = points3.Element("Z");
-              point3.Z = xelement != null ? Convert.ToDouble(xelement.Value) : 0.0;
+              point3.Z = xelement != null ? Convert.ToDouble(xelement.Value, CultureInfo.InvariantCulture) : 0.0;
               segment.Points.Add(segmentPointId, point3);
             }
             plate.Segments.Add(segment);
@@ -897,11 +897,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point1Id = element3 != null ? Convert.ToInt16(element3.Value) : (short)0;
           point = default(MBS.Point);
           element3 = point1.Element("X");
-          point.X = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
+          point.X = element3 != null ? Convert.ToDouble(element3.Value, CultureInfo.InvariantCulture) : 0.0;
           element3 = point1.Element("Y");
-          point.Y = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
+          point.Y = element3 != null ? Convert.ToDouble(element3.Value, CultureInfo.InvariantCulture) : 0.0;
           element3 = point1.Element("Z");
-          point.Z = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
+          point.Z = element3 != null ? Convert.ToDouble(element3.Value, CultureInfo.InvariantCulture) : 0.0;
           hole.Point1 = new KeyValuePair<short, MBS.Point>(point1Id, point);
         }
         foreach (XElement point2Element in holes.Descendants("Point2"))
@@ -910,24 +910,24 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point2Id = element5 != null ? Convert.ToInt16(element5.Value) : (short)0;
           point2 = default(MBS.Point);
           element5 = point2Element.Element("X");
-          point2.X = element5 != null ? Convert.ToDouble(element5.Value) : 0.0;
+          point2.X = element5 != null ? Convert.ToDouble(element5.Value, CultureInfo.InvariantCulture) : 0.0;
           element5 = point2Element.Element("Y");
-          point2.Y = element5 != null ? Convert.ToDouble(element5.Value) : 0.0;
+          point2.Y = element5 != null ? Convert.ToDouble(element5.Value, CultureInfo.InvariantCulture) : 0.0;
           element5 = point2Element.Element("Z");
-          point2.Z = element5 != null ? Convert.ToDouble(element5.Value) : 0.0;
+          point2.Z = element5 != null ? Convert.ToDouble(element5.Value, CultureInfo.InvariantCulture) : 0.0;
           hole.Point2 = new KeyValuePair<short, MBS.Point>(point2Id, point2);
         }
         element = holes.Element("Diameter");
-        hole.Diameter = element != null ? Convert.ToDouble(element.Value) : 0.0;
+        hole.Diameter = element != null ? Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) : 0.0;
         foreach (XElement drillVector in holes.Descendants("DrillVector"))
         {
           point2 = default(MBS.Point);
           element9 = drillVector.Element("X");
-          point2.X = element9 != null ? Convert.ToDouble(element9.Value) : 0.0;
+          point2.X = element9 != null ? Convert.ToDouble(element9.Value, CultureInfo.InvariantCulture) : 0.0;
           element9 = drillVector.Element("Y");
-          point2.Y = element9 != null ? Convert.ToDouble(element9.Value) : 0.0;
+          point2.Y = element9 != null ? Convert.ToDouble(element9.Value, CultureInfo.InvariantCulture) : 0.0;
           element9 = drillVector.Element("Z");
-          point2.Z = element9 != null ? Convert.ToDouble(element9.Value) : 0.0;
+          point2.Z = element9 != null ? Convert.ToDouble(element9.Value, CultureInfo.InvariantCulture) : 0.0;
           hole.DrillVector = point2;
         }
 
@@ -951,9 +951,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
       element = boltElement.Element("Partname");
       bolt.PartName = element != null ? element.Value : string.Empty;
       element = boltElement.Element("Diameter");
-      bolt.Diameter = element != null ? System.Convert.ToDouble(element.Value) : 0.0;
+      bolt.Diameter = element != null ? System.Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) : 0.0;
       element = boltElement.Element("Length");
-      bolt.Length = element != null ? System.Convert.ToDouble(element.Value) : 0.0;
+      bolt.Length = element != null ? System.Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) : 0.0;
       bolt.Holes = new List<int>();
       // A Bolt element that has no Holes child throws here.
       foreach (XElement points2 in boltElement.Element("Holes").Descendants("Hole"))
@@ -1001,11 +1001,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point1Id = element3 != null ? Convert.ToInt16(element3.Value) : (short)0;
           point = default(MBS.Point);
           element3 = element.Element("X");
-          point.X = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
+          point.X = element3 != null ? Convert.ToDouble(element3.Value, CultureInfo.InvariantCulture) : 0.0;
           element3 = element.Element("Y");
-          point.Y = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
+          point.Y = element3 != null ? Convert.ToDouble(element3.Value, CultureInfo.InvariantCulture) : 0.0;
           element3 = element.Element("Z");
-          point.Z = element3 != null ? Convert.ToDouble(element3.Value) : 0.0;
+          point.Z = element3 != null ? Convert.ToDouble(element3.Value, CultureInfo.InvariantCulture) : 0.0;
           weld.Point1 = new KeyValuePair<short, MBS.Point>(point1Id, point);
         }
         element4 = welds.Element("Point2");
@@ -1015,11 +1015,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
           point2Id = element6 != null ? Convert.ToInt16(element6.Value) : (short)0;
           point2 = default(MBS.Point);
           element6 = element4.Element("X");
-          point2.X = element6 != null ? Convert.ToDouble(element6.Value) : 0.0;
+          point2.X = element6 != null ? Convert.ToDouble(element6.Value, CultureInfo.InvariantCulture) : 0.0;
           element6 = element4.Element("Y");
-          point2.Y = element6 != null ? Convert.ToDouble(element6.Value) : 0.0;
+          point2.Y = element6 != null ? Convert.ToDouble(element6.Value, CultureInfo.InvariantCulture) : 0.0;
           element6 = element4.Element("Z");
-          point2.Z = element6 != null ? Convert.ToDouble(element6.Value) : 0.0;
+          point2.Z = element6 != null ? Convert.ToDouble(element6.Value, CultureInfo.InvariantCulture) : 0.0;
           weld.Point2 = new KeyValuePair<short, MBS.Point>(point2Id, point2);
         }
         element2 = welds.Element("Plate1");
@@ -1054,11 +1054,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
           pointId = element != null ? Convert.ToInt16(element.Value) : (short)0;
           point = default(MBS.Point);
           element = points.Element("X");
-          point.X = element != null ? Convert.ToDouble(element.Value) : 0.0;
+          point.X = element != null ? Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) : 0.0;
           element = points.Element("Y");
-          point.Y = element != null ? Convert.ToDouble(element.Value) : 0.0;
+          point.Y = element != null ? Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) : 0.0;
           element = points.Element("Z");
-          point.Z = element != null ? Convert.ToDouble(element.Value) : 0.0;
+          point.Z = element != null ? Convert.ToDouble(element.Value, CultureInfo.InvariantCulture) : 0.0;
           cut.Points.Add(pointId, point);
         }
         plateEntity.Cuts.Add(cut);

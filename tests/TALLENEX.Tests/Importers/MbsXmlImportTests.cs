@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Shared.Geometry.SolidModel;
 using TALLENEX.Shared.Utility;
@@ -71,6 +73,28 @@ namespace TALLENEX.Tests.Importers
             Assert.True(solid.IsClosed);
             Assert.Equal(6, solid.FaceList.Count());
             Assert.Equal(2, model.Grid.Lines.Count);
+        }
+
+        [Fact]
+        public void NumbersAreReadWithADotOnAMachineThatWritesACommaForDecimals()
+        {
+            string text = Project("2.5").Replace("<Width>100</Width>", "<Width>100.5</Width>");
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            ImportResult result;
+            try
+            {
+                result = Import("text", text);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Entity plate = Assert.Single(Assert.Single(result.Document.Models).Entities);
+            Length width;
+            Assert.True(plate.GetAttribute("Width", out width));
+            Assert.Equal(100.5, width.Millimeters, 6);
         }
     }
 }
