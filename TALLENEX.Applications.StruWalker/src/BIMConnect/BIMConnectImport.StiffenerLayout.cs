@@ -507,10 +507,11 @@ namespace BIMConnect
             //
             // setup list of transverse stiffeners in proper way
             //
-            List<StruCntTransverseRec> trans0 = trans.SkipWhile(x => x.Present == false && lookupTrans.Contains(x.Category)).ToList();
+            List<StruCntTransverseRec> trans0 = trans.Where(x => x.Present && lookupTrans.Contains(x.Category)).ToList();
             // Sorted highest first by the higher end of each stiffener, so First() is the topmost
-            // stiffener and Last() the lowest. Every entry in trans is ranked, present or not.
-            trans0 = trans.OrderByDescending(x => Math.Max(x.YOffsetLeft, x.YOffsetRight)).ToList();
+            // stiffener and Last() the lowest. Only present stiffeners of the doubler's side are
+            // ranked.
+            trans0 = trans0.OrderByDescending(x => Math.Max(x.YOffsetLeft, x.YOffsetRight)).ToList();
 
             if (bUseTransverse == false || trans0.Count < 2)
             {

@@ -137,6 +137,35 @@ Dx = 40
         }
 
         [Fact]
+        public void ADoublerPlateTakesNoStiffenerThatIsNotPresent()
+        {
+            string text = EndPlate + @"
+[STIFFENERS_GENERAL_DATA]
+UseTransverse = 1
+UseDoublerPlates = 1
+[TRANSVERSE_STIFFENER_1]
+Category = TSTIFF1LEFT
+Present = 0
+[TRANSVERSE_STIFFENER_2]
+Category = TSTIFF2LEFT
+Width = 130
+Thickness = 10
+[DOUBLER_PLATE_1]
+Category = UPPER
+Type = DOMAIN
+Width = 200
+Thickness = 8
+Hup = 50
+Hlo = 50
+";
+            Assert.NotNull(mManager.ImportConnection(WriteFile(text), "EP1", new[] { mColumn, mBeam }));
+
+            // With one stiffener present the doubler spans the beam, 50 past each flange.
+            Box box = WorldBox(Part("DOUBLER_PLATE_1"));
+            Assert.Equal(new[] { -250.0, 250.0 }, new[] { box.MinPoint.Z, box.MaxPoint.Z }.Select(x => Math.Round(x, 6)));
+        }
+
+        [Fact]
         public void ABasePlateConnectionAddsTheBasePlateUnderTheColumn()
         {
             string text = @"[HEADER]
