@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using TALLENEX.Applications.StruWalker.Controls;
 using TALLENEX.Applications.StruWalker.Controls.BIMShare;
+using TALLENEX.Applications.StruWalker.Controls.BIMShare.Models;
 using TALLENEX.Applications.StruWalker.Controls.MarkUps;
 using TALLENEX.Shared.Geometry;
 using Xunit;
@@ -79,6 +80,38 @@ namespace TALLENEX.Tests.Tools
 				BIMShareProject opened = new BIMShareProject(Path.Combine(folder, "master.asproj"), false, false, false, copy);
 
 				Assert.False(opened.Clashes.Changed);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void AnnotationsSharedWithoutAModelKeepTheirFileAfterTheFolderCheck()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				SmallModel small = new SmallModel();
+				Entity column = small.AddBox("C1", Vector3.Zero, 200, 200, 3000);
+				// The file as Save writes it for no annotations: version 4, then a count of 0.
+				string file = Path.Combine(folder, "Annotations.asf");
+				File.WriteAllBytes(file, new byte[] { 4, 0, 0, 0, 0, 0, 0, 0 });
+				BIMShare_ModelAnnotations shared = new BIMShare_ModelAnnotations(folder, small.Document);
+				using (ManualResetEventSlim checkedFolder = new ManualResetEventSlim())
+				{
+					shared.UpdateEvent += sender => checkedFolder.Set();
+					shared.SetupUpdateTimer(1);
+					Assert.True(checkedFolder.Wait(10000));
+				}
+
+				shared.Model = small.Model;
+				small.Model.Annotations.Add(new Annotation(column, new Vector3(100, 100, 3000), new Vector3(600, 100, 3500)) { OriginalText = "Check base plate" });
+				shared.Save();
+
+				Assert.Equal("Check base plate", Assert.Single(shared.LoadAnnotationFile(file, small.Document)).OriginalText);
 			}
 			finally
 			{

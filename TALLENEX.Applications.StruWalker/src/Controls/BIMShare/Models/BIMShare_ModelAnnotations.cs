@@ -21,7 +21,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare.Models
         }
 
         public BIMShare_ModelAnnotations(string folder, StruWalkerDocument document)
-            : base(folder, document, BIMShareFileHeaders.Attributes)
+            : base(folder, document, BIMShareFileHeaders.Annotations)
         {
             // This runs before the file is added to the shared list below. If the base has not
             // listed it yet, no checksum entry exists to fill, and only the missing-or-empty check
