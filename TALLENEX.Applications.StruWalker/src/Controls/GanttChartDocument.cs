@@ -622,6 +622,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				// an array of a primitive.
 				if (type.IsArray)
 					return IsAllowed (type.GetElementType ());
+				// The stream names SerializationFormat only for a data set in binary form, whose
+				// tables the data set reads with a formatter of its own that this binder does not
+				// reach; Serialize writes the default XML form, which does not name it.
+				if (type == typeof (SerializationFormat))
+					return false;
 				// Anything outside the System.Data namespace and these value types makes
 				// BindToType throw SerializationException.
 				return type.Namespace == "System.Data"
