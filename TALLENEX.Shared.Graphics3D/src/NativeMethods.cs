@@ -421,9 +421,10 @@ namespace TALLENEX.Shared.Graphics3D
     public delegate bool PFNWGLDESTROYPBUFFERARBPROC(IntPtr pbuffer);
 
     /// <summary>
-    /// The returned native string is marshalled into a managed string on return.
+    /// The driver owns the returned native string, so it is read with Marshal.PtrToStringAnsi
+    /// and never freed.
     /// </summary>
-    public delegate string PFNWGLGETEXTENSIONSSTRINGARBPROC(IntPtr deviceContext);
+    public delegate IntPtr PFNWGLGETEXTENSIONSSTRINGARBPROC(IntPtr deviceContext);
 
     public delegate IntPtr PFNWGLGETPBUFFERDCARBPROC(IntPtr pbuffer);
 
