@@ -196,7 +196,7 @@ namespace TALLENEX.Shared.Utility
         /// </summary>
         public static NthPower Parse(string text, IUnitsProvider unitsProvider)
         {
-            NthPower unit = new NthPower();
+            NthPower unit = new NthPower(1);
 
             double val = Double.Parse(text);
 

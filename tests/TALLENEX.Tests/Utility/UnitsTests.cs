@@ -95,5 +95,13 @@ namespace TALLENEX.Tests.Utility
             Assert.Equal(5, NthPower.Parse("5", new UnitsProvider { UnitsOfNthPower = UnitsOfNthPower.MillimetersToPowerN }).Millimeters);
             Assert.Throws<NthPowerException>(() => new NthPower(21));
         }
+
+        [Fact]
+        public void NthPowerParsedInMetresInchesOrFeetKeepsItsNumber()
+        {
+            Assert.Equal(5000, NthPower.Parse("5", null).Millimeters, 6);
+            Assert.Equal(2 * 25.4, NthPower.Parse("2", new UnitsProvider { Units = UnitsOfMeasurement.Imperial, UnitsOfNthPower = UnitsOfNthPower.InchesToPowerN }).Millimeters, 6);
+            Assert.Equal(2 * 304.8, NthPower.Parse("2", Imperial).Millimeters, 6);
+        }
     }
 }
