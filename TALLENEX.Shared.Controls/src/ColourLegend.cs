@@ -114,7 +114,7 @@ namespace TALLENEX.Shared.Controls {
                                 LegendElement itemElement = itemControl as LegendElement;
                                 if (itemElement != null) {
                                     if (!itemElement.Equals(mSelectedElement)) {
-                                        if (memberVisibility == StruCad.Constants.MemberVisibility.enHideAllExceptThis) {
+                                        if (memberVisibility == StruCad.Constants.MemberVisibility.enShowAllExceptThis) {
                                             itemElement.StatusVisible = true;
                                         }
                                         else {
@@ -122,7 +122,7 @@ namespace TALLENEX.Shared.Controls {
                                         }
                                     }
                                     else {
-                                        if (memberVisibility == StruCad.Constants.MemberVisibility.enHideAllExceptThis) {
+                                        if (memberVisibility == StruCad.Constants.MemberVisibility.enShowAllExceptThis) {
                                             mSelectedElement.StatusVisible = false;
                                         }
                                         else {

@@ -285,5 +285,22 @@ namespace TALLENEX.Tests.Controls
                 Layout.AssertLaidOut(element, Named(element, "mColourPanel", "mLegendLabel"));
             }
         }
+
+        [Fact]
+        public void ColourLegendHideAllExceptKeepsOnlyThePressedStateVisible()
+        {
+            List<DisplayState> states = new List<DisplayState> { new DisplayState("Checked in", Color.Green, true), new DisplayState("Checked out", Color.Red, true), new DisplayState("Issued", Color.Blue, true) };
+            using (ColourLegend legend = new ColourLegend())
+            {
+                legend.PopulateObjectColours(states, false, false);
+                LegendElement pressed = legend.Controls.OfType<LegendElement>().ElementAt(1);
+                pressed.GetType().GetMethod("ColourPanel_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(pressed, new object[] { null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+
+                legend.ModifyLegendVisibility(TALLENEX.Shared.StruCad.Constants.MemberVisibility.enHideAllExceptThis);
+                Assert.Equal(new[] { false, true, false }, states.Select(s => s.Visible));
+                legend.ModifyLegendVisibility(TALLENEX.Shared.StruCad.Constants.MemberVisibility.enShowAllExceptThis);
+                Assert.Equal(new[] { true, false, true }, states.Select(s => s.Visible));
+            }
+        }
     }
 }
