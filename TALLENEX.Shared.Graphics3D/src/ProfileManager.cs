@@ -174,7 +174,7 @@ namespace TALLENEX.Shared.Graphics3D
         /// argument evaluation.
         /// </summary>
         [System.Diagnostics.Conditional("PROFILE")]
-        void StartProfile(string name)
+        public void StartProfile(string name)
         {
             // Calls must nest. EndProfile ignores its name and simply moves up one level.
             mCurrentProfile = mCurrentProfile.GetChildProfile(name);
@@ -182,7 +182,7 @@ namespace TALLENEX.Shared.Graphics3D
         }
 
         [System.Diagnostics.Conditional("PROFILE")]
-        void EndProfile(string name)
+        public void EndProfile(string name)
         {
             mCurrentProfile.StopTimer();
             mCurrentProfile = mCurrentProfile.Parent;
