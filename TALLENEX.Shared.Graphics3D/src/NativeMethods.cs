@@ -138,11 +138,11 @@ namespace TALLENEX.Shared.Graphics3D
 
     public delegate void PFNGLGETACTIVEATTRIBARBPROC(uint programObj, uint index, int maxLength, int[] length, int[] size, uint[] type, byte[] name);
 
-    public delegate void PFNGLGETACTIVESUBROUTINENAMEPROC(uint program, uint shadertype, uint index, int bufsize, int[] length, string name);
+    public delegate void PFNGLGETACTIVESUBROUTINENAMEPROC(uint program, uint shadertype, uint index, int bufsize, int[] length, [Out] StringBuilder name);
 
     public delegate void PFNGLGETACTIVESUBROUTINEUNIFORMIVPROC(uint program, uint shadertype, uint index, uint pname, int[] values);
 
-    public delegate void PFNGLGETACTIVESUBROUTINEUNIFORMNAMEPROC(uint program, uint shadertype, uint index, int bufsize, int[] length, string name);
+    public delegate void PFNGLGETACTIVESUBROUTINEUNIFORMNAMEPROC(uint program, uint shadertype, uint index, int bufsize, int[] length, [Out] StringBuilder name);
 
     /// <summary>
     /// The StringBuilder must be created with enough capacity for maxLength characters, since
@@ -152,9 +152,9 @@ namespace TALLENEX.Shared.Graphics3D
 
     public delegate void PFNGLGETACTIVEUNIFORMBLOCKIVPROC(uint program, uint uniformBlockIndex, uint pname, int[] _params);
 
-    public delegate void PFNGLGETACTIVEUNIFORMBLOCKNAMEPROC(uint program, uint uniformBlockIndex, int bufSize, int[] length, string uniformBlockName);
+    public delegate void PFNGLGETACTIVEUNIFORMBLOCKNAMEPROC(uint program, uint uniformBlockIndex, int bufSize, int[] length, [Out] StringBuilder uniformBlockName);
 
-    public delegate void PFNGLGETACTIVEUNIFORMNAMEPROC(uint program, uint uniformIndex, int bufSize, int[] length, string uniformName);
+    public delegate void PFNGLGETACTIVEUNIFORMNAMEPROC(uint program, uint uniformIndex, int bufSize, int[] length, [Out] StringBuilder uniformName);
 
     public delegate void PFNGLGETACTIVEUNIFORMSIVPROC(uint program, int uniformCount, uint[] uniformIndices, uint pname, int[] _params);
 
