@@ -65,6 +65,48 @@ namespace TALLENEX.Tests.Tools
 			}
 		}
 
+		private static void WriteMarkups(string file, MarkUp markup, byte version)
+		{
+			using (BinaryWriter writer = new BinaryWriter(File.Create(file)))
+			{
+				writer.Write(2);
+				writer.Write(1);
+				markup.Serialize(writer, version);
+			}
+		}
+
+		[Fact]
+		public void AnotherUsersEditOfTheLastRedlineCountsAsAChange()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				SmallModel small = new SmallModel();
+				byte version = small.Document.DocumentFileVersion;
+				RedLine line = new RedLine(Shapes.FREEHAND, new Rectangle(0, 0, 800, 600));
+				line.MousePoints.AddRange(new[] { new Point(10, 10), new Point(50, 50) });
+				MarkUp markup = Markup(small.Model, "first");
+				markup.RedLines.Insert(0, line);
+				small.Document.MarkUps.Add(markup);
+				string file = folder + "\\markups.asf";
+				WriteMarkups(file, markup, version);
+				BIMShare_Markups shared = new BIMShare_Markups(folder, small.Document);
+				Assert.Equal(0, shared.ChangedItemsCount);
+
+				// The other copy retypes the text of the markup's last redline.
+				MarkUp edited = shared.LoadMarkupsFile(file, version)[0];
+				((Markup_TextShape)edited.RedLines[1].Shape).Text = "checked";
+				WriteMarkups(file, edited, version);
+				shared.InitialiseMarkups(file, version);
+				Assert.Equal(1, shared.ChangedItemsCount);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
 		[Fact]
 		public void ASharedProjectOpensWithAnEmptyFileInItsClashFolder()
 		{

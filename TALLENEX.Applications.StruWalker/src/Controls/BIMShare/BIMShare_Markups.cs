@@ -172,7 +172,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
 			{
 				return true;
 			}
-			for (int redlineloop = 0; redlineloop < fileversion.RedLines.Count - 1; redlineloop++)
+			for (int redlineloop = 0; redlineloop < fileversion.RedLines.Count; redlineloop++)
 			{
 				if (fileversion.RedLines[redlineloop].RedLinePoints.Count != original.RedLines[redlineloop].RedLinePoints.Count)
 				{
