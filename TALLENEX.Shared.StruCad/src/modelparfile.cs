@@ -29,6 +29,7 @@ namespace TALLENEX.Shared.StruCad
         /// </summary>
         public ModelParFile(IReadOnlyModelFile modelFile)
         {
+            mbActiveLinesOnly = true;
             ConvertToActiveLines(modelFile.GetUncompressedData());
         }
 
@@ -100,9 +101,9 @@ namespace TALLENEX.Shared.StruCad
                     if (equalTokens.Length == 2)
                     {
                         string[] starTokens = equalTokens[1].Split('*');   // The value as been found
-                        // A value must be followed by at least one '*'. For example, "p = 5 * 1 *
-                        // x" gives p -> "5".
-                        if (starTokens.Length > 1)
+                        // A value must be followed by at least one '*' unless the comments were
+                        // stripped on load. For example, "p = 5 * 1 * x" gives p -> "5".
+                        if (starTokens.Length > 1 || mbActiveLinesOnly)
                         {
                             string parameter = equalTokens[0].Trim();
                             string value = starTokens[0].Trim();            // First item in the star tokens is the value)

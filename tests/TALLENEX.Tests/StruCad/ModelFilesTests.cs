@@ -55,9 +55,12 @@ namespace TALLENEX.Tests.StruCad
             string path = Path.GetTempFileName();
             try
             {
-                File.WriteAllBytes(path, Encoding.ASCII.GetBytes("* model parameters\nCLIENT = ACME * 1 * Client\nSITE = Leeds * 0 * Site\n"));
+                string text = "* model parameters\nCLIENT = ACME * 1 * Client\nSITE = Leeds * 0 * Site\n";
+                File.WriteAllBytes(path, Encoding.ASCII.GetBytes(text));
                 ModelParFile par = new ModelParFile(path, false);
                 Assert.Equal(new Dictionary<string, string> { { "CLIENT", "ACME" }, { "SITE", "Leeds" } }, par.Parameters);
+                Assert.Equal(par.Parameters, new ModelParFile(path, true).Parameters);
+                Assert.Equal(par.Parameters, new ModelParFile(Compressed(text)).Parameters);
                 Assert.Equal(new[] { "CLIENT" }, par.VisibleParameters.Keys);
 
                 object error = null;
