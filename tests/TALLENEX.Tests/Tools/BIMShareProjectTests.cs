@@ -76,7 +76,7 @@ namespace TALLENEX.Tests.Tools
 		}
 
 		[Fact]
-		public void AnotherUsersEditOfTheLastRedlineCountsAsAChange()
+		public void AnotherUsersEditAtTheEndOfAMarkupCountsAsAChange()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Directory.CreateDirectory(folder);
@@ -97,6 +97,14 @@ namespace TALLENEX.Tests.Tools
 				// The other copy retypes the text of the markup's last redline.
 				MarkUp edited = shared.LoadMarkupsFile(file, version)[0];
 				((Markup_TextShape)edited.RedLines[1].Shape).Text = "checked";
+				WriteMarkups(file, edited, version);
+				shared.InitialiseMarkups(file, version);
+				Assert.Equal(1, shared.ChangedItemsCount);
+
+				// The other copy moves only the final mouse point of the first redline.
+				WriteMarkups(file, markup, version);
+				edited = shared.LoadMarkupsFile(file, version)[0];
+				edited.RedLines[0].MousePoints[1] = new Point(60, 50);
 				WriteMarkups(file, edited, version);
 				shared.InitialiseMarkups(file, version);
 				Assert.Equal(1, shared.ChangedItemsCount);

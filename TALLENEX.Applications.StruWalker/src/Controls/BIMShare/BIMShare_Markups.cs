@@ -190,7 +190,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare
 				{
 					return true;
 				}
-				for (int pl = 0; pl < fileversion.RedLines[redlineloop].MousePoints.Count - 1; pl++)
+				for (int pl = 0; pl < fileversion.RedLines[redlineloop].MousePoints.Count; pl++)
 				{
 					if (fileversion.RedLines[redlineloop].MousePoints[pl].X != original.RedLines[redlineloop].MousePoints[pl].X)
 					{
