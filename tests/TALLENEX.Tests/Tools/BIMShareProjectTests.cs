@@ -156,6 +156,8 @@ namespace TALLENEX.Tests.Tools
 					shared.SetupUpdateTimer(1);
 					Assert.True(checkedFolder.Wait(10000));
 				}
+				// The folder check has closed the file again.
+				new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
 
 				shared.Model = small.Model;
 				small.Model.Annotations.Add(new Annotation(column, new Vector3(100, 100, 3000), new Vector3(600, 100, 3500)) { OriginalText = "Check base plate" });

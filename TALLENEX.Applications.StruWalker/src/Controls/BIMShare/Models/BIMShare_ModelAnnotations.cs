@@ -243,8 +243,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.BIMShare.Models
                     try
                     {
                         //Check if it's a wanted object
-                        BinaryReader istr = new BinaryReader(new FileStream(this.sharefiles[i].Filename, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
-                        int magicno = istr.ReadInt32();
+                        int magicno;
+                        using (BinaryReader istr = new BinaryReader(new FileStream(this.sharefiles[i].Filename, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                            magicno = istr.ReadInt32();
                         if (magicno == (int)filetype)
                         {
                             this.sharefiles[i].FileState = BIMShare_FileState.Changed;
