@@ -306,6 +306,12 @@ namespace TALLENEX.Shared.StruCad
                             bSuccess = false;
                         }
                     }
+                    else if (bSuccess)
+                    {
+                        errorObject = "Unable to modify model.par file with file was not read";
+                        EventLog.LogError(this, errorObject.ToString());
+                        bSuccess = false;
+                    }
                 }
                 else
                 {

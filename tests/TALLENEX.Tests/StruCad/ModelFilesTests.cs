@@ -70,6 +70,9 @@ namespace TALLENEX.Tests.StruCad
 
                 Assert.False(new ModelParFile(path, true).ModifyParamValues(new List<string> { "SITE" }, new List<string> { "Hull" }, ref error));
                 Assert.Equal("York", new ModelParFile(path, false).Parameters["SITE"]);
+
+                File.Delete(path);
+                Assert.False(new ModelParFile(path, false).ModifyParamValues(new List<string> { "SITE" }, new List<string> { "Hull" }, ref error));
             }
             finally
             {
