@@ -166,7 +166,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
 				}
 			}
             // mDrawCompleteHandlers is raised only once a finished draw has at least one model.
-            if (this.mDrawCompleteHandlers != null && mStruWalkerDocument.Models.Count > 0)
+            if (this.mDrawCompleteHandlers != null && mStruWalkerDocument != null && mStruWalkerDocument.Models.Count > 0)
             {
                 this.mDrawCompleteHandlers(this, System.EventArgs.Empty);
             }
