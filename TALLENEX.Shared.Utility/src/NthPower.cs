@@ -446,7 +446,7 @@ namespace TALLENEX.Shared.Utility
 
         public string Format(string fmt, object arg, IFormatProvider formatProvider)
         {
-            return ((NthPower)Convert.ToInt32(arg)).ToString(fmt, null);
+            return ((NthPower)arg).ToString(fmt, null);
         }
 
         #endregion

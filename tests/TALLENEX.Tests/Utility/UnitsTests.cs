@@ -92,6 +92,8 @@ namespace TALLENEX.Tests.Utility
             Assert.Equal("1e+12", secondMoment.ToString(new UnitsProvider { UnitsOfNthPower = UnitsOfNthPower.MillimetersToPowerN }));
             Assert.Equal(1e12 / Math.Pow(25.4, 4), secondMoment.TotalInches, 6);
 
+            Assert.Equal("2.500", string.Format(new NthPowerFormatter(), "{0:M}", new NthPower(2, 2500000)));
+
             Assert.Equal(5, NthPower.Parse("5", new UnitsProvider { UnitsOfNthPower = UnitsOfNthPower.MillimetersToPowerN }).Millimeters);
             Assert.Throws<NthPowerException>(() => new NthPower(21));
         }
