@@ -64,11 +64,14 @@ namespace TALLENEX.Applications.StruWalker.Controls
         public void DrawRadialLine3d(Vector3 Start, Vector3 End, double Radius, Vector3 Origin)
         {
             //The centre point becomes the origin of the circle
-            var aStartAngle=0.0;
-            var aEndAngle = 90.0;
+            var aStartAngle = Math.Atan2(Start.Y - Origin.Y, Start.X - Origin.X) * 180 / Math.PI;
+            var aEndAngle = Math.Atan2(End.Y - Origin.Y, End.X - Origin.X) * 180 / Math.PI;
+            if (aEndAngle <= aStartAngle)
+                aEndAngle += 360.0;
             var aStepAngle = 0.1f;
-            // The arc runs from 0° towards 90° in 0.1° steps, about 900 segments. The loop stops
-            // before reaching 90, so the last vertex lies just under 90°.
+            // The arc runs anticlockwise from the angle of Start towards that of End in 0.1° steps,
+            // about 900 segments for a quarter circle. The loop stops before reaching End's angle,
+            // so the last vertex lies just short of it.
             var p1 = GetCirlceVertex(Radius, aStartAngle, Origin);
 
             double angle = aStartAngle + aStepAngle;

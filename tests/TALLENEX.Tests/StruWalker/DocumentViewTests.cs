@@ -52,6 +52,20 @@ namespace TALLENEX.Tests.StruWalker
             }
         }
 
+        private static bool NearLine(View3DControl view, Vector3 location)
+        {
+            // The shot is stored bottom row first; a one-pixel line may fall a pixel either side.
+            using (Bitmap shot = (Bitmap)view.GetScreenshot())
+            {
+                Point point = view.GetClientPosition(location);
+                for (int x = point.X - 2; x <= point.X + 2; x++)
+                    for (int y = shot.Height - point.Y - 2; y <= shot.Height - point.Y + 2; y++)
+                        if (shot.GetPixel(x, y).ToArgb() == Color.Yellow.ToArgb())
+                            return true;
+                return false;
+            }
+        }
+
         /// <summary>
         /// A cube raised above the ground, shown in a view with the program's default lights; the
         /// check gets the view.
@@ -163,6 +177,35 @@ namespace TALLENEX.Tests.StruWalker
                 red.ShowEdges = false;
                 red.ShowFaces = false;
                 Assert.Equal(Color.Black.ToArgb(), Centre(view).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void ARadialGridLineRunsFromItsStartToItsEnd()
+        {
+            // A quarter arc of radius 1000 from -X round to -Y.
+            GridLineRadial line = new GridLineRadial("R1", new Vector3(-1000, 0, 0), new Vector3(0, -1000, 0), 1000, 90, Vector3.Zero);
+            using (Form form = new Form())
+            {
+                form.ClientSize = new Size(320, 240);
+                View3DControl view = new View3DControl(RenderAPI.OpenGL, false);
+                view.Dock = DockStyle.Fill;
+                view.BackColor = Color.Black;
+                view.DrawEvent += v =>
+                {
+                    Render.Impl.SetLightingEnabled(false);
+                    Render.Impl.SetColor(Color.Yellow);
+                    line.Draw(Matrix4.Identity, 0, false);
+                    return View3DControl.DrawResult.Finished;
+                };
+                form.Controls.Add(view);
+                form.Show();
+                view.InitializeCamera(new Box(new Vector3(-1200, -1200, 0), new Vector3(1200, 1200, 0)));
+                view.Camera.SetStandardView(Camera.StandardView.PLAN, false);
+
+                double half = 1000 / System.Math.Sqrt(2);
+                Assert.True(NearLine(view, new Vector3(-half, -half, 0)));
+                Assert.False(NearLine(view, new Vector3(half, half, 0)));
             }
         }
 
