@@ -171,7 +171,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     string googleEarthExeFilePath = Path.Combine(googleEarthFilePath, GoogleEarthExeName);
                     if (File.Exists(googleEarthExeFilePath))
                     {
-                        ProcessStartInfo processStartInfo = new ProcessStartInfo(googleEarthExeFilePath, zippedKMZFileLocation);
+                        ProcessStartInfo processStartInfo = new ProcessStartInfo(googleEarthExeFilePath, "\"" + zippedKMZFileLocation + "\"");
                         Process.Start(processStartInfo);
                     }
                 }
