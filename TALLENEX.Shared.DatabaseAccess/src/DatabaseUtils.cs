@@ -44,7 +44,7 @@ namespace TALLENEX.Shared.DatabaseAccess
             try
             {
                 EventLog.LogInfo(this, System.DateTime.Now + " Adding new Login...");
-                ExecuteCommand("sp_addlogin 'strumis_user' , 'YOUR_PASSWORD_HERE' ", ref errorObject);
+                if (!ExecuteCommand("sp_addlogin 'strumis_user' , 'YOUR_PASSWORD_HERE' ", ref errorObject)) throw (Exception)errorObject;
             }
             catch (Exception exc)
             {
@@ -54,7 +54,7 @@ namespace TALLENEX.Shared.DatabaseAccess
             try
             {
                 EventLog.LogInfo(this, System.DateTime.Now + " Adding new User to database...");
-                ExecuteCommand("sp_adduser 'strumis_user' , 'strumis_user' , 'db_owner'", ref errorObject);
+                if (!ExecuteCommand("sp_adduser 'strumis_user' , 'strumis_user' , 'db_owner'", ref errorObject)) throw (Exception)errorObject;
             }
             catch (SqlException e)
             {
@@ -75,7 +75,7 @@ namespace TALLENEX.Shared.DatabaseAccess
             try
             {
                 EventLog.LogInfo(this, System.DateTime.Now + " Linking Strumis_user to database...");
-                ExecuteCommand("sp_change_users_login 'Update_One' , 'Strumis_user' , 'Strumis_user'", ref errorObject);
+                if (!ExecuteCommand("sp_change_users_login 'Update_One' , 'Strumis_user' , 'Strumis_user'", ref errorObject)) throw (Exception)errorObject;
             }
             catch (SqlException e)
             {
@@ -94,7 +94,7 @@ namespace TALLENEX.Shared.DatabaseAccess
             try
             {
                 EventLog.LogInfo(this, System.DateTime.Now + " Adding new User to master...");
-                ExecuteCommand("sp_adduser 'strumis_user' , 'strumis_user' , 'public'", "master", ref errorObject);
+                if (!ExecuteCommand("sp_adduser 'strumis_user' , 'strumis_user' , 'public'", "master", ref errorObject)) throw (Exception)errorObject;
             }
             catch (Exception exc)
             {
@@ -104,7 +104,7 @@ namespace TALLENEX.Shared.DatabaseAccess
             try
             {
                 EventLog.LogInfo(this, System.DateTime.Now + " Adding new User to model...");
-                ExecuteCommand("sp_adduser 'strumis_user' , 'strumis_user' , 'public'", "model", ref errorObject);
+                if (!ExecuteCommand("sp_adduser 'strumis_user' , 'strumis_user' , 'public'", "model", ref errorObject)) throw (Exception)errorObject;
             }
             catch (Exception exc)
             {
@@ -114,7 +114,7 @@ namespace TALLENEX.Shared.DatabaseAccess
             try
             {
                 EventLog.LogInfo(this, System.DateTime.Now + " Adding new User to tempdb...");
-                ExecuteCommand("sp_adduser 'strumis_user' , 'strumis_user' , 'dbo'", "tempdb", ref errorObject);
+                if (!ExecuteCommand("sp_adduser 'strumis_user' , 'strumis_user' , 'dbo'", "tempdb", ref errorObject)) throw (Exception)errorObject;
             }
             catch (Exception exc)
             {
@@ -144,7 +144,7 @@ namespace TALLENEX.Shared.DatabaseAccess
             try
             {
                 //Grant permissions on the [tempdb] sessions table:
-                ExecuteCommand("USE [tempdb] GRANT SELECT , UPDATE , DELETE , INSERT ON tempdb.[dbo].[StruMIS_Sessions] to public", ref errorObject);
+                if (!ExecuteCommand("USE [tempdb] GRANT SELECT , UPDATE , DELETE , INSERT ON tempdb.[dbo].[StruMIS_Sessions] to public", ref errorObject)) throw (Exception)errorObject;
             }
             catch (Exception exc)
             {
@@ -154,7 +154,7 @@ namespace TALLENEX.Shared.DatabaseAccess
             try
             {
                 //Grant permissions on [model].[StruMIS_Sessions]:
-                ExecuteCommand("USE [model] GRANT SELECT , UPDATE , DELETE , INSERT ON model.[dbo].[StruMIS_Sessions] to public", ref errorObject);
+                if (!ExecuteCommand("USE [model] GRANT SELECT , UPDATE , DELETE , INSERT ON model.[dbo].[StruMIS_Sessions] to public", ref errorObject)) throw (Exception)errorObject;
             }
             catch (Exception exc)
             {

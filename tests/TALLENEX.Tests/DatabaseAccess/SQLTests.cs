@@ -67,5 +67,14 @@ namespace TALLENEX.Tests.DatabaseAccess
                 Assert.Same(output, p["@directoryExists"]);
             }
         }
+
+        [Fact]
+        public void SetupStatementsThatFailAreReported()
+        {
+            ConnectionContext closed = new ConnectionContext(ConnectionContext.ConnectType.SQLAuthenticatedConnection,
+                "Server=127.0.0.1,1;Initial Catalog=model1;User ID=u;Password=p;Connect Timeout=1", 45);
+            object error = null;
+            Assert.NotEqual(string.Empty, new DatabaseUtils(closed).CreateStruMISUSers(ref error));
+        }
     }
 }
