@@ -100,7 +100,7 @@ namespace TALLENEX.Shared.Geometry.Boolean2D
         /// <summary>
         /// Splits this edge at the other edge's endpoints that lie strictly inside it, then at
         /// their crossing points. Splitting at existing vertices first lets the crossing test skip
-        /// touching ends.
+        /// touching ends of two lines; an arc may still cross the other edge away from a shared end.
         /// </summary>
         internal void Split(Edge2 other)
         {
@@ -122,7 +122,7 @@ namespace TALLENEX.Shared.Geometry.Boolean2D
                 other.End.Status = Status.Boundary;
             }
 
-            if (startState != Status.Boundary && endState != Status.Boundary)
+            if ((startState != Status.Boundary && endState != Status.Boundary) || this.IsArc || other.IsArc)
             {
                 // find intersection
                 var intersections = this.Intersect(other);

@@ -34,5 +34,16 @@ namespace TALLENEX.Tests.Geometry
 
             Assert.Equal(Boolean2.Result.NoIntersection, Boolean2.Subtract(Square(6, 6, 2), Square(0, 0, 10), ref result));
         }
+
+        [Fact]
+        public void ArcFromACornerSplitsTheSideItCrosses()
+        {
+            // The arc about (7,-4) leaves the corner (10,0) and crosses the bottom side again at (4,0).
+            Vertex2 corner = new Vertex2(new Vector2(10, 0)), end = new Vertex2(new Vector2(2, -4));
+            Loop2 segment = Loop2.FromEdges(new Edge2[] { new ArcEdge2(new Vector2(7, -4), 5, true, corner, end), new LineEdge2(end, corner) });
+            Loop2 loop = Square(0, 0, 10);
+            Assert.Equal(Boolean2.Result.Success, Boolean2.Intersect(loop, segment));
+            Assert.Equal("4,0 10,0", Corners(loop));
+        }
     }
 }
