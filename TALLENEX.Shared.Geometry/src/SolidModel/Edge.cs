@@ -196,8 +196,8 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
         }
       } else if (mCurve is Ellipse) {
         Ellipse ellipse = mCurve as Ellipse;
-        // NearParameter returns degrees, but the increment correction below adds 2pi, and
-        // EvaluatePosition expects radians.
+        // NearParameter returns radians, as the increment correction below and EvaluatePosition
+        // expect.
         double startParameter = ellipse.NearParameter(mStartVertex.Position);
         double endParameter = ellipse.NearParameter(mEndVertex.Position);
         double parameterIncrement = endParameter - startParameter;

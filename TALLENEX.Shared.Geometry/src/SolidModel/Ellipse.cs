@@ -151,7 +151,7 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
     /// Gets the parameter and the value of the curve closest to an off-curve point.
     /// </summary>
     /// <param name="point">Off-curve point.</param>
-    /// <returns>parameter in degrees</returns>
+    /// <returns>parameter in radians</returns>
     public override double NearParameter(Vector3 point) {
       // The operator % is used as a dot product here, projecting centre and point onto each axis.
       double p0 = mCentre % mMajorAxisDirection;
@@ -167,9 +167,8 @@ namespace TALLENEX.Shared.Geometry.SolidModel {
       if (parameter < 0)  // really want 0..2PI
         parameter += 2 * Math.PI;
 
-      // The value is returned in degrees, while EvaluatePosition takes radians; callers that feed
-      // this back as a parameter mix the two units.
-      return parameter * 180.0 / Math.PI;
+      // The value is returned in radians, as EvaluatePosition takes it.
+      return parameter;
     }
 
     /// <summary>
