@@ -50,12 +50,12 @@ namespace TALLENEX.Shared.Geometry.SolidModel
                 if (System.Math.Abs(dot) > (1.0 - TALLENEX.Shared.Geometry.SolidModel.Intersect.AngularTolerance))
                 {
                     // The sign of the angle follows the sweep direction relative to the arc
-                    // normal. The cone apex is placed at the midpoint of the sweep, half the
-                    // vector from the arc centre.
+                    // normal. The cone has the arc's radius at the arc centre, so it contains the
+                    // arc whatever its angle.
                     if (dot > 0.0)
-                        return new TALLENEX.Shared.Geometry.SolidModel.Cone(arc.Centre + 0.5 * vector, arc.Normal, arc.Radius, -coneAngle);
+                        return new TALLENEX.Shared.Geometry.SolidModel.Cone(arc.Centre, arc.Normal, arc.Radius, -coneAngle);
                     else if (dot < 0.0)
-                        return new TALLENEX.Shared.Geometry.SolidModel.Cone(arc.Centre + 0.5 * vector, arc.Normal, arc.Radius, coneAngle);
+                        return new TALLENEX.Shared.Geometry.SolidModel.Cone(arc.Centre, arc.Normal, arc.Radius, coneAngle);
                 }
             }
             // Also reached by a tilted arc, and by a dot product of exactly zero after the
@@ -692,7 +692,9 @@ namespace TALLENEX.Shared.Geometry.SolidModel
                 // Create surface using sweep vector vector and source curve.
                 // For lines the direction follows the actual offset to the scaled far vertex; other curves use the sweep vector.
                 Vector3 sideVector = (startLoopCoedge.Edge.Curve is Line) ? (endLoopCoedge.StartVertex.Position - startLoopCoedge.StartVertex.Position) : vector;
-                TALLENEX.Shared.Geometry.SolidModel.Surface sweepSurface = Sweep.SweepCurve(startLoopCoedge.Edge.Curve, sideVector);
+                // Arcs give a cone from the change of radius over the depth to the scaled far arc; a line ignores the angle.
+                double coneAngle = (startLoopCoedge.Edge.Curve is Arc) ? System.Math.Atan2((endLoopCoedge.StartVertex.Position - startLoopCoedge.StartVertex.Position) % vector.GetNormalizedCopy(), (1.0 - scaleAtEnd) * (startLoopCoedge.Edge.Curve as Arc).Radius) * (180.0 / System.Math.PI) : 90.0;
+                TALLENEX.Shared.Geometry.SolidModel.Surface sweepSurface = Sweep.SweepCurve(startLoopCoedge.Edge.Curve, sideVector, coneAngle);
 
                 // The sweep surface that is created re sweeping the source coedge's edge should contain a normal 
                 // oriented in the same direction as the source edge's coedge.

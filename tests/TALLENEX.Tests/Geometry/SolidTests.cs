@@ -154,6 +154,15 @@ namespace TALLENEX.Tests.Geometry
             foreach (Face f in solid.FaceList)
                 foreach (Vertex v in f.VertexList)
                     Assert.Equal(0, Distance.PointToSurface(v.Position, f.Surface), 6);
+
+            // A cone, narrowing or widening: its side is a cone through both circles.
+            foreach (double scale in new[] { 0.5, 2.0 })
+            {
+                Assert.True(Construct.MakeCircleFace(20, out face));
+                Assert.True(Sweep.SweepFaceScaledEnd(face, new Vector3(0, 0, 10), scale, out solid));
+                foreach (Vertex v in solid.FaceList.Last().VertexList)
+                    Assert.Equal(0, Distance.PointToSurface(v.Position, solid.FaceList.Last().Surface), 6);
+            }
         }
 
         [Fact]
