@@ -313,7 +313,9 @@ namespace TALLENEX.Shared.Geometry.SolidModel
                             Vector3 toVector = endLoopCoedge.StartVertex.Position - sweepVectorTo;
 
                             double sweepVectorLength = (sweepVectorTo - sweepVectorFrom).Length();
-                            double toFromDiffVectorLength = (toVector - fromVector).Length();
+                            // Signed by the change of radius, so a widening arc opens the cone
+                            // beyond 90 degrees.
+                            double toFromDiffVectorLength = (toVector - fromVector).Length() * System.Math.Sign((startLoopCoedge.Edge.Curve as Arc).Radius - (endLoopCoedge.Edge.Curve as Arc).Radius);
 
                             angle = (System.Math.Atan2(sweepVectorLength, toFromDiffVectorLength) * (180.0 / System.Math.PI));
 

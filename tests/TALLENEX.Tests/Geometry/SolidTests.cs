@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -163,6 +164,20 @@ namespace TALLENEX.Tests.Geometry
                 foreach (Vertex v in solid.FaceList.Last().VertexList)
                     Assert.Equal(0, Distance.PointToSurface(v.Position, solid.FaceList.Last().Surface), 6);
             }
+        }
+
+        [Fact]
+        public void StackedSweepOfAWideningCircleKeepsItsSideOnItsCone()
+        {
+            Face small, large;
+            Assert.True(Construct.MakeCircleFace(10, out small));
+            Assert.True(Construct.MakeCircleFace(20, out large));
+            var profiles = new List<List<Loop>> { small.LoopList.ToList(), large.LoopList.ToList() };
+            var depths = new List<Vector3> { Vector3.Zero, new Vector3(0, 0, 10) };
+            List<Face> faces;
+            Assert.True(Sweep.SweepSurfaceUsingMultipleProfilesAtDepths(new Plane(Vector3.ZAxis, 0), profiles, depths, out faces));
+            foreach (Vertex v in faces[1].VertexList)
+                Assert.Equal(0, Distance.PointToSurface(v.Position, faces[1].Surface), 6);
         }
 
         [Fact]
