@@ -494,6 +494,7 @@ namespace TALLENEX.Shared.Graphics3D
             {
                 boundingBox.MinPoint = Vector3.Zero;
                 boundingBox.MaxPoint = Vector3.One;
+                centre = boundingBox.Centre;
             }
 
             var vertexArray = boundingBox.GetBoundaryVertices();
@@ -509,7 +510,8 @@ namespace TALLENEX.Shared.Graphics3D
 
         public void FitBox(Box boundingBox, bool animate)
         {
-            Vector3 centre = boundingBox.Centre;
+            // An undefined box is targeted at the centre of the unit cube GetFitBoxScale fits.
+            Vector3 centre = boundingBox.IsDefined ? boundingBox.Centre : 0.5 * Vector3.One;
             double scale = GetFitBoxScale(boundingBox);
 
             if (animate)

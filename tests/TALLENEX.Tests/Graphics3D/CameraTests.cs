@@ -40,6 +40,17 @@ namespace TALLENEX.Tests.Graphics3D
             Assert.Equal(20 / (800.0 / 600.0) * 1.01, camera.Scale, 6);
         }
 
+        [Fact]
+        public void FitBoxFitsAnUndefinedBoxAsTheUnitCube()
+        {
+            Camera camera = PlanCamera();
+            camera.FitBox(new Box(), false);
+
+            AssertVector(0.5, 0.5, 0.5, camera.Target);
+            // Half the cube's height, 0.5, with a 1 % border.
+            Assert.Equal(0.5 * 1.01, camera.Scale, 6);
+        }
+
         [Theory]
         [InlineData(Camera.StandardView.PLAN, 0, 0, -1, 0, 1, 0)]
         [InlineData(Camera.StandardView.FRONT, 0, 1, 0, 0, 0, 1)]
