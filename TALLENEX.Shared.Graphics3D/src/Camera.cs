@@ -85,6 +85,7 @@ namespace TALLENEX.Shared.Graphics3D
         [NonSerialized]
 	    private double mAnimationTimeTotal;
 
+        [field: NonSerialized]
         public event CameraAnimationCompleteHandler CameraAnimationCompleteEvent;
         #endregion
 

@@ -1,4 +1,7 @@
+using System;
 using System.Drawing;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Graphics3D;
 using Xunit;
@@ -49,6 +52,28 @@ namespace TALLENEX.Tests.Graphics3D
             AssertVector(0.5, 0.5, 0.5, camera.Target);
             // Half the cube's height, 0.5, with a 1 % border.
             Assert.Equal(0.5 * 1.01, camera.Scale, 6);
+        }
+
+        [Fact]
+        public void CameraWithAnAnimationSubscriberSerializesAndAnimatesAfter()
+        {
+            Camera camera = PlanCamera();
+            int completed = 0;
+            camera.CameraAnimationCompleteEvent += c => completed++;
+            var formatter = new BinaryFormatter { Binder = new GLSerializationBinder() };
+            using (var stream = new MemoryStream())
+            {
+                formatter.Serialize(stream, camera);
+                stream.Position = 0;
+                camera = (Camera)formatter.Deserialize(stream);
+            }
+
+            AssertVector(20, 10, 5, camera.Target);
+            camera.CameraAnimationCompleteEvent += c => completed++;
+            camera.AnimateCameraTo(Vector3.Zero, null, null, null, 1.0);
+            camera.Update(TimeSpan.FromSeconds(2));
+            AssertVector(0, 0, 0, camera.Target);
+            Assert.Equal(1, completed);
         }
 
         [Theory]
