@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
@@ -374,7 +375,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
             floatColors[0] = entityEffect.Color.R / 255.0f;
             floatColors[1] = entityEffect.Color.G / 255.0f;
             floatColors[2] = entityEffect.Color.B / 255.0f;
-            xmlWriter.WriteElementString("color", String.Format("{0} {1} {2} 1", Math.Round(floatColors[0], ColladaDigits), Math.Round(floatColors[1], ColladaDigits), Math.Round(floatColors[2], ColladaDigits)));
+            xmlWriter.WriteElementString("color", String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} 1", Math.Round(floatColors[0], ColladaDigits), Math.Round(floatColors[1], ColladaDigits), Math.Round(floatColors[2], ColladaDigits)));
             xmlWriter.WriteEndElement();
 
             xmlWriter.WriteStartElement("specular");
@@ -390,7 +391,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
             xmlWriter.WriteStartElement("transparency");
             // Opacity is Transparency/255, the entity's alpha. For example, 255 gives 1 (fully
             // opaque), 128 gives about 0.502, and 0 gives 0.
-            xmlWriter.WriteElementString("float", (entityEffect.Transparency / 255.0f).ToString());
+            xmlWriter.WriteElementString("float", (entityEffect.Transparency / 255.0f).ToString(CultureInfo.InvariantCulture));
             xmlWriter.WriteEndElement();
 
             xmlWriter.WriteEndElement();
@@ -505,11 +506,11 @@ namespace TALLENEX.Applications.StruWalker.Controls
             {
                 // Each component is rounded to ColladaDigits (6) places. For example,
                 // 1234.56789012 is written as 1234.56789.
-                stringBuilder.Append(Math.Round(vector.X, ColladaDigits));
+                stringBuilder.Append(Math.Round(vector.X, ColladaDigits).ToString(CultureInfo.InvariantCulture));
                 stringBuilder.Append(' ');
-                stringBuilder.Append(Math.Round(vector.Y, ColladaDigits));
+                stringBuilder.Append(Math.Round(vector.Y, ColladaDigits).ToString(CultureInfo.InvariantCulture));
                 stringBuilder.Append(' ');
-                stringBuilder.Append(Math.Round(vector.Z, ColladaDigits));
+                stringBuilder.Append(Math.Round(vector.Z, ColladaDigits).ToString(CultureInfo.InvariantCulture));
                 stringBuilder.Append(' ');
             }
             // The trailing space after the last value is allowed, since float_array content is a
@@ -656,9 +657,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 foreach (var val in values)
                 {
                     if (transformString == String.Empty)
-                        transformString = Math.Round(val, ColladaDigits).ToString();
+                        transformString = Math.Round(val, ColladaDigits).ToString(CultureInfo.InvariantCulture);
                     else
-                        transformString += ' ' + Math.Round(val, ColladaDigits).ToString();
+                        transformString += ' ' + Math.Round(val, ColladaDigits).ToString(CultureInfo.InvariantCulture);
                 }
                 xmlWriter.WriteElementString("matrix", transformString);
 
@@ -689,9 +690,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 foreach (var val in values)
                 {
                     if (transformString == String.Empty)
-                        transformString = Math.Round(val, ColladaDigits).ToString();
+                        transformString = Math.Round(val, ColladaDigits).ToString(CultureInfo.InvariantCulture);
                     else
-                        transformString += ' ' + Math.Round(val, ColladaDigits).ToString();
+                        transformString += ' ' + Math.Round(val, ColladaDigits).ToString(CultureInfo.InvariantCulture);
                 }
                 xmlWriter.WriteElementString("matrix", transformString);
 

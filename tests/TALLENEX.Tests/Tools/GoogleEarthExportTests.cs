@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.ComponentModel;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using TALLENEX.Applications.StruWalker.Controls;
@@ -19,7 +21,7 @@ namespace TALLENEX.Tests.Tools
 		{
 			SmallModel small = new SmallModel();
 			small.AddBox("C1", Vector3.Zero, 200, 200, 3000);
-			small.AddBox("C2", new Vector3(5000, 0, 0), 300, 300, 3000);
+			small.AddBox("C2", new Vector3(5000.5, 0, 0), 300, 300, 3000);
 			Entity hidden = small.AddBox("B1", new Vector3(0, 0, 3000), 6000, 200, 400);
 			hidden.DisplayFlags = 0;
 			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -31,7 +33,17 @@ namespace TALLENEX.Tests.Tools
 					StruWalkerControl control = small.Open(form, folder);
 					GoogleEarthExport export = new GoogleEarthExport(control);
 					MethodInfo work = typeof(GoogleEarthExport).GetMethod("ExportWorker_DoWork", BindingFlags.Instance | BindingFlags.NonPublic);
-					work.Invoke(export, new object[] { null, new DoWorkEventArgs(new List<object> { Path.Combine(folder, "Small Frame.kmz"), control }) });
+					// A machine that writes a comma for decimals still writes the scene with dots.
+					CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+					Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+					try
+					{
+						work.Invoke(export, new object[] { null, new DoWorkEventArgs(new List<object> { Path.Combine(folder, "Small Frame.kmz"), control }) });
+					}
+					finally
+					{
+						Thread.CurrentThread.CurrentCulture = culture;
+					}
 				}
 
 				using (Package kmz = Package.Open(Path.Combine(folder, "Small Frame.kmz"), FileMode.Open, FileAccess.Read))
@@ -47,6 +59,8 @@ namespace TALLENEX.Tests.Tools
 					Assert.Equal(2, collada.Descendants(ns + "instance_geometry").Count());
 					// The parts are opaque, so their material is too.
 					Assert.Equal("1", collada.Descendants(ns + "transparency").Single().Element(ns + "float").Value);
+					Assert.DoesNotContain(",", string.Concat(collada.Descendants(ns + "float_array").Select(array => array.Value)));
+					Assert.DoesNotContain(",", string.Concat(collada.Descendants(ns + "matrix").Concat(collada.Descendants(ns + "color")).Select(element => element.Value)));
 				}
 				Assert.False(Directory.Exists(Path.Combine(folder, "Small Frame")));
 			}
