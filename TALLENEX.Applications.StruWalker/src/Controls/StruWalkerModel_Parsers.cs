@@ -365,8 +365,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
             ParseProtoStatements();
             ParseRootNodeStatement();
 
-            // Remaining statements go through ParseStatement, so nodes after the first root node
-            // in a proto body are added to the top-level Nodes list.
+            // Remaining statements are parsed like ParseStatement, but their nodes are not added
+            // to the top-level Nodes list, like the root node.
             for ( ; ; )
             {
                 // Relies on GoToNextLine having left a non-empty line; at end of file this
@@ -376,9 +376,21 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     ExtractSubstring( 1 );
                     break;
                 }
+                else if ( NextWordEquals( "PROTO" ) )
+                {
+                    ParseProto();
+                }
+                else if ( NextWordEquals( "EXTERNPROTO" ) )
+                {
+                    ParseExternProto();
+                }
+                else if ( NextWordEquals( "ROUTE" ) )
+                {
+                    ParseRouteStatement();
+                }
                 else
                 {
-                    ParseStatement();
+                    ParseNodeStatement();
                 }
             }
         }

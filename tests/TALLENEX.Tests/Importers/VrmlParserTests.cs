@@ -62,6 +62,17 @@ Transform {
         }
 
         [Fact]
+        public void ProtoBodiesAddNoNodes()
+        {
+            string path = WriteFile("#VRML V2.0 utf8\nPROTO Marker [ field SFInt32 size 1 ] {\n Transform { }\n Group { }\n}\nGroup { }\n", ".wrl");
+            VrmlParser parser = new VrmlParser();
+            parser.ReadVrmlFile(path);
+            File.Delete(path);
+
+            Assert.Equal("Group", Assert.Single(parser.Nodes).NodeType);
+        }
+
+        [Fact]
         public void VrmlImportMakesAnEntityForEachPlacedShape()
         {
             string path = WriteFile(TwoSquares, ".wrl");
