@@ -843,10 +843,13 @@ namespace TALLENEX.Applications.StruWalker.Controls
         /// </summary>
         string ParseFieldStringValue()
         {
-            if ( ExtractSubstring( 1 ) != "\"" )
+            if ( PeekSubstring( 1 ) != "\"" )
             {
                 throw new VrmlParseException( "Error parsing string" );
             }
+
+            // Only the opening quote is consumed: spaces, commas and '#' after it are the string's own.
+            mCurrentLine = mCurrentLine.Remove( 0, 1 );
 
             int index = 0;
             string value = string.Empty;

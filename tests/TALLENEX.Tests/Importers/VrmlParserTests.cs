@@ -73,6 +73,19 @@ Transform {
         }
 
         [Fact]
+        public void StringsKeepTheirLeadingSpacesCommasAndHash()
+        {
+            string path = WriteFile("#VRML V2.0 utf8\nWorldInfo { title \"  Hall, 2\" info [ \"#1 beam\" \", x\" ] }\n", ".wrl");
+            VrmlParser parser = new VrmlParser();
+            parser.ReadVrmlFile(path);
+            File.Delete(path);
+
+            VrmlNode info = Assert.Single(parser.Nodes);
+            Assert.Equal("  Hall, 2", info.GetElement("title").FieldValue.StringValue);
+            Assert.Equal(new[] { "#1 beam", ", x" }, info.GetElement("info").FieldValue.StringListValue);
+        }
+
+        [Fact]
         public void VrmlImportMakesAnEntityForEachPlacedShape()
         {
             string path = WriteFile(TwoSquares, ".wrl");
