@@ -305,8 +305,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
         private void ProcessUnit(XElement unitsElement)
         {
-            var lengthElement = unitsElement.Element(LengthAttributeKey);
-            // Only the exact value "Inches" changes the scale. Any other or missing value keeps
+            var lengthElement = unitsElement != null ? unitsElement.Element(LengthAttributeKey) : null;
+            // Only the exact value "Inches" changes the scale. Any other or missing value, or no Units, keeps
             // millimetres with a factor of 1.0. The area and volume factors are never changed
             // here.
             switch (lengthElement != null ? lengthElement.Value : string.Empty)

@@ -49,6 +49,21 @@ namespace TALLENEX.Tests.Importers
         }
 
         [Fact]
+        public void BocadWithoutUnitsReadsMillimetres()
+        {
+            string folder = Folder();
+            string xml = Path.Combine(folder, "job.xml");
+            File.WriteAllText(xml, "<bocad><Config><IFC>frame.ifc</IFC></Config><Part><ID>10</ID><Length>100</Length></Part>"
+                + "<PartInstance><IfcGUID>" + ColumnGuid + "</IfcGUID><BaseID>10</BaseID></PartInstance></bocad>");
+            BocadImport importer = new BocadImport(false);
+            ImportResult result = ImportRunner.Run(importer, () => importer.AsynchronousReadFiles(xml));
+            Directory.Delete(folder, true);
+
+            Entity column = Assert.Single(result.Document.Models).Entities.Single(e => e.Attributes.GetAttributeValue<string>("IFC GUID") == ColumnGuid);
+            Assert.Equal(100.0, column.Attributes.GetAttributeValue<Length>("Length").Millimeters, 6);
+        }
+
+        [Fact]
         public void BocadWithoutConfigSaysItsIfcModelCouldNotBeRead()
         {
             string folder = Folder();
