@@ -301,8 +301,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
         private string ReadString()
         {
             short len = mReader.ReadInt16();
-	        char[] chars = mReader.ReadChars(len); 
-	        return new string(chars); 
+	        // len counts bytes, written in the machine's code page like the other StruCad files.
+	        return Encoding.Default.GetString(mReader.ReadBytes(len));
         }
 
         void ReadGroundPlane()

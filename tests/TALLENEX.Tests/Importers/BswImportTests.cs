@@ -10,8 +10,9 @@ namespace TALLENEX.Tests.Importers
     {
         static void WriteString(BinaryWriter writer, string text)
         {
-            writer.Write((short)text.Length);
-            writer.Write(text.ToCharArray());
+            byte[] bytes = Encoding.Default.GetBytes(text);
+            writer.Write((short)bytes.Length);
+            writer.Write(bytes);
         }
 
         static void WriteMember(BinaryWriter writer, int number, string mark)
@@ -27,7 +28,7 @@ namespace TALLENEX.Tests.Importers
         /// <summary>
         /// Member 1 with a triangular face, then member 2 of the same mark with no solid of its own.
         /// </summary>
-        static byte[] Bsw(int version)
+        static byte[] Bsw(int version, string mark = "M1")
         {
             MemoryStream stream = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(stream, Encoding.ASCII);
@@ -35,7 +36,7 @@ namespace TALLENEX.Tests.Importers
             writer.Write((short)0);
             writer.Write(0.0);
 
-            WriteMember(writer, 1, "M1");
+            WriteMember(writer, 1, mark);
             foreach (double[] point in new[] { new double[] { 0, 0, 0 }, new double[] { 1, 0, 0 }, new double[] { 0, 1, 0 } })
             {
                 writer.Write('V');
@@ -59,7 +60,7 @@ namespace TALLENEX.Tests.Importers
                 writer.Write(edge);
             }
 
-            WriteMember(writer, 2, "M1");
+            WriteMember(writer, 2, mark);
             writer.Write('F');
             writer.Flush();
             return stream.ToArray();
@@ -91,6 +92,17 @@ namespace TALLENEX.Tests.Importers
             string grade;
             Assert.True(model.Entities[0].Body.GetAttribute("Grade", out grade));
             Assert.Equal("S275", grade);
+        }
+
+        [Fact]
+        public void LocalizedDummyMarkGivesNoMark()
+        {
+            // The second member, with no solid of its own, finds none by a dummy mark.
+            ImportResult result = Import(Bsw(2, "мнимый"));
+
+            Entity member = Assert.Single(Assert.Single(result.Document.Models).Entities);
+            string mark;
+            Assert.False(member.Body.GetAttribute("Mark", out mark));
         }
 
         [Fact]
