@@ -129,6 +129,19 @@ namespace TALLENEX.Tests.Ifc
         }
 
         [Fact]
+        public void Ifc2X2FillOfAnOpeningWithoutGeometryOpens()
+        {
+            var fileName = TempFile("fill.ifc");
+            File.WriteAllText(fileName, IfcSamples.Frame2X3.Replace("'IFC2X3'", "'IFC2X2'").Replace("#90=",
+                "#100=IFCOPENINGELEMENT('0A6omz0010080000000008',$,'O1',$,$,#41,$,$);\n#101=IFCRELFILLSELEMENT('0A6omz0010080000000009',$,$,$,#100,#60);\n#90="));
+
+            var result = Import(fileName);
+
+            Assert.Null(result.ErrorMessage);
+            Assert.Equal(2, result.Document.Models.Single().Entities.Count);
+        }
+
+        [Fact]
         public void IfcZipOpensFromTheIfcFileItHolds()
         {
             var fileName = TempFile("frame.ifczip");

@@ -405,12 +405,13 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
 
                 foreach (IfcOpeningElement openingElement in openingElementsFilledByMap.Keys)
                 {
-                    // The indexer is used here, unlike the TryGetValue in the void pass, so an
-                    // opening that did not become an entity raises KeyNotFoundException. Nothing
-                    // in this part catches that.
-                    Entity entity = mElementMap[openingElement];
+                    Entity entity = null;
 
-                    entity.Attributes.Add(fillElementsAttDef, openingElementsFilledByMap[openingElement]);
+                    // Openings that did not convert into an entity are skipped, as in the void pass.
+                    if (mElementMap.TryGetValue(openingElement, out entity))
+                    {
+                        entity.Attributes.Add(fillElementsAttDef, openingElementsFilledByMap[openingElement]);
+                    }
                 }
             }
 
