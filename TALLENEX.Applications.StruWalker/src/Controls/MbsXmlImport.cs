@@ -1739,12 +1739,16 @@ namespace TALLENEX.Applications.StruWalker.Controls
       Vector3 faceNormal = ((Plane)face.Surface).Normal;
       Vector3 heading = extrusionVector.GetNormalizedCopy();
 
-      // Acos returns a value from 0 to π whenever its argument is in range, so this test reverses
-      // the face surface each time. An argument outside −1 to 1 gives NaN, and the comparison is
-      // then false.
-      if (Math.Acos(faceNormal % heading) >= 0.0)
+      // A face whose normal points against the extrusion is turned over, surface and loops, so
+      // the solid's faces point outwards. An argument outside −1 to 1 gives NaN, and the
+      // comparison is then false.
+      if (Math.Acos(faceNormal % heading) > Math.PI / 2.0)
       {
         face.Surface.Reverse();
+        foreach (Loop loop in face.LoopList)
+        {
+          loop.Reverse();
+        }
       }
 
       BrepSolid extrusion = null;

@@ -5,9 +5,11 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Shared.Geometry;
 using TALLENEX.Shared.Geometry.SolidModel;
 using TALLENEX.Shared.Utility;
 using Xunit;
+using Plane = TALLENEX.Shared.Geometry.SolidModel.Plane;
 
 namespace TALLENEX.Tests.Importers
 {
@@ -73,6 +75,29 @@ namespace TALLENEX.Tests.Importers
             Assert.True(solid.IsClosed);
             Assert.Equal(6, solid.FaceList.Count());
             Assert.Equal(2, model.Grid.Lines.Count);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ProfilePlateSolidFacesPointOutwards(bool clockwise)
+        {
+            string profile = "<Profiles><Profile><Id>1</Id><Name>FB</Name><NumberOfPoints>4</NumberOfPoints><Points>"
+                + (clockwise ? Point(1, 0, 0) + Point(2, 0, 20) + Point(3, 10, 20) + Point(4, 10, 0) : Point(1, 0, 0) + Point(2, 10, 0) + Point(3, 10, 20) + Point(4, 0, 20))
+                + "</Points><InsertionPoint><Id>1</Id><X>0</X><Y>0</Y><Z>0</Z></InsertionPoint></Profile></Profiles>";
+            string text = Project("2.5").Replace("<Profiles/>", profile).Replace("<Partname>PLT</Partname>", "<Partname>PLT</Partname><Profile>FB</Profile>")
+                .Replace("<Cuts/>", "<Cuts/><Segments><NumberOfSegments>1</NumberOfSegments><Segment><Id>1</Id><NumberOfPoints>4</NumberOfPoints><Points>"
+                + Point(1, 0, 0) + Point(2, 100, 0) + Point(3, 100, 200) + Point(4, 0, 200) + "</Points></Segment></Segments>");
+            BrepSolid solid = (BrepSolid)Assert.Single(Assert.Single(Import("text", text).Document.Models).Entities).Body.SourceSolid;
+
+            Vector3 centre = solid.GetBoundingBox().Centre;
+            Assert.All(solid.FaceList, face =>
+            {
+                List<Vector3> loop = face.LoopList[0].CoedgeList.Select(coedge => coedge.StartVertex.Position).ToList();
+                Vector3 outwards = loop.Aggregate(Vector3.Zero, (sum, point) => sum + point) / loop.Count - centre;
+                Assert.True(((Plane)face.Surface).Normal % outwards > -1e-6);
+                Assert.True(Functions.CalculateNormal(loop) % outwards > 0);
+            });
         }
 
         [Fact]
