@@ -607,9 +607,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
         }
 
         /// <summary>
-        /// Converts a Teigha matrix into a Matrix4 through a coordinate system. The axes are
-        /// normalized, so any scale in the source matrix is dropped and only rotation and
-        /// translation are kept.
+        /// Converts a Teigha matrix into a Matrix4 through a coordinate system. The axes keep their
+        /// lengths, so the scale in the source matrix is kept along with rotation and translation.
         /// </summary>
         private Matrix4 ConvertOdGeMatrix(OdGeMatrix3d matrix)
         {
@@ -622,13 +621,13 @@ namespace TALLENEX.Applications.StruWalker.Controls
             OdGeVector3d cs;
 
             cs = matrix.getCsXAxis();
-            Vector3 xAxis = new Vector3(cs.x, cs.y, cs.z).GetNormalizedCopy();
+            Vector3 xAxis = new Vector3(cs.x, cs.y, cs.z);
 
             cs = matrix.getCsYAxis();
-            Vector3 yAxis = new Vector3(cs.x, cs.y, cs.z).GetNormalizedCopy();
+            Vector3 yAxis = new Vector3(cs.x, cs.y, cs.z);
 
             cs = matrix.getCsZAxis();
-            Vector3 zAxis = new Vector3(cs.x, cs.y, cs.z).GetNormalizedCopy();
+            Vector3 zAxis = new Vector3(cs.x, cs.y, cs.z);
 
             OdGePoint3d point = matrix.getCsOrigin();
             Vector3 translation = new Vector3(point.x, point.y, point.z);

@@ -68,6 +68,17 @@ namespace TALLENEX.Tests.Importers
             Assert.Contains(new Vector3(3, 0, 0), lines.Vertices);
         }
 
+        [Fact]
+        public void ScaledBlockReferenceScalesTheBlock()
+        {
+            ImportResult result = Import(Drawing.Replace("2\nTick\n10\n10.0\n", "2\nTick\n41\n2.0\n42\n3.0\n10\n10.0\n"), ".dxf");
+
+            // The block's line from its base point (1,0,0) to (1,2,0) is three times as long in Y.
+            FacetedSolid lines = (FacetedSolid)Assert.Single(result.Document.Models).Entities[1].Body.SourceSolid;
+            Assert.Contains(new Vector3(10, 0, 0), lines.Vertices);
+            Assert.Contains(new Vector3(10, 6, 0), lines.Vertices);
+        }
+
         [Theory]
         [InlineData("AC1027\0\0\0\0\0\0binary drawing", ".dwg", "Binary DWG")]
         [InlineData("0\nSECTION\n2\nENTITIES\n0\nLINE\n10\nnot a number\n", ".dxf", "line 8")]
