@@ -84,12 +84,13 @@ namespace TALLENEX.Shared.Utility
 		}
 
         /// <summary>
-        /// For power 2, 2.5 m² is stored as 2,500,000 mm².
+        /// For power 2, 2.5 m² is stored as 2,500,000 mm². A default NthPower has power 0 and its
+        /// factors still zero; a zero factor is read as 1.0, the factor of power 0.
         /// </summary>
         public double Meters
         {
-            get { return (mValueInMillimetersToPowerN / mMeterToMillimeterConversionFactor); }
-            set { mValueInMillimetersToPowerN = value * mMeterToMillimeterConversionFactor; }
+            get { return (mValueInMillimetersToPowerN / (mMeterToMillimeterConversionFactor == 0.0 ? 1.0 : mMeterToMillimeterConversionFactor)); }
+            set { mValueInMillimetersToPowerN = value * (mMeterToMillimeterConversionFactor == 0.0 ? 1.0 : mMeterToMillimeterConversionFactor); }
         }
 
         /// <summary>
@@ -97,14 +98,14 @@ namespace TALLENEX.Shared.Utility
         /// </summary>
         public double TotalInches
         {
-            get { return (mValueInMillimetersToPowerN / mInchToMillimeterConversionFactor); }
-            set { mValueInMillimetersToPowerN = value * mInchToMillimeterConversionFactor; }
+            get { return (mValueInMillimetersToPowerN / (mInchToMillimeterConversionFactor == 0.0 ? 1.0 : mInchToMillimeterConversionFactor)); }
+            set { mValueInMillimetersToPowerN = value * (mInchToMillimeterConversionFactor == 0.0 ? 1.0 : mInchToMillimeterConversionFactor); }
         }
 
         public double TotalFeet
         {
-            get { return (mValueInMillimetersToPowerN / mFeetToMillimeterConversionFactor); }
-            set { mValueInMillimetersToPowerN = value * mFeetToMillimeterConversionFactor; }
+            get { return (mValueInMillimetersToPowerN / (mFeetToMillimeterConversionFactor == 0.0 ? 1.0 : mFeetToMillimeterConversionFactor)); }
+            set { mValueInMillimetersToPowerN = value * (mFeetToMillimeterConversionFactor == 0.0 ? 1.0 : mFeetToMillimeterConversionFactor); }
         }
 
         public int Power

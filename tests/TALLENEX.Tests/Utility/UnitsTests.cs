@@ -105,5 +105,17 @@ namespace TALLENEX.Tests.Utility
             Assert.Equal(2 * 25.4, NthPower.Parse("2", new UnitsProvider { Units = UnitsOfMeasurement.Imperial, UnitsOfNthPower = UnitsOfNthPower.InchesToPowerN }).Millimeters, 6);
             Assert.Equal(2 * 304.8, NthPower.Parse("2", Imperial).Millimeters, 6);
         }
+
+        [Fact]
+        public void DefaultNthPowerConvertsAtPowerZero()
+        {
+            NthPower unset = new NthPower();
+            Assert.Equal(0, unset.Meters);
+            unset.Millimeters = 5;
+            Assert.Equal(5, unset.Meters);
+            Assert.Equal(5, unset.TotalFeet);
+            unset.TotalInches = 2;
+            Assert.Equal(2, unset.Millimeters);
+        }
     }
 }
