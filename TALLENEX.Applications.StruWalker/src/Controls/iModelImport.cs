@@ -1151,9 +1151,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
 			int numSubdivisions = mNumSubDivisionsInApproximatedShapes;
 			double myRot = 0.0;
 			Vector3 railStart = iModelCurveEvaluatePosition(railCurve, 0.0);
-			// About 24 profile copies are made, one for each rail sample. Because the step is
-			// added as floating point, the final sample at 1 may or may not be reached.
-			while(myRot <= 1.0) {
+			// One profile copy is made for each of the numSubdivisions rail samples, counted by
+			// an integer so the face loop below always finds them all.
+			for(int sampleIdx = 0; sampleIdx != numSubdivisions; ++sampleIdx) {
 				Vector3 sampleTangent = iModelCurveEvaluateTangent(railCurve, myRot);
 				double rotationAngle = 0.0;
 				// The tangent components used for the angle depend on which component of the axis
