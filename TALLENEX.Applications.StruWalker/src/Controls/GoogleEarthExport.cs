@@ -66,8 +66,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
         /// <summary>
         /// Shows the export dialog, then runs the export on a background worker while this thread
-        /// waits. The return value only says whether the dialog was accepted, not whether the file
-        /// was written.
+        /// waits. An error in the worker is shown to the user, and the return value is true only
+        /// when the dialog was accepted and the worker finished without one.
         /// </summary>
         public override bool ExportDocument()
         {
@@ -91,6 +91,13 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
                         BackgroundWorker worker = new BackgroundWorker();
                         worker.DoWork += new DoWorkEventHandler(ExportWorker_DoWork);
+                        bool exported = false;
+                        worker.RunWorkerCompleted += (s, e) =>
+                        {
+                            if (e.Error != null)
+                                MessageBox.Show(mStruWalkerControl, e.Error.Message, StruCadSystemStrings.ErrorCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            exported = e.Error == null;
+                        };
 
                         List<object> parameters = new List<object>();
                         // The worker reads these by position: index 0 is the package path and
@@ -112,7 +119,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                         // The control reference is dropped after a single export, so each export
                         // needs a new instance of this class.
                         mStruWalkerControl = null;
-                        return true;
+                        return exported;
                     }
                 }
             return false;
@@ -178,7 +185,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 }
             }
             else
+            {
                 Directory.Delete(toDeleteDir, true);
+                // The scene writer keeps its own exception, so the failure is raised here for the
+                // completion handler to report.
+                throw new IOException(StruCadErrorStrings.CadFileWriteError);
+            }
         }
 
         /// <summary>

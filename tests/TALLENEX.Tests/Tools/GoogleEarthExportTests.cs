@@ -69,5 +69,34 @@ namespace TALLENEX.Tests.Tools
 				Directory.Delete(folder, true);
 			}
 		}
+
+		[Fact]
+		public void AnExportThatCannotWriteThePackageIsReportedAsAFailure()
+		{
+			SmallModel small = new SmallModel();
+			small.AddBox("C1", Vector3.Zero, 200, 200, 3000);
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			// A folder already has the package's name, so the package cannot be written.
+			Directory.CreateDirectory(Path.Combine(folder, "Small Frame.kmz"));
+			try
+			{
+				using (Form form = new Form())
+				{
+					StruWalkerControl control = small.Open(form, folder);
+					GoogleEarthExport export = new GoogleEarthExport(control);
+					// The export dialog: the package file; then the error: OK.
+					using (DialogAnswers answers = new DialogAnswers(DialogAnswers.FileName(Path.Combine(folder, "Small Frame.kmz")),
+						DialogAnswers.Result(DialogResult.OK)))
+					{
+						Assert.False(export.ExportDocument());
+						Assert.Equal(2, answers.Answered);
+					}
+				}
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
 	}
 }
