@@ -144,6 +144,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
             Directory.CreateDirectory(toDeleteDir);
             if (ManualWriteColladaFile(colladaFileLocation, struWalkerControl.StruWalkerDocument))
             {
+                // The viewer opens a package through its KML document, which places the scene.
+                WriteKmlFile(Path.Combine(toDeleteDir, "doc" + KMLExtension), filenameWithoutExt, Path.GetFileName(colladaFileLocation));
                 // The package path is rebuilt from the folder name, so whatever extension the user
                 // typed is replaced with .kmz.
                 string zippedKMZFileLocation = toDeleteDir + ZippedKMLExtension;
@@ -246,6 +248,29 @@ namespace TALLENEX.Applications.StruWalker.Controls
             catch (Exception)
             {
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Writes the package's KML document: one placemark whose model links to the scene file in
+        /// the package. The model keeps KML's default location, orientation and scale.
+        /// </summary>
+        private void WriteKmlFile(string fileName, string placemarkName, string colladaFileName)
+        {
+            using (XmlTextWriter xmlWriter = new XmlTextWriter(fileName, Encoding.UTF8))
+            {
+                xmlWriter.WriteStartDocument();
+                xmlWriter.WriteStartElement("kml", "http://www.opengis.net/kml/2.2");
+                xmlWriter.WriteStartElement("Placemark");
+                xmlWriter.WriteElementString("name", placemarkName);
+                xmlWriter.WriteStartElement("Model");
+                xmlWriter.WriteStartElement("Link");
+                xmlWriter.WriteElementString("href", colladaFileName);
+                xmlWriter.WriteEndElement();
+                xmlWriter.WriteEndElement();
+                xmlWriter.WriteEndElement();
+                xmlWriter.WriteEndElement();
+                xmlWriter.WriteEndDocument();
             }
         }
 

@@ -61,6 +61,15 @@ namespace TALLENEX.Tests.Tools
 					Assert.Equal("1", collada.Descendants(ns + "transparency").Single().Element(ns + "float").Value);
 					Assert.DoesNotContain(",", string.Concat(collada.Descendants(ns + "float_array").Select(array => array.Value)));
 					Assert.DoesNotContain(",", string.Concat(collada.Descendants(ns + "matrix").Concat(collada.Descendants(ns + "color")).Select(element => element.Value)));
+
+					// The viewer places the model through the package's KML document, which links the scene.
+					XDocument kml;
+					using (Stream stream = kmz.GetParts().Single(part => part.Uri.OriginalString.EndsWith(".kml")).GetStream())
+					{
+						kml = XDocument.Load(stream);
+					}
+					XNamespace kmlNs = "http://www.opengis.net/kml/2.2";
+					Assert.Equal("Small_Frame.dae", kml.Root.Element(kmlNs + "Placemark").Element(kmlNs + "Model").Element(kmlNs + "Link").Element(kmlNs + "href").Value);
 				}
 				Assert.False(Directory.Exists(Path.Combine(folder, "Small Frame")));
 			}
