@@ -1815,6 +1815,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
         // NumberOfPoints is taken from the file and must equal the number of points in the
         // location. Otherwise the index lists point at the wrong vertices.
         int numPoints = tiiMyPoints.NumberOfPoints;
+        // This location's points start after those of the earlier locations.
+        int first = censoredPoints.Count;
         foreach (KeyValuePair<short, MBS.Point> kvp in tiiMyPoints.Points)
         {
           Vector3 vectorPoint = kvp.Value.AsVector3();
@@ -1831,8 +1833,6 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
         List<int> top = new List<int>();
         List<int> bottom = new List<int>();
-        // Indices are local to this location, yet every location appends to the shared point list.
-        // Only the first location's faces index its own points.
         for (int i = 0; i < numPoints; i++)
         {
           List<int> direction = new List<int>();
@@ -1840,23 +1840,23 @@ namespace TALLENEX.Applications.StruWalker.Controls
           // points, side 0 uses 0, 4, 5 and 1.
           if (i != numPoints - 1)
           {
-            direction.Add(i);
-            direction.Add(i + numPoints);
-            direction.Add(i + numPoints + 1);
-            direction.Add(i + 1);
+            direction.Add(first + i);
+            direction.Add(first + i + numPoints);
+            direction.Add(first + i + numPoints + 1);
+            direction.Add(first + i + 1);
           }
           else
           {
             // The last side wraps back to point 0. With 4 points it uses 3, 7, 4 and 0, where i+1
             // = 4 is the offset copy of point 0.
-            direction.Add(i);
-            direction.Add(i + numPoints);
-            direction.Add(i + 1);
-            direction.Add(i - i);
+            direction.Add(first + i);
+            direction.Add(first + i + numPoints);
+            direction.Add(first + i + 1);
+            direction.Add(first);
           }
           polygonsOfLotsOfPoints.Add(direction);
-          top.Add(i);
-          bottom.Add(i + numPoints);
+          top.Add(first + i);
+          bottom.Add(first + i + numPoints);
         }
         polygonsOfLotsOfPoints.Add(top);
         polygonsOfLotsOfPoints.Add(bottom);

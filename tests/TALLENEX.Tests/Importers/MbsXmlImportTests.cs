@@ -101,6 +101,22 @@ namespace TALLENEX.Tests.Importers
         }
 
         [Fact]
+        public void EachFieldLocationOfAPlateBecomesItsOwnBox()
+        {
+            string field = "<FieldGeometry><NumberOfFieldLocations>2</NumberOfFieldLocations>"
+                + "<FieldLocation><Id>1</Id><NumberOfPoints>4</NumberOfPoints><Points>" + Point(1, 0, 0) + Point(2, 100, 0) + Point(3, 100, 100) + Point(4, 0, 100) + "</Points></FieldLocation>"
+                + "<FieldLocation><Id>2</Id><NumberOfPoints>4</NumberOfPoints><Points>" + Point(1, 0, 150) + Point(2, 100, 150) + Point(3, 100, 200) + Point(4, 0, 200) + "</Points></FieldLocation></FieldGeometry>";
+            string text = Project("2.5").Replace("<Holes/>", field + "<Holes/>");
+            BrepSolid solid = (BrepSolid)Assert.Single(Assert.Single(Import("text", text).Document.Models).Entities).Body.SourceSolid;
+
+            Assert.True(solid.IsClosed);
+            Assert.Equal(12, solid.FaceList.Count());
+            Box bounds = solid.GetBoundingBox();
+            Assert.Equal(new Vector3(0, 0, 0), bounds.MinPoint);
+            Assert.Equal(new Vector3(100, 200, 10), bounds.MaxPoint);
+        }
+
+        [Fact]
         public void NumbersAreReadWithADotOnAMachineThatWritesACommaForDecimals()
         {
             string text = Project("2.5").Replace("<Width>100</Width>", "<Width>100.5</Width>");
