@@ -1357,9 +1357,9 @@ namespace TALLENEX.Applications.StruWalker.Controls
     }
 
     /// <summary>
-    /// Builds one solid from all the segments of a plate. Without a known profile it extrudes the
-    /// plate outline. With a profile it extrudes the profile section along the plate and tilts its
-    /// end faces to the segment planes.
+    /// Builds one solid from all the segments of a plate. Without a known profile it extrudes each
+    /// segment's outline. With a profile it extrudes the profile section along the plate and tilts
+    /// its end faces to the segment planes.
     /// </summary>
     private BrepSolid CreateSegmentedPlateSolid(MBS.Plate plate, out Matrix4 transform)
     {
@@ -1379,13 +1379,12 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
       foreach (MBS.Segment segment in plate.Segments)
       {
-        // In the outline branch the plate outline is extruded once for every segment, so several
-        // segments give overlapping copies in the same place.
+        // In the outline branch each segment's own outline is extruded.
         if (isPot == true)
         {
           // The vertices follow the order of the dictionary, so the outline depends on the order
           // in which the points appeared in the file.
-          Vector3[] vertices = plate.Points.Values.Select(point => point.AsVector3()).ToArray();
+          Vector3[] vertices = segment.Points.Values.Select(point => point.AsVector3()).ToArray();
           Face face = null;
           Construct.MakePolygonFace(vertices, out face);
 
@@ -1401,16 +1400,15 @@ namespace TALLENEX.Applications.StruWalker.Controls
           }
 
           Sweep.SweepFace(face, plate.Thickness * heading, out extrusion);
-          solid.MoveLumps(extrusion);
 
-          // Without an explicit thickness vector, the whole accumulated solid is moved back by
-          // half the thickness, centring it on the outline plane. Because this happens once per
-          // segment, earlier lumps are moved again.
+          // Without an explicit thickness vector, the segment's solid is moved back by half the
+          // thickness, centring it on the outline plane.
           if (plate.ThicknessVector.AsVector3().Length() == 0.0)
           {
             Matrix4 thicknessVectorFix = Matrix4.TranslationMatrix(-0.5 * plate.Thickness * heading);
-            solid.Transform(thicknessVectorFix);
+            extrusion.Transform(thicknessVectorFix);
           }
+          solid.MoveLumps(extrusion);
         }
         else
         {

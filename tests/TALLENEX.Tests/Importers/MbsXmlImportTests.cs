@@ -117,6 +117,26 @@ namespace TALLENEX.Tests.Importers
         }
 
         [Fact]
+        public void EachSegmentOfAFlatPlateIsItsOwnPieceCentredOnTheOutline()
+        {
+            string segments = "<Segments><NumberOfSegments>2</NumberOfSegments>"
+                + "<Segment><Id>1</Id><NumberOfPoints>4</NumberOfPoints><Points>" + Point(1, 0, 0) + Point(2, 100, 0) + Point(3, 100, 100) + Point(4, 0, 100) + "</Points></Segment>"
+                + "<Segment><Id>2</Id><NumberOfPoints>4</NumberOfPoints><Points>" + Point(1, 0, 100) + Point(2, 100, 100) + Point(3, 100, 200) + Point(4, 0, 200) + "</Points></Segment></Segments>";
+            string text = Project("2.5").Replace("<ThicknessVector><X>0</X><Y>0</Y><Z>1</Z></ThicknessVector>", string.Empty).Replace("<Cuts/>", "<Cuts/>" + segments);
+            BrepSolid solid = (BrepSolid)Assert.Single(Assert.Single(Import("text", text).Document.Models).Entities).Body.SourceSolid;
+
+            Assert.Equal(2, solid.LumpList.Count);
+            Assert.Equal(new[] { 0.0, 100.0 }, solid.LumpList.Select(lump => lump.GetBoundingBox(Matrix4.Identity).MinPoint.Y).OrderBy(y => y));
+            Assert.All(solid.LumpList, lump =>
+            {
+                Box bounds = lump.GetBoundingBox(Matrix4.Identity);
+                Assert.Equal(100.0, bounds.Size.Y, 6);
+                Assert.Equal(-5.0, bounds.MinPoint.Z, 6);
+                Assert.Equal(5.0, bounds.MaxPoint.Z, 6);
+            });
+        }
+
+        [Fact]
         public void NumbersAreReadWithADotOnAMachineThatWritesACommaForDecimals()
         {
             string text = Project("2.5").Replace("<Width>100</Width>", "<Width>100.5</Width>");
