@@ -615,7 +615,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                 else
                 {
                     element = bolt.Element("BoltDiameter");
-                    double diameter = element != null ? double.Parse(element.Value, CultureInfo.InvariantCulture) : 0.0;
+                    double diameter = element != null ? double.Parse(element.Value, CultureInfo.InvariantCulture) * mLengthScaleFactor : 0.0;
 
                     XElement locationsElement = bolt.Element("Locations");
 
@@ -653,8 +653,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
 
                             double z2 = attr != null ? double.Parse(attr.Value, CultureInfo.InvariantCulture) : 0.0;
 
-                            Vector3 start = new Vector3(x1, y1, z1);
-                            Vector3 end = new Vector3(x2, y2, z2);
+                            Vector3 start = new Vector3(x1, y1, z1) * mLengthScaleFactor;
+                            Vector3 end = new Vector3(x2, y2, z2) * mLengthScaleFactor;
                             Vector3 direction = (end - start).GetNormalizedCopy();
 
                             Face boltTipFace;
@@ -724,10 +724,8 @@ namespace TALLENEX.Applications.StruWalker.Controls
                     boltEntity.SetAttribute<string>(NameAttributeKey, propertyValue);
 
                     element = bolt.Element("BoltDiameter");
-                    double diameter = element != null ? double.Parse(element.Value, CultureInfo.InvariantCulture) : 0.0;
+                    double diameter = element != null ? double.Parse(element.Value, CultureInfo.InvariantCulture) * mLengthScaleFactor : 0.0;
 
-                    // The diameter is stored as read, without mLengthScaleFactor, unlike part and
-                    // assembly lengths.
                     boltEntity.SetAttribute<Length>(DiameterAttributeKey, diameter);
 
                     element = bolt.Element("BoltCount");

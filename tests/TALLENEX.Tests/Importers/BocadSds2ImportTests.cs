@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using TALLENEX.Applications.StruWalker.Controls;
+using TALLENEX.Shared.Geometry.SolidModel;
 using TALLENEX.Shared.Utility;
 using TALLENEX.Tests.Ifc;
 using Xunit;
@@ -61,6 +62,22 @@ namespace TALLENEX.Tests.Importers
 
             Entity column = Assert.Single(result.Document.Models).Entities.Single(e => e.Attributes.GetAttributeValue<string>("IFC GUID") == ColumnGuid);
             Assert.Equal(100.0, column.Attributes.GetAttributeValue<Length>("Length").Millimeters, 6);
+        }
+
+        [Fact]
+        public void BocadBoltsInInchesAreScaledToMillimetres()
+        {
+            string folder = Folder();
+            string xml = Path.Combine(folder, "job.xml");
+            File.WriteAllText(xml, "<bocad><Config><Units><Length>Inches</Length></Units><IFC>frame.ifc</IFC></Config>"
+                + "<Bolt><IfcGUID>none</IfcGUID><GUID>b-1</GUID><BoltDiameter>0.75</BoltDiameter><Locations><Axis x1=\"0\" y1=\"0\" z1=\"0\" x2=\"0\" y2=\"0\" z2=\"2\" /></Locations></Bolt></bocad>");
+            BocadImport importer = new BocadImport(false);
+            ImportResult result = ImportRunner.Run(importer, () => importer.AsynchronousReadFiles(xml));
+            Directory.Delete(folder, true);
+
+            Entity bolt = Assert.Single(result.Document.Models).Entities.Single(e => e.Attributes.GetAttributeValue<string>("GUID") == "b-1");
+            Assert.Equal(19.05, bolt.Attributes.GetAttributeValue<Length>("Diameter").Millimeters, 6);
+            Assert.Equal(50.8, ((BrepSolid)bolt.Body.SourceSolid).GetBoundingBox().Size.Z, 6);
         }
 
         [Fact]
