@@ -658,7 +658,7 @@ namespace TALLENEX.Applications.StruWalker.Controls
                             Vector3 direction = (end - start).GetNormalizedCopy();
 
                             Face boltTipFace;
-                            Construct.MakeCircleFace(diameter, start, direction, out boltTipFace);
+                            Construct.MakeCircleFace(diameter / 2.0, start, direction, out boltTipFace);
 
                             BrepSolid sweptHalfBoltBody;
                             // The main bolt body is swept only from start to end, one axis length.
