@@ -141,6 +141,24 @@ namespace TALLENEX.Tests.Ifc
             Assert.Equal(2, result.Document.Models.Single().Entities.Count);
         }
 
+        [Theory]
+        [InlineData("IFC2X2")]
+        [InlineData("IFC2X3")]
+        [InlineData("IFC4")]
+        public void LShapeWithoutAWidthHasEqualLegs(string schema)
+        {
+            var fileName = TempFile("angle" + schema + ".ifc");
+            var frame = schema == "IFC4" ? IfcSamples.Frame4 : IfcSamples.Frame2X3.Replace("'IFC2X3'", "'" + schema + "'");
+            File.WriteAllText(fileName, frame.Replace("IFCRECTANGLEPROFILEDEF(.AREA.,'100x200',#50,100.,200.)",
+                "IFCLSHAPEPROFILEDEF(.AREA.,'L100x10',#50,100.,$,10.,$,$,$" + (schema == "IFC4" ? ")" : ",$,$)")));
+
+            var result = Import(fileName);
+
+            Assert.Null(result.ErrorMessage);
+            var beam = result.Document.Models.Single().Entities.Single(e => e.Name == "B1");
+            AssertBox(beam.WorldBoundingBox, 1000, -50, 3050, 6000, 50, 3150);
+        }
+
         [Fact]
         public void IfcZipOpensFromTheIfcFileItHolds()
         {

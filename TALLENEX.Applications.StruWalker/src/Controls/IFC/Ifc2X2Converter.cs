@@ -3185,7 +3185,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                         legSlope = lp.LegSlope.Value.Value;
                     }
 
-                    TALLENEX.Shared.Geometry.SolidModel.Construct.MakeLShapeFace(ConvertLengthMeasure(lp.Depth.Value), ConvertLengthMeasure(lp.Width.Value.Value), ConvertLengthMeasure(lp.Thickness.Value), filletRadius, edgeRadius, legSlope, out f);
+                    TALLENEX.Shared.Geometry.SolidModel.Construct.MakeLShapeFace(ConvertLengthMeasure(lp.Depth.Value), ConvertLengthMeasure(lp.Width != null ? lp.Width.Value.Value : lp.Depth.Value), ConvertLengthMeasure(lp.Thickness.Value), filletRadius, edgeRadius, legSlope, out f);
                 }
                 else if (ppd is IfcUShapeProfileDef)
                 {

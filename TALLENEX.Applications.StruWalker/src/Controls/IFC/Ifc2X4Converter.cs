@@ -2438,7 +2438,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     if (lShape.LegSlope != null) slope = lShape.LegSlope.Value.Value;
 
                     TALLENEX.Shared.Geometry.SolidModel.Construct.MakeLShapeFace(ConvertLengthMeasure(lShape.Depth.Value),
-                        ConvertLengthMeasure(lShape.Width.Value.Value), ConvertLengthMeasure(lShape.Thickness.Value),
+                        ConvertLengthMeasure(lShape.Width != null ? lShape.Width.Value.Value : lShape.Depth.Value), ConvertLengthMeasure(lShape.Thickness.Value),
                         filletRadius, edgeRadius, slope, out face);
                 }
                 else if (ppd is IfcUShapeProfileDef)
