@@ -159,6 +159,27 @@ namespace TALLENEX.Tests.Ifc
             AssertBox(beam.WorldBoundingBox, 1000, -50, 3050, 6000, 50, 3150);
         }
 
+        [Theory]
+        [InlineData("IFC2X")]
+        [InlineData("IFC2X2")]
+        [InlineData("IFC2X3")]
+        [InlineData("IFC4")]
+        public void BooleanResultBodyIsChosenOverTheAxis(string schema)
+        {
+            var fileName = TempFile("boolean" + schema + ".ifc");
+            var frame = schema == "IFC4" ? IfcSamples.Frame4 : IfcSamples.Frame2X3.Replace("'IFC2X3'", "'" + schema + "'");
+            File.WriteAllText(fileName, frame.Replace("IFCPRODUCTDEFINITIONSHAPE($,$,(#66))", "IFCPRODUCTDEFINITIONSHAPE($,$,(#66,#201))")
+                .Replace("'SweptSolid',(#67))", "'Clipping',(#200))")
+                .Replace("#90=", "#200=IFCBOOLEANRESULT(.DIFFERENCE.,#67,#202);\n#201=IFCSHAPEREPRESENTATION(#20,'Axis','Curve3D',(#203));\n" +
+                    "#202=IFCEXTRUDEDAREASOLID(#68,#21,#49,100.);\n#203=IFCPOLYLINE((#22,#204));\n#204=IFCCARTESIANPOINT((5000.,0.,0.));\n#90="));
+
+            var result = Import(fileName);
+
+            Assert.Null(result.ErrorMessage);
+            var beam = result.Document.Models.Single().Entities.Single(e => e.Name == "B1");
+            AssertBox(beam.WorldBoundingBox, 1000, -100, 3050, 6000, 100, 3150);
+        }
+
         [Fact]
         public void IfcZipOpensFromTheIfcFileItHolds()
         {

@@ -3880,7 +3880,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     {
                         repPriority = 7;
                     }
-                    else if (ri is IfcBooleanClippingResult)// Boolean operations on basic profile shapes 
+                    else if (ri is IfcBooleanResult)// Boolean operations on basic profile shapes 
                     {
                         repPriority = 6;
                     }

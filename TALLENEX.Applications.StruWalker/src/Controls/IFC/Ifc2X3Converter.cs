@@ -2852,7 +2852,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                         pref = 7;
                     else if (item is IFC2X3.IfcSweptDiskSolid)
                         pref = 7;
-                    else if (item is IFC2X3.IfcBooleanClippingResult)
+                    else if (item is IFC2X3.IfcBooleanResult)
                         pref = 6;
                     else if (item is IFC2X3.IfcMappedItem)
                         pref = 5;

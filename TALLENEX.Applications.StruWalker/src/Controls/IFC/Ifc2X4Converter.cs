@@ -2952,7 +2952,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     {
                         repWeight = 7;
                     }
-                    else if (ri is IfcBooleanClippingResult)
+                    else if (ri is IfcBooleanResult)
                     {
                         repWeight = 6;
                     }

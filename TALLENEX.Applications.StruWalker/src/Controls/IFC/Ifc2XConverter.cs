@@ -2488,7 +2488,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                         rank = 9;
                     else if (item is IfcRevolvedAreaSolid)
                         rank = 7;
-                    else if (item is IfcBooleanClippingResult)
+                    else if (item is IfcBooleanResult)
                         rank = 6;
                     else if (item is IfcMappedItem)
                         rank = 5;
