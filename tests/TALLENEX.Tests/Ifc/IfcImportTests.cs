@@ -180,6 +180,55 @@ namespace TALLENEX.Tests.Ifc
             AssertBox(beam.WorldBoundingBox, 1000, -100, 3050, 6000, 100, 3150);
         }
 
+        /// <summary>
+        /// The beam of the frame in the given schema with a quarter-disc of radius 50 as its
+        /// profile: the given segments, defined from #215 on in curves, closed by a polyline
+        /// through the given points.
+        /// </summary>
+        static string QuarterDiscBeam(string schema, string segments, string polylinePoints, string curves)
+        {
+            var frame = schema == "IFC4" ? IfcSamples.Frame4 : IfcSamples.Frame2X3.Replace("'IFC2X3'", "'" + schema + "'");
+            return frame.Replace("IFCRECTANGLEPROFILEDEF(.AREA.,'100x200',#50,100.,200.)", "IFCARBITRARYCLOSEDPROFILEDEF(.AREA.,'Q50',#210)")
+                .Replace("#90=", "#210=IFCCOMPOSITECURVE((" + segments + ",#211),.F.);\n#211=IFCCOMPOSITECURVESEGMENT(.CONTINUOUS.,.T.,#212);\n" +
+                    "#212=IFCPOLYLINE((" + polylinePoints + "));\n#213=IFCCARTESIANPOINT((0.,50.));\n#214=IFCCARTESIANPOINT((50.,0.));\n" + curves + "#90=");
+        }
+
+        [Theory]
+        [InlineData("IFC2X")]
+        [InlineData("IFC2X2")]
+        [InlineData("IFC2X3")]
+        [InlineData("IFC4")]
+        public void ArcOnACircleWithoutAReferenceDirectionStartsOnX(string schema)
+        {
+            var fileName = TempFile("circle" + schema + ".ifc");
+            File.WriteAllText(fileName, QuarterDiscBeam(schema, "#215", "#213,#51,#214",
+                "#215=IFCCOMPOSITECURVESEGMENT(.CONTINUOUS.,.T.,#216);\n#216=IFCTRIMMEDCURVE(#219,(IFCPARAMETERVALUE(0.)),(IFCPARAMETERVALUE(1.5707963267949)),.T.,.PARAMETER.);\n#219=IFCCIRCLE(#50,50.);\n"));
+
+            var result = Import(fileName);
+
+            Assert.Null(result.ErrorMessage);
+            var beam = result.Document.Models.Single().Entities.Single(e => e.Name == "B1");
+            AssertBox(beam.WorldBoundingBox, 1000, -50, 3100, 6000, 0, 3150);
+        }
+
+        [Theory]
+        [InlineData("IFC2X2")]
+        [InlineData("IFC2X3")]
+        [InlineData("IFC4")]
+        public void RodBentOnACircleWithoutAnAxisOrAReferenceDirectionLiesInXY(string schema)
+        {
+            var fileName = TempFile("rod" + schema + ".ifc");
+            var frame = schema == "IFC4" ? IfcSamples.Frame4 : IfcSamples.Frame2X3.Replace("'IFC2X3'", "'" + schema + "'");
+            File.WriteAllText(fileName, frame.Replace("IFCEXTRUDEDAREASOLID(#48,#21,#49,3000.)", "IFCSWEPTDISKSOLID(#230,10.,$,$,$)")
+                .Replace("#90=", "#230=IFCTRIMMEDCURVE(#231,(IFCPARAMETERVALUE(0.)),(IFCPARAMETERVALUE(1.5707963267949)),.T.,.PARAMETER.);\n#231=IFCCIRCLE(#21,1000.);\n#90="));
+
+            var result = Import(fileName);
+
+            Assert.Null(result.ErrorMessage);
+            var rod = result.Document.Models.Single().Entities.Single(e => e.Name == "C1");
+            AssertBox(rod.WorldBoundingBox, 1000, 0, -10, 2010, 1010, 10);
+        }
+
         [Fact]
         public void IfcZipOpensFromTheIfcFileItHolds()
         {

@@ -2827,12 +2827,18 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             {
                 IfcCircle circle = tc.BasisCurve as IfcCircle;
 
-                // A circle without a 3D position keeps the Z axis as its normal.
-                Vector3 refWorld = ConvertDirection(circle.Position.RefDirection);// must be normalized
+                // A circle without a 3D position or without an Axis keeps the Z axis as its
+                // normal, and one without a RefDirection the X axis as its reference direction.
+                Vector3 refWorld = Vector3.XAxis;
+
+                if (circle.Position.RefDirection != null)
+                {
+                    refWorld = ConvertDirection(circle.Position.RefDirection);// must be normalized
+                }
 
                 Vector3 normal = Vector3.ZAxis;
 
-                if (circle.Position is IfcAxis2Placement3D)
+                if (circle.Position is IfcAxis2Placement3D && (circle.Position as IfcAxis2Placement3D).Axis != null)
                 {
                     IfcAxis2Placement3D position3D = circle.Position as IfcAxis2Placement3D;
 

@@ -1930,13 +1930,15 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             else if (tc.BasisCurve is IFC2X3.IfcCircle)
             {
                 var ifcCircle = tc.BasisCurve as IFC2X3.IfcCircle;
-                // For a circle, the placement's RefDirection gives the start axis and Axis gives
-                // the normal, which defaults to +Z for 2D placements. The tangent is normal ×
+                // For a circle, the placement's RefDirection gives the start axis, which defaults
+                // to +X, and Axis gives the normal, which defaults to +Z. The tangent is normal ×
                 // start axis, and it is reversed along with the normal when SenseAgreement is
                 // false.
-                var axis = ConvertDirection(ifcCircle.Position.RefDirection);
+                var axis = Vector3.XAxis;
+                if (ifcCircle.Position.RefDirection != null)
+                    axis = ConvertDirection(ifcCircle.Position.RefDirection);
                 var refDir = Vector3.ZAxis;
-                if (ifcCircle.Position is IFC2X3.IfcAxis2Placement3D)
+                if (ifcCircle.Position is IFC2X3.IfcAxis2Placement3D && (ifcCircle.Position as IFC2X3.IfcAxis2Placement3D).Axis != null)
                 {
                     var cs = ifcCircle.Position as IFC2X3.IfcAxis2Placement3D;
                     refDir = ConvertDirection(cs.Axis);

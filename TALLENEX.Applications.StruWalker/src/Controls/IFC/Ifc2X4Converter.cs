@@ -2147,9 +2147,13 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             else if (tc.BasisCurve is IfcCircle)
             {
                 IfcCircle ifc = tc.BasisCurve as IfcCircle;
-                Vector3 axisX = ConvertDirection(ifc.Position.RefDirection);
+                Vector3 axisX = Vector3.XAxis;
+                if (ifc.Position.RefDirection != null)
+                {
+                    axisX = ConvertDirection(ifc.Position.RefDirection);
+                }
                 Vector3 axisZ = Vector3.ZAxis;
-                if (ifc.Position is IfcAxis2Placement3D)
+                if (ifc.Position is IfcAxis2Placement3D && (ifc.Position as IfcAxis2Placement3D).Axis != null)
                 {
                     IfcAxis2Placement3D placement = ifc.Position as IfcAxis2Placement3D;
                     axisZ = ConvertDirection(placement.Axis);

@@ -1911,11 +1911,14 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
             else if (tc.BasisCurve is IfcCircle)
             {
                 IfcCircle ifcCircle = tc.BasisCurve as IfcCircle;
-                // The circle's RefDirection becomes the arc's first axis and axisZ × axisY the
-                // second. Flipping Z for SenseAgreement false makes the arc run the other way.
-                Vector3 axisY = ConvertDirection(ifcCircle.Position.RefDirection);
+                // The circle's RefDirection, or X without one, becomes the arc's first axis and
+                // axisZ × axisY the second. Flipping Z for SenseAgreement false makes the arc run
+                // the other way.
+                Vector3 axisY = Vector3.XAxis;
+                if (ifcCircle.Position.RefDirection != null)
+                    axisY = ConvertDirection(ifcCircle.Position.RefDirection);
                 Vector3 axisZ = Vector3.ZAxis;
-                if (ifcCircle.Position is IfcAxis2Placement3D)
+                if (ifcCircle.Position is IfcAxis2Placement3D && (ifcCircle.Position as IfcAxis2Placement3D).Axis != null)
                 {
                     IfcAxis2Placement3D ifcA2P3D = ifcCircle.Position as IfcAxis2Placement3D;
                     axisZ = ConvertDirection(ifcA2P3D.Axis);
