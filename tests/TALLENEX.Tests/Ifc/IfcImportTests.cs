@@ -229,6 +229,26 @@ namespace TALLENEX.Tests.Ifc
             AssertBox(rod.WorldBoundingBox, 1000, 0, -10, 2010, 1010, 10);
         }
 
+        [Theory]
+        [InlineData("IFC2X")]
+        [InlineData("IFC2X2")]
+        [InlineData("IFC2X3")]
+        [InlineData("IFC4")]
+        public void CurvesTrimmedAgainstTheirSenseByParametersEndAtThoseParameters(string schema)
+        {
+            var fileName = TempFile("sense" + schema + ".ifc");
+            File.WriteAllText(fileName, QuarterDiscBeam(schema, "#215,#217", "#51,#213",
+                "#215=IFCCOMPOSITECURVESEGMENT(.CONTINUOUS.,.T.,#216);\n#216=IFCTRIMMEDCURVE(#219,(IFCPARAMETERVALUE(1.5707963267949)),(IFCPARAMETERVALUE(0.)),.F.,.PARAMETER.);\n#219=IFCCIRCLE(#220,50.);\n" +
+                "#220=IFCAXIS2PLACEMENT2D(#51,#221);\n#221=IFCDIRECTION((1.,0.));\n" +
+                "#217=IFCCOMPOSITECURVESEGMENT(.CONTINUOUS.,.T.,#218);\n#218=IFCTRIMMEDCURVE(#222,(IFCPARAMETERVALUE(50.)),(IFCPARAMETERVALUE(0.)),.F.,.PARAMETER.);\n#222=IFCLINE(#51,#223);\n#223=IFCVECTOR(#221,1.);\n"));
+
+            var result = Import(fileName);
+
+            Assert.Null(result.ErrorMessage);
+            var beam = result.Document.Models.Single().Entities.Single(e => e.Name == "B1");
+            AssertBox(beam.WorldBoundingBox, 1000, -50, 3100, 6000, 0, 3150);
+        }
+
         [Fact]
         public void IfcZipOpensFromTheIfcFileItHolds()
         {

@@ -2815,7 +2815,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 Vector3 lineDirection = ConvertDirection(line.Dir.Orientation);
 
                 // If SenseAgreement is false, the direction is flipped. For an arc, the normal is
-                // flipped, which reverses the sweep direction.
+                // flipped, which reverses the sweep direction. Trim parameters are then negated,
+                // so they still give their points on the basis curve.
                 if (!tc.SenseAgreement)
                 {
                     lineDirection = -lineDirection;
@@ -2886,7 +2887,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     temp *= mLengthFactor;
                 }
 
-                start = new Vertex(curve.EvaluatePosition(temp));
+                start = new Vertex(curve.EvaluatePosition(tc.SenseAgreement ? temp : -temp));
             }
 
             Vertex end = null;
@@ -2910,7 +2911,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     temp *= mLengthFactor;
                 }
 
-                end = new Vertex(curve.EvaluatePosition(temp));
+                end = new Vertex(curve.EvaluatePosition(tc.SenseAgreement ? temp : -temp));
             }
 
             TALLENEX.Shared.Geometry.SolidModel.Edge edge = new TALLENEX.Shared.Geometry.SolidModel.Edge(start, end ,curve);

@@ -1915,9 +1915,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
         Edge ConvertTrimmedCurve(IFC2X3.IfcTrimmedCurve tc)
         {
             Curve c = null;
-            // For a line, a false SenseAgreement reverses the direction so parameters run the
-            // other way. Only lines and circles produce a curve, and any other basis curve leaves
-            // c null.
+            // For a line, a false SenseAgreement reverses the direction, and trim parameters are
+            // negated so they still give their points on the basis curve. Only lines and circles
+            // produce a curve, and any other basis curve leaves c null.
             if (tc.BasisCurve is IFC2X3.IfcLine)
             {
                 var line = tc.BasisCurve as IFC2X3.IfcLine;
@@ -1963,7 +1963,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     angle *= ((Math.PI / 180.0) * mPlaneAngleFactor);
                 else
                     angle *= mLengthFactor;
-                v1 = new Vertex(c.EvaluatePosition(angle));
+                v1 = new Vertex(c.EvaluatePosition(tc.SenseAgreement ? angle : -angle));
             }
             Vertex v2 = null;
             var tv2 = GetTrimmingValue(tc.MasterRepresentation, tc.Trim2);
@@ -1976,7 +1976,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     angle *= ((Math.PI / 180.0) * mPlaneAngleFactor);
                 else
                     angle *= mLengthFactor;
-                v2 = new Vertex(c.EvaluatePosition(angle));
+                v2 = new Vertex(c.EvaluatePosition(tc.SenseAgreement ? angle : -angle));
             }
             var e = new Edge(v1, v2, c);
             return e;

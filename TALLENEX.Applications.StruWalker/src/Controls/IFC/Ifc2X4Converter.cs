@@ -2192,7 +2192,9 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 {
                     startParameter *= mLengthFactor;
                 }
-                startVertex = new Vertex(curve.EvaluatePosition(startParameter));
+                // Against the sense the curve runs backwards, so the basis curve's parameter is
+                // negated to give its point.
+                startVertex = new Vertex(curve.EvaluatePosition(tc.SenseAgreement ? startParameter : -startParameter));
             }
 
             Vertex endVertex = null;
@@ -2212,7 +2214,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 {
                     endParameter *= mLengthFactor;
                 }
-                endVertex = new Vertex(curve.EvaluatePosition(endParameter));
+                endVertex = new Vertex(curve.EvaluatePosition(tc.SenseAgreement ? endParameter : -endParameter));
             }
 
             Edge edge = new Edge(startVertex, endVertex, curve);

@@ -1901,8 +1901,8 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                 IfcLine ifcLine = tc.BasisCurve as IfcLine;
                 Vector3 location = ConvertCartesianPoint3(ifcLine.Pnt);
                 Vector3 direction = ConvertDirection(ifcLine.Dir.Orientation);
-                // When SenseAgreement is false the line direction is negated, so parameters are
-                // measured the other way along it.
+                // When SenseAgreement is false the line direction is negated, and trim parameters
+                // are negated with it so they still give their points on the basis curve.
                 if (!tc.SenseAgreement) // Reverse direction
                     direction = -direction;
 
@@ -1953,7 +1953,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     parameter *= MathExtensions.DEGREES_TO_RADIANS * mPlaneAngleFactor;
                 else
                     parameter *= mLengthFactor;
-                v0 = new Vertex(curve.EvaluatePosition(parameter));
+                v0 = new Vertex(curve.EvaluatePosition(tc.SenseAgreement ? parameter : -parameter));
             }
 
             Vertex v1 = null;
@@ -1969,7 +1969,7 @@ namespace TALLENEX.Applications.StruWalker.Controls.IFC
                     parameter *= MathExtensions.DEGREES_TO_RADIANS * mPlaneAngleFactor;
                 else
                     parameter *= mLengthFactor;
-                v1 = new Vertex(curve.EvaluatePosition(parameter));
+                v1 = new Vertex(curve.EvaluatePosition(tc.SenseAgreement ? parameter : -parameter));
             }
 
             // Create edge
