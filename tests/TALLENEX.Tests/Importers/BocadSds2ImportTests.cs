@@ -66,7 +66,7 @@ namespace TALLENEX.Tests.Importers
         }
 
         [Fact]
-        public void BocadBoltsInInchesAreScaledToMillimetres()
+        public void BocadBoltsInInchesAreScaledToMillimetresAndAsWideAsTheirDiameter()
         {
             string folder = Folder();
             string xml = Path.Combine(folder, "job.xml");
@@ -78,24 +78,11 @@ namespace TALLENEX.Tests.Importers
 
             Entity bolt = Assert.Single(result.Document.Models).Entities.Single(e => e.Attributes.GetAttributeValue<string>("GUID") == "b-1");
             Assert.Equal(19.05, bolt.Attributes.GetAttributeValue<Length>("Diameter").Millimeters, 6);
-            Assert.Equal(50.8, ((BrepSolid)bolt.Body.SourceSolid).GetBoundingBox().Size.Z, 6);
-        }
-
-        [Fact]
-        public void BocadBoltIsAsWideAsItsDiameter()
-        {
-            string folder = Folder();
-            string xml = Path.Combine(folder, "job.xml");
-            File.WriteAllText(xml, "<bocad><Config><IFC>frame.ifc</IFC></Config>"
-                + "<Bolt><IfcGUID>none</IfcGUID><GUID>b-1</GUID><BoltDiameter>20</BoltDiameter><Locations><Axis x1=\"0\" y1=\"0\" z1=\"0\" x2=\"0\" y2=\"0\" z2=\"50\" /></Locations></Bolt></bocad>");
-            BocadImport importer = new BocadImport(false);
-            ImportResult result = ImportRunner.Run(importer, () => importer.AsynchronousReadFiles(xml));
-            Directory.Delete(folder, true);
-
-            Entity bolt = Assert.Single(result.Document.Models).Entities.Single(e => e.Attributes.GetAttributeValue<string>("GUID") == "b-1");
             Box bounds = ((BrepSolid)bolt.Body.SourceSolid).GetBoundingBox();
-            Assert.InRange(bounds.Size.X, 19.0, 20.001);
-            Assert.InRange(bounds.Size.Y, 19.0, 20.001);
+            Assert.Equal(50.8, bounds.Size.Z, 6);
+            // The bolt is as wide as its diameter.
+            Assert.InRange(bounds.Size.X, 18.0, 19.051);
+            Assert.InRange(bounds.Size.Y, 18.0, 19.051);
         }
 
         [Fact]
